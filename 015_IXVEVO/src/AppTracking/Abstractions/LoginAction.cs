@@ -1,0 +1,8 @@
+namespace IXVEVO.AppTracking.Abstractions
+{
+    public enum LoginAction
+    {
+        Login,
+        Logout
+    }
+}

@@ -1,0 +1,8 @@
+namespace IXVEVO.AppTracking.Abstractions
+{
+    public enum LoginMethod
+    {
+        Manual,
+        Auto
+    }
+}

@@ -1,0 +1,7 @@
+using Foundation;
+using ObjCRuntime;
+
+namespace PepperSDK {
+	// void (^ _Nonnull)(PPFilenameSuggestionResult * _Nonnull, NSError * _Nonnull)
+	delegate void PPFilenameSuggestionTaskCompletion (PPFilenameSuggestionResult result, NSError error);
+}
