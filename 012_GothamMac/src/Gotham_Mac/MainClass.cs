@@ -13,8 +13,8 @@ namespace Gotham_Mac
 {
     static class MainClass
     {
-        static Logger.LogHelper _logger;
-        static DevSettings.IDeveloperSettings _devSettings;
+        internal static Logger.LogHelper _logger;
+        internal static DevSettings.IDeveloperSettings _devSettings;
 
         static AzureCrashSender _crashSender;
         static CosmosDbService _cosmos;

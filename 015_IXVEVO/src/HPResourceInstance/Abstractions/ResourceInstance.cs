@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.Jarvis.Storage.Resources;
 using HPResourceInstance.Abstractions;
 
 namespace HPResourceInstance.Abstractions
@@ -84,6 +83,19 @@ namespace HPResourceInstance.Abstractions
         Personalize,
         JWebViews,
         CloudQueue,
+        DefaultResientPreferenceRegion,
+        FilePickerResourceModule,
+        SoftFaxResources,
+        PsDrSoftwareResource,
+        PRINT_PHOTOS,
+        CloudQueueResource,
+        DevicepickerResourceModuleId,
+        NetworkOfflineExtension,
+        FileShareExtension,
+        Scan,
+        SettingsText,
+        PrinterInfoText,
+        CommonText,
 		/// <summary>
 		/// Declared last, so its value is the highest in the enum.
 		/// </summary>

@@ -1,0 +1,10 @@
+// Stand-in for macOS AppKit.
+namespace AppKit
+{
+    public enum NSAlertStyle
+    {
+        Warning,
+        Informational,
+        Critical
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for macOS Foundation: the root object. Work sent to the main thread goes through the main
+// loop that NSApplication.Main runs.
+using System;
+
+namespace Foundation
+{
+    public class NSObject : IDisposable
+    {
+        public NSObject()
+        {
+        }
+
+        public NSObject(IntPtr handle)
+        {
+            Handle = handle;
+        }
+
+        public IntPtr Handle { get; protected set; }
+
+        public void InvokeOnMainThread(Action action)
+        {
+            AppKit.NSApplication.MainLoop.Send(action);
+        }
+
+        public void BeginInvokeOnMainThread(Action action)
+        {
+            AppKit.NSApplication.MainLoop.Post(action);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}
