@@ -38,7 +38,7 @@ namespace IXVEVO.Jarvis.SysUtils
 				if(validateCert && decoded.Header.ContainsKey("x5c")) {
 					// Only the first x5c entry, the signing certificate, is used; the rest of the
 					// chain in the header is ignored.
-					var der = JArray.Parse(decoded.Header["x5c"].ToString())?.FirstOrDefault()?.ToString();
+					var der = JArray.FromObject(decoded.Header["x5c"])?.FirstOrDefault()?.ToString();
 					if(der == null)
 						return claimVal;
 

@@ -4,7 +4,6 @@ using AppKit;
 using CoreGraphics;
 using CoreWlan;
 using Foundation;
-using SystemConfiguration;
 
 namespace IXVEVO.Jarvis.SysUtils
 {

@@ -6,6 +6,8 @@ using HPResourceInstance.Abstractions;
 using IppPrintResources.OSX;
 using IXVEVO.Jarvis.DevSettings;
 using IXVEVO.Jarvis.Logger;
+using IXVEVO.Jarvis.Storage;
+using IXVEVO.Jarvis.SysUtils;
 using PrintPhotosResources.OSX;
 using PsDrSoftwareResources.OSX;
 using ResetRegionResources.OSX;
@@ -28,11 +30,20 @@ namespace Gotham_Mac
 
         public static IDeveloperSettings DeveloperSettings { get; private set; }
 
+        public static IHPSystemUtilities SystemUtilities { get; private set; }
+
+        public static IHPFileSystem FileSystem { get; private set; }
+
+        public static IAppStorage AppStorage { get; private set; }
+
+        public static IAppSettings AppSettings { get; private set; }
+
         public override void DidFinishLaunching(NSNotification notification)
         {
             Logger = MainClass._logger;
             DeveloperSettings = MainClass._devSettings;
             Logger.LogEnter();
+            AsyncUiContext.Default.Init(Logger);
 
             new ResourceModule(ResourceModuleId.Default);
             new ResetRegionResourcesModule();
@@ -46,6 +57,11 @@ namespace Gotham_Mac
             new SmartTasksResourceModule();
             new PrintPhotosResourceModule();
             new CloudQueueResourceModule();
+
+            SystemUtilities = new HPSystemUtilities();
+            FileSystem = new HPFileSystem();
+            AppStorage = new AppStorage(FileSystem);
+            AppSettings = new AppSettings(FileSystem);
 
             Logger.LogInfo(LogLevel.Info, "Gotham_Mac started");
             Logger.LogExit();

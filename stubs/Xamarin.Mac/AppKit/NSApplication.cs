@@ -18,6 +18,11 @@ namespace AppKit
 
         public NSApplicationDelegate Delegate { get; set; }
 
+        /// <summary>
+        /// The window that has the main focus; null until the program sets one.
+        /// </summary>
+        public NSWindow MainWindow { get; set; }
+
         public static void Init()
         {
             _ = SharedApplication;

@@ -17,6 +17,11 @@ namespace Foundation
 
         public IntPtr Handle { get; protected set; }
 
+        /// <summary>
+        /// The text describing the object; here the same as ToString.
+        /// </summary>
+        public virtual string Description => ToString();
+
         public void InvokeOnMainThread(Action action)
         {
             AppKit.NSApplication.MainLoop.Send(action);

@@ -1,0 +1,8 @@
+namespace IXVEVO.Jarvis.SysUtils
+{
+    public enum ContactInfoType
+    {
+        Email,
+        Fax
+    }
+}

@@ -1,0 +1,4 @@
+namespace IXVEVO.Jarvis.Definitions
+{
+    public delegate void CurrentNetworkChangedHandler(object sender, INetworkInfo currentNetwork);
+}

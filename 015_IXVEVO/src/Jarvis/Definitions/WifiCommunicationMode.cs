@@ -1,0 +1,8 @@
+namespace IXVEVO.Jarvis.Definitions
+{
+    public enum WifiCommunicationMode
+    {
+        AccessPoint,
+        AdHoc
+    }
+}

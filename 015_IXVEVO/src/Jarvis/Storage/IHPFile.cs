@@ -1,0 +1,27 @@
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace IXVEVO.Jarvis.Storage
+{
+    public interface IHPFile
+    {
+        string Name { get; }
+
+        /// <summary>
+        /// The file's full path.
+        /// </summary>
+        string Path { get; }
+
+        string FullPath { get; }
+
+        Task<Stream> OpenAsync(JStorageFileAccess fileAccess, CancellationToken cancellationToken = default(CancellationToken));
+
+        /// <summary>
+        /// Copies this file's content over the destination file.
+        /// </summary>
+        Task CopyAsync(IHPFile destination, CancellationToken cancellationToken = default(CancellationToken));
+
+        Task DeleteAsync(CancellationToken cancellationToken = default(CancellationToken));
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXVEVO.Jarvis.Storage
+{
+    public enum JStorageExistenceCheckResult
+    {
+        NotFound,
+        FileExists,
+        FolderExists
+    }
+}

@@ -1,0 +1,8 @@
+namespace IXVEVO.Jarvis.Storage
+{
+    public enum JStorageFileAccess
+    {
+        Read,
+        ReadWrite
+    }
+}

@@ -1,0 +1,62 @@
+// Stand-in for macOS CoreGraphics: a rectangle, an origin (Location) and a Size in points.
+using System;
+
+namespace CoreGraphics
+{
+    public struct CGRect
+    {
+        public static readonly CGRect Empty;
+
+        public CGRect(nfloat x, nfloat y, nfloat width, nfloat height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public CGRect(double x, double y, double width, double height)
+            : this((nfloat)x, (nfloat)y, (nfloat)width, (nfloat)height)
+        {
+        }
+
+        public CGRect(CGPoint location, CGSize size)
+            : this(location.X, location.Y, size.Width, size.Height)
+        {
+        }
+
+        public nfloat X { get; set; }
+
+        public nfloat Y { get; set; }
+
+        public nfloat Width { get; set; }
+
+        public nfloat Height { get; set; }
+
+        public CGPoint Location
+        {
+            get
+            {
+                return new CGPoint(X, Y);
+            }
+            set
+            {
+                X = value.X;
+                Y = value.Y;
+            }
+        }
+
+        public CGSize Size
+        {
+            get
+            {
+                return new CGSize(Width, Height);
+            }
+            set
+            {
+                Width = value.Width;
+                Height = value.Height;
+            }
+        }
+    }
+}
