@@ -1,10 +1,20 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
 using AppKit;
 using CloudQueueResources.OSX;
 using FilePickerResources.OSX;
 using Foundation;
 using HPResourceInstance.Abstractions;
 using IppPrintResources.OSX;
+using IXVEVO.AppTracking;
+using IXVEVO.AppTracking.Abstractions;
+using IXVEVO.CoreVm;
+using IXVEVO.ExtensionsVm.Conventions;
+using IXVEVO.Jarvis.Auth;
+using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.DevSettings;
+using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;
@@ -16,6 +26,7 @@ using SmartTasksACResources.OSX;
 using SmartTasksResources.OSX;
 using SoftFaxResources.OSX;
 using SolutionFinderResources.OSX;
+using IXVEVO.UsageTracking;
 
 namespace Gotham_Mac
 {
@@ -37,6 +48,17 @@ namespace Gotham_Mac
         public static IAppStorage AppStorage { get; private set; }
 
         public static IAppSettings AppSettings { get; private set; }
+
+        public static IDeviceManager DeviceManager { get; private set; }
+
+        public static IConnectionHelper ConnectionHelper { get; private set; }
+
+        public static MacApplicationCapabilities ApplicationCapabilities { get; private set; }
+
+        /// <summary>
+        /// The part of the start that waits on the printers and services; done once it completes.
+        /// </summary>
+        public static Task Startup { get; private set; }
 
         public override void DidFinishLaunching(NSNotification notification)
         {
@@ -62,9 +84,54 @@ namespace Gotham_Mac
             FileSystem = new HPFileSystem();
             AppStorage = new AppStorage(FileSystem);
             AppSettings = new AppSettings(FileSystem);
+            var deviceManager = new StandInDeviceManager(Logger);
+            DeviceManager = deviceManager;
+            ConnectionHelper = deviceManager.ConnectionHelper;
+            LogonServiceActive.Instance = new LogonService();
+            Logger.LogInfo(LogLevel.Info, "Services at " + CommonConventionsPerServer.Singleton.HPC3_BASE_URI);
+            ApplicationCapabilities = new MacApplicationCapabilities(FileSystem, AppStorage, Logger);
 
+            Startup = StartAsync();
             Logger.LogInfo(LogLevel.Info, "Gotham_Mac started");
             Logger.LogExit();
+        }
+
+        private async Task StartAsync()
+        {
+            try
+            {
+                var version = SystemInfoStatic.GetAppVersion();
+                var pdsmq = new Pdsmq.Api();
+                Tracker.Instance.Initialize(pdsmq);
+                var optIn = await Utilities.ReadPeptoOptInSetting(AppSettings, Logger);
+                var isOptedIn = optIn != null && bool.TryParse(optIn.SettingValue, out var value) && value;
+                var onRamp = new TrackerSingleton.OnRampInfo { AppName = SystemInfoStatic.GetAppName(), Why = Pdsmq.Api.WhyType.LOGIN };
+                TrackerSingleton.Register(Tracker.Instance, onRamp, isOptedIn);
+                if (isOptedIn)
+                {
+                    await TrackerSingleton.StartupAsync(onRamp.AppName, onRamp.Why, onRamp.How);
+                }
+
+                await ApplicationCapabilities.InitializeAsync(DeviceManager, Logger, AppStorage, DeveloperSettings);
+
+                await DeviceManager.LoadApplicationDevicesAsync();
+                var found = await new IXVEVO.SetupUtils.SetupUtils(DeviceManager, ConnectionHelper, Logger).DiscoverPrinters();
+                foreach (var printer in found.Where(p => !DeviceManager.AppUserDevices.Contains(p)))
+                {
+                    DeviceManager.AppUserDevices.Add(printer);
+                }
+                DeviceManager.SelectedItem = DeviceManager.SelectedItem ?? DeviceManager.AppUserDevices.FirstOrDefault();
+                await DeviceManager.SaveApplicationDevicesAsync();
+
+                UsageTracker.Instance.Initialize(pdsmq, new UtBackgroundTaskBuilder(Logger, AppSettings, version, pdsmq));
+                await UsageTracker.Instance.Start(DeviceManager, ConnectionHelper, AppSettings, version, true);
+                Logger.LogInfo(LogLevel.Info, $"{found.Count} printers found, selected {DeviceManager.SelectedItem}");
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException("The start failed", ex);
+                throw;
+            }
         }
 
         public override void WillTerminate(NSNotification notification)

@@ -1,10 +1,6 @@
-using Chimera.BackendServices.Common;
 using Chimera.BackendServices.Tenzing;
-using Chimera.Classes;
 using Chimera.Common;
-using Chimera.Managers;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.Jarvis.Logger.Enum;
 
 namespace Chimera.Common
 {

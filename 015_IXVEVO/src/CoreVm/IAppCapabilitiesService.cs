@@ -1,23 +1,15 @@
 using System;
 using System.Collections.Generic;
-
-using IXVEVO.DALVM.Abstrations.OOBE.DataObject;
-using IXVEVO.DALVM.Abstrations.OOBE.Delegate;
+using System.Threading.Tasks;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.ExtensionViewModels.CommonUi.Page;
-using IXVEVO.ExtensionViewModels.CommonUi.Services;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.DevSettings;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
-using IXVEVO.Jarvis.SwaggerSvcs.HPC3;
 using IXVEVO.Jarvis.SwaggerSvcs.Portal;
 using IXVEVO.Jarvis.SysUtils;
-using IXVEVO.SmartAppChimera;
 using IXVEVO.SuppliesSubscription.Abstractions;
-
-using static IXVEVO.CoreVm.ExtensionDefs;
 
 namespace IXVEVO.CoreVm
 {

@@ -2,14 +2,9 @@ using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.Jarvis.Logger.ExceptionUtils;
-using IXVEVO.Jarvis.SwaggerSvcs.Devmgmt;
 using IXVEVO.Jarvis.Storage;
-using IXVEVO.SmartBase.SmartObjects;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using IXVEVO.BraveheartApis;
-using IXVEVO.CoreSmartApp;
 
 namespace IXVEVO.CoreVm
 {

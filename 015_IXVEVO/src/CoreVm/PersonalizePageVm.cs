@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using ExtensionViewModels.CommonUi;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.SysUtils;

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using IXVEVO.DataContracts;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.SmartAppServices;
 
 namespace IXVEVO.CoreVm
 {

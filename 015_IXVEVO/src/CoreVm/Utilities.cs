@@ -10,7 +10,6 @@ using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Definitions;
-using IXVEVO.Jarvis.WebView;
 
 namespace IXVEVO.CoreVm
 {

@@ -8,14 +8,12 @@ namespace IXVEVO.UsageTracking
     using System.Threading.Tasks;
 
     using IXVEVO.CoreVm;
-    using IXVEVO.Jarvis.Definitions.Helpers;
     using IXVEVO.Jarvis.DeviceSvcs;
     using IXVEVO.Jarvis.DeviceSvcs.Definitions;
     using IXVEVO.Jarvis.Discovery;
     using IXVEVO.Jarvis.Logger;
     using IXVEVO.Jarvis.Storage;
     using IXVEVO.Jarvis.SysUtils;
-    using IXVEVO.Jarvis.WebView;
     using IXVEVO.SmartAppVm;
     using IXVEVO.UsageTracking.Abstractions;
     using System.Threading;
@@ -47,7 +45,7 @@ namespace IXVEVO.UsageTracking
 
         public UsageTrackerStatus Status => _status;
 
-        private readonly Semaphore _usageTrackerSem = new Semaphore(1, 1, "HPAiOPrinterRemoteUsageTrackerSemaphore");
+        private readonly Semaphore _usageTrackerSem = new Semaphore(1, 1);
 
         private IDeviceManager _deviceManager;
         private ILogHelper _logger;

@@ -33,9 +33,10 @@ namespace Gotham_Mac.Tests.Start
         {
             NSApplication.SharedApplication.Delegate = null;
             var main = Task.Run(RunMain);
-            SpinWait.SpinUntil(() => NSApplication.SharedApplication.Delegate is AppDelegate || main.IsCompleted, TimeSpan.FromSeconds(30));
+            SpinWait.SpinUntil(() => (NSApplication.SharedApplication.Delegate is AppDelegate && AppDelegate.Startup?.IsCompleted == true) || main.IsCompleted, TimeSpan.FromSeconds(60));
             NSApplication.SharedApplication.Terminate(null);
             Assert.True(main.Wait(TimeSpan.FromSeconds(30)));
+            AppDelegate.Startup.Wait();
         }
 
         [Fact]

@@ -172,6 +172,7 @@ namespace IXVEVO.Diagnostics.Abstractions
         OperationTimedout,              //operation exceeded threshold
         DesktopExtensionNotRunning,     //desktop extension might not run yet
         UserDeclinedUAC,                //user declined UAC when trying to launch desktop extension as admin
+        None,                           //no result yet
     }
 
     /// <summary>
@@ -266,6 +267,7 @@ namespace IXVEVO.Diagnostics.Abstractions
         OperationTimedout,              //operation exceeded threshold
         DesktopExtensionNotRunning,     //desktop extension might not run yet
         UserDeclinedUAC,                //user declined UAC when trying to launch desktop extension as admin
+        None,                           //no result yet
     }
 
     /// <summary>
@@ -284,5 +286,6 @@ namespace IXVEVO.Diagnostics.Abstractions
         OperationTimedout,              //operation exceeded threshold
         DesktopExtensionNotRunning,     //desktop extension might not run yet
         UserDeclinedUAC,                //user declined UAC when trying to launch desktop extension as admin
+        None,                           //no result yet
     }
 }

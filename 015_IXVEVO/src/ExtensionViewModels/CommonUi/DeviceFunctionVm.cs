@@ -1,11 +1,6 @@
 using System;
-using IXVEVO.ExtensionViewModels.AppConstructor;
-using IXVEVO.ExtensionViewModels.Foundation;
 using IXVEVO.Jarvis.DeviceSvcs;
-using IXVEVO.Jarvis.ExtensionLib;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.ExtensionViewModels.UserAuth;
-using IXVEVO.ExtensionViewModels.ServiceInterface;
 
 
 namespace IXVEVO.ExtensionViewModels.CommonUi

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
-using IXVEVO.ExtensionViewModels.UserAuth;
-using IXVEVO.Jarvis.ExtensionLib;
 
 
 namespace IXVEVO.ExtensionViewModels.CommonUi

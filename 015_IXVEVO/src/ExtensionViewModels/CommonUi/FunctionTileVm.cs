@@ -1,5 +1,3 @@
-using IXVEVO.ExtensionViewModels.UserAuth;
-using IXVEVO.Jarvis.ExtensionLib;
 using IXVEVO.Jarvis.Logger;
 
 

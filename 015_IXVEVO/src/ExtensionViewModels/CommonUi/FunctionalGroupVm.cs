@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using IXVEVO.Jarvis.ExtensionLib;
 
 
 
@@ -9,7 +8,7 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
     /// <summary>
     /// Bindable view of a group of device function tiles, with its look and an attention flag.
     /// </summary>
-    public interface IFunctionalGroupVm : INotifyPropertyChanged
+    public partial interface IFunctionalGroupVm : INotifyPropertyChanged
     {
         string ResourceId { get; }
 

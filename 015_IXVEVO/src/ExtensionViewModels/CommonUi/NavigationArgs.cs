@@ -1,4 +1,3 @@
-using IXVEVO.ExtensionViewModels.Foundation;
 
 namespace IXVEVO.ExtensionViewModels.CommonUi
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics.Contracts;
 using System.Threading.Tasks;
 
-using IXVEVO.ExtensionViewModels.Foundation;
-
 namespace IXVEVO.ExtensionViewModels.CommonUi
 {
     /// <summary>

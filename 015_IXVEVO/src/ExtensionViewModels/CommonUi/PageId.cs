@@ -186,5 +186,11 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
         CloudQueueSettings,
         PrivatePickup,
         ManagePersonalizedPromotions,
+        Unknown,
+        AkitaWelcome,
+        SystemSetup,
+        // The home page is Main, under the names the Mac shell uses.
+        Home = Main,
+        HomePage = Main,
     }
 }

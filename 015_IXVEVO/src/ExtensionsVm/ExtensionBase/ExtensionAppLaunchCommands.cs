@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using IXVEVO.ExtensionsVm.Utils;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;

@@ -18,21 +18,24 @@ namespace IXVEVO.Jarvis.Storage
             _fileSystem = fileSystem;
         }
 
+        /// <summary>
+        /// Saved as a list of one, so that Restore gives it back.
+        /// </summary>
         public Task<bool> SaveObject<T>(string fileName, T value)
+        {
+            return SaveList(fileName, new List<T> { value });
+        }
+
+        public Task<bool> SaveList<T>(string fileName, List<T> list)
         {
             lock (FileLock)
             {
                 using (var stream = File.Create(PathOf(fileName)))
                 {
-                    new XmlSerializer(value.GetType()).Serialize(stream, value);
+                    new XmlSerializer(typeof(List<T>)).Serialize(stream, list);
                 }
             }
             return Task.FromResult(true);
-        }
-
-        public Task<bool> SaveList<T>(string fileName, List<T> list)
-        {
-            return SaveObject(fileName, list);
         }
 
         public Task<List<T>> Restore<T>(string fileName)

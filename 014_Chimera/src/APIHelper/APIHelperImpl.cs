@@ -1,0 +1,6 @@
+namespace Chimera.APIHelper
+{
+    public class APIHelperImpl : IAPIHelper
+    {
+    }
+}

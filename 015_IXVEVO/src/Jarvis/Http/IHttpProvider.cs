@@ -1,0 +1,47 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using IXVEVO.Jarvis.Logger;
+
+namespace IXVEVO.Jarvis.Http
+{
+    /// <summary>
+    /// HTTP to a server: a relative resource goes to the address the provider was set up for, an
+    /// absolute one as it is.
+    /// </summary>
+    public interface IHttpProvider
+    {
+        ILogHelper Logger { get; set; }
+
+        TimeSpan Timeout { get; set; }
+
+        /// <summary>
+        /// The port of the address relative resources go to.
+        /// </summary>
+        int Port { get; set; }
+
+        bool ExpectContinueHeader { get; set; }
+
+        /// <summary>
+        /// Sets the server the relative resources go to, from the scheme, host and port of the
+        /// address; secure lets the provider accept a printer's own certificate.
+        /// </summary>
+        void InitializeProtocolCapability(Uri uri, bool secure);
+
+        void AddDefaultRequestHeader(string name, string value);
+
+        IHttpContent CreateContent(string content);
+
+        IHttpContent CreateContent(byte[] content);
+
+        Task<IHttpResponseMessage> GetAsync(string resource);
+
+        Task<IHttpResponseMessage> GetAsync(Uri uri, CancellationToken cancellationToken = default(CancellationToken), TimeSpan timeout = default(TimeSpan));
+
+        Task<IHttpResponseMessage> PostAsync(string resource, IHttpContent content, CancellationToken cancellationToken = default(CancellationToken), TimeSpan timeout = default(TimeSpan));
+
+        Task<IHttpResponseMessage> PostAsync(Uri uri, IHttpContent content, CancellationToken cancellationToken = default(CancellationToken), TimeSpan timeout = default(TimeSpan));
+
+        Task<IHttpResponseMessage> PutAsync(string resource, IHttpContent content, CancellationToken cancellationToken = default(CancellationToken), TimeSpan timeout = default(TimeSpan));
+    }
+}

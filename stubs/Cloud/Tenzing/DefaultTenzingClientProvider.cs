@@ -1,0 +1,8 @@
+// Stand-in for the vendor's Tenzing web service client (Chimera.BackendServices.Tenzing): the default
+// client TenzingClientProvider hands out; nothing in the program calls it yet.
+namespace Chimera.BackendServices.Tenzing
+{
+    public class DefaultTenzingClientProvider : ITenzingClient
+    {
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the details a printer gives with an alert.
+namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
+{
+    public class ProductAlertDetails
+    {
+        public AlertDetailsConsumableTypeEnum AlertDetailsConsumableType { get; set; }
+
+        public AlertDetailsDoorCoverLocationEnum AlertDetailsDoorCoverLocationType { get; set; }
+
+        public AlertDetailsJamLocationEnum AlertDetailsJamLocationType { get; set; }
+
+        public AlertDetailsInputBinEnum AlertDetailsInputBinType { get; set; }
+
+        public AlertDetailsSubscriptionErrorEnum AlertDetailsSubscriptionError { get; set; }
+    }
+}

@@ -1,0 +1,46 @@
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the entry to the printers: the user's list, the selected one, discovery and operations.
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using IXVEVO.Jarvis.Discovery;
+using IXVEVO.Jarvis.Logger;
+
+namespace IXVEVO.Jarvis.DeviceSvcs
+{
+    public interface IDeviceManager
+    {
+        ILogHelper Logger { get; }
+
+        /// <summary>
+        /// The printer the program works with, or null.
+        /// </summary>
+        DeviceDataContract SelectedItem { get; set; }
+
+        /// <summary>
+        /// The user's printers.
+        /// </summary>
+        ObservableCollection<DeviceDataContract> AppUserDevices { get; }
+
+        IDeviceDiscoveryService DeviceDiscoveryService { get; }
+
+        IDeviceOperationService DeviceOperationService { get; }
+
+        /// <summary>
+        /// Reads the user's printers and the selected one from storage. The list is read once
+        /// unless forceReload; with updateStatus each printer's online state and status are
+        /// read again.
+        /// </summary>
+        Task LoadApplicationDevicesAsync(bool updateStatus = false, bool forceReload = false);
+
+        /// <summary>
+        /// Writes the user's printers and the selected one to storage.
+        /// </summary>
+        Task SaveApplicationDevicesAsync();
+
+        /// <summary>
+        /// Fills the device with the characteristics of its model (series, product number,
+        /// capabilities), and with getCompleteCharacteristics also its status and supplies.
+        /// False when neither the device nor the model is known.
+        /// </summary>
+        Task<bool> GetProductCharacteristics(DeviceDataContract device, string modelName, bool regenerateSNMPAgent = false, bool getCompleteCharacteristics = false, bool skipXmlCapabilities = false);
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer's status and alerts as last read from it.
+using System.Threading.Tasks;
+using IXVEVO.Jarvis.DeviceSvcs.Definitions;
+using IXVEVO.Jarvis.DeviceSvcs.Services;
+
+namespace IXVEVO.Jarvis.DeviceSvcs
+{
+    public interface IDeviceStatus
+    {
+        /// <summary>
+        /// The state the printer reports.
+        /// </summary>
+        StatusType CurrentStatus { get; }
+
+        /// <summary>
+        /// The status to show: the current error, else the first alert, else the state.
+        /// </summary>
+        StatusType SupportedCurrentStatus { get; }
+
+        /// <summary>
+        /// The status of the first error alert; UnknownError when there is none.
+        /// </summary>
+        StatusType CurrentError { get; }
+
+        bool IsError { get; }
+
+        /// <summary>
+        /// The reference of the alert behind SupportedCurrentStatus, or null.
+        /// </summary>
+        string IoRef { get; }
+
+        ProductAlertDetails AlertDetails { get; }
+
+        /// <summary>
+        /// Reads the status from the printer; false when it does not answer.
+        /// </summary>
+        Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol);
+    }
+}
