@@ -113,6 +113,7 @@ namespace Gotham_Mac
                 }
 
                 await ApplicationCapabilities.InitializeAsync(DeviceManager, Logger, AppStorage, DeveloperSettings);
+                await ApplicationCapabilities.GetSupportedAppItems();
 
                 await DeviceManager.LoadApplicationDevicesAsync();
                 var found = await new IXVEVO.SetupUtils.SetupUtils(DeviceManager, ConnectionHelper, Logger).DiscoverPrinters();
