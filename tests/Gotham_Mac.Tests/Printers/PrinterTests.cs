@@ -89,6 +89,32 @@ namespace Gotham_Mac.Tests.Printers
         }
 
         [Fact]
+        public async Task CookieBannerConsentFollowsTheOptIn()
+        {
+            const string page = "https://127.0.0.1:8977/account/privacy";
+            var cookies = AppDelegate.SystemUtilities.GetCookieMgr(AppDelegate.Logger);
+            cookies.ClearAllCookies(page);
+            await AppDelegate.AppSettings.SaveAppSetting("HPSmartSettings.xml", "1.0", "AppUsageDataOptin", bool.TrueString);
+            try
+            {
+                await Utilities.CheckAndUpdateCookieBanner(page, AppDelegate.SystemUtilities, AppDelegate.AppSettings, AppDelegate.Logger);
+                var consent = cookies.GetCookies("https://127.0.0.1").Single(c => c.Name == "OptanonConsent");
+                Assert.Equal("groups=1%3A1%2C2%3A1%2C4%3A0%2C3%3A0", consent.Value);
+                Assert.Contains(cookies.GetCookies("https://127.0.0.1"), c => c.Name == "OptanonAlertBoxClosed");
+
+                // While the banner is closed the consent is left as it is.
+                await AppDelegate.AppSettings.SaveAppSetting("HPSmartSettings.xml", "1.0", "AppUsageDataOptin", bool.FalseString);
+                await Utilities.CheckAndUpdateCookieBanner(page, AppDelegate.SystemUtilities, AppDelegate.AppSettings, AppDelegate.Logger);
+                Assert.Equal(consent.Value, cookies.GetCookies("https://127.0.0.1").Single(c => c.Name == "OptanonConsent").Value);
+            }
+            finally
+            {
+                await AppDelegate.AppSettings.DeleteAppSetting("HPSmartSettings.xml", "AppUsageDataOptin");
+                cookies.ClearAllCookies(page);
+            }
+        }
+
+        [Fact]
         public async Task InstalledPrintersAreListed()
         {
             var installed = await AssociatedProvider.GetInstalledDevicesAsync(AppDelegate.DeviceManager, AppDelegate.Logger);
