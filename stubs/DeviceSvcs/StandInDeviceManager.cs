@@ -13,6 +13,7 @@ using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using IXVEVO.Jarvis.Storage;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
@@ -101,7 +102,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         {
             get
             {
-                return _storageFolder ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Gotham_Mac");
+                return _storageFolder ?? new HPFileSystem().GetLocalStorageFolderPath();
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -193,7 +194,7 @@ namespace IXVEVO.CoreVm
                 return false;
             }
             await _deviceManager.GetProductCharacteristics(DeviceModel, DeviceModel.ModelName, getCompleteCharacteristics: true);
-            var supplies = DeviceModel.Supplies ?? Enumerable.Empty<SupplyData>().ToList();
+            var supplies = DeviceModel.Supplies ?? new List<SupplyData>();
             SuppliesData.Clear();
             foreach (var supply in supplies)
             {

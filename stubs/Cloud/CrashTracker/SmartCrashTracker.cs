@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using IXVEVO.Jarvis.Storage;
 
 namespace IXVEVO.CrashTracker
 {
@@ -11,7 +12,7 @@ namespace IXVEVO.CrashTracker
     {
         public static SmartCrashTracker Instance { get; } = new SmartCrashTracker();
 
-        public string CrashFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Gotham_Mac", "Crashes");
+        public string CrashFolder => Path.Combine(new HPFileSystem().GetLocalStorageFolderPath(), "Crashes");
 
         /// <summary>Writes the report and returns its path.</summary>
         public async Task<string> SendCrashAsync(Exception exception)

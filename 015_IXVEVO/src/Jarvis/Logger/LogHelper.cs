@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Xml;
 using System.Xml.Linq;
 using IXVEVO.Jarvis.DevSettings;
+using IXVEVO.Jarvis.Storage;
 
 namespace IXVEVO.Jarvis.Logger
 {
@@ -29,8 +30,7 @@ namespace IXVEVO.Jarvis.Logger
                 var root = XDocument.Load(settingsPath).Root;
                 var logFile = root.Element("LogFile").Value.Trim();
                 Level = (LogLevel)Enum.Parse(typeof(LogLevel), root.Element("Level").Value.Trim());
-                var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Gotham_Mac");
-                LogFilePath = Path.Combine(dataFolder, logFile);
+                LogFilePath = Path.Combine(new HPFileSystem().GetLocalStorageFolderPath(), logFile);
                 Directory.CreateDirectory(Path.GetDirectoryName(LogFilePath));
             }
             catch (Exception ex) when (ex is IOException || ex is XmlException || ex is NullReferenceException || ex is ArgumentException || ex is UnauthorizedAccessException)
