@@ -62,6 +62,14 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             _storageFolder = storageFolder;
             _printers = ReadPrinters(PrintersFile);
             AppUserDevices = new ObservableCollection<DeviceDataContract>();
+            // Each of the user's printers reports its status through the device's Status.
+            AppUserDevices.CollectionChanged += (sender, e) =>
+            {
+                foreach (var device in e.NewItems?.OfType<DeviceDataContract>() ?? Enumerable.Empty<DeviceDataContract>())
+                {
+                    device.Status = device.Status ?? new StandInDeviceStatus(this);
+                }
+            };
             InternetAvailable = true;
             ConnectionHelper = new StandInConnectionHelper(this);
             DeviceDiscoveryService = new StandInDeviceDiscoveryService(this);

@@ -5,6 +5,7 @@ using AppKit;
 using CloudQueueResources.OSX;
 using FilePickerResources.OSX;
 using Foundation;
+using Gotham_Common;
 using HPResourceInstance.Abstractions;
 using IppPrintResources.OSX;
 using IXVEVO.AppTracking;
@@ -27,6 +28,7 @@ using SmartTasksResources.OSX;
 using SoftFaxResources.OSX;
 using SolutionFinderResources.OSX;
 using IXVEVO.UsageTracking;
+using UserNotifications;
 
 namespace Gotham_Mac
 {
@@ -54,6 +56,8 @@ namespace Gotham_Mac
         public static IConnectionHelper ConnectionHelper { get; private set; }
 
         public static MacApplicationCapabilities ApplicationCapabilities { get; private set; }
+
+        public static MainWindowController MainWindow { get; private set; }
 
         /// <summary>
         /// The part of the start that waits on the printers and services; done once it completes.
@@ -88,6 +92,13 @@ namespace Gotham_Mac
             DeviceManager = deviceManager;
             ConnectionHelper = deviceManager.ConnectionHelper;
             LogonServiceActive.Instance = new LogonService();
+            BaseViewController._logHelper = Logger;
+            BaseViewController._devSettings = DeveloperSettings;
+            BaseViewController._sysUtils = SystemUtilities;
+            BaseViewController._appSettings = AppSettings;
+            BaseViewController._deviceManager = DeviceManager;
+            BaseViewController._connectionHelper = ConnectionHelper;
+            UNUserNotificationCenter.Current.Delegate = new UserNotificationCenterDelegate(Logger);
             Logger.LogInfo(LogLevel.Info, "Services at " + CommonConventionsPerServer.Singleton.HPC3_BASE_URI);
             ApplicationCapabilities = new MacApplicationCapabilities(FileSystem, AppStorage, Logger);
 
@@ -121,18 +132,38 @@ namespace Gotham_Mac
                 {
                     DeviceManager.AppUserDevices.Add(printer);
                 }
-                DeviceManager.SelectedItem = DeviceManager.SelectedItem ?? DeviceManager.AppUserDevices.FirstOrDefault();
+                DeviceManager.SelectedItem = ChosenPrinter() ?? DeviceManager.SelectedItem ?? DeviceManager.AppUserDevices.FirstOrDefault();
                 await DeviceManager.SaveApplicationDevicesAsync();
 
                 UsageTracker.Instance.Initialize(pdsmq, new UtBackgroundTaskBuilder(Logger, AppSettings, version, pdsmq));
                 await UsageTracker.Instance.Start(DeviceManager, ConnectionHelper, AppSettings, version, true);
                 Logger.LogInfo(LogLevel.Info, $"{found.Count} printers found, selected {DeviceManager.SelectedItem}");
+
+                MainWindow = new MainWindowController(new ApplicationCapabilitiesVm(ApplicationCapabilities));
+                MainWindow.ShowWindow(null);
             }
             catch (Exception ex)
             {
                 Logger.LogException("The start failed", ex);
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The printer an hpprintercontrol:// argument names, by its address or else its name or model;
+        /// null without such an argument or when no printer of the list fits.
+        /// </summary>
+        private static DeviceDataContract ChosenPrinter()
+        {
+            var chosen = AppArgs.GetAppArgFor_hpprintercontrol();
+            if (chosen == null)
+            {
+                return null;
+            }
+            Logger.LogInfo(LogLevel.Info, "Launched for " + chosen.Description());
+            var host = chosen.URL != null && Uri.TryCreate(chosen.URL, UriKind.Absolute, out var url) ? url.Host : null;
+            return DeviceManager.AppUserDevices.FirstOrDefault(d => host != null && (string.Equals(d.IpAddress, host, StringComparison.OrdinalIgnoreCase) || string.Equals(d.HostName, host, StringComparison.OrdinalIgnoreCase)))
+                ?? DeviceManager.AppUserDevices.FirstOrDefault(d => (chosen.Name != null && chosen.Name == d.DisplayName) || (chosen.MakeAndModel != null && chosen.MakeAndModel == d.ModelName));
         }
 
         public override void WillTerminate(NSNotification notification)

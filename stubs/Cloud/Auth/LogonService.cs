@@ -1,9 +1,11 @@
 // Stand-in for the vendor's sign-in service (IXVEVO.Jarvis.Auth): there is no account server here, so no
-// user is signed in and SignInUser fails as if the user cancelled, until a test's own call to
-// SignInTestUser signs one in. Then it gives that user's names, e-mail and an access code, refreshes the
-// code and logs out as asked.
+// user is signed in until SignInUser's prompt on the stand-in screen takes the user's e-mail address (an
+// empty line cancels, an address without @ is refused), or a test's own call to SignInTestUser signs one
+// in. Then it gives that user's names, e-mail and an access code, refreshes the code and logs out as
+// asked.
 using System;
 using System.Threading.Tasks;
+using AppKit;
 
 namespace IXVEVO.Jarvis.Auth
 {
@@ -49,8 +51,30 @@ namespace IXVEVO.Jarvis.Auth
 
         public Task<bool> SignInUser(bool createAccount, Action<int> statusCode)
         {
+            if (AccessCode == null)
+            {
+                var email = new NSTextField { PlaceholderString = "e-mail address" };
+                var prompt = new NSAlert { AlertStyle = NSAlertStyle.Informational, MessageText = "Sign in", InformativeText = "Sign in with your account's e-mail address.", AccessoryView = email };
+                prompt.AddButton("Sign in");
+                prompt.AddButton("Cancel");
+                if (prompt.RunModal() == NSAlert.FirstButtonReturn && email.StringValue.Length > 0)
+                {
+                    var at = email.StringValue.IndexOf('@');
+                    if (at > 0)
+                    {
+                        var names = email.StringValue.Substring(0, at).Split('.', 2);
+                        SignInTestUser(Capitalized(names[0]), names.Length > 1 ? Capitalized(names[1]) : string.Empty, email.StringValue);
+                    }
+                    statusCode?.Invoke(at > 0 ? 200 : 400);
+                }
+            }
             LoginCancelled = AccessCode == null;
             return IsUserLoggedIn();
+        }
+
+        private static string Capitalized(string name)
+        {
+            return name.Length == 0 ? name : char.ToUpperInvariant(name[0]) + name.Substring(1);
         }
 
         public Task<bool> RefreshToken(bool forceRefresh = false, bool silent = false, Action<int> statusCode = null)

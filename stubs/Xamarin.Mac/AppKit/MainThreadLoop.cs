@@ -1,7 +1,9 @@
 // Stand-in for the macOS main run loop: one thread that runs what is sent to the main thread, with a
-// SynchronizationContext of its own so that awaits and captured contexts come back to it.
+// SynchronizationContext of its own so that awaits and captured contexts come back to it. It knows when
+// it is idle: nothing queued or running, and no async void handler still going, for a short while.
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Threading;
 
 namespace AppKit
@@ -10,6 +12,9 @@ namespace AppKit
     {
         private BlockingCollection<Action> _queue;
         private int _threadId;
+        private int _busy;
+        private int _operations;
+        private readonly Stopwatch _sinceActivity = Stopwatch.StartNew();
 
         public bool IsRunning => _queue != null && !_queue.IsAddingCompleted;
 
@@ -23,13 +28,23 @@ namespace AppKit
             var previous = Current;
             _queue = new BlockingCollection<Action>();
             _threadId = Environment.CurrentManagedThreadId;
+            _busy = 0;
+            _operations = 0;
             SetSynchronizationContext(this);
             try
             {
-                _queue.Add(first);
+                Add(first);
                 foreach (var action in _queue.GetConsumingEnumerable())
                 {
-                    action();
+                    try
+                    {
+                        action();
+                    }
+                    finally
+                    {
+                        Interlocked.Decrement(ref _busy);
+                        _sinceActivity.Restart();
+                    }
                 }
             }
             finally
@@ -44,6 +59,24 @@ namespace AppKit
         }
 
         /// <summary>
+        /// Waits until the loop has been idle for a while: with an async void handler still going, that
+        /// handler is taken to wait on the user once nothing has run for a few seconds.
+        /// </summary>
+        public void WaitUntilIdle(TimeSpan atMost)
+        {
+            var waited = Stopwatch.StartNew();
+            while (IsRunning && waited.Elapsed < atMost)
+            {
+                var quiet = _operations > 0 ? 3000 : 150;
+                if (Volatile.Read(ref _busy) == 0 && _sinceActivity.ElapsedMilliseconds >= quiet)
+                {
+                    return;
+                }
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
         /// Queues the action; with no loop running it runs at once.
         /// </summary>
         public void Post(Action action)
@@ -52,7 +85,7 @@ namespace AppKit
             {
                 try
                 {
-                    _queue.Add(action);
+                    Add(action);
                     return;
                 }
                 catch (InvalidOperationException)
@@ -61,6 +94,20 @@ namespace AppKit
                 }
             }
             action();
+        }
+
+        private void Add(Action action)
+        {
+            Interlocked.Increment(ref _busy);
+            try
+            {
+                _queue.Add(action);
+            }
+            catch
+            {
+                Interlocked.Decrement(ref _busy);
+                throw;
+            }
         }
 
         /// <summary>
@@ -88,7 +135,13 @@ namespace AppKit
                     }
                     done.Set();
                 });
-                done.Wait();
+                while (!done.Wait(100))
+                {
+                    if (!IsRunning)
+                    {
+                        return;
+                    }
+                }
             }
             if (error != null)
             {
@@ -104,6 +157,18 @@ namespace AppKit
         public override void Send(SendOrPostCallback d, object state)
         {
             Send(() => d(state));
+        }
+
+        public override void OperationStarted()
+        {
+            Interlocked.Increment(ref _operations);
+            _sinceActivity.Restart();
+        }
+
+        public override void OperationCompleted()
+        {
+            Interlocked.Decrement(ref _operations);
+            _sinceActivity.Restart();
         }
 
         public override SynchronizationContext CreateCopy()

@@ -1,7 +1,9 @@
-// Stand-in for macOS AppKit: the workspace, which opens URLs in other applications. There are none here: an
-// opened URL is recorded in OpenedUrls and written to standard error as "open <url>".
+// Stand-in for macOS AppKit: the workspace, which opens URLs and files in other applications. There are none
+// here: an opened URL, or a file that exists, is recorded in OpenedUrls and written to standard error as
+// "open <url>"; a file that does not exist is not opened.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Foundation;
 
 namespace AppKit
@@ -35,12 +37,27 @@ namespace AppKit
 
         public bool OpenUrl(NSUrl url)
         {
+            Open(url.AbsoluteString);
+            return true;
+        }
+
+        public bool OpenFile(string fullPath)
+        {
+            if (!File.Exists(fullPath) && !Directory.Exists(fullPath))
+            {
+                return false;
+            }
+            Open(fullPath);
+            return true;
+        }
+
+        private void Open(string address)
+        {
             lock (_lock)
             {
-                _openedUrls.Add(url.AbsoluteString);
+                _openedUrls.Add(address);
             }
-            Console.Error.WriteLine("open " + url.AbsoluteString);
-            return true;
+            Console.Error.WriteLine("open " + address);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for macOS Foundation: the root object. Work sent to the main thread goes through the main
-// loop that NSApplication.Main runs.
+// loop that NSApplication.Main runs. Key-value observing has no observers here, so the change notices
+// do nothing.
 using System;
 
 namespace Foundation
@@ -17,6 +18,8 @@ namespace Foundation
 
         public IntPtr Handle { get; protected set; }
 
+        public NSObject Self => this;
+
         /// <summary>
         /// The text describing the object; here the same as ToString.
         /// </summary>
@@ -30,6 +33,14 @@ namespace Foundation
         public void BeginInvokeOnMainThread(Action action)
         {
             AppKit.NSApplication.MainLoop.Post(action);
+        }
+
+        public void WillChangeValue(string forKey)
+        {
+        }
+
+        public void DidChangeValue(string forKey)
+        {
         }
 
         public void Dispose()

@@ -1,6 +1,7 @@
 // Stand-in for macOS Foundation: facts about the running process; the operating system version is the one .NET
-// reports for this machine.
+// reports for this machine, the arguments are the program's path and those the program was started with.
 using System;
+using System.Linq;
 
 namespace Foundation
 {
@@ -8,11 +9,13 @@ namespace Foundation
     {
         private static readonly NSProcessInfo _processInfo = new NSProcessInfo();
 
-        private NSProcessInfo()
+        public NSProcessInfo()
         {
         }
 
         public static NSProcessInfo ProcessInfo => _processInfo;
+
+        public string[] Arguments => new[] { Environment.ProcessPath }.Concat(AppKit.NSApplication.Arguments).ToArray();
 
         public NSOperatingSystemVersion OperatingSystemVersion
         {

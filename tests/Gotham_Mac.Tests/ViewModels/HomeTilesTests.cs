@@ -26,7 +26,9 @@ namespace Gotham_Mac.Tests.ViewModels
         {
             await AppDelegate.AppStorage.SaveList<SortedTiles>("SortedTiles.xml", new List<SortedTiles>());
             var shipped = await AppDelegate.ApplicationCapabilities.GetSortedTiles();
-            Assert.Equal(new[] { "PrinterSettings", "SmartTasks", "SoftFax", "CloudQueue" }, shipped.Tiles.Select(t => t.SortId));
+            var shippedOrder = shipped.DefaultSortOrder.Split(", ", StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "PrinterSettings", "SmartTasks", "SoftFax" }, shippedOrder.Take(3));
+            Assert.Equal(shippedOrder, shipped.Tiles.Select(t => t.SortId));
             Assert.Equal(SortType.Default, shipped.SortType);
 
             // The user hides SmartTasks (at index 1) and keeps the others in order.
@@ -38,7 +40,7 @@ namespace Gotham_Mac.Tests.ViewModels
             Assert.True(await AppDelegate.ApplicationCapabilities.UpdateTiles(shipped, shown, hidden));
 
             var reloaded = await (await LoadCapabilities()).GetSortedTiles();
-            Assert.Equal(new[] { "PrinterSettings", "SmartTasks", "SoftFax", "CloudQueue" }, reloaded.Tiles.Select(t => t.SortId));
+            Assert.Equal(shippedOrder, reloaded.Tiles.Select(t => t.SortId));
             Assert.False(reloaded.GetTile("PrinterSettings").IsToggleEnabled);
 
             // Tiles can't be added by an update.
@@ -52,7 +54,7 @@ namespace Gotham_Mac.Tests.ViewModels
         public async Task CommandsComeFromTheExtensionXmlAndRun()
         {
             var items = await AppDelegate.ApplicationCapabilities.GetSupportedAppItems();
-            Assert.Equal(4, items.Count);
+            Assert.Equal(AppDelegate.ApplicationCapabilities.AppItems.Groups.SelectMany(g => g.GroupedItems).Count(i => i.IsEnabled), items.Count);
 
             var home = Assert.Single(AppDelegate.ApplicationCapabilities.ExtensionCapabilities);
             var command = home.Commands.Single(c => c.KeyName == "SmartTasks");

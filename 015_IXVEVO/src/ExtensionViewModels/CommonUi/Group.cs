@@ -22,6 +22,13 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
         [XmlAttribute, DefaultValue(false)]
         public bool ShowSeparatorLine { get; set; }
 
+        /// <summary>
+        /// The side menu the group belongs to, such as PrinterInformation; a group without one is on
+        /// the home page.
+        /// </summary>
+        [XmlAttribute]
+        public string MasterDetailGroup { get; set; }
+
         [XmlArray("GroupedItems"), XmlArrayItem("AppItem")]
         public List<AppItem> GroupedItems { get; set; }
     }

@@ -1,0 +1,8 @@
+namespace Gotham_CustomControls
+{
+    public enum AlertButtonStyle
+    {
+        Primary,
+        Secondary
+    }
+}

@@ -1,0 +1,11 @@
+namespace Gotham_CustomControls
+{
+    public enum AlertStyle
+    {
+        Information,
+        Informational,
+        Question,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,11 @@
+namespace Gotham_CustomControls
+{
+    public enum MouseState
+    {
+        MouseNormal,
+        MouseEntered,
+        MouseExited,
+        MouseDown,
+        MouseUp
+    }
+}

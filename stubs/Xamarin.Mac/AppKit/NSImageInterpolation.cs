@@ -1,0 +1,12 @@
+// Stand-in for macOS AppKit.
+namespace AppKit
+{
+    public enum NSImageInterpolation
+    {
+        Default,
+        None,
+        Low,
+        Medium,
+        High
+    }
+}

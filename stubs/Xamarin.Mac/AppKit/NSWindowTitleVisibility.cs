@@ -1,0 +1,9 @@
+// Stand-in for macOS AppKit.
+namespace AppKit
+{
+    public enum NSWindowTitleVisibility
+    {
+        Visible,
+        Hidden
+    }
+}

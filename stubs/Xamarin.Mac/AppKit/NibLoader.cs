@@ -1,0 +1,50 @@
+// Stand-in for loading a nib or storyboard scene: there are no interface files here, so each [Outlet]
+// property of the owner gets a new control of its declared type, named after the property, in the root
+// view.
+using System;
+using System.Linq;
+using System.Reflection;
+using CoreGraphics;
+using Foundation;
+
+namespace AppKit
+{
+    internal static class NibLoader
+    {
+        public static void FillOutlets(object owner, NSView root)
+        {
+            for (var type = owner.GetType(); type != null && type.Assembly != typeof(NibLoader).Assembly; type = type.BaseType)
+            {
+                var outlets = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(p => p.GetCustomAttribute<OutletAttribute>() != null && p.CanWrite && p.GetValue(owner) == null);
+                foreach (var outlet in outlets)
+                {
+                    var control = Create(outlet.PropertyType);
+                    if (control is NSView view)
+                    {
+                        view.Identifier = outlet.Name;
+                        root.AddSubview(view);
+                    }
+                    outlet.SetValue(owner, control);
+                }
+            }
+        }
+
+        private static object Create(Type type)
+        {
+            if (type.IsAbstract || type.IsInterface)
+            {
+                return null;
+            }
+            if (type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (type.GetConstructor(new[] { typeof(CGRect) }) != null)
+            {
+                return Activator.CreateInstance(type, CGRect.Empty);
+            }
+            return Activator.CreateInstance(type, new NSCoder());
+        }
+    }
+}
