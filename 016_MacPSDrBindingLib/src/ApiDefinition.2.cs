@@ -141,7 +141,7 @@ namespace MacPSDrBindingLib
     ///
     [BaseType(typeof(NSObject), Name = "_TtC15HPDiagnosticKit10PsdrResult")]
     [DisableDefaultCtor]
-    interface PsdrResult
+    public interface PsdrResult
     {
         [Export("status")]
         bool Status { get; set; }

@@ -63,11 +63,8 @@ namespace PepperSDK
 
         // @property (copy, nonatomic) PPOrientationEnum orientation;
         [Export ("orientation", ArgumentSemantic.Copy)]
-        PPOrientationEnum Orientation { get; set; }
+        PPDocumentOrientationEnum Orientation { get; set; }
     }
-
-    // typedef void (^PPDocumentClassificationTaskCompletion)(PPDocumentClassificationResult * _Nullable, NSError * _Nullable);
-    delegate void PPDocumentClassificationTaskCompletion ([NullAllowed] PPDocumentClassificationResult result, [NullAllowed] NSError error);
 
     // @interface PPFilenameSuggestionResult : NSObject
     [BaseType (typeof(NSObject))]
@@ -77,9 +74,6 @@ namespace PepperSDK
         [NullAllowed, Export ("filenameSuggestions", ArgumentSemantic.Copy)]
         string[] FilenameSuggestions { get; set; }
     }
-
-    // typedef void (^PPFilenameSuggestionTaskCompletion)(PPFilenameSuggestionResult * _Nullable, NSError * _Nullable);
-    delegate void PPFilenameSuggestionTaskCompletion ([NullAllowed] PPFilenameSuggestionResult result, [NullAllowed] NSError error);
 
     // @interface PPBoundingBox : NSObject
     [BaseType (typeof(NSObject))]

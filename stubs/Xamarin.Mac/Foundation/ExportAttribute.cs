@@ -1,5 +1,6 @@
 // Stand-in for macOS Foundation: exports a member to the Objective-C runtime under a selector.
 using System;
+using ObjCRuntime;
 
 namespace Foundation
 {
@@ -15,6 +16,14 @@ namespace Foundation
             Selector = selector;
         }
 
+        public ExportAttribute(string selector, ArgumentSemantic semantic)
+        {
+            Selector = selector;
+            ArgumentSemantic = semantic;
+        }
+
         public string Selector { get; set; }
+
+        public ArgumentSemantic ArgumentSemantic { get; set; }
     }
 }

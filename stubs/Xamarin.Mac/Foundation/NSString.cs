@@ -1,6 +1,7 @@
 // Stand-in for macOS Foundation: an immutable string object wrapping a .NET string; two NSStrings are equal when
-// their texts are.
+// their texts are. Its handle finds it again while it lives.
 using System;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace Foundation
@@ -20,6 +21,20 @@ namespace Foundation
                 throw new ArgumentNullException(nameof(str));
             }
             _value = str;
+            Handle = GCHandle.ToIntPtr(GCHandle.Alloc(this, GCHandleType.Weak));
+        }
+
+        ~NSString()
+        {
+            Dispose(false);
+        }
+
+        /// <summary>
+        /// The text of the string that has the handle.
+        /// </summary>
+        public static string FromHandle(IntPtr handle)
+        {
+            return handle == IntPtr.Zero ? null : (GCHandle.FromIntPtr(handle).Target as NSString)?._value;
         }
 
         public static implicit operator string(NSString str)
@@ -65,6 +80,16 @@ namespace Foundation
         public override string ToString()
         {
             return _value;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (Handle != IntPtr.Zero)
+            {
+                GCHandle.FromIntPtr(Handle).Free();
+                Handle = IntPtr.Zero;
+            }
+            base.Dispose(disposing);
         }
 
         private static Encoding GetEncoding(NSStringEncoding encoding)
