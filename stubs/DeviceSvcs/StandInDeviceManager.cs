@@ -70,7 +70,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                     device.Status = device.Status ?? new StandInDeviceStatus(this);
                 }
             };
-            InternetAvailable = true;
             ConnectionHelper = new StandInConnectionHelper(this);
             DeviceDiscoveryService = new StandInDeviceDiscoveryService(this);
             DeviceOperationService = new StandInDeviceOperationService(this);
@@ -90,11 +89,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// The connection checks over these printers.
         /// </summary>
         public IConnectionHelper ConnectionHelper { get; private set; }
-
-        /// <summary>
-        /// What IsInternetAvailable answers; true unless a test turns it off.
-        /// </summary>
-        public bool InternetAvailable { get; set; }
 
         public string PrintersFile { get; private set; }
 

@@ -25,7 +25,7 @@ namespace Gotham_Mac
     /// RaiseNavigationCommandEvent; the toolbar offers the page's back and home items, the menu the
     /// pages no tile opens.
     /// </summary>
-    public class MainWindowController : NSWindowController
+    public partial class MainWindowController : NSWindowController
     {
         private readonly Dictionary<PageId, Func<object, Task<NSViewController>>> _pages = new Dictionary<PageId, Func<object, Task<NSViewController>>>();
         /// <summary>

@@ -1,7 +1,10 @@
-// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): answers connection checks from the stand-in printers' state and the device manager's internet setting.
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): answers connection checks from the stand-in printers' state; the
+// vendor's services are this machine's internet, so the internet is there while the stand-in server answers.
 using System;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading.Tasks;
+using IXVEVO.ExtensionsVm.Conventions;
 using IXVEVO.Jarvis.DeviceSvcs;
 
 namespace IXVEVO.Jarvis.Discovery
@@ -21,7 +24,18 @@ namespace IXVEVO.Jarvis.Discovery
 
         public bool IsInternetAvailable(string host = "")
         {
-            return _deviceManager.InternetAvailable;
+            var services = new Uri(CommonConventionsPerServer.Singleton.HPC3_BASE_URI);
+            using (var client = new TcpClient())
+            {
+                try
+                {
+                    return client.ConnectAsync(services.Host, services.Port).Wait(TimeSpan.FromSeconds(1)) && client.Connected;
+                }
+                catch (AggregateException)
+                {
+                    return false;
+                }
+            }
         }
 
         /// <summary>

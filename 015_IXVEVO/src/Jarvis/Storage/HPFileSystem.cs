@@ -37,5 +37,10 @@ namespace IXVEVO.Jarvis.Storage
             }
             return Task.FromResult<IHPFolder>(new HPFolder(path));
         }
+
+        public SysUtils.IHPPicker CreateFilePicker(string title)
+        {
+            return new SysUtils.HPPicker();
+        }
     }
 }

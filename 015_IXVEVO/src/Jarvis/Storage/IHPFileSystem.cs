@@ -3,7 +3,8 @@ using System.Threading.Tasks;
 namespace IXVEVO.Jarvis.Storage
 {
     /// <summary>
-    /// The program's files: its own storage folder, and files and folders by path.
+    /// The program's files: its own storage folder, files and folders by path, and a picker for the
+    /// user to choose files.
     /// </summary>
     public interface IHPFileSystem
     {
@@ -14,5 +15,7 @@ namespace IXVEVO.Jarvis.Storage
         Task<IHPFile> GetFileFromPathAsync(string path);
 
         Task<IHPFolder> GetFolderFromPathAsync(string path);
+
+        SysUtils.IHPPicker CreateFilePicker(string title);
     }
 }
