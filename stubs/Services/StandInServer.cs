@@ -2,7 +2,7 @@
 // http://127.0.0.1:8977/ (the address CommonConventionsPerServer.xml gives every service) and on
 // http://127.0.0.1:80/ (where the code names port 80 itself). Each request goes to the service whose
 // path prefix it starts with; every StandInService of this assembly is one. What the services keep lives
-// as long as the server.
+// as long as the server. Where port 80 can't be had (it wants root), the server answers on 8977 alone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,7 @@ namespace StandInServices
         public const string PrinterAddress = "http://127.0.0.1:80/";
 
         private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpListener _printerListener = new HttpListener();
         private readonly List<StandInService> _services;
 
         public StandInServer()
@@ -28,7 +29,7 @@ namespace StandInServices
                 .ToList();
         }
 
-        public IEnumerable<string> Prefixes => _listener.Prefixes;
+        public IEnumerable<string> Prefixes => _listener.Prefixes.Concat(_printerListener.IsListening ? _printerListener.Prefixes : Enumerable.Empty<string>());
 
         /// <summary>
         /// The service of the type, as this server runs it.
@@ -41,30 +42,42 @@ namespace StandInServices
         public void Start()
         {
             _listener.Prefixes.Add(Address);
-            _listener.Prefixes.Add(PrinterAddress);
             _listener.Start();
-            Task.Run(Listen);
+            Task.Run(() => Listen(_listener));
+            _printerListener.Prefixes.Add(PrinterAddress);
+            try
+            {
+                _printerListener.Start();
+                Task.Run(() => Listen(_printerListener));
+            }
+            catch (HttpListenerException e)
+            {
+                Console.Error.WriteLine($"Stand-in services: no printer pages on {PrinterAddress} ({e.Message})");
+            }
         }
 
         public void Dispose()
         {
-            if (_listener.IsListening)
+            foreach (var listener in new[] { _listener, _printerListener })
             {
-                _listener.Stop();
+                if (listener.IsListening)
+                {
+                    listener.Stop();
+                }
+                listener.Close();
             }
-            _listener.Close();
         }
 
-        private async Task Listen()
+        private async Task Listen(HttpListener listener)
         {
-            while (_listener.IsListening)
+            while (listener.IsListening)
             {
                 HttpListenerContext context;
                 try
                 {
-                    context = await _listener.GetContextAsync();
+                    context = await listener.GetContextAsync();
                 }
-                catch (Exception) when (!_listener.IsListening)
+                catch (Exception) when (!listener.IsListening)
                 {
                     return;
                 }
