@@ -6,7 +6,7 @@ using IXVEVO.Jarvis.Logger;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public interface IDeviceManager
+    public partial interface IDeviceManager
     {
         ILogHelper Logger { get; }
 

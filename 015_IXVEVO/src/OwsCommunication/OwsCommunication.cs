@@ -24,6 +24,7 @@ namespace IXVEVO.OwsCommunication
         FwUpdatePutNotAcceptedByPrinter = -10,
         FWUpdatePrinterDoesNotHaveNetworkAccess = -11,
         FWUpdateNonSucessFinalState = -12,
+        SucessfullUpgradeProcessNotStarted = -13,
         /// <summary>
         /// Sits well apart from the -1 to -12 run, so new generic codes can continue at -13 without
         /// colliding with it.

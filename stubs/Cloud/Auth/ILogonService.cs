@@ -1,6 +1,7 @@
 // Stand-in for the vendor's sign-in service (IXVEVO.Jarvis.Auth): the user's session with the vendor's
 // account service.
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace IXVEVO.Jarvis.Auth
@@ -41,5 +42,19 @@ namespace IXVEVO.Jarvis.Auth
         string GetToken();
 
         Task Logout();
+
+        AuthService AuthService { get; }
+
+        /// <summary>
+        /// The parameters of the last authorization callback (state, error, error_description),
+        /// or null before any sign-in.
+        /// </summary>
+        Dictionary<string, string> LastAuthorizationCallback { get; }
+
+        /// <summary>
+        /// Signs the user in anew even when one is signed in; prompt and hideCreate shape the
+        /// sign-in page.
+        /// </summary>
+        Task<bool> ForceSignInUser(bool createAccount, string prompt, string hideCreate, Action<int> statusCode);
     }
 }

@@ -4,6 +4,7 @@
 // in. Then it gives that user's names, e-mail and an access code, refreshes the code and logs out as
 // asked.
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using AppKit;
 
@@ -103,6 +104,30 @@ namespace IXVEVO.Jarvis.Auth
         {
             AccessCode = IdToken = GivenName = FamilyName = EmailAddress = Sub = FqTenantId = null;
             return Task.CompletedTask;
+        }
+
+        public AuthService AuthService { get; } = new AuthService();
+
+        /// <summary>
+        /// A sign-in gives the user's account id as its state; a cancelled or refused one the error.
+        /// </summary>
+        public Dictionary<string, string> LastAuthorizationCallback
+        {
+            get
+            {
+                return AccessCode != null ? new Dictionary<string, string> { { "state", Sub } }
+                    : LoginCancelled ? new Dictionary<string, string> { { "error", "access_denied" }, { "error_description", "The sign-in was cancelled or refused." } }
+                    : null;
+            }
+        }
+
+        /// <summary>
+        /// Signs the user out, then asks for the e-mail address again.
+        /// </summary>
+        public async Task<bool> ForceSignInUser(bool createAccount, string prompt, string hideCreate, Action<int> statusCode)
+        {
+            await Logout();
+            return await SignInUser(createAccount, statusCode);
         }
     }
 }

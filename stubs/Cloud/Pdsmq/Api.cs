@@ -125,5 +125,37 @@ namespace Pdsmq
                 }
             }
         }
+
+        /// <summary>
+        /// As the five-argument form; moreFields, when given, are sent with the fields.
+        /// </summary>
+        public Task ReportGeneratedAsync(string category, string appId, string schemaName, string schemaVersion, IDictionary<string, string> fields, IDictionary<string, string> moreFields)
+        {
+            var all = new Dictionary<string, string>(fields);
+            foreach (var field in moreFields ?? new Dictionary<string, string>())
+            {
+                all[field.Key] = field.Value;
+            }
+            return ReportGeneratedAsync(category, appId, schemaName, schemaVersion, all);
+        }
+
+        public Task ScreenDisplayedAsync(string appFlow, string subFlow, string screenName, string screenMode, IDictionary<string, string> context = null)
+        {
+            var fields = new Dictionary<string, string>(context ?? new Dictionary<string, string>()) { ["app_flow"] = appFlow, ["sub_flow"] = subFlow, ["screen_mode"] = screenMode };
+            Record("ScreenDisplayed", screenName, fields);
+            return Task.CompletedTask;
+        }
+
+        public Task TrackPrintQueueInfoAsync()
+        {
+            Record("PrintQueueInfo", AppName, new Dictionary<string, string>());
+            return Task.CompletedTask;
+        }
+
+        public Task TrackSystemInformationAsync()
+        {
+            Record("SystemInformation", AppName, new Dictionary<string, string> { { "os", Environment.OSVersion.VersionString }, { "processors", Environment.ProcessorCount.ToString() } });
+            return Task.CompletedTask;
+        }
     }
 }

@@ -1,4 +1,7 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the details a printer gives with an alert.
+using System.Collections.Generic;
+using IXVEVO.Jarvis.DeviceSvcs.Ledm;
+
 namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
 {
     public class ProductAlertDetails
@@ -12,5 +15,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         public AlertDetailsInputBinEnum AlertDetailsInputBinType { get; set; }
 
         public AlertDetailsSubscriptionErrorEnum AlertDetailsSubscriptionError { get; set; }
+
+        /// <summary>
+        /// The answers the user may give the alert.
+        /// </summary>
+        public List<UserAction> AlertDetailUserActionType { get; set; }
     }
 }

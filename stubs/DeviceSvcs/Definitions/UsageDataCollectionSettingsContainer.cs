@@ -4,5 +4,11 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
     public class UsageDataCollectionSettingsContainer
     {
         public UserConsentEnum UserConsent { get; set; }
+
+        public DevicePurposeEnum DevicePurpose { get; set; }
+
+        public string NumberOfEmployeesMin { get; set; }
+
+        public string NumberOfEmployeesMax { get; set; }
     }
 }

@@ -57,6 +57,11 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
             OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
 
+        protected void NotifyPropertyChanged(string propertyName)
+        {
+            OnPropertyChanged(propertyName);
+        }
+
         #region IViewModel
 
         public PageId ThisPageId { get; }

@@ -16,7 +16,6 @@ using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.OwsCommunication;
 using IXVEVO.OwsCommunication.Abstractions;
-using IXVEVO.SmartAppChimera;
 using IXVEVO.ExtensionsVm.OwsContentVm;
 
 namespace IXVEVO.ExtensionsVm.ConnectAnywhereVm

@@ -67,6 +67,8 @@ namespace IXVEVO.ExtensionsVm.Conventions
 
         public string NOTIFICATION_SETTINGS_URL => Get();
 
+        public string OWS_BASE_URL => Get();
+
         public string POTG_AWARENESS_URL => Get();
 
         public string PRIVACY_SETTINGS_URL => Get();

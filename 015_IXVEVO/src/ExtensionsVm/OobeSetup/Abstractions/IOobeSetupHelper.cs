@@ -7,7 +7,6 @@ using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.CoreVm;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
-using SimpleAuth;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.Jarvis.Storage;

@@ -3,7 +3,6 @@ using IXVEVO.Jarvis.DevSettings;
 using HPResourceInstance.Abstractions;
 using IXVEVO.Jarvis.Definitions;
 using IXVEVO.Jarvis.DeviceSvcs;
-using IXVEVO.SwaggerServices;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.SysUtils;
 using Newtonsoft.Json;
@@ -12,7 +11,6 @@ using System.Net.NetworkInformation;
 using Foundation;
 using CoreGraphics;
 using IXVEVO.CoreVm;
-using Xamarin.Mac;
 
 
 namespace IXVEVO.ExtensionsVm.OobeSetup.Abstractions

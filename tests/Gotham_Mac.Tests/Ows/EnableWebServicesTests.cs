@@ -1,0 +1,97 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Gotham_Common;
+using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
+using IXVEVO.ExtensionsVm.OwsContentVm;
+using IXVEVO.Jarvis.Auth;
+using IXVEVO.Jarvis.DeviceSvcs;
+using IXVEVO.Jarvis.DeviceSvcs.CdmBaseTypes.CloudServices;
+using IXVEVO.Jarvis.Http;
+using IXVEVO.OwsCommunication;
+using StandInServices;
+using Xunit;
+
+namespace Gotham_Mac.Tests.Ows
+{
+    /// <summary>
+    /// Enable Web Services runs the printer's online setup session against the OWS stand-in and the
+    /// stand-in printer; a user's onboarding session runs the same way.
+    /// </summary>
+    [Collection("Program")]
+    public class EnableWebServicesTests
+    {
+        private const string NetworkPrinter = "IXVEVO Velvo Works 900";
+
+        private static OwsService Ows => StartedProgram.Server.Service<OwsService>();
+
+        [Fact]
+        public void SignedInTheSessionRunsEachActionOnThePrinterClaimsItAndGoesBack()
+        {
+            LogonService user = null;
+            // The page shows while the session runs (the web services registration takes ten
+            // seconds), then goes back.
+            var shown = Screen.Run(() =>
+            {
+                user = (LogonService)LogonServiceActive.Instance;
+                user.SignInTestUser("Ada", "Lovelace", "ada@example.com");
+            }, "click Enable Web Services", "show", "show", "show", "show", "show", "show").Split("window ");
+
+            Assert.Contains("label WebFrame \"http://127.0.0.1:8977/ows/v7/installs/", shown[1]);
+            Assert.Contains("button PrinterSettings", shown.Last());
+
+            var session = Ows.Sessions.Last(s => s.Model == NetworkPrinter);
+            Assert.Equal("ended", session.State);
+            Assert.Equal(new[]
+            {
+                "StartWebFrame:0", "GetOobeStatus:0", "GetProductStatus:0", "SignInHp:-7", "ConfigAutoFWUpdate:0", "ConfigDeviceAnalytics:0",
+                "GetSupportedLocales:0", "SetLocale:0", "SetSetupOOBEStage:0", "GetInstantInkSuppliesInfo:0", "SetInkSubscriptionDeclare:0",
+                "GetClaimPostcard:0", "EnableWebServices:0", "SetOWSSetupCompletedFlag:0", "PerformPostOwsActivities:0", "StopWebFrame:0"
+            }, session.Completions.Select(c => c.ToString()));
+            Assert.Equal(user.IdToken, (string)session.Data["user"]["hpid_id_token"]);
+            Assert.NotNull((string)session.Data["device"]["claimPostcard"]);
+
+            var printer = ((StandInDeviceManager)AppDelegate.DeviceManager).Printers.Single(p => p.ModelName == NetworkPrinter);
+            Assert.Equal(EPrintRegistrationState.Registered, printer.WebServicesRegistration);
+            Assert.Equal(("DE", "de"), (printer.Country, printer.Language));
+            Assert.Equal(OobeNameEnum.LoadTray, printer.SetupStage);
+            Assert.True(printer.OwsCompleted);
+            Assert.Equal("ada@example.com", printer.ClaimedBy);
+            Assert.True(BaseViewController.SelectedDevice.Device.DeviceModel.IsClaimedPrinter);
+        }
+
+        [Fact]
+        public void SignedOutThePageGoesBackWithoutASession()
+        {
+            var sessions = Ows.Sessions.Count;
+
+            var shown = Screen.Run("click Enable Web Services", "show");
+
+            Assert.Contains("button PrinterSettings", shown);
+            Assert.Equal(sessions, Ows.Sessions.Count);
+        }
+
+        [Fact]
+        public async Task AnOnboardingSessionReportsTheCancelledSignInAsFailed()
+        {
+            var owsLib = new OwsCommunications(new HttpProvider(AppDelegate.Logger), AppDelegate.SystemUtilities.SystemInfo, AppDelegate.Logger);
+            var content = new OwsWebContentVm(AppDelegate.DeviceManager, AppDelegate.SystemUtilities.Launcher, AppDelegate.AppSettings, AppDelegate.SystemUtilities,
+                owsLib, AppDelegate.Logger, AppDelegate.DeveloperSettings);
+            await LogonServiceActive.Instance.Logout();
+            try
+            {
+                await content.InitializeUserSession(AppDelegate.ConnectionHelper);
+                // Nobody answers the sign-in prompt.
+                var state = await content.StartUserOnboardingSession(new OobeExtCommandEventArgs { onBoardingType = OwsSetupOnboardingType.signin }, false);
+
+                Assert.Equal(OobeOwsState.EndSession, state);
+                var session = Ows.Sessions.Last(s => s.IsUserSession);
+                Assert.Equal(new[] { "StartWebFrame:0", "SignInHp:-5", "SetUserOnboardingCompleted:0", "StopWebFrame:0" }, session.Completions.Select(c => c.ToString()));
+                Assert.False(content.IsUserOnboardingComplete);
+            }
+            finally
+            {
+                await AppDelegate.AppSettings.DeleteAppSetting("HPSmartSettings.xml", "UserOnboardingCompleted");
+            }
+        }
+    }
+}
