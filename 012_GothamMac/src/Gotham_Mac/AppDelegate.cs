@@ -168,6 +168,7 @@ namespace Gotham_Mac
 
         public override void WillTerminate(NSNotification notification)
         {
+            MainWindow?.Close();
             Logger.LogInfo(LogLevel.Info, "Gotham_Mac ends");
         }
     }

@@ -42,12 +42,13 @@ namespace Gotham_Mac
             : base(new NSWindow(new CGRect(0, 0, 1024, 700), NSWindowStyle.Titled | NSWindowStyle.Closable | NSWindowStyle.Miniaturizable | NSWindowStyle.Resizable, NSBackingStore.Buffered, false))
         {
             _appCaps = appCaps;
+            NSApplication.SharedApplication.MainMenu = new NSMenu();
             Window.Title = SystemInfoStatic.GetAppName();
             Window.Toolbar = new NSToolbar("MainToolbar");
             _home = new HomeViewController(appCaps, _titleBar);
             _titleBar.NavigationEvent += TitleBar_NavigationEvent;
             _titleBar.DisplaySecondaryWindowEvent += async (sender, e) => await ShowSecondaryWindow(e.Page, e.Param);
-            BaseViewController.NavigationCommandEvent += (sender, e) => _titleBar.NavigateTo(e.Page, e.Param);
+            BaseViewController.NavigationCommandEvent += Page_NavigationCommandEvent;
 
             _pages[PageId.Shortcuts] = param => Task.FromResult<NSViewController>(new ShortcutsViewController());
             _pages[PageId.Personalize] = async param =>
@@ -58,7 +59,6 @@ namespace Gotham_Mac
             };
             _pages[PageId.HelpContentGroupPage] = param => Task.FromResult<NSViewController>(new HelpContentViewController(Hand(new HelpContentViewModel())));
 
-            NSApplication.SharedApplication.MainMenu = new NSMenu();
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));
             AddMenuItem("Sign in", async () => await LogonServiceActive.Instance.SignInUser(false, status => _logger.LogInfo(LogLevel.Info, $"sign-in status {status}")));
@@ -72,6 +72,12 @@ namespace Gotham_Mac
         public NSViewController CurrentPage => Window.ContentViewController;
 
         public HomeViewController Home => _home;
+
+        public override void Close()
+        {
+            BaseViewController.NavigationCommandEvent -= Page_NavigationCommandEvent;
+            base.Close();
+        }
 
         public override void ShowWindow(NSObject sender)
         {
@@ -88,6 +94,11 @@ namespace Gotham_Mac
             vm.Navigation = _titleBar;
             _titleBar.AddViewModel(vm.ThisPageId, vm);
             return vm;
+        }
+
+        private void Page_NavigationCommandEvent(object sender, MacShellTitleBar.NavigationEventArgs e)
+        {
+            _titleBar.NavigateTo(e.Page, e.Param);
         }
 
         private void AddMenuItem(string title, Action action)
@@ -153,10 +164,13 @@ namespace Gotham_Mac
             return _titleBar.GetViewModel(masterId);
         }
 
+        /// <summary>
+        /// The toolbar is built first, so a page that navigates on as it appears leaves the next page's.
+        /// </summary>
         private void Show(NSViewController page)
         {
-            Window.ContentViewController = page;
             BuildToolbar(page as BaseViewController);
+            Window.ContentViewController = page;
         }
 
         private void BuildToolbar(BaseViewController page)
