@@ -1,6 +1,7 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the entry to the printers: the user's list, the selected one, discovery and operations.
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using IXVEVO.Jarvis.DeviceSvcs.Services;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
 
@@ -42,5 +43,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// False when neither the device nor the model is known.
         /// </summary>
         Task<bool> GetProductCharacteristics(DeviceDataContract device, string modelName, bool regenerateSNMPAgent = false, bool getCompleteCharacteristics = false, bool skipXmlCapabilities = false);
+
+        IInternalPrintService InternalPrintService { get; }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer's status and alerts as last read from it.
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.DeviceSvcs.Services;
@@ -20,20 +21,25 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// <summary>
         /// The status of the first error alert; UnknownError when there is none.
         /// </summary>
-        StatusType CurrentError { get; }
+        StatusType CurrentError { get; set; }
 
         bool IsError { get; }
 
         /// <summary>
         /// The reference of the alert behind SupportedCurrentStatus, or null.
         /// </summary>
-        string IoRef { get; }
+        string IoRef { get; set; }
 
-        ProductAlertDetails AlertDetails { get; }
+        ProductAlertDetails AlertDetails { get; set; }
 
         /// <summary>
         /// Reads the status from the printer; false when it does not answer.
         /// </summary>
         Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol);
+
+        /// <summary>
+        /// The printer's state and the status of each of its alerts, as last read.
+        /// </summary>
+        List<StatusType> ProductStatusList { get; }
     }
 }

@@ -17,7 +17,7 @@ using IXVEVO.Jarvis.Storage;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceManager : IDeviceManager
+    public partial class StandInDeviceManager : IDeviceManager
     {
         /// <summary>
         /// The stand-in printers, beside the program.

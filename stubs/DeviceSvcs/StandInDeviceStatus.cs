@@ -1,5 +1,6 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): reads a stand-in printer's state and alerts as its status.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
@@ -28,16 +29,16 @@ namespace IXVEVO.Jarvis.DeviceSvcs
 
         public StatusType SupportedCurrentStatus { get; private set; }
 
-        public StatusType CurrentError { get; private set; }
+        public StatusType CurrentError { get; set; }
 
         public bool IsError
         {
             get { return CurrentError != StatusType.UnknownError; }
         }
 
-        public string IoRef { get; private set; }
+        public string IoRef { get; set; }
 
-        public ProductAlertDetails AlertDetails { get; private set; }
+        public ProductAlertDetails AlertDetails { get; set; }
 
         /// <summary>
         /// A printer that is off or unknown reads as StatusOffline and gives false. The device's
@@ -53,6 +54,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 CurrentError = StatusType.UnknownError;
                 IoRef = null;
                 AlertDetails = null;
+                ProductStatusList = new List<StatusType>();
             }
             else
             {
@@ -63,6 +65,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 SupportedCurrentStatus = shown != null ? shown.Status : printer.Status;
                 IoRef = shown?.IoRef;
                 AlertDetails = shown?.Details == null ? null : StandInCopy.Of(shown.Details);
+                ProductStatusList = new[] { printer.Status }.Concat(printer.Alerts.Select(a => a.Status)).ToList();
             }
             if (device != null)
             {
@@ -70,6 +73,8 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             }
             return Task.FromResult(printer != null && printer.Online);
         }
+
+        public List<StatusType> ProductStatusList { get; private set; }
 
         public override string ToString()
         {

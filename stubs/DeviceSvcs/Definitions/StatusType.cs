@@ -106,9 +106,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         MediaUpsideDown,
         MournSupplies,
         MustCalibrate,
-        NOSTATUS,
         Non_HP_ApprovedInkSupply,
-        OK,
         Offline,
         OfflineError,
         OutOfInk,
@@ -231,7 +229,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         StatusOEM02GenuineHP,
         StatusOemOriginalCartridge,
         StatusOffline,
-        StatusOk,
         StatusOutputBinAlmostFull,
         StatusOutputBinFull,
         StatusPaperActuatorVeryNearEmpty,
@@ -239,7 +236,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         StatusPhotoTrayOverFull,
         StatusPoorPrintQuality,
         StatusPowerDown,
-        StatusPrinterBusy,
         StatusPrinterOfflinePrintingSuspended,
         StatusPrinterSetupIncomplete,
         StatusPrinterSpecificError,
@@ -280,6 +276,13 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         consumableTooLowToUse,
         consumableUnknown,
         consumableUsedOrRefilled,
-        consumableWrongCartridgeTypeOrDamaged
+        consumableWrongCartridgeTypeOrDamaged,
+
+        // A status read that finds no error leaves STATUS_UNKNOWN; the program tests for that under
+        // each of these names, and for a busy printer under both spellings.
+        NOSTATUS = STATUS_UNKNOWN,
+        OK = STATUS_UNKNOWN,
+        StatusOk = STATUS_UNKNOWN,
+        StatusPrinterBusy = STATUS_PRINTER_BUSY
     }
 }

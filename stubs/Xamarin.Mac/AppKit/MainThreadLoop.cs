@@ -60,17 +60,35 @@ namespace AppKit
 
         /// <summary>
         /// Waits until the loop has been idle for a while: with an async void handler still going, that
-        /// handler is taken to wait on the user once nothing has run for a few seconds.
+        /// handler is taken to wait on the user once nothing has run for a few seconds. A loop kept busy
+        /// with no operation under way waits on the user too once what look gives (the screen) has stayed
+        /// the same for half a second.
         /// </summary>
-        public void WaitUntilIdle(TimeSpan atMost)
+        public void WaitUntilIdle(TimeSpan atMost, Func<string> look = null)
         {
             var waited = Stopwatch.StartNew();
+            var steady = Stopwatch.StartNew();
+            string seen = null;
             while (IsRunning && waited.Elapsed < atMost)
             {
                 var quiet = _operations > 0 ? 3000 : 150;
                 if (Volatile.Read(ref _busy) == 0 && _sinceActivity.ElapsedMilliseconds >= quiet)
                 {
                     return;
+                }
+                if (look != null && _operations == 0 && waited.ElapsedMilliseconds >= 500)
+                {
+                    string now = null;
+                    Send(() => now = look());
+                    if (now != seen)
+                    {
+                        seen = now;
+                        steady.Restart();
+                    }
+                    else if (steady.ElapsedMilliseconds >= 500)
+                    {
+                        return;
+                    }
                 }
                 Thread.Sleep(20);
             }

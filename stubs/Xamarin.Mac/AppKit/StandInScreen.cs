@@ -49,14 +49,14 @@ namespace AppKit
                 }
                 while (loop.IsRunning)
                 {
-                    loop.WaitUntilIdle(TimeSpan.FromSeconds(30));
+                    loop.WaitUntilIdle(TimeSpan.FromSeconds(30), () => Describe(app));
                     if (!lines.TryTake(out var action, Timeout.Infinite))
                     {
                         break;
                     }
                     loop.Send(() => Execute(app, action));
                 }
-                loop.WaitUntilIdle(TimeSpan.FromSeconds(30));
+                loop.WaitUntilIdle(TimeSpan.FromSeconds(30), () => Describe(app));
                 app.Terminate(app);
             }) { IsBackground = true };
             reader.Start();

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.CoreVm;
 using System;
+using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 
 
@@ -126,7 +127,7 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 
         Task        CopyManualPatterns();
 		Task        DisplayCleanLevelDialog(InternalPrintPageType currentCleaningLevel);
-		Task        DisplayInformationDialog(bool showProgress, string jobUri, bool printing);
+		Task        DisplayInformationDialog(bool isSpinnerVisible, string printJobUri, bool showPenReplacementMessage = false);
 		Task        DisplayScanErrorDialog();
 		Task        DisplaySemiAutoDialog(PenCalibrationState currentSemiAutoLevel);
 		Task        DisplayManualAlignmentChoicesDialog(List<RowPatterns> manualPatterns);
@@ -143,8 +144,8 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 		/// callDisableNav defaults to true. Pass false when another dialog is about to be shown
 		/// right away, so navigation is not toggled in between.
 		/// </summary>
-		Task        HideInformationDialog(bool callDisableNav = true);
-		Task        HideErrorDialog(bool callDisableNav = true);
+		Task        HideInformationDialog(bool withAnimation = true);
+		Task        HideErrorDialog(bool withAnimation = true);
 		Task        HideCleanLevelDialog(bool callDisableNav = true);
 		Task        HideSemiAutoLevelDialog();
 		Task        HideScanErrorDialog();
