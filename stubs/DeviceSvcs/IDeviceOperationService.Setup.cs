@@ -80,10 +80,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// </summary>
         Task<bool> SetDeviceLanguage(DeviceDataContract device, string language);
 
-        Task<PenAlignmentMode> GetPenAlignmentMode(DeviceDataContract device);
-
-        Task<PenCalibrationState> GetCalibrationState(DeviceDataContract device);
-
         Task<bool> SetCalibrationState(DeviceDataContract device, PenCalibrationState state);
 
         Task<bool> SetOwsOobeCompleted(DeviceDataContract device, bool completed);

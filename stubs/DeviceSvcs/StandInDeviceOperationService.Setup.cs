@@ -234,16 +234,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             return SetLocale(device, language, p => p.SupportedLanguages, (p, value) => p.Language = value);
         }
 
-        public Task<PenAlignmentMode> GetPenAlignmentMode(DeviceDataContract device)
-        {
-            return Task.FromResult(Reach(device)?.PenAlignmentMode ?? PenAlignmentMode.NotSupported);
-        }
-
-        public Task<PenCalibrationState> GetCalibrationState(DeviceDataContract device)
-        {
-            return Task.FromResult(Reach(device)?.CalibrationState ?? PenCalibrationState.Unknown);
-        }
-
         public Task<bool> SetCalibrationState(DeviceDataContract device, PenCalibrationState state)
         {
             return Change(device, printer =>

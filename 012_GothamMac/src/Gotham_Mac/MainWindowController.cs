@@ -58,6 +58,7 @@ namespace Gotham_Mac
                 return new PersonalizeViewController(vm);
             };
             _pages[PageId.HelpContentGroupPage] = param => Task.FromResult<NSViewController>(new HelpContentViewController(Hand(new HelpContentViewModel())));
+            AddMaintenancePages();
 
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));

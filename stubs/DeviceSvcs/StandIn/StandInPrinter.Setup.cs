@@ -72,10 +72,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         /// </summary>
         public string ClaimedBy { get; set; }
 
-        public PenAlignmentMode PenAlignmentMode { get; set; }
-
-        public PenCalibrationState CalibrationState { get; set; }
-
         /// <summary>
         /// Whether the printer asks the program for its credentials when it needs them.
         /// </summary>
