@@ -232,6 +232,43 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             return $"{ModelName} [{connection}] serial:{SerialNumber} online:{IsOnline}";
         }
 
+        public string FirmwareVersion { get; set; }
+
+        public string ServiceId { get; set; }
+
+        public string TPNumber { get; set; }
+
+        /// <summary>
+        /// The printer's platform, where PlatformIdSpecified says it is known.
+        /// </summary>
+        public PlatformIdentifierEnum PlatformId { get; set; }
+
+        public bool PlatformIdSpecified { get; set; }
+
+        /// <summary>
+        /// How well the printer answers the LEDM protocol.
+        /// </summary>
+        public SupportState LedmSupportState { get; set; }
+
+        /// <summary>
+        /// A printer reached through the cloud, and one reached only so.
+        /// </summary>
+        public bool IsRemotePrinter { get; set; }
+
+        public bool IsRemoteOnly { get; set; }
+
+        public bool IsSmartSecuritySupported { get; set; }
+
+        /// <summary>
+        /// Whether the signed-in user has claimed the printer in the cloud.
+        /// </summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        [IgnoreDataMember]
+        public bool IsClaimedPrinter { get; set; }
+
+        public InstantInkCapability IsInstantInkCapable { get; set; }
+
         private static bool IsGiven<T>(T value)
         {
             if (value == null)

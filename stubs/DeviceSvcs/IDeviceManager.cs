@@ -1,6 +1,8 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the entry to the printers: the user's list, the selected one, discovery and operations.
+using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
 
@@ -42,5 +44,16 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// False when neither the device nor the model is known.
         /// </summary>
         Task<bool> GetProductCharacteristics(DeviceDataContract device, string modelName, bool regenerateSNMPAgent = false, bool getCompleteCharacteristics = false, bool skipXmlCapabilities = false);
+
+        /// <summary>
+        /// The printers' cloud side.
+        /// </summary>
+        IConnectedService ConnectedService { get; }
+
+        /// <summary>
+        /// Reads whether the signed-in user claimed the device's printer into IsClaimedPrinter; when
+        /// so, gives the printer as the user's account holds it and answers true.
+        /// </summary>
+        Task<bool> UpdateIsClaimedPrinter(DeviceDataContract device, Action<IConnectedRemotePrinter> setClaimedPrinter);
     }
 }

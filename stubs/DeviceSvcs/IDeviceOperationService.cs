@@ -5,7 +5,7 @@ using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public interface IDeviceOperationService
+    public partial interface IDeviceOperationService
     {
         /// <summary>
         /// Gives the printer's identity and product configuration; false when it does not answer.

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
+using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using IXVEVO.Jarvis.DeviceSvcs.Services;
 using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 using IXVEVO.Jarvis.Discovery;
@@ -17,7 +18,7 @@ using IXVEVO.Jarvis.Storage;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceManager : IDeviceManager
+    public partial class StandInDeviceManager : IDeviceManager
     {
         /// <summary>
         /// The stand-in printers, beside the program.
@@ -73,6 +74,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             ConnectionHelper = new StandInConnectionHelper(this);
             DeviceDiscoveryService = new StandInDeviceDiscoveryService(this);
             DeviceOperationService = new StandInDeviceOperationService(this);
+            ConnectedService = new StandInConnectedService(this);
         }
 
         public ILogHelper Logger { get; private set; }

@@ -10,7 +10,7 @@ using IXVEVO.Jarvis.Logger;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceOperationService : IDeviceOperationService
+    public partial class StandInDeviceOperationService : IDeviceOperationService
     {
         private readonly StandInDeviceManager _deviceManager;
 
@@ -30,6 +30,9 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             {
                 return Task.FromResult(false);
             }
+            device.ProductNumber = printer.ProductNumber;
+            device.FirmwareVersion = printer.FirmwareVersion;
+            device.ServiceId = printer.ServiceId;
             setProductInfo?.Invoke(ProductInfoOf(printer, false));
             return Task.FromResult(true);
         }
@@ -161,6 +164,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 SerialNumber = anonymous ? null : printer.SerialNumber,
                 ModelName = printer.ModelName,
                 ProductNumber = printer.ProductNumber,
+                IsPasswordSet = string.IsNullOrEmpty(printer.AdminPassword) ? PasswordStatusEnum.NotSet : PasswordStatusEnum.Set,
                 PrivacySupported = printer.PrivacySupported,
                 ProductConfigDynAsString = config.ToString(SaveOptions.DisableFormatting)
             };

@@ -73,10 +73,11 @@ namespace Gotham_Common
 
         /// <summary>
         /// Shows the alert over the window; gives the value of the button pressed after running that
-        /// button's callback.
+        /// button's callback. Like the sheet it is, it shows once the caller's work at hand is done.
         /// </summary>
-        public Task<AlertResultCommandArgs> DisplayAlert(AlertArguments args)
+        public async Task<AlertResultCommandArgs> DisplayAlert(AlertArguments args)
         {
+            await Task.Yield();
             var alert = new NSAlert
             {
                 MessageText = args.Title ?? string.Empty,
@@ -91,11 +92,11 @@ namespace Gotham_Common
             var pressed = args.Buttons.ElementAtOrDefault((int)alert.RunModal() - NSAlert.FirstButtonReturn);
             if (pressed == null)
             {
-                return Task.FromResult<AlertResultCommandArgs>(null);
+                return null;
             }
             var result = new AlertResultCommandArgs(pressed.Value);
             pressed.Callback?.Invoke(result);
-            return Task.FromResult(result);
+            return result;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using AppKit;
@@ -55,6 +56,10 @@ namespace Gotham_Mac
             {
                 master.PropertyChanged += Master_PropertyChanged;
             }
+            if (_master.MasterGroupsList != null)
+            {
+                _master.MasterGroupsList.CollectionChanged += MasterGroupsList_CollectionChanged;
+            }
         }
 
         public override void ViewDidDisappear()
@@ -64,6 +69,10 @@ namespace Gotham_Mac
             {
                 master.PropertyChanged -= Master_PropertyChanged;
             }
+            if (_master.MasterGroupsList != null)
+            {
+                _master.MasterGroupsList.CollectionChanged -= MasterGroupsList_CollectionChanged;
+            }
         }
 
         private void Master_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -72,6 +81,11 @@ namespace Gotham_Mac
             {
                 BuildSideMenu();
             }
+        }
+
+        private void MasterGroupsList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            BuildSideMenu();
         }
 
         private void BuildSideMenu()

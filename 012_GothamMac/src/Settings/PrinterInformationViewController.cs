@@ -7,7 +7,6 @@ using CoreGraphics;
 using Gotham_Common;
 using Gotham_CustomControls;
 using Gotham_Mac;
-using IXVEVO.DeviceVm.Worker;
 using IXVEVO.ExtensionsVm.RegistrationVm;
 using HPResourceInstance.Abstractions;
 

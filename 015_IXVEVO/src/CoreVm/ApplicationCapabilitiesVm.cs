@@ -143,6 +143,7 @@ namespace IXVEVO.CoreVm
                         continue;
                     }
                     var command = extension.Commands.First(c => c.KeyName == item.SortId);
+                    item.Extension = extension.KeyName;
                     var title = new ExtensionCapabilitiesVm(extension).GetTitle(command);
                     functions.Add(new DeviceFunctionVm(command.ImageResourceUri, title, command, item, command.CommandPageType, item.SortId, currentDevice?.DeviceModel, false));
                 }

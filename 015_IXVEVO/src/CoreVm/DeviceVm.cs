@@ -228,12 +228,19 @@ namespace IXVEVO.CoreVm
         }
 
         /// <summary>
-        /// Whether the printer is enrolled in automatic supply replenishment; it can only be, with
-        /// the user's consent and a replenishment service.
+        /// Asks the replenishment service, with the user's consent, whether the printer is enrolled
+        /// in automatic supply replenishment; its answer gives the address of the printer's
+        /// replenishment settings.
         /// </summary>
-        public Task<bool> UpdateDeviceArsEnrollment(bool virtualAlertPromoOptinSetting)
+        public async Task<bool> UpdateDeviceArsEnrollment(bool virtualAlertPromoOptinSetting)
         {
-            return Task.FromResult(virtualAlertPromoOptinSetting && AutoReplenishService != null && HasSubscriptionSupply);
+            AutoReplenishSettingsButtonUrl = null;
+            if (virtualAlertPromoOptinSetting && AutoReplenishService != null && DeviceModel != null)
+            {
+                var info = await AutoReplenishService.GetServiceManagementInfo(DeviceModel.ModelName, DeviceModel.SerialNumber, DeviceModel.ProductNumber, null);
+                AutoReplenishSettingsButtonUrl = info?.serviceSettings?.url;
+            }
+            return !string.IsNullOrEmpty(AutoReplenishSettingsButtonUrl);
         }
 
         public Task UpdateSetupButton(CarouselDeviceVm newDeviceVm)

@@ -4,5 +4,6 @@ namespace IXVEVO.Jarvis.SwaggerSvcs.Portal
 {
     public class Services
     {
+        public PlanInfo PlanInfo { get; set; }
     }
 }

@@ -11,6 +11,8 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
 
         public string ProductNumber { get; set; }
 
+        public PasswordStatusEnum IsPasswordSet { get; set; }
+
         /// <summary>
         /// Whether the printer can give an anonymous copy of its configuration.
         /// </summary>

@@ -23,5 +23,11 @@ namespace IXVEVO.Jarvis.Discovery
         /// Whether a printer answers at this address.
         /// </summary>
         Task<bool> VerifyRemoteConnection(string ipAddress);
+
+        /// <summary>
+        /// Whether the discovered printer answers over its connection (network, else USB); with
+        /// updateDevice the answer is written into its online state.
+        /// </summary>
+        Task<bool> VerifyDeviceConnection(DiscoveredDevice device, bool updateDevice = false);
     }
 }

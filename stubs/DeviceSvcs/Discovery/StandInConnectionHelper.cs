@@ -84,5 +84,21 @@ namespace IXVEVO.Jarvis.Discovery
                 && _deviceManager.Printers.Any(p => p.Online && p.Network != null && p.Network.IpAddress == ipAddress);
             return Task.FromResult(answers);
         }
+
+        public async Task<bool> VerifyDeviceConnection(DiscoveredDevice device, bool updateDevice = false)
+        {
+            var contract = new DeviceDataContract(device);
+            if (contract.IsNetworkConnected)
+            {
+                return await VerifyNetworkConnection(contract, updateDevice);
+            }
+            var answers = await VerifyUsbConnection(contract);
+            if (updateDevice && device.Usb != null)
+            {
+                device.Usb.IsConnected = answers;
+                device.Usb.IsOnline = answers;
+            }
+            return answers;
+        }
     }
 }

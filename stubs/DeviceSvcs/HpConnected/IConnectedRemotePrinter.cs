@@ -1,7 +1,13 @@
-// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer claimed in the user's cloud account (no members used yet).
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer claimed in the user's cloud account.
 namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
 {
     public interface IConnectedRemotePrinter
     {
+        /// <summary>
+        /// The claimed printer's cloud id.
+        /// </summary>
+        string claimedPrinter { get; }
+
+        ClaimedPrinterInfo claimedPrinterInfo { get; }
     }
 }

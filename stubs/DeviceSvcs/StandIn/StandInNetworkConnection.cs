@@ -1,7 +1,7 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): how a stand-in printer sits on the network.
 namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
 {
-    public class StandInNetworkConnection
+    public partial class StandInNetworkConnection
     {
         public string IpAddress { get; set; }
 

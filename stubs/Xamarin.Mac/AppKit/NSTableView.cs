@@ -93,5 +93,12 @@ namespace AppKit
             Delegate?.SelectionDidChange(new NSNotification("NSTableViewSelectionDidChangeNotification", this));
             SelectionDidChange?.Invoke(this, EventArgs.Empty);
         }
+
+        public void MoveColumn(nint oldIndex, nint newIndex)
+        {
+            var column = _columns[(int)oldIndex];
+            _columns.RemoveAt((int)oldIndex);
+            _columns.Insert((int)newIndex, column);
+        }
     }
 }

@@ -137,5 +137,12 @@ namespace AppKit
             }
             return new[] { this }.Concat(_subviews.SelectMany(v => v.VisibleTree()));
         }
+
+        /// <summary>
+        /// Called once the view is loaded from an interface file.
+        /// </summary>
+        public virtual void AwakeFromNib()
+        {
+        }
     }
 }

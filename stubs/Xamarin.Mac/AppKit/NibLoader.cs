@@ -1,6 +1,6 @@
 // Stand-in for loading a nib or storyboard scene: there are no interface files here, so each [Outlet]
 // property of the owner gets a new control of its declared type, named after the property, in the root
-// view.
+// view. The root view is of the view class the program registers under the nib's name, where it has one.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -28,6 +28,23 @@ namespace AppKit
                     outlet.SetValue(owner, control);
                 }
             }
+        }
+
+        /// <summary>
+        /// A new view of the class the owner's program registers under the nib's name, awoken as
+        /// from the nib; null where it registers none.
+        /// </summary>
+        public static NSView CreateRootView(object owner, string nibName)
+        {
+            var type = nibName == null ? null : owner.GetType().Assembly.GetTypes()
+                .FirstOrDefault(t => t.IsSubclassOf(typeof(NSView)) && t.GetCustomAttribute<RegisterAttribute>()?.Name == nibName);
+            if (type == null)
+            {
+                return null;
+            }
+            var view = (NSView)Create(type);
+            view.AwakeFromNib();
+            return view;
         }
 
         private static object Create(Type type)

@@ -1,6 +1,6 @@
 // Stand-in for macOS Foundation: the root object. Work sent to the main thread goes through the main
 // loop that NSApplication.Main runs. Key-value observing has no observers here, so the change notices
-// do nothing.
+// do nothing unless the object overrides them.
 using System;
 
 namespace Foundation
@@ -39,7 +39,7 @@ namespace Foundation
         {
         }
 
-        public void DidChangeValue(string forKey)
+        public virtual void DidChangeValue(string forKey)
         {
         }
 

@@ -44,5 +44,12 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
 
         [XmlAttribute, DefaultValue(false)]
         public bool OverrideTileBehavior { get; set; }
+
+        /// <summary>
+        /// The key name of the extension whose command the item runs; the application capabilities
+        /// fill it in.
+        /// </summary>
+        [XmlIgnore]
+        public string Extension { get; set; }
     }
 }

@@ -19,6 +19,7 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
         private MasterItemRec _selectedDetail;
         private bool _showMasterOnly;
         private bool _showMasterAndDetail;
+        private DeviceAuthenticationVm _deviceAuthentication;
 
         protected BindableBase() : this(PageId.None, PageId.None)
         {
@@ -46,6 +47,12 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
             OnPropertyChanged(propertyName);
             return true;
         }
+
+        /// <summary>
+        /// The printer's administrator sign-in, for the operations this view model asks of the
+        /// printer.
+        /// </summary>
+        public DeviceAuthenticationVm DeviceAuthentication => _deviceAuthentication ?? (_deviceAuthentication = new DeviceAuthenticationVm());
 
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

@@ -31,6 +31,13 @@ namespace IXVEVO.ExtensionsVm.Conventions
 
         public string ALPACA_URL => Get();
 
+        public string ARS_API_KEY => Get();
+
+        /// <summary>
+        /// The automatic supply replenishment service, without a closing slash.
+        /// </summary>
+        public string ARS_BASE_URL => Get();
+
         public string AVATAR_SESSIONSVC_URL => Get();
 
         public string CHATBOT_BASE_URL => Get();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 
-using IXVEVO.Jarvis.WebView;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.DevSettings;
 using IXVEVO.Jarvis.SysUtils;

@@ -19,7 +19,7 @@ using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.OwsCommunication;
 using IXVEVO.SuppliesSubscription.Abstractions;
 using HPResourceInstance.Abstractions;
-using Pdsmq.Api;
+using static Pdsmq.Api;
 
 namespace IXVEVO.ExtensionsVm.SupplyDetail
 {
