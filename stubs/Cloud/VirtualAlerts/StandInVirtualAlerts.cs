@@ -1,8 +1,6 @@
 // Stand-in for the vendor's promotions service (virtual alerts): once set up for the user's region, it
-// offers a promotion for each supply the selected printer reports below its best state; a promotion
-// stays counted once a check has counted it, so New counts only those not counted before.
+// offers a promotion for each supply the selected printer reports below its best state.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.DeviceSvcs;
@@ -14,7 +12,6 @@ namespace IXVEVO.ExtensionsVm.VirtualAlerts
     public class StandInVirtualAlerts : IVirtualAlerts
     {
         private readonly IDeviceManager _deviceManager;
-        private readonly HashSet<string> _counted = new HashSet<string>();
         private string _region;
 
         public StandInVirtualAlerts(IDeviceManager deviceManager)
@@ -38,13 +35,7 @@ namespace IXVEVO.ExtensionsVm.VirtualAlerts
             {
                 return Task.FromResult(0);
             }
-            var promotions = device.Supplies
-                .Where(s => s.SupplyState != StatusType.OK)
-                .Select(s => $"{_region}/{device.SerialNumber}/{s.SupplyLabelCode}/{s.SupplyState}")
-                .ToList();
-            var count = msgType == MessageType.New ? promotions.Count(p => !_counted.Contains(p)) : promotions.Count;
-            _counted.UnionWith(promotions);
-            return Task.FromResult(count);
+            return Task.FromResult(device.Supplies.Count(s => s.SupplyState != StatusType.OK));
         }
     }
 }
