@@ -1,5 +1,5 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): what a printer's online setup leaves on the
-// device: its firmware upgrade and whether the signed-in user's account has claimed it.
+// device: its firmware upgrade.
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using IXVEVO.Ows.Time;
@@ -13,10 +13,5 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         [JsonIgnore]
         [IgnoreDataMember]
         public DeviceFirmwareUpdateInfo FWUpdateInfo { get; set; } = new DeviceFirmwareUpdateInfo();
-
-        [XmlIgnore]
-        [JsonIgnore]
-        [IgnoreDataMember]
-        public bool IsClaimedPrinter { get; set; }
     }
 }

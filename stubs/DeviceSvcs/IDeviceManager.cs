@@ -1,4 +1,5 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the entry to the printers: the user's list, the selected one, discovery and operations.
+using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.DeviceSvcs.Services;

@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using IXVEVO.Jarvis.Logger;
@@ -47,11 +48,12 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             return Task.FromResult(true);
         }
 
+        /// <summary>
+        /// Whether the signed-in user's account holds the device's printer.
+        /// </summary>
         public Task<bool> UpdateIsClaimedPrinter(DeviceDataContract device, Action<IConnectedRemotePrinter> setRemotePrinter)
         {
-            var remote = device == null ? null : CloudPrinters.ClaimedPrinters.FirstOrDefault(p =>
-                (!string.IsNullOrEmpty(device.Uuid) && string.Equals(p.Uuid, device.Uuid, StringComparison.OrdinalIgnoreCase))
-                || (!string.IsNullOrEmpty(device.SerialNumber) && string.Equals(p.SerialNumber, device.SerialNumber, StringComparison.OrdinalIgnoreCase)));
+            var remote = device == null ? null : CloudPrinters.ClaimedPrinter(FindPrinter(device), LogonServiceActive.Instance);
             if (device != null)
             {
                 device.IsClaimedPrinter = remote != null;

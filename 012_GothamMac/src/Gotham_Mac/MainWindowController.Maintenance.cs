@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using AppKit;
 using IXVEVO.ExtensionsVm.ProductMaintenanceVm;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.Jarvis.DeviceSvcs;
 using Settings;
 
 namespace Gotham_Mac
@@ -17,8 +16,7 @@ namespace Gotham_Mac
         {
             _pages[PageId.ProductMaintenance] = async param =>
             {
-                var status = new StandInDeviceStatus((StandInDeviceManager)AppDelegate.DeviceManager);
-                var vm = Hand(new ProductMaintenanceViewModel(AppDelegate.DeviceManager, status, AppDelegate.ConnectionHelper, _logger));
+                var vm = Hand(new ProductMaintenanceViewModel(AppDelegate.DeviceManager, AppDelegate.DeviceManager.SelectedItem?.Status, AppDelegate.ConnectionHelper, _logger));
                 vm.Initialize(_titleBar);
                 await vm.ConnectDevice();
                 return new ProductMaintenanceViewController(vm);

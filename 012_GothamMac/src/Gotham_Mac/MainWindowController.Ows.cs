@@ -19,13 +19,12 @@ namespace Gotham_Mac
         private IOwsCommunication _owsLib;
 
         /// <summary>
-        /// Enable Web Services (in the printer settings' side menu, and in the main menu until that
-        /// side menu shows): the online setup of the selected printer.
+        /// Enable Web Services (in the printer settings' side menu): the online setup of the selected
+        /// printer.
         /// </summary>
         private void AddOwsPages()
         {
             _owsLib = new OwsCommunications(new HttpProvider(_logger), AppDelegate.SystemUtilities.SystemInfo, _logger);
-            AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("CAEnableWebServicesDisplayNameId"), () => _titleBar.NavigateTo(PageId.CAEnableWebServices));
             _pages[PageId.CAEnableWebServices] = param =>
             {
                 var vm = Hand(new CAEnableWebServicesVm(AppDelegate.DeviceManager, AppDelegate.SystemUtilities.Launcher, AppDelegate.AppSettings,

@@ -59,6 +59,7 @@ namespace Gotham_Mac
             };
             _pages[PageId.HelpContentGroupPage] = param => Task.FromResult<NSViewController>(new HelpContentViewController(Hand(new HelpContentViewModel())));
             AddMaintenancePages();
+            AddPrinterSettingsPages();
 
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));

@@ -12,5 +12,11 @@ namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
         /// signed in.
         /// </summary>
         Task<bool> GetAuthorizedClaimedPrinters(ILogonService logonService);
+
+        /// <summary>
+        /// The printers the signed-in user claimed, as XML: an element each with its EmailAddress and
+        /// PrinterSerialNumber; null when nobody is signed in.
+        /// </summary>
+        Task<string> GetCloudPrinters(ILogonService logonService);
     }
 }

@@ -4,7 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using IXVEVO.Jarvis.Auth;
+using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 
 namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
 {
@@ -14,7 +16,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
 
         public StandInConnectedService(StandInDeviceManager deviceManager)
         {
-            _deviceManager = deviceManager;
+            _deviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
             ClaimedPrinters = new List<StandInRemotePrinter>();
         }
 
@@ -26,12 +28,38 @@ namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
         public async Task<bool> GetAuthorizedClaimedPrinters(ILogonService logonService)
         {
             var signedIn = logonService != null && await logonService.IsUserLoggedIn();
-            var account = signedIn ? logonService.EmailAddress : null;
-            ClaimedPrinters = _deviceManager.Printers
-                .Where(p => account != null && string.Equals(p.ClaimedBy, account, StringComparison.OrdinalIgnoreCase))
-                .Select(p => new StandInRemotePrinter(p))
-                .ToList();
+            ClaimedPrinters = signedIn ? ClaimedBy(logonService).Select(p => new StandInRemotePrinter(p)).ToList() : new List<StandInRemotePrinter>();
             return signedIn;
+        }
+
+        public Task<string> GetCloudPrinters(ILogonService logonService)
+        {
+            if (string.IsNullOrEmpty(logonService?.AccessCode))
+            {
+                return Task.FromResult<string>(null);
+            }
+            var printers = new XElement("CloudPrinters", ClaimedBy(logonService).Select(p => new XElement("CloudPrinter",
+                new XElement("EmailAddress", p.PrinterEmail),
+                new XElement("PrinterSerialNumber", p.SerialNumber))));
+            return Task.FromResult(printers.ToString(SaveOptions.DisableFormatting));
+        }
+
+        /// <summary>
+        /// The printer as the signed-in user's account holds it, or null when the user did not claim
+        /// it or nobody is signed in.
+        /// </summary>
+        public StandInRemotePrinter ClaimedPrinter(StandInPrinter printer, ILogonService logonService)
+        {
+            if (printer == null || string.IsNullOrEmpty(logonService?.AccessCode) || !ClaimedBy(logonService).Contains(printer))
+            {
+                return null;
+            }
+            return new StandInRemotePrinter(printer);
+        }
+
+        private IEnumerable<StandInPrinter> ClaimedBy(ILogonService logonService)
+        {
+            return _deviceManager.Printers.Where(p => p.ClaimedBy != null && string.Equals(p.ClaimedBy, logonService.EmailAddress, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

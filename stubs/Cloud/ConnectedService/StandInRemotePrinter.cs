@@ -1,5 +1,5 @@
 // Stand-in for the vendor's cloud printer service (IXVEVO.Jarvis.DeviceSvcs.HpConnected): a claimed printer as the cloud
-// describes it.
+// describes it: its cloud id (the printer's uuid), its cloud e-mail, model, serial number.
 using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 
 namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
@@ -11,6 +11,8 @@ namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
             ModelName = printer.ModelName;
             SerialNumber = printer.SerialNumber;
             Uuid = printer.Uuid;
+            claimedPrinter = printer.Uuid;
+            claimedPrinterInfo = new ClaimedPrinterInfo { email_address = printer.PrinterEmail };
         }
 
         public string ModelName { get; }
@@ -18,5 +20,9 @@ namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
         public string SerialNumber { get; }
 
         public string Uuid { get; }
+
+        public string claimedPrinter { get; }
+
+        public ClaimedPrinterInfo claimedPrinterInfo { get; }
     }
 }

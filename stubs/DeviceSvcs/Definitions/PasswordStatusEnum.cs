@@ -1,10 +1,11 @@
-// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): whether the printer's web pages are protected by a password.
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): whether a printer's administrator password is set; Yes
+// and Set are one value.
 namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
 {
     public enum PasswordStatusEnum
     {
-        None,
+        NotSet,
         Set,
-        Yes
+        Yes = Set
     }
 }

@@ -37,8 +37,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
 
         public EnableDisableEnum AutoFirmwareUpdate { get; set; }
 
-        public string FirmwareVersion { get; set; }
-
         /// <summary>
         /// The newest firmware for the printer; an update is available while it differs from
         /// FirmwareVersion.
@@ -66,11 +64,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         /// The last claim postcard the printer gave.
         /// </summary>
         public string ClaimPostcard { get; set; }
-
-        /// <summary>
-        /// The e-mail address of the account the printer is claimed by, or null.
-        /// </summary>
-        public string ClaimedBy { get; set; }
 
         /// <summary>
         /// Whether the printer asks the program for its credentials when it needs them.

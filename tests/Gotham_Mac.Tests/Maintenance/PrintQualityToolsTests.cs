@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using Gotham_Common;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
@@ -13,8 +13,7 @@ namespace Gotham_Mac.Tests.Maintenance
     /// <summary>
     /// Print Quality Tools driven as a user drives them: aligning the print heads (automatically,
     /// through a scanned page, by patterns picked), cleaning them level by level, and the printers
-    /// the tools refuse. The page is opened by its page id, as the printer-settings side menu and the
-    /// Action Center do.
+    /// the tools refuse. The page is opened from the printer-settings side menu.
     /// </summary>
     [Collection("Program")]
     public class PrintQualityToolsTests
@@ -23,16 +22,6 @@ namespace Gotham_Mac.Tests.Maintenance
         private const string OfflinePrinter = "VC26B00913";
 
         private static StandInPrinter Printer(string serialNumber) => ((StandInDeviceManager)AppDelegate.DeviceManager).Printers.Single(p => p.SerialNumber == serialNumber);
-
-        /// <summary>
-        /// Opens the page through this run's window only (the windows of earlier runs in this process
-        /// still follow RaiseNavigationCommandEvent).
-        /// </summary>
-        private static void OpenPage()
-        {
-            var titleBar = (MacShellTitleBar)typeof(MainWindowController).GetField("_titleBar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppDelegate.MainWindow);
-            titleBar.NavigateTo(PageId.ProductMaintenance);
-        }
 
         /// <summary>
         /// Runs the lines on the page for the printer, set up first; gives what the screen showed and
@@ -47,8 +36,8 @@ namespace Gotham_Mac.Tests.Maintenance
                 setUp?.Invoke(printer);
                 logged = printer.EventLog.Count;
                 AppDelegate.DeviceManager.SelectedItem = AppDelegate.DeviceManager.AppUserDevices.Single(d => d.SerialNumber == serialNumber);
-                OpenPage();
-            }, lines);
+                ((BaseViewController)AppDelegate.MainWindow.CurrentPage).RaiseNavigationCommandEvent(PageId.HomePage);
+            }, new[] { "click PrinterSettings", "click ProductMaintenance" }.Concat(lines).ToArray());
             return (shown, Printer(serialNumber).EventLog.Skip(logged).Select(e => e.Substring(e.IndexOf(' ') + 1)).ToList());
         }
 
@@ -126,11 +115,11 @@ namespace Gotham_Mac.Tests.Maintenance
             var (offline, _) = Run(OfflinePrinter, null, "Close", "show");
 
             Assert.Contains("alert [Critical] The printer is offline", offline);
-            Assert.Contains("toolbar: [Gotham_Mac]", offline);
+            Assert.Contains("view SideMenu", offline.Split("window ").Last());
 
             var turnedOff = Screen.Run(() =>
             {
-                OpenPage();
+                ((BaseViewController)AppDelegate.MainWindow.CurrentPage).RaiseNavigationCommandEvent(PageId.ProductMaintenance);
                 Printer(NetworkPrinter).Online = false;
             }, "show", "click Align", "Close");
             Assert.Contains("button Align", turnedOff);

@@ -34,10 +34,10 @@ namespace Gotham_Mac.Tests.Ows
             {
                 user = (LogonService)LogonServiceActive.Instance;
                 user.SignInTestUser("Ada", "Lovelace", "ada@example.com");
-            }, "click Enable Web Services", "show", "show", "show", "show", "show", "show").Split("window ");
+            }, "click PrinterSettings", "click Enable Web Services", "show", "show", "show", "show", "show", "show").Split("window ");
 
             Assert.Contains("label WebFrame \"http://127.0.0.1:8977/ows/v7/installs/", shown[1]);
-            Assert.Contains("button PrinterSettings", shown.Last());
+            Assert.Contains("view SideMenu", shown.Last());
 
             var session = Ows.Sessions.Last(s => s.Model == NetworkPrinter);
             Assert.Equal("ended", session.State);
@@ -64,9 +64,9 @@ namespace Gotham_Mac.Tests.Ows
         {
             var sessions = Ows.Sessions.Count;
 
-            var shown = Screen.Run("click Enable Web Services", "show");
+            var shown = Screen.Run("click PrinterSettings", "click Enable Web Services", "show");
 
-            Assert.Contains("button PrinterSettings", shown);
+            Assert.Contains("view SideMenu", shown.Split("window ").Last());
             Assert.Equal(sessions, Ows.Sessions.Count);
         }
 
