@@ -253,5 +253,15 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             }
             return true;
         }
+
+        /// <summary>
+        /// Whether the printer is reached through the vendor's cloud rather than from this computer.
+        /// </summary>
+        public bool IsRemotePrinter { get; set; }
+
+        /// <summary>
+        /// Whether the printer's scanner can be used over its USB connection.
+        /// </summary>
+        public bool IsWiaScanSupported { get; set; }
     }
 }

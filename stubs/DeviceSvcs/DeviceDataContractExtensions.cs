@@ -1,4 +1,5 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): turns a discovered device into a device contract.
+using System.Threading.Tasks;
 using IXVEVO.Jarvis.Discovery;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
@@ -11,6 +12,20 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         public static DeviceDataContract AsDeviceDataContract(this DiscoveredDevice device)
         {
             return new DeviceDataContract(device);
+        }
+
+        /// <summary>
+        /// Whether the printer answers at its network address; with updateDevice its address is
+        /// refreshed.
+        /// </summary>
+        public static Task<bool> VerifyNetworkConnection(this IConnectionHelper helper, DeviceDataContract device, bool updateDevice)
+        {
+            return helper.VerifyNetworkConnection(device, updateDevice);
+        }
+
+        public static Task<bool> VerifyUsbConnection(this IConnectionHelper helper, DeviceDataContract device)
+        {
+            return helper.VerifyUsbConnection(device);
         }
     }
 }

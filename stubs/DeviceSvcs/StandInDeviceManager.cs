@@ -230,6 +230,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.ProductNumber = printer.ProductNumber;
             device.IsScanSupported = printer.ScanSupported;
             device.IsCaptureAppSupported = printer.CaptureAppSupported;
+            device.IsWiaScanSupported = printer.ScanSupported && printer.Usb != null;
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
 
             if (sameDevice)

@@ -101,12 +101,12 @@ namespace Scan
             View.Layer.BackgroundColor = NSColor.FromRgba(0, 0, 0, 0.7f).CGColor;
         }
 
-        public new ImportIntroView View
+        public new ImportView View
         {
             get
             {
                 // The cast throws if the nib's root view is not an ImportIntroView.
-                return (ImportIntroView)base.View;
+                return (ImportView)base.View;
             }
         }
 

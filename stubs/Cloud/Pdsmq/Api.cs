@@ -22,6 +22,70 @@ namespace Pdsmq
         {
         }
 
+        public enum ScanShortcutType
+        {
+            ScanMedia,
+            ScanToPdf
+        }
+
+        public enum ScanShortcutVarianceType
+        {
+            None
+        }
+
+        public enum ScanItemType
+        {
+            OneSideDocument,
+            OneSidePhoto
+        }
+
+        public enum ScanResolutionType
+        {
+            Resolution75X75,
+            Resolution300X300,
+            Resolution600X600
+        }
+
+        public enum ScanColorModeType
+        {
+            Color,
+            Grayscale
+        }
+
+        public enum ScanPageSizeType
+        {
+            OriginalSize,
+            Letter,
+            A4,
+            Legal,
+            Photo4X6,
+            Photo5X7
+        }
+
+        public enum ScanSourceType
+        {
+            Adf,
+            Platen
+        }
+
+        public enum ScanMimeType
+        {
+            Pdf
+        }
+
+        /// <summary>
+        /// Names one scan task from its start to its end.
+        /// </summary>
+        public class ScanAcquireTaskHandle
+        {
+            public ScanAcquireTaskHandle(string id)
+            {
+                Id = id;
+            }
+
+            public string Id { get; }
+        }
+
         /// <summary>
         /// One event as it was sent: its kind, its name (schema, queue) and its fields.
         /// </summary>
@@ -109,9 +173,44 @@ namespace Pdsmq
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// As above; the last argument names the queue the report is sent through (null: the usual one),
+        /// which the stand-in does not keep apart.
+        /// </summary>
+        public Task ReportGeneratedAsync(string category, string appId, string schemaName, string schemaVersion, IDictionary<string, string> fields, string queueName)
+        {
+            return ReportGeneratedAsync(category, appId, schemaName, schemaVersion, fields);
+        }
+
         public Task TrackLedmDetailsAsync(IDictionary<string, string> fields, string queueName)
         {
             Record("LedmDetails", queueName, new Dictionary<string, string>(fields));
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Starts a scan task's record; its handle names it when the scan completes.
+        /// </summary>
+        public Task<ScanAcquireTaskHandle> ScanAcquireInitiatedAsync(string appFlow, string subFlow)
+        {
+            var task = new ScanAcquireTaskHandle(Guid.NewGuid().ToString("N"));
+            Record("ScanAcquireInitiated", task.Id, new Dictionary<string, string> { { "app_flow", appFlow }, { "sub_flow", subFlow } });
+            return Task.FromResult(task);
+        }
+
+        public Task ScanAcquireCompletedAsync(ScanAcquireTaskHandle task, string result, ScanShortcutType shortcut, ScanShortcutVarianceType variance, ScanItemType item, ScanResolutionType resolution, ScanColorModeType colorMode, ScanPageSizeType pageSize, ScanSourceType source, ScanMimeType mimeType, IDictionary<string, bool> options, int pageCount)
+        {
+            var fields = new Dictionary<string, string>
+            {
+                { "result", result }, { "shortcut", shortcut.ToString() }, { "variance", variance.ToString() }, { "item", item.ToString() },
+                { "resolution", resolution.ToString() }, { "color_mode", colorMode.ToString() }, { "page_size", pageSize.ToString() },
+                { "source", source.ToString() }, { "mime_type", mimeType.ToString() }, { "page_count", pageCount.ToString() }
+            };
+            foreach (var option in options)
+            {
+                fields[option.Key] = option.Value.ToString();
+            }
+            Record("ScanAcquireCompleted", task?.Id, fields);
             return Task.CompletedTask;
         }
 

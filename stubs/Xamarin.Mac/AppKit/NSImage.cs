@@ -1,13 +1,23 @@
 // Stand-in for macOS AppKit: an image, from a file, from the encoded bytes (PNG, JPEG, ...) it was read
-// from, or drawn at a size. The stand-in screen shows it by its file name.
+// from, from a CGImage, or drawn at a size. Its pixels (CGImage) are read from the file or bytes when first
+// asked for; its size is the pixel size. Drawing goes, as in AppKit, into the image whose focus is locked,
+// in AppKit's coordinates (origin at the bottom left). The stand-in screen shows it by its file name.
+using System;
 using System.IO;
 using CoreGraphics;
 using Foundation;
+using SkiaSharp;
 
 namespace AppKit
 {
     public class NSImage : NSObject
     {
+        [ThreadStatic]
+        private static NSImage _focused;
+
+        private CGImage _cgImage;
+        private CGSize? _size;
+
         public NSImage(string fileName)
         {
             FilePath = fileName;
@@ -36,7 +46,25 @@ namespace AppKit
 
         public string Name { get; set; }
 
-        public CGSize Size { get; set; }
+        /// <summary>
+        /// As set, else the size of the image's pixels (Empty when it has none).
+        /// </summary>
+        public CGSize Size
+        {
+            get
+            {
+                if (_size == null)
+                {
+                    var info = _cgImage != null ? _cgImage.Bitmap.Info : Bytes != null ? SKBitmap.DecodeBounds(Bytes) : FilePath != null && File.Exists(FilePath) ? SKBitmap.DecodeBounds(FilePath) : SKImageInfo.Empty;
+                    return new CGSize(info.Width, info.Height);
+                }
+                return _size.Value;
+            }
+            set
+            {
+                _size = value;
+            }
+        }
 
         public static NSImage FromStream(Stream stream)
         {
@@ -49,14 +77,86 @@ namespace AppKit
 
         public void LockFocus()
         {
+            if (CGImage == null)
+            {
+                var bitmap = new SKBitmap(new SKImageInfo(Math.Max(1, (int)Math.Round((double)Size.Width)), Math.Max(1, (int)Math.Round((double)Size.Height)), SKColorType.Rgba8888, SKAlphaType.Premul));
+                bitmap.Erase(SKColors.Transparent);
+                _cgImage = new CGImage(bitmap);
+            }
+            _focused = this;
         }
 
         public void UnlockFocus()
         {
+            if (_focused == this)
+            {
+                _focused = null;
+            }
         }
 
         public void Draw(CGRect rect)
         {
+        }
+
+        public NSImage(NSUrl url)
+            : this(url.Path)
+        {
+        }
+
+        public NSImage(NSData data)
+            : this(data.ToArray())
+        {
+        }
+
+        /// <summary>
+        /// An image of the CGImage's pixels; an empty size takes the pixel size.
+        /// </summary>
+        public NSImage(CGImage cgImage, CGSize size)
+        {
+            _cgImage = cgImage;
+            if (size != CGSize.Empty)
+            {
+                Size = size;
+            }
+        }
+
+        /// <summary>
+        /// The image's pixels; null for an image with none (no such file, bytes that are no image).
+        /// </summary>
+        public CGImage CGImage => _cgImage ?? (_cgImage = CGImage.Decode(Bytes ?? (FilePath != null && File.Exists(FilePath) ? File.ReadAllBytes(FilePath) : null)));
+
+        /// <summary>
+        /// The image's data as a TIFF; the stand-in encodes it losslessly as PNG, which its image reps
+        /// read back alike.
+        /// </summary>
+        public NSData AsTiff()
+        {
+            return CGImage == null ? null : NSData.FromArray(CGImage.Encode(false));
+        }
+
+        /// <summary>
+        /// Draws the source part of the image (all of it for an empty rectangle) into the destination of
+        /// the image whose focus is locked.
+        /// </summary>
+        public void DrawInRect(CGRect dstSpacePortionRect, CGRect srcSpacePortionRect, NSCompositingOperation op, nfloat requestedAlpha)
+        {
+            var target = _focused?.CGImage;
+            if (target == null || CGImage == null)
+            {
+                return;
+            }
+            var height = CGImage.Bitmap.Height;
+            SKRect? source = srcSpacePortionRect.IsEmpty ? (SKRect?)null : SKRect.Create((float)srcSpacePortionRect.X, (float)(height - srcSpacePortionRect.Y - srcSpacePortionRect.Height), (float)srcSpacePortionRect.Width, (float)srcSpacePortionRect.Height);
+            var destination = SKRect.Create((float)dstSpacePortionRect.X, (float)(target.Bitmap.Height - dstSpacePortionRect.Y - dstSpacePortionRect.Height), (float)dstSpacePortionRect.Width, (float)dstSpacePortionRect.Height);
+            using (var canvas = new SKCanvas(target.Bitmap))
+            {
+                if (op == NSCompositingOperation.Copy)
+                {
+                    canvas.ClipRect(destination);
+                    canvas.Clear(SKColors.Transparent);
+                }
+                CGImage.Draw(canvas, source, destination);
+            }
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for macOS AppKit: the save panel. On the stand-in screen it asks for the path to save to and
-// takes the next input line (an empty line cancels; a relative path is from the current folder); with no
-// screen running it is cancelled.
+// takes the next input line (an empty line cancels; a relative path is from the current folder; a path in no
+// folder is refused and asked again); with no screen running it is cancelled.
 using System;
 using System.IO;
 using System.Linq;
@@ -34,6 +34,11 @@ namespace AppKit
         public virtual nint RunModal()
         {
             var answer = Ask("save panel: type the path to save " + (NameFieldStringValue ?? "the file") + " to");
+            while (answer != null && !Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(answer))))
+            {
+                Console.Out.WriteLine("? no folder " + Path.GetDirectoryName(Path.GetFullPath(answer)));
+                answer = Ask("save panel: type the path to save " + (NameFieldStringValue ?? "the file") + " to");
+            }
             Urls = answer == null ? new NSUrl[0] : new[] { FileUrl(answer) };
             return Urls.Length > 0 ? OKButton : CancelButton;
         }

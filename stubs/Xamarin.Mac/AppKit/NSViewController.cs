@@ -65,7 +65,7 @@ namespace AppKit
 
         public virtual void LoadView()
         {
-            _view = new NSView(new CGRect(0, 0, 800, 600));
+            _view = NibLoader.CreateRootView(this, new CGRect(0, 0, 800, 600));
             NibLoader.FillOutlets(this, _view);
         }
 

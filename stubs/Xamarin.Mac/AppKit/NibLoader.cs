@@ -1,6 +1,6 @@
-// Stand-in for loading a nib or storyboard scene: there are no interface files here, so each [Outlet]
-// property of the owner gets a new control of its declared type, named after the property, in the root
-// view.
+// Stand-in for loading a nib or storyboard scene: there are no interface files here, so the root view is
+// of the type the owner declares for its View, and each [Outlet] property of the owner gets a new control
+// of its declared type, named after the property, in the root view.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -28,6 +28,20 @@ namespace AppKit
                     outlet.SetValue(owner, control);
                 }
             }
+        }
+
+        /// <summary>
+        /// The nib's root view: of the type the owner declares its View to be where it narrows it, else a
+        /// plain view.
+        /// </summary>
+        public static NSView CreateRootView(object owner, CGRect frame)
+        {
+            var declared = owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                .Where(p => p.Name == "View" && p.PropertyType != typeof(NSView) && typeof(NSView).IsAssignableFrom(p.PropertyType))
+                .Select(p => p.PropertyType).FirstOrDefault();
+            var view = declared == null ? new NSView() : (NSView)Create(declared);
+            view.Frame = frame;
+            return view;
         }
 
         private static object Create(Type type)

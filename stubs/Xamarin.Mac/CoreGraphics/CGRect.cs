@@ -58,5 +58,32 @@ namespace CoreGraphics
                 Height = value.Height;
             }
         }
+
+        /// <summary>
+        /// Whether the rectangle has no area.
+        /// </summary>
+        public bool IsEmpty => Width <= 0 || Height <= 0;
+
+        public bool IntersectsWith(CGRect rect)
+        {
+            return !IsEmpty && !rect.IsEmpty && X < rect.X + rect.Width && rect.X < X + Width && Y < rect.Y + rect.Height && rect.Y < Y + Height;
+        }
+
+        /// <summary>
+        /// Becomes the part it shares with the rectangle (Empty where they do not meet).
+        /// </summary>
+        public void Intersect(CGRect rect)
+        {
+            if (!IntersectsWith(rect))
+            {
+                this = Empty;
+                return;
+            }
+            var left = X > rect.X ? X : rect.X;
+            var bottom = Y > rect.Y ? Y : rect.Y;
+            var right = X + Width < rect.X + rect.Width ? X + Width : rect.X + rect.Width;
+            var top = Y + Height < rect.Y + rect.Height ? Y + Height : rect.Y + rect.Height;
+            this = new CGRect(left, bottom, right - left, top - bottom);
+        }
     }
 }

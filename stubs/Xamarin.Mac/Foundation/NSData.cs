@@ -25,5 +25,24 @@ namespace Foundation
         {
             return (byte[])_bytes.Clone();
         }
+
+        public nuint Length => (nuint)_bytes.Length;
+
+        public static NSData FromArray(byte[] buffer)
+        {
+            return new NSData((byte[])buffer.Clone());
+        }
+
+        /// <summary>
+        /// The bytes from the stream's position to its end.
+        /// </summary>
+        public static NSData FromStream(System.IO.Stream stream)
+        {
+            using (var copy = new System.IO.MemoryStream())
+            {
+                stream.CopyTo(copy);
+                return new NSData(copy.ToArray());
+            }
+        }
     }
 }

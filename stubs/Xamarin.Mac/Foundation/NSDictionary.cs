@@ -2,6 +2,7 @@
 // NSString keys by their text).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Foundation
 {
@@ -51,5 +52,17 @@ namespace Foundation
                     throw new ArgumentException($"Don't know how to convert a {value.GetType()} to an NSObject");
             }
         }
+
+        public NSDictionary()
+            : this(new Dictionary<NSObject, NSObject>())
+        {
+        }
+
+        public NSObject ObjectForKey(NSObject key)
+        {
+            return this[key];
+        }
+
+        public NSObject[] Keys => _entries.Keys.ToArray();
     }
 }

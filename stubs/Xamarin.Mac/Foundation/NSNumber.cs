@@ -16,5 +16,7 @@ namespace Foundation
         {
             return _value.ToString();
         }
+
+        public int Int32Value => unchecked((int)_value);
     }
 }

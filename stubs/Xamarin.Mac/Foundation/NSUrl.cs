@@ -170,5 +170,18 @@ namespace Foundation
             host = Uri.UnescapeDataString(portColon < 0 ? hostAndPort : hostAndPort.Substring(0, portColon));
             return true;
         }
+
+        /// <summary>
+        /// The file URL of the path.
+        /// </summary>
+        public NSUrl(string path, bool isDir)
+            : this(new Uri(System.IO.Path.GetFullPath(path)).AbsoluteUri)
+        {
+        }
+
+        public static NSUrl CreateFileUrl(string path, bool isDir, NSUrl relativeToUrl)
+        {
+            return new NSUrl(relativeToUrl == null ? path : System.IO.Path.Combine(relativeToUrl.Path, path), isDir);
+        }
     }
 }

@@ -52,7 +52,7 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
+        public void RaisePropertyChanged<T>(Expression<Func<T>> property)
         {
             OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
@@ -116,5 +116,10 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
         }
 
         #endregion
+
+        /// <summary>
+        /// The printer sign-in the page's work needs, where it needs one.
+        /// </summary>
+        public DeviceAuthenticationVm DeviceAuthentication { get; set; }
     }
 }

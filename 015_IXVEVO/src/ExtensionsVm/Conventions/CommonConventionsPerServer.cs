@@ -35,6 +35,20 @@ namespace IXVEVO.ExtensionsVm.Conventions
 
         public string CHATBOT_BASE_URL => Get();
 
+        public string DROPBOX_API_URL => Get();
+
+        public string DROPBOX_CLIENT_ID => Get();
+
+        public string DROPBOX_CONTENT_URL => Get();
+
+        public string GOOGLE_CLIENT_ID => Get();
+
+        public string GOOGLE_DRIVE_URL => Get();
+
+        public string GOOGLE_PHOTOS_URL => Get();
+
+        public string GOOGLE_USERINFO_URL => Get();
+
         public string HELPCENTER_CLIENT_ID => Get();
 
         public string HELPCENTER_CLIENT_SECRET => Get();
@@ -66,6 +80,8 @@ namespace IXVEVO.ExtensionsVm.Conventions
         public string MOSAIC_SERVICE_URL => Get();
 
         public string NOTIFICATION_SETTINGS_URL => Get();
+
+        public string OAUTH_TOKEN_URL => Get();
 
         public string POTG_AWARENESS_URL => Get();
 

@@ -21,10 +21,10 @@ using Chimera.Discovery.DataModel;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.Discovery;
+using DiscoveredDevice = Chimera.Discovery.DataModel.DiscoveredDevice;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.SysUtils;
 using HPResourceInstance.Abstractions;
-using Pdsmq.Api;
 
 namespace IXVEVO.ExtensionsVm.ScanCapture
 {

@@ -2,7 +2,6 @@ using System;
 using AppKit;
 using CoreGraphics;
 using Foundation;
-using CoreFoundation;
 using ImageCaptureCore;
 using ObjCRuntime;
 using IXVEVO.ExtensionsVm.ScanCapture;

@@ -13,7 +13,8 @@ namespace IXVEVO.ExtensionsVm.SocialMedia
     public enum SocialMediaContext
     {
         Photos,
-        Documents
+        Documents,
+        Scan
     }
 
     public enum SocialMediaItem

@@ -22,6 +22,11 @@ namespace IXVEVO.Jarvis.Logger
         void LogException(string message, Exception exception, [CallerMemberName] string method = "");
 
         /// <summary>
+        /// As above, naming the module the method is in.
+        /// </summary>
+        void LogException(string message, Exception exception, bool force, string module, string method);
+
+        /// <summary>
         /// Logs the time elapsed since startTicks (DateTime.Now.Ticks when the work began).
         /// </summary>
         void LogTiming(string message, long startTicks, [CallerMemberName] string method = "");

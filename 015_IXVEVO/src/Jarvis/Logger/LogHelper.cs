@@ -73,6 +73,11 @@ namespace IXVEVO.Jarvis.Logger
             Write(LogLevel.Error, $"{message} {exception}", false, method);
         }
 
+        public void LogException(string message, Exception exception, bool force, string module, string method)
+        {
+            Write(LogLevel.Error, $"{message} {exception}", force, module + "." + method);
+        }
+
         public void LogTiming(string message, long startTicks, [CallerMemberName] string method = "")
         {
             var elapsed = TimeSpan.FromTicks(DateTime.Now.Ticks - startTicks);

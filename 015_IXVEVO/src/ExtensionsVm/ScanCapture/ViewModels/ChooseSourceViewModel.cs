@@ -4,13 +4,12 @@ using System.Threading.Tasks;
 using Chimera.Discovery.DataModel;
 using Foundation;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.ExtensionsVm.Helpers;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Discovery;
+using DiscoveredDevice = Chimera.Discovery.DataModel.DiscoveredDevice;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;
-using IXVEVO.SmartAppChimera;
 
 namespace IXVEVO.ExtensionsVm.ScanCapture.ViewModels
 {

@@ -18,9 +18,7 @@ using IXVEVO.ExtensionsVm.ScanCapture.DataClasses;
 using IXVEVO.Jarvis.Definitions;
 using IXVEVO.CoreVm;
 using AppKit;
-using IXVEVO.ExtensionsVm.SmartFileUtils.Utils;
 using System.Timers;
-using Xamarin.Mac;
 using IXVEVO.Jarvis.Auth;
 
 namespace IXVEVO.ExtensionsVm.ScanCapture.ViewModels

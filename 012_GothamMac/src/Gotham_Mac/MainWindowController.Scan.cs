@@ -1,0 +1,72 @@
+using System.IO;
+using AppKit;
+using Chimera.Scan;
+using FilePicker;
+using Gotham_Common;
+using IXVEVO.ExtensionsVm.ScanCapture;
+using IXVEVO.ExtensionsVm.ScanCapture.ViewModels;
+using IXVEVO.ExtensionsVm.SocialMedia;
+using IXVEVO.ExtensionViewModels.CommonUi;
+using IXVEVO.Jarvis.SysUtils;
+using Scan;
+
+namespace Gotham_Mac
+{
+    public partial class MainWindowController
+    {
+        private const string ScanSettingsXml = "HPSmartSettings.xml";
+
+        /// <summary>
+        /// The source chooser of the capture going on; the scan page works for it.
+        /// </summary>
+        private ChooseSourceViewModel _chooseSource;
+
+        /// <summary>
+        /// Scanning and import: the Scan tile's source chooser, the scan, document and results pages
+        /// (sharing the pages of one capture), and the cloud file picker, which the menu opens.
+        /// </summary>
+        private void AddScanPages()
+        {
+            var pages = ImageObjectsLocator.GetImageObjectManagerInstance(AppDelegate.FileSystem, _logger);
+            _pages[PageId.ScanCaptureChooseSource] = async param =>
+            {
+                pages.Clear();
+                _chooseSource = new ChooseSourceViewModel(SystemInfoStatic.GetAppVersion(), AppDelegate.AppSettings, AppDelegate.SystemUtilities, _titleBar, AppDelegate.FileSystem, _logger);
+                await _chooseSource.InitDevice(BaseViewController.SelectedDevice?.Device?.DeviceModel, AppDelegate.ConnectionHelper);
+                return new ChooseSourceViewController(_chooseSource);
+            };
+            _pages[PageId.ScanStart] = param =>
+            {
+                var vm = new MacScanViewModel(BaseViewController.SelectedDevice?.Device?.DeviceModel, new BackgroundTaskHelper(), AppDelegate.FileSystem, AppDelegate.ConnectionHelper, AppDelegate.AppSettings, ScanSettingsXml, SystemInfoStatic.GetAppVersion(), _logger)
+                {
+                    SettingsViewModel = new ScanSettingViewModel(),
+                    SourceViewModel = _chooseSource
+                };
+                vm.Init(_titleBar);
+                return System.Threading.Tasks.Task.FromResult<NSViewController>(new ScanViewController(vm));
+            };
+            _pages[PageId.DocExtract] = async param =>
+            {
+                var navParms = param as ScanCaptureNavParms ?? new ScanCaptureNavParms(CurrentFlowEnum.Scan);
+                if (navParms.CurrentFlow == CurrentFlowEnum.Import && !await DocExtractViewController.Import(pages, AppDelegate.FileSystem))
+                {
+                    _titleBar.GoBack();
+                    return null;
+                }
+                var page = new DocExtractViewController(pages, AppDelegate.FileSystem, navParms);
+                await page.Prepare();
+                return page;
+            };
+            _pages[PageId.ScanResults] = param => System.Threading.Tasks.Task.FromResult<NSViewController>(new ScanResultsViewController(pages, AppDelegate.FileSystem));
+            _pages[PageId.FilePickerIpp] = param =>
+            {
+                var vm = new SocialMediaVm(AppDelegate.AppStorage, AppDelegate.ConnectionHelper, _logger);
+                var savePath = Path.Combine(AppDelegate.FileSystem.GetLocalStorageFolderPath(), "CloudFiles");
+                Directory.CreateDirectory(savePath);
+                vm.Initialize(param is SocialMediaContext context ? context : SocialMediaContext.Documents, _titleBar, savePath);
+                return System.Threading.Tasks.Task.FromResult<NSViewController>(new FilePickerViewController(vm));
+            };
+            AddMenuItem("Files from the cloud", () => _titleBar.NavigateTo(PageId.FilePickerIpp));
+        }
+    }
+}

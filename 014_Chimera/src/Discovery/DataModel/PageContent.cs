@@ -1,0 +1,8 @@
+namespace Chimera.Discovery.DataModel
+{
+    public enum PageContent
+    {
+        Document,
+        Photo
+    }
+}

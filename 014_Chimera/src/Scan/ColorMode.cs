@@ -1,0 +1,8 @@
+namespace Chimera.Scan
+{
+    public enum ColorMode
+    {
+        Color,
+        BlackAndWhite
+    }
+}

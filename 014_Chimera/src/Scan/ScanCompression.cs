@@ -1,0 +1,7 @@
+namespace Chimera.Scan
+{
+    public enum ScanCompression
+    {
+        None
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Chimera.Scan
+{
+    public class ScanStatusEventArgs : EventArgs
+    {
+        public ScanStatusEventArgs(ScanStatus status)
+        {
+            Status = status;
+        }
+
+        public ScanStatus Status { get; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for macOS AppKit: the file format an NSBitmapImageRep writes.
+namespace AppKit
+{
+    public enum NSBitmapImageFileType : ulong
+    {
+        Jpeg = 3,
+        Png = 4
+    }
+}

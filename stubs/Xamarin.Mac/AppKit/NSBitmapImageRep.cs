@@ -1,0 +1,31 @@
+// Stand-in for macOS AppKit: an image's pixels, which it can write as a JPEG or PNG file's data.
+using System;
+using CoreGraphics;
+using Foundation;
+
+namespace AppKit
+{
+    public class NSBitmapImageRep : NSImageRep
+    {
+        private readonly CGImage _image;
+
+        public NSBitmapImageRep(CGImage cgImage)
+        {
+            _image = cgImage;
+        }
+
+        public NSBitmapImageRep(NSData data)
+        {
+            _image = CGImage.Decode(data.ToArray()) ?? throw new ArgumentException("The data is no image", nameof(data));
+        }
+
+        public nint PixelsWide => _image.Width;
+
+        public nint PixelsHigh => _image.Height;
+
+        public NSData RepresentationUsingTypeProperties(NSBitmapImageFileType storageType, NSDictionary properties = null)
+        {
+            return NSData.FromArray(_image.Encode(storageType == NSBitmapImageFileType.Jpeg));
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for macOS CoreGraphics: a colour space; the stand-in's bitmaps are all RGB.
+using System;
+
+namespace CoreGraphics
+{
+    public class CGColorSpace : IDisposable
+    {
+        private CGColorSpace()
+        {
+        }
+
+        public static CGColorSpace CreateGenericRgb()
+        {
+            return new CGColorSpace();
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

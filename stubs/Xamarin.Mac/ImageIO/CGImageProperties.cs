@@ -1,0 +1,14 @@
+// Stand-in for macOS ImageIO: the keys of an image's properties.
+using Foundation;
+
+namespace ImageIO
+{
+    public static class CGImageProperties
+    {
+        public static NSString PixelWidth { get; } = new NSString("PixelWidth");
+
+        public static NSString PixelHeight { get; } = new NSString("PixelHeight");
+
+        public static NSString ExifFocalPlaneXResolution { get; } = new NSString("FocalPlaneXResolution");
+    }
+}

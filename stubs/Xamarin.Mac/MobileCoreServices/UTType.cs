@@ -1,0 +1,8 @@
+// Stand-in for macOS MobileCoreServices: uniform type identifiers.
+namespace MobileCoreServices
+{
+    public static class UTType
+    {
+        public static string JPEG => "public.jpeg";
+    }
+}
