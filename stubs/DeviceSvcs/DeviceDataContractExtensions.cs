@@ -1,4 +1,4 @@
-// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): turns a discovered device into a device contract.
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): turns a discovered device into a device contract, and checks a contract's connection through the connection helper.
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.Discovery;
 

@@ -3,9 +3,5 @@ namespace SimpleAuth
 {
     public class Account
     {
-        /// <summary>
-        /// The service's identifier, as its API was made with.
-        /// </summary>
-        public string Identifier { get; set; }
     }
 }

@@ -5,7 +5,5 @@ namespace SimpleAuth
     public class OAuthAccount : Account
     {
         public string Token { get; set; }
-
-        public string TokenType { get; set; }
     }
 }

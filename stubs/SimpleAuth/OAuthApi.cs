@@ -20,14 +20,11 @@ namespace SimpleAuth
 
         protected OAuthApi(string identifier, string clientId, string clientSecret, string serviceName, HttpMessageHandler handler)
         {
-            Identifier = identifier;
             _clientId = clientId;
             _clientSecret = clientSecret;
             _serviceName = serviceName;
             _httpClient = handler == null ? new HttpClient() : new HttpClient(handler);
         }
-
-        public string Identifier { get; }
 
         public string[] Scopes { get; set; }
 
@@ -65,7 +62,7 @@ namespace SimpleAuth
                 var body = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode();
                 var token = JObject.Parse(body);
-                CurrentOAuthAccount = new OAuthAccount { Identifier = Identifier, Token = (string)token["access_token"], TokenType = (string)token["token_type"] };
+                CurrentOAuthAccount = new OAuthAccount { Token = (string)token["access_token"] };
             }
             return CurrentOAuthAccount;
         }

@@ -3,7 +3,6 @@ namespace AppKit
 {
     public enum NSBitmapImageFileType : ulong
     {
-        Jpeg = 3,
-        Png = 4
+        Jpeg = 3
     }
 }

@@ -3,7 +3,6 @@ namespace AppKit
 {
     public enum NSCompositingOperation : ulong
     {
-        Copy = 1,
-        SourceOver = 2
+        Copy = 1
     }
 }

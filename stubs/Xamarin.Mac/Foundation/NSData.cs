@@ -26,8 +26,6 @@ namespace Foundation
             return (byte[])_bytes.Clone();
         }
 
-        public nuint Length => (nuint)_bytes.Length;
-
         public static NSData FromArray(byte[] buffer)
         {
             return new NSData((byte[])buffer.Clone());

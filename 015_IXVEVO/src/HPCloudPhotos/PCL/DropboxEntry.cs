@@ -10,9 +10,6 @@ namespace HPCloudPhotos.PCL
         [JsonProperty(".tag")]
         public string tag { get; set; }
 
-        [JsonProperty("id")]
-        public string id { get; set; }
-
         [JsonProperty("name")]
         public string name { get; set; }
 
