@@ -290,5 +290,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             }
             return true;
         }
+
+        /// <summary>
+        /// Whether the printer's scanner can be used over its USB connection.
+        /// </summary>
+        public bool IsWiaScanSupported { get; set; }
     }
 }

@@ -1,6 +1,7 @@
-// Stand-in for loading a nib or storyboard scene: there are no interface files here, so each [Outlet]
-// property of the owner gets a new control of its declared type, named after the property, in the root
-// view. The root view is of the view class the program registers under the nib's name, where it has one.
+// Stand-in for loading a nib or storyboard scene: there are no interface files here, so the root view is
+// of the type the owner declares for its View, or else of the view class the program registers under the
+// nib's name, and each [Outlet] property of the owner gets a new control of its declared type, named after
+// the property, in the root view.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -31,19 +32,23 @@ namespace AppKit
         }
 
         /// <summary>
-        /// A new view of the class the owner's program registers under the nib's name, awoken as
-        /// from the nib; null where it registers none.
+        /// The nib's root view: of the type the owner declares its View to be where it narrows it, else of
+        /// the view class the owner's program registers under the nib's name (awoken as from the nib),
+        /// else a plain view.
         /// </summary>
-        public static NSView CreateRootView(object owner, string nibName)
+        public static NSView CreateRootView(object owner, string nibName, CGRect frame)
         {
-            var type = nibName == null ? null : owner.GetType().Assembly.GetTypes()
+            var declared = owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                .Where(p => p.Name == "View" && p.PropertyType != typeof(NSView) && typeof(NSView).IsAssignableFrom(p.PropertyType))
+                .Select(p => p.PropertyType).FirstOrDefault();
+            var registered = declared != null || nibName == null ? null : owner.GetType().Assembly.GetTypes()
                 .FirstOrDefault(t => t.IsSubclassOf(typeof(NSView)) && t.GetCustomAttribute<RegisterAttribute>()?.Name == nibName);
-            if (type == null)
+            var view = (NSView)Create(declared ?? registered ?? typeof(NSView));
+            view.Frame = frame;
+            if (registered != null)
             {
-                return null;
+                view.AwakeFromNib();
             }
-            var view = (NSView)Create(type);
-            view.AwakeFromNib();
             return view;
         }
 

@@ -59,7 +59,7 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
+        public void RaisePropertyChanged<T>(Expression<Func<T>> property)
         {
             OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }

@@ -1,0 +1,8 @@
+// Stand-in for macOS AppKit: how drawn pixels combine with those already there.
+namespace AppKit
+{
+    public enum NSCompositingOperation : ulong
+    {
+        Copy = 1
+    }
+}
