@@ -1,6 +1,8 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the entry to the printers: the user's list, the selected one, discovery and operations.
+using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
 
@@ -42,5 +44,21 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// False when neither the device nor the model is known.
         /// </summary>
         Task<bool> GetProductCharacteristics(DeviceDataContract device, string modelName, bool regenerateSNMPAgent = false, bool getCompleteCharacteristics = false, bool skipXmlCapabilities = false);
+
+        /// <summary>
+        /// The vendor's cloud service for the printers claimed in the user's account.
+        /// </summary>
+        IConnectedService ConnectedService { get; }
+
+        /// <summary>
+        /// Sets the device's IsClaimedPrinter from the claimed printers last fetched from the cloud;
+        /// connectedPrinter gets the claimed printer when it is one.
+        /// </summary>
+        Task<bool> UpdateIsClaimedPrinter(DeviceDataContract device, Action<IConnectedRemotePrinter> connectedPrinter);
+
+        /// <summary>
+        /// Completes the device from the cloud's record of it.
+        /// </summary>
+        void UpdateDdcFromRemotePrinter(DeviceDataContract device, IConnectedRemotePrinter remotePrinter);
     }
 }

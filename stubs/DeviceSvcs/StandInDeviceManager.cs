@@ -17,7 +17,7 @@ using IXVEVO.Jarvis.Storage;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceManager : IDeviceManager
+    public partial class StandInDeviceManager : IDeviceManager
     {
         /// <summary>
         /// The stand-in printers, beside the program.
@@ -230,6 +230,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.ProductNumber = printer.ProductNumber;
             device.IsScanSupported = printer.ScanSupported;
             device.IsCaptureAppSupported = printer.CaptureAppSupported;
+            device.IsSmartSecuritySupported = printer.SmartSecuritySupported;
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
 
             if (sameDevice)

@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using Gotham_Mac.Tests.Start;
 using StandInServices;
 using Xunit;
@@ -24,5 +26,23 @@ namespace Gotham_Mac.Tests
         }
 
         public static StandInServer Server { get; private set; }
+
+        /// <summary>
+        /// Runs the action with the stand-in server stopped (the program is offline), then starts it
+        /// again.
+        /// </summary>
+        public static async Task Offline(Func<Task> action)
+        {
+            Server.Dispose();
+            try
+            {
+                await action();
+            }
+            finally
+            {
+                Server = new StandInServer();
+                Server.Start();
+            }
+        }
     }
 }

@@ -111,6 +111,14 @@ namespace Gotham_Mac
             }
         }
 
+        /// <summary>
+        /// Follows the cloud queue page's ReloadBottomTileCloudQueueEvent: the tiles again.
+        /// </summary>
+        public async void ReloadBottomTileCloudQueue(object sender, EventArgs e)
+        {
+            await LoadTilesAsync();
+        }
+
         private async void Printers_Activated(object sender, EventArgs e)
         {
             var index = (int)_printers.IndexOfSelectedItem;

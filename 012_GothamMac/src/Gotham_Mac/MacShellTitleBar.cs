@@ -173,7 +173,12 @@ namespace Gotham_Mac
         {
             get
             {
-                throw new NotImplementedException();
+                var args = new List<NavigationArgs>();
+                foreach (var pageId in _navStack)
+                {
+                    args.Add(new NavigationArgs { PageKey = pageId, ViewModel = GetViewModel(pageId), Navigation = this });
+                }
+                return args;
             }
         }
 

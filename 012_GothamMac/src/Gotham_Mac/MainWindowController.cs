@@ -9,6 +9,7 @@ using Gotham_Common;
 using HPResourceInstance.Abstractions;
 using IXVEVO.CoreVm;
 using IXVEVO.ExtensionsVm.HelpContent;
+using IXVEVO.ExtensionsVm.HpConnected;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.Logger;
@@ -47,7 +48,14 @@ namespace Gotham_Mac
             _home = new HomeViewController(appCaps, _titleBar);
             _titleBar.NavigationEvent += TitleBar_NavigationEvent;
             _titleBar.DisplaySecondaryWindowEvent += async (sender, e) => await ShowSecondaryWindow(e.Page, e.Param);
-            BaseViewController.NavigationCommandEvent += (sender, e) => _titleBar.NavigateTo(e.Page, e.Param);
+            // The event is static: only the program's window now follows it.
+            BaseViewController.NavigationCommandEvent += (sender, e) =>
+            {
+                if (AppDelegate.MainWindow == this)
+                {
+                    _titleBar.NavigateTo(e.Page, e.Param);
+                }
+            };
 
             _pages[PageId.Shortcuts] = param => Task.FromResult<NSViewController>(new ShortcutsViewController());
             _pages[PageId.Personalize] = async param =>
@@ -62,7 +70,8 @@ namespace Gotham_Mac
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));
             AddMenuItem("Sign in", async () => await LogonServiceActive.Instance.SignInUser(false, status => _logger.LogInfo(LogLevel.Info, $"sign-in status {status}")));
-            AddMenuItem("Sign out", async () => await LogonServiceActive.Instance.Logout());
+            AddMenuItem("Sign out", async () => await new HpcSignOutVm(AppDelegate.DeviceManager).LogOutHpcUser());
+            AddWebPages();
         }
 
         /// <summary>
@@ -130,6 +139,12 @@ namespace Gotham_Mac
                 return null;
             }
             var page = await make(param);
+            if (page == null)
+            {
+                // The factory went on to another page instead.
+                _logger.LogExit("no page");
+                return null;
+            }
             var vm = _titleBar.GetViewModel(pageId);
             var masterId = _masters.TryGetValue(pageId, out var m) ? m : vm?.MasterPageId ?? PageId.None;
             var master = vm?.IsMasterPage == true ? vm : masterId != PageId.None ? await MasterViewModel(masterId) : null;
@@ -155,7 +170,11 @@ namespace Gotham_Mac
         private void Show(NSViewController page)
         {
             Window.ContentViewController = page;
-            BuildToolbar(page as BaseViewController);
+            // A page that went on to another page as it appeared leaves the toolbar to that page.
+            if (Window.ContentViewController == page)
+            {
+                BuildToolbar(page as BaseViewController);
+            }
         }
 
         private void BuildToolbar(BaseViewController page)

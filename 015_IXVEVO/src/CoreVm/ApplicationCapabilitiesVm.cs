@@ -138,7 +138,8 @@ namespace IXVEVO.CoreVm
                 {
                     var tile = order.FirstOrDefault(t => t.SortId == item.SortId);
                     var extension = _appCaps.ExtensionCapabilities.FirstOrDefault(e => e.Commands.Any(c => c.KeyName == item.SortId));
-                    if ((tile != null && !tile.IsToggleEnabled) || extension == null)
+                    var unsupported = item.SortId == "SmartSecurity" && currentDevice?.DeviceModel?.IsSmartSecuritySupported != true;
+                    if ((tile != null && !tile.IsToggleEnabled) || extension == null || unsupported)
                     {
                         continue;
                     }

@@ -217,13 +217,13 @@ namespace IXVEVO.CoreVm
         }
 
         /// <summary>
-        /// A printer with ink cartridges, none by subscription yet, can join the ink subscription
-        /// where the region offers it.
+        /// A printer with supplies has the ink subscription where the region offers it; it is
+        /// enrolled when its supplies come by subscription.
         /// </summary>
         public Task<bool> UpdateInstantInkCapability(bool isCurrentRegionIISupported)
         {
             IsInstantInkEnrolled = HasSubscriptionSupply;
-            IsInstantInkEligible = isCurrentRegionIISupported && !HasSubscriptionSupply && SuppliesAvailable;
+            IsInstantInkEligible = isCurrentRegionIISupported && SuppliesAvailable;
             return Task.FromResult(IsInstantInkEligible);
         }
 

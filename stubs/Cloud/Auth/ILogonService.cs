@@ -1,6 +1,7 @@
 // Stand-in for the vendor's sign-in service (IXVEVO.Jarvis.Auth): the user's session with the vendor's
 // account service.
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace IXVEVO.Jarvis.Auth
@@ -41,5 +42,11 @@ namespace IXVEVO.Jarvis.Auth
         string GetToken();
 
         Task Logout();
+
+        /// <summary>
+        /// The authorization header for the vendor's services: the scheme and the user's access code;
+        /// empty when nobody is signed in.
+        /// </summary>
+        KeyValuePair<string, string> GetCurrentAuthorization();
     }
 }

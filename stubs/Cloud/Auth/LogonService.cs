@@ -4,6 +4,7 @@
 // in. Then it gives that user's names, e-mail and an access code, refreshes the code and logs out as
 // asked.
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using AppKit;
 
@@ -103,6 +104,11 @@ namespace IXVEVO.Jarvis.Auth
         {
             AccessCode = IdToken = GivenName = FamilyName = EmailAddress = Sub = FqTenantId = null;
             return Task.CompletedTask;
+        }
+
+        public KeyValuePair<string, string> GetCurrentAuthorization()
+        {
+            return AccessCode == null ? default(KeyValuePair<string, string>) : new KeyValuePair<string, string>("Bearer", AccessCode);
         }
     }
 }

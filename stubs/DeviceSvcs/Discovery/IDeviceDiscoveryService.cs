@@ -51,5 +51,10 @@ namespace IXVEVO.Jarvis.Discovery
         /// The provider with this id, or null.
         /// </summary>
         IDiscoveryProvider GetRegisteredProvider(Guid providerId);
+
+        /// <summary>
+        /// The connection checks: the internet, and whether a printer answers.
+        /// </summary>
+        IConnectionHelper ConnectionHelper { get; }
     }
 }

@@ -59,6 +59,8 @@ namespace IXVEVO.Jarvis.Discovery
 
         public bool PreferIpV4 { get; set; }
 
+        public IConnectionHelper ConnectionHelper => _deviceManager.ConnectionHelper;
+
         public bool SearchActive
         {
             get

@@ -2,24 +2,18 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.DeviceCommon;
 using IXVEVO.Diagnostics;
 using IXVEVO.Diagnostics.Abstractions;
-using IXVEVO.ExtensionViewModels.CommonUi.Services;
 using IXVEVO.ExtensionsVm.Conventions;
-using IXVEVO.ExtensionsVm.Extensions;
-using IXVEVO.ExtensionsVm.Core.Services;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.DevSettings;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
-using IXVEVO.Jarvis.SwaggerSvcs.HpidAuth;
 using IXVEVO.Jarvis.SwaggerSvcs.Portal;
 using System.Dynamic;
 using Newtonsoft.Json;
-using IXVEVO.Jarvis.SwaggerSvcs.KeyValue;
 
 
 

@@ -77,6 +77,8 @@ namespace IXVEVO.ExtensionsVm.Conventions
 
         public string SFS_BASE_URL => Get();
 
+        public string SMART_SECURITY_URL => Get();
+
         public string SOFTFAX_REDIRECT_URL => Get();
 
         public string SOFTFAX_SESSION_URL => Get();

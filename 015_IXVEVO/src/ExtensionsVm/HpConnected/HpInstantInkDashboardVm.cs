@@ -7,8 +7,6 @@ using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.Jarvis.Logger.Definitions;
-using IXVEVO.Jarvis.Logger.PhoneHome;
 using IXVEVO.Jarvis.SysUtils;
 using System;
 using System.Collections.Generic;

@@ -2,8 +2,6 @@ using System.Threading.Tasks;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.SysUtils;
-using IXVEVO.Jarvis.Logger.PhoneHome;
-using IXVEVO.Jarvis.Logger.Definitions;
 using System;
 using IXVEVO.HpConnected;
 using IXVEVO.CoreVm;
@@ -89,7 +87,7 @@ namespace IXVEVO.ExtensionsVm.HpConnected
 			if (_currentDeviceVm != null)
 			{
 				await _currentDeviceVm.Initialize();
-				var capability = await _currentDeviceVm.UpdateInstantInkCapability();
+				var capability = await _currentDeviceVm.UpdateInstantInkCapability(true);
 				// Enrollment is only read when the device reports the capability; otherwise
 				// IsEnrolled keeps its previous value.
 				if (capability == true)

@@ -7,10 +7,7 @@ using System;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.CoreVm;
-using IXVEVO.CoreVm.Scanning;
-using IXVEVO.CoreVm.Extensions;
 using IXVEVO.ExtensionsVm.Conventions;
-using IXVEVO.Jarvis.Apps;
 using IXVEVO.ExtensionViewModels.CommonUi;
 
 

@@ -6,10 +6,8 @@ using IXVEVO.Jarvis.Storage;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.CoreVm;
-using IXVEVO.CoreVm.Scanning;
 using IXVEVO.ExtensionsVm.Conventions;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.CoreVm.Extensions;
 
 namespace IXVEVO.ExtensionsVm.JWebVms
 {

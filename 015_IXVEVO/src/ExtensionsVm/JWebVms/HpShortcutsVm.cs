@@ -8,8 +8,6 @@ using System.Threading.Tasks;
 using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.CoreVm;
-using IXVEVO.CoreVm.Scanning;
-using IXVEVO.CoreVm.Extensions;
 
 namespace IXVEVO.ExtensionsVm.JWebVms
 {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.Logger;
@@ -67,10 +69,13 @@ namespace IXVEVO.Jarvis.Http
             }
         }
 
+        public IDictionary<string, string> DefaultRequestHeaders { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public KeyValuePair<string, string> AuthorizationHeader { get; set; }
+
         public void AddDefaultRequestHeader(string name, string value)
         {
-            Client.DefaultRequestHeaders.Remove(name);
-            Client.DefaultRequestHeaders.TryAddWithoutValidation(name, value);
+            DefaultRequestHeaders[name] = value;
         }
 
         public IHttpContent CreateContent(string content)
@@ -127,6 +132,14 @@ namespace IXVEVO.Jarvis.Http
             Logger?.LogInfo(LogLevel.Debug, $"{method} {uri}");
             var request = new HttpRequestMessage(method, uri) { Content = (content as HttpContent)?.Content };
             request.Headers.ExpectContinue = ExpectContinueHeader;
+            foreach (var header in DefaultRequestHeaders)
+            {
+                request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+            if (!string.IsNullOrEmpty(AuthorizationHeader.Key))
+            {
+                request.Headers.Authorization = new AuthenticationHeaderValue(AuthorizationHeader.Key, AuthorizationHeader.Value);
+            }
             using (var timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
             {
                 timeoutSource.CancelAfter(timeout > TimeSpan.Zero ? timeout : Timeout);

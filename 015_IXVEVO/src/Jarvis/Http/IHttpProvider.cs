@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.Logger;
@@ -29,6 +30,17 @@ namespace IXVEVO.Jarvis.Http
         void InitializeProtocolCapability(Uri uri, bool secure);
 
         void AddDefaultRequestHeader(string name, string value);
+
+        /// <summary>
+        /// The headers sent with every request, by name.
+        /// </summary>
+        IDictionary<string, string> DefaultRequestHeaders { get; }
+
+        /// <summary>
+        /// The scheme and credentials of the Authorization header sent with every request; none
+        /// while the scheme is empty.
+        /// </summary>
+        KeyValuePair<string, string> AuthorizationHeader { get; set; }
 
         IHttpContent CreateContent(string content);
 

@@ -19,7 +19,7 @@ namespace IXVEVO.Jarvis.Logger
 
         void LogError(string message, [CallerMemberName] string method = "");
 
-        void LogException(string message, Exception exception, [CallerMemberName] string method = "");
+        void LogException(string message, Exception exception, bool force = false, [CallerMemberName] string method = "");
 
         /// <summary>
         /// Logs the time elapsed since startTicks (DateTime.Now.Ticks when the work began).

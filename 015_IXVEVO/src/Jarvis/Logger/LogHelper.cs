@@ -68,9 +68,9 @@ namespace IXVEVO.Jarvis.Logger
             Write(LogLevel.Error, message, false, method);
         }
 
-        public void LogException(string message, Exception exception, [CallerMemberName] string method = "")
+        public void LogException(string message, Exception exception, bool force = false, [CallerMemberName] string method = "")
         {
-            Write(LogLevel.Error, $"{message} {exception}", false, method);
+            Write(LogLevel.Error, $"{message} {exception}", force, method);
         }
 
         public void LogTiming(string message, long startTicks, [CallerMemberName] string method = "")
