@@ -232,6 +232,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.IsScanSupported = printer.ScanSupported;
             device.IsCaptureAppSupported = printer.CaptureAppSupported;
             device.IsWiaScanSupported = printer.ScanSupported && printer.Usb != null;
+            device.IsSmartSecuritySupported = printer.SmartSecuritySupported;
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
 
             if (sameDevice)

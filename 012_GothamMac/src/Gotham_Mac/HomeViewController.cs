@@ -42,11 +42,6 @@ namespace Gotham_Mac
             _appCaps.TilesPersonalizedMessage += async (sender, tiles) => await LoadTilesAsync();
         }
 
-        /// <summary>
-        /// Done once the page shows the selected printer and its tiles.
-        /// </summary>
-        public Task Loaded { get; private set; } = Task.CompletedTask;
-
         public override void LoadView()
         {
             View = new NSView(new CGRect(0, 0, 1024, 700));
@@ -56,10 +51,10 @@ namespace Gotham_Mac
             View.AddSubview(_tiles);
         }
 
-        public override void ViewWillAppear()
+        public override async void ViewWillAppear()
         {
             base.ViewWillAppear();
-            Loaded = ReloadAsync();
+            await ReloadAsync();
         }
 
         /// <summary>
@@ -109,6 +104,14 @@ namespace Gotham_Mac
                     _tiles.AddSubview(tile);
                 }
             }
+        }
+
+        /// <summary>
+        /// Follows the cloud queue page's ReloadBottomTileCloudQueueEvent: the tiles again.
+        /// </summary>
+        public async void ReloadBottomTileCloudQueue(object sender, EventArgs e)
+        {
+            await LoadTilesAsync();
         }
 
         private async void Printers_Activated(object sender, EventArgs e)

@@ -9,6 +9,7 @@ using Gotham_Common;
 using HPResourceInstance.Abstractions;
 using IXVEVO.CoreVm;
 using IXVEVO.ExtensionsVm.HelpContent;
+using IXVEVO.ExtensionsVm.HpConnected;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.Logger;
@@ -64,9 +65,10 @@ namespace Gotham_Mac
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));
             AddMenuItem("Sign in", async () => await LogonServiceActive.Instance.SignInUser(false, status => _logger.LogInfo(LogLevel.Info, $"sign-in status {status}")));
-            AddMenuItem("Sign out", async () => await LogonServiceActive.Instance.Logout());
+            AddMenuItem("Sign out", async () => await new HpcSignOutVm(AppDelegate.DeviceManager).LogOutHpcUser());
             AddOwsPages();
             AddScanPages();
+            AddWebPages();
         }
 
         /// <summary>
@@ -146,6 +148,12 @@ namespace Gotham_Mac
             }
             var page = await make(param);
             var vm = _titleBar.GetViewModel(pageId);
+            if (page == null && vm?.IsMasterPage != true)
+            {
+                // The factory went on to another page instead.
+                _logger.LogExit("no page");
+                return null;
+            }
             var masterId = _masters.TryGetValue(pageId, out var m) ? m : vm?.MasterPageId ?? PageId.None;
             var master = vm?.IsMasterPage == true ? vm : masterId != PageId.None ? await MasterViewModel(masterId) : null;
             if (master != null)
@@ -168,12 +176,15 @@ namespace Gotham_Mac
         }
 
         /// <summary>
-        /// The toolbar is built first, so a page that navigates on as it appears leaves the next page's.
+        /// A page that went on to another page as it appeared leaves the toolbar to that page.
         /// </summary>
         private void Show(NSViewController page)
         {
-            BuildToolbar(page as BaseViewController);
             Window.ContentViewController = page;
+            if (Window.ContentViewController == page)
+            {
+                BuildToolbar(page as BaseViewController);
+            }
         }
 
         private void BuildToolbar(BaseViewController page)

@@ -56,5 +56,11 @@ namespace IXVEVO.Jarvis.Auth
         /// sign-in page.
         /// </summary>
         Task<bool> ForceSignInUser(bool createAccount, string prompt, string hideCreate, Action<int> statusCode);
+
+        /// <summary>
+        /// The authorization header for the vendor's services: the scheme and the user's access code;
+        /// empty when nobody is signed in.
+        /// </summary>
+        KeyValuePair<string, string> GetCurrentAuthorization();
     }
 }

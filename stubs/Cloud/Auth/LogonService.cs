@@ -129,5 +129,10 @@ namespace IXVEVO.Jarvis.Auth
             await Logout();
             return await SignInUser(createAccount, statusCode);
         }
+
+        public KeyValuePair<string, string> GetCurrentAuthorization()
+        {
+            return AccessCode == null ? default(KeyValuePair<string, string>) : new KeyValuePair<string, string>("Bearer", AccessCode);
+        }
     }
 }

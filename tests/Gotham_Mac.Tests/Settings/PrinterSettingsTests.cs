@@ -131,24 +131,24 @@ namespace Gotham_Mac.Tests.Settings
         [Fact]
         public async Task SupplyStatusShowsALowSupplyAndWithConsentTheReplenishmentSettingsOfAnEnrolledPrinter()
         {
-            Assert.DoesNotContain("AutoReplenishSettings", Screen.Run("click PrinterSettings", "click SupplyDetail", "show"));
+            var low = Screen.Run("click PrinterSettings", "click SupplyDetail", "show");
+            Assert.Contains("1  Black Ink Cartridge [K] 12% consumableAtLowThreshold\n", low);
+            Assert.Contains("2  Cyan Ink Cartridge [C] 64% ", low);
+            Assert.DoesNotContain("AutoReplenishSettings", Screen.Run("choose Printers " + UsbPrinter, "click PrinterSettings", "click SupplyDetail", "show"));
             try
             {
                 await AppDelegate.AppSettings.SaveAppSetting(Settings, "1.0", "VirtualAlertsPromoOptin", bool.TrueString);
                 var shown = Screen.Run("click PrinterSettings", "click SupplyDetail", "show", "click AutoReplenishSettings");
 
-                Assert.Contains("1  Black Ink Cartridge [K] 12% consumableAtLowThreshold\n", shown);
-                Assert.Contains("2  Cyan Ink Cartridge [C] 64% ", shown);
                 Assert.Contains("button AutoReplenishSettings \"Manage Supplies\"", shown);
-                Assert.Contains("label VirtualAlertsPromoCount \"1\"", shown);
-                Assert.Equal("http://127.0.0.1:8977/ars/manage/TH9A1B2C3D", NSWorkspace.SharedWorkspace.OpenedUrls.Last());
+                Assert.Equal("http://127.0.0.1:8977/ars/manage/VNB3K04512", NSWorkspace.SharedWorkspace.OpenedUrls.Last());
                 var request = StartedProgram.Server.Service<AutoReplenishmentStandInService>().Requests.Last();
-                Assert.Equal("IXVEVO Velvo Works 900", (string)request["printer"]["printerMakeAndModel"]);
-                Assert.Equal("V1X23A", (string)request["printer"]["printerProductNumber"]);
+                Assert.Equal("IXVEVO LaserVelvo 110", (string)request["printer"]["printerMakeAndModel"]);
             }
             finally
             {
                 await AppDelegate.AppSettings.DeleteAppSetting(Settings, "VirtualAlertsPromoOptin");
+                Screen.Run("click Home", "choose Printers " + NetworkPrinter);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace IXVEVO.Jarvis.Logger
 
         void LogError(string message, bool force, [CallerMemberName] string method = "");
 
-        void LogException(string message, Exception exception, [CallerMemberName] string method = "");
+        void LogException(string message, Exception exception, bool force = false, [CallerMemberName] string method = "");
 
         /// <summary>
         /// As above, naming the module the method is in.
