@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class DeviceDataContract
+    public partial class DeviceDataContract
     {
         private DiscoveredDevice _discovery;
 

@@ -17,7 +17,7 @@ using IXVEVO.Jarvis.Storage;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceManager : IDeviceManager
+    public partial class StandInDeviceManager : IDeviceManager
     {
         /// <summary>
         /// The stand-in printers, beside the program.
@@ -73,6 +73,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             ConnectionHelper = new StandInConnectionHelper(this);
             DeviceDiscoveryService = new StandInDeviceDiscoveryService(this);
             DeviceOperationService = new StandInDeviceOperationService(this);
+            Current = this;
         }
 
         public ILogHelper Logger { get; private set; }
@@ -231,6 +232,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.IsScanSupported = printer.ScanSupported;
             device.IsCaptureAppSupported = printer.CaptureAppSupported;
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
+            device.PrintCapabilities = PrintCapabilitiesOf(printer);
 
             if (sameDevice)
             {

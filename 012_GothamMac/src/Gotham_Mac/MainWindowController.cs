@@ -57,6 +57,7 @@ namespace Gotham_Mac
                 return new PersonalizeViewController(vm);
             };
             _pages[PageId.HelpContentGroupPage] = param => Task.FromResult<NSViewController>(new HelpContentViewController(Hand(new HelpContentViewModel())));
+            AddSmartTasksPages();
 
             NSApplication.SharedApplication.MainMenu = new NSMenu();
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));

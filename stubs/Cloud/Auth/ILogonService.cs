@@ -41,5 +41,10 @@ namespace IXVEVO.Jarvis.Auth
         string GetToken();
 
         Task Logout();
+
+        /// <summary>
+        /// The sign-in pages of other services.
+        /// </summary>
+        AuthService AuthService { get; }
     }
 }

@@ -104,5 +104,7 @@ namespace IXVEVO.Jarvis.Auth
             AccessCode = IdToken = GivenName = FamilyName = EmailAddress = Sub = FqTenantId = null;
             return Task.CompletedTask;
         }
+
+        public AuthService AuthService { get; } = new AuthService();
     }
 }

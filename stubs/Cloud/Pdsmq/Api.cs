@@ -115,6 +115,21 @@ namespace Pdsmq
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// As the five-argument form, with the queue the event is sent on (null: the default one).
+        /// </summary>
+        public Task ReportGeneratedAsync(string category, string appId, string schemaName, string schemaVersion, IDictionary<string, string> fields, string queueName)
+        {
+            return ReportGeneratedAsync(category, appId, schemaName, schemaVersion, queueName == null ? fields : new Dictionary<string, string>(fields) { { "queue", queueName } });
+        }
+
+        public Task ButtonClickedAsync(string appFlow, string appSubflow, string screenName, string screenMode, string buttonName, IDictionary<string, string> fields = null, string queueName = null)
+        {
+            var all = new Dictionary<string, string>(fields ?? new Dictionary<string, string>()) { { "app_flow", appFlow }, { "screen", screenName }, { "button", buttonName } };
+            Record("ButtonClicked", buttonName, all);
+            return Task.CompletedTask;
+        }
+
         private void Record(string kind, string name, IDictionary<string, string> fields)
         {
             if (IsStarted && !IsPaused)

@@ -47,6 +47,10 @@ namespace AppKit
             }
         }
 
+        public void AddRepresentation(NSImageRep imageRep)
+        {
+        }
+
         public void LockFocus()
         {
         }

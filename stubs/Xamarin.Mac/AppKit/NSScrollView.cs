@@ -39,5 +39,14 @@ namespace AppKit
         }
 
         public bool HasVerticalScroller { get; set; }
+
+        public NSBorderType BorderType { get; set; }
+
+        public NSClipView ContentView { get; } = new NSClipView();
+
+        /// <summary>
+        /// The part of the document shown: from the content view's bounds origin, its size.
+        /// </summary>
+        public CGRect DocumentVisibleRect => new CGRect(ContentView.BoundsOrigin.X, ContentView.BoundsOrigin.Y, Frame.Width, Frame.Height);
     }
 }

@@ -137,5 +137,20 @@ namespace AppKit
             }
             return new[] { this }.Concat(_subviews.SelectMany(v => v.VisibleTree()));
         }
+
+        public static readonly NSString BoundsChangedNotification = new NSString("NSViewBoundsDidChangeNotification");
+
+        /// <summary>
+        /// A bitmap to cache the view's drawing in; there is no drawing here, so it only has the
+        /// rectangle's size.
+        /// </summary>
+        public NSBitmapImageRep BitmapImageRepForCachingDisplayInRect(CGRect rect)
+        {
+            return new NSBitmapImageRep { Size = new CGSize(rect.Width, rect.Height) };
+        }
+
+        public void CacheDisplay(CGRect rect, NSBitmapImageRep bitmapImageRep)
+        {
+        }
     }
 }

@@ -6,7 +6,8 @@
 //                             "close" closes a second window
 //   type <name> <text>        sets a text field's value and raises its change events
 //   choose <popup> <item>     selects a popup's item and runs its action
-//   select <table> <row>      selects a table's row (numbered from 1 as show numbers them)
+//   select <table> <row>      selects a table's row (numbered from 1 as show numbers them), or a
+//                             collection view's item (numbered from 1 in the order shown)
 // An alert takes the next line as the button to press. The end of input quits.
 using System;
 using System.Collections.Concurrent;
@@ -98,6 +99,11 @@ namespace AppKit
                         break;
                     case "select":
                         var selected = rest.Split(' ', 2);
+                        if (FrontViews(app).OfType<NSCollectionView>().FirstOrDefault(v => Matches(v.Identifier, selected[0])) is NSCollectionView collection)
+                        {
+                            collection.UserSelect(int.Parse(selected[1]) - 1);
+                            break;
+                        }
                         Find<NSTableView>(app, selected[0]).UserSelect(int.Parse(selected[1]) - 1);
                         break;
                     default:

@@ -27,5 +27,10 @@ namespace Foundation
         {
             return _items[index].Handle;
         }
+
+        public T GetItem<T>(nuint index) where T : NSObject
+        {
+            return (T)_items[index];
+        }
     }
 }

@@ -12,6 +12,7 @@ namespace Foundation
     public class NSNotificationCenter : NSObject
     {
         private readonly List<(string Name, NSObject Object, Action<NSNotification> Handler)> _observers = new List<(string, NSObject, Action<NSNotification>)>();
+        private readonly List<(NSObject Observer, Action<NSNotification> Handler)> _selectorHandlers = new List<(NSObject, Action<NSNotification>)>();
 
         public static NSNotificationCenter DefaultCenter { get; } = new NSNotificationCenter();
 
@@ -28,7 +29,12 @@ namespace Foundation
         {
             var method = observer.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .First(m => m.GetCustomAttribute<ExportAttribute>()?.Selector == aSelector.Name);
-            AddObserver(aName, n => method.Invoke(observer, new object[] { n }), anObject);
+            Action<NSNotification> handler = n => method.Invoke(observer, new object[] { n });
+            lock (_observers)
+            {
+                _selectorHandlers.Add((observer, handler));
+            }
+            AddObserver(aName, handler, anObject);
         }
 
         public void PostNotificationName(string aName, NSObject anObject)
@@ -42,6 +48,19 @@ namespace Foundation
             foreach (var handler in handlers)
             {
                 handler(notification);
+            }
+        }
+
+        /// <summary>
+        /// The observer's selectors are no longer called for notifications of the name (from the
+        /// object, where one is given).
+        /// </summary>
+        public void RemoveObserver(NSObject observer, NSString aName, NSObject anObject)
+        {
+            lock (_observers)
+            {
+                var handlers = _selectorHandlers.Where(o => o.Observer == observer).Select(o => o.Handler).ToList();
+                _observers.RemoveAll(o => handlers.Contains(o.Handler) && o.Name == aName && (anObject == null || o.Object == anObject));
             }
         }
     }

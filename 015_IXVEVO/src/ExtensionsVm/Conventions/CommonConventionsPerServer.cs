@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace IXVEVO.ExtensionsVm.Conventions
@@ -82,6 +83,19 @@ namespace IXVEVO.ExtensionsVm.Conventions
         public string SOFTFAX_SESSION_URL => Get();
 
         public string VAULT_BASE_URL => Get();
+
+        /// <summary>
+        /// The program's service discovery: the addresses are the settings file's, read again when
+        /// refresh is set. True once they are read.
+        /// </summary>
+        public static Task<bool> InitFromServiceDiscovery(bool refresh)
+        {
+            if (refresh)
+            {
+                _singleton = null;
+            }
+            return Task.FromResult(Singleton != null);
+        }
 
         /// <exception cref="KeyNotFoundException">The settings file lacks the name.</exception>
         private string Get([CallerMemberName] string name = null)

@@ -1,11 +1,12 @@
 using HPResourceInstance.Abstractions;
+using IXVEVO.SmartTasks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace IXVEVO.ExtensionsVm.SmartTasks
 {
-	public class DestinationViewModel : IXVEVO.ExtensionViewModels.CommonUi.BindableBase
+	public class DestinationViewModel : IXVEVO.ExtensionViewModels.CommonUi.BindableBase, IEnumerable<ShortcutDestinations>
 	{
 		private readonly SmartTasksMainViewModel _stmainVm;
 		public PrintDestination Print { get; }
@@ -38,6 +39,25 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
 				Email = new EmailDestination(other.Email);
 				SaveTo = new SaveToDestination(other.SaveTo, _stmainVm);
 			}
+		}
+
+		/// <summary>
+		/// The destinations one by one: print, e-mail, then each cloud repository. E-mail and the
+		/// repositories send the pages there through the main view model.
+		/// </summary>
+		public IEnumerator<ShortcutDestinations> GetEnumerator()
+		{
+			yield return new ShortcutDestinations(DestinationListItemId.Print, Print.IsSelected, false, null);
+			yield return new ShortcutDestinations(DestinationListItemId.Email, Email.IsSelected, true, (dest, files) => _stmainVm.SendToDestinationAsync(this, dest, files));
+			foreach (var cloud in SaveTo.Repositories)
+			{
+				yield return new ShortcutDestinations(cloud.Destination, cloud.IsCloudDestinationSelected, false, (dest, files) => _stmainVm.SendToDestinationAsync(this, dest, files));
+			}
+		}
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 	}
 
@@ -194,6 +214,13 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
 			get => _cloudDestinations.Where(d => d.IsCloudDestinationSelected).Select(d => d.DisplayName);
 		}
 
+		public System.Collections.ObjectModel.ObservableCollection<CloudDestinationType> Repositories => _cloudDestinations;
+
+		/// <summary>
+		/// The selected clouds' names, e.g. "Dropbox, OneDrive".
+		/// </summary>
+		public string DisplayName => string.Join(", ", SelectedDestinationsForDisplay);
+
 		public void SetCloudSelected(string typeString, bool val = true)
 		{
 			if ( !string.IsNullOrEmpty(typeString))
@@ -253,6 +280,13 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
 				OnPropertyChanged(nameof(Destination));
 			}
 		}
+
+		/// <summary>
+		/// The repository's type, as Destination.
+		/// </summary>
+		public string Name => Destination;
+
+		public SmartTaskConstants.RepositoryConnectionState ConnectionState { get; set; }
 
 		public CloudDestinationType(SmartTasksMainViewModel stmainVm)
 		{

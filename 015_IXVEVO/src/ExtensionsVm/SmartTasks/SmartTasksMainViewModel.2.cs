@@ -5,20 +5,13 @@ using System.Threading.Tasks;
 using System.Linq;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.UserCredsClient.DataContract;
 using IXVEVO.SmartTasks;
-using IXVEVO.SmartTasks.Api;
 using IXVEVO.MosaicService;
-using IXVEVO.SimpleHttpServerLib;
-using IXVEVO.Jarvis.Storage.UWPPlatformWrapper;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.ExtensionsVm.SmartTasks.Utils;
 using HPResourceInstance.Abstractions;
-using IXVEVO.SmartAppChimera.Common;
 using IXVEVO.AppTracking.Abstractions;
-using IXVEVO.AppVM.Abstractions;
-using IXVEVO.JDSTheme.Abstractions;
 using IXVEVO.ExtensionsVm.Conventions;
 
 namespace IXVEVO.ExtensionsVm.SmartTasks

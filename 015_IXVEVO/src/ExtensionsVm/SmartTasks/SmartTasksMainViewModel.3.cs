@@ -104,7 +104,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
                 // FirstOrDefault gives a null key and only the separator is appended.
                 retValue += ", " + _shortcutsManager.ColorCollectionDict.FirstOrDefault(
 
-                    t => t.Value == item.Destinations.Print.Color).Key;
+                    t => (int)t.Value == (int)item.Destinations.Print.Color).Key;
 
             }
 
@@ -116,7 +116,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
 
                 retValue += ", " + _shortcutsManager.DuplexCollectionDict.FirstOrDefault(
 
-                    t => t.Value == item.Destinations.Print.Duplex).Key;
+                    t => (int)t.Value == (int)item.Destinations.Print.Duplex).Key;
 
             }
 
@@ -635,108 +635,6 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
             postExecuteAction?.Invoke(!isDestinationError ? result : false, showNotifications);
 
         }
-
-        public async Task<bool> CheckPrintDestinationErrors(DeviceDataContract device, ShortcutViewModel sc)
-
-        {
-
-            bool isPrintDestinationError = false;
-
-
-
-            // Exceptions are logged and the check returns false, so a failed check never blocks
-            // the job.
-            try
-
-            {
-
-                Logger?.LogEnter();
-
-
-
-                if (device != null &&
-
-                    device.PrintCapabilities != null &&
-
-                    sc != null &&
-
-                    sc.Destinations != null &&
-
-                    sc.Destinations.Print != null &&
-
-                    sc.Destinations.Print.IsSelected)
-
-                {
-
-                    // Copies count as an error only when the value parses to more than 1 on a
-                    // device without copy support; an empty or non-numeric value passes.
-                    if ((!device.PrintCapabilities.Copies.SupportsCopies) &&
-
-                        int.TryParse(sc.Destinations.Print.Copies, out int printcopies) &&
-
-                        printcopies > 1)
-
-                    {
-
-                        isPrintDestinationError = true;
-
-                    }
-
-
-
-                    if ((sc.Destinations.Print.Color == ColorOptions.Color) &&
-
-                        (device.PrintCapabilities.SupportsColor == false))
-
-                    {
-
-                        isPrintDestinationError = true;
-
-                    }
-
-
-
-                    if ((sc.Destinations.Print.Duplex != DuplexOptions.None) &&
-
-                        !device.PrintCapabilities.Duplex.SupportsDuplex)
-
-                    {
-
-                        isPrintDestinationError = true;
-
-                    }
-
-
-
-                }
-
-
-
-            }
-
-            catch (Exception ex)
-
-            {
-
-                Logger?.LogException("SmartTasks CheckPrintDestinationErrors", ex);
-
-            }
-
-            finally
-
-            {
-
-                Logger?.LogExit();
-
-            }
-
-
-
-            return isPrintDestinationError;
-
-        }
-
-
 
         public async Task CheckErrorsExecuteSelectedSmartTask(DeviceDataContract device, IShellTitleBar shellTitleBar, bool bSkipPrint = false, bool gotoScan = false)
 

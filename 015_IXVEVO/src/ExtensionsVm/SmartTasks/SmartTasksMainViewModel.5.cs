@@ -1,15 +1,18 @@
+using System;
 using System.Threading.Tasks;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
+using IXVEVO.SmartTasks;
 
 namespace IXVEVO.ExtensionsVm.SmartTasks
 {
     public partial class SmartTasksMainViewModel : BindableBase
     {
         /// <summary>
-        /// Returns true when the shortcut's print destination cannot be used, after setting the
-        /// error title, message and buttons the modal shows; returns false with nothing set when
-        /// print is not selected.
+        /// Returns true when the shortcut's print destination cannot be used (no printer, a remote,
+        /// offline or not installed one, or one without the copies, colour or duplex asked for),
+        /// after setting the error title, message and buttons the modal shows; returns false with
+        /// nothing set when print is not selected.
         /// </summary>
         private async Task<bool> CheckPrintDestinationErrors(DeviceDataContract device, ShortcutViewModel sc)
         {
@@ -74,6 +77,47 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
                     ShowPvemHomeButton = true;
                     ShowPvemSkipButton = showPvemSkipButton;
                     retVal = true;
+                }
+
+                // Then the printer must support the copies, colour and duplex the task asks for.
+                // Exceptions here are logged and the check passes, so a failed check never blocks
+                // the job.
+                try
+                {
+                    if (!retVal && device.PrintCapabilities != null)
+                    {
+                        // Copies count as an error only when the value parses to more than 1 on a
+                        // device without copy support; an empty or non-numeric value passes.
+                        if ((!device.PrintCapabilities.Copies.SupportsCopies) &&
+                            int.TryParse(sc.Destinations.Print.Copies, out int printcopies) &&
+                            printcopies > 1)
+                        {
+                            retVal = true;
+                        }
+
+                        if ((sc.Destinations.Print.Color == PrintConfigColor.Color) &&
+                            (device.PrintCapabilities.SupportsColor == false))
+                        {
+                            retVal = true;
+                        }
+
+                        if ((sc.Destinations.Print.Duplex != PrintConfigPrintDuplex.None) &&
+                            !device.PrintCapabilities.Duplex.SupportsDuplex)
+                        {
+                            retVal = true;
+                        }
+
+                        if (retVal)
+                        {
+                            PvemErrorTitle = _resourceInstance.GetString("GenericPrinterErrorTitle/Text");
+                            PvemErrorText = _resourceInstance.GetString("Error_UnsupportedPrintSettings/Text");
+                            ShowPvemSkipButton = showPvemSkipButton;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger?.LogException("SmartTasks CheckPrintDestinationErrors", ex);
                 }
             }
 

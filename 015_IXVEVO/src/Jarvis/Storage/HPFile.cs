@@ -29,7 +29,7 @@ namespace IXVEVO.Jarvis.Storage
             return Task.FromResult<IHPFile>(new HPFile(path));
         }
 
-        public Task<Stream> OpenAsync(JStorageFileAccess fileAccess, CancellationToken cancellationToken = default(CancellationToken))
+        public Task<Stream> OpenAsync(JStorageFileAccess fileAccess = JStorageFileAccess.ReadWrite, CancellationToken cancellationToken = default(CancellationToken))
         {
             Stream stream = fileAccess == JStorageFileAccess.Read
                 ? new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.Read)
@@ -46,6 +46,14 @@ namespace IXVEVO.Jarvis.Storage
         public Task DeleteAsync(CancellationToken cancellationToken = default(CancellationToken))
         {
             File.Delete(Path);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The file holds nothing open of its own: its streams close themselves.
+        /// </summary>
+        public Task CloseAsync()
+        {
             return Task.CompletedTask;
         }
     }

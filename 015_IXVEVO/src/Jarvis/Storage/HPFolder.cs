@@ -19,7 +19,7 @@ namespace IXVEVO.Jarvis.Storage
 
         public string FullPath => Path;
 
-        public Task<IHPFile> CreateFileAsync(string desiredName, JStorageCreationCollisionOption option, CancellationToken cancellationToken = default(CancellationToken))
+        public Task<IHPFile> CreateFileAsync(string desiredName, JStorageCreationCollisionOption option = JStorageCreationCollisionOption.ReplaceExisting, CancellationToken cancellationToken = default(CancellationToken))
         {
             var path = System.IO.Path.Combine(Path, desiredName);
             if (option == JStorageCreationCollisionOption.ReplaceExisting || !File.Exists(path))

@@ -15,7 +15,7 @@ namespace IXVEVO.Jarvis.Storage
 
         string FullPath { get; }
 
-        Task<Stream> OpenAsync(JStorageFileAccess fileAccess, CancellationToken cancellationToken = default(CancellationToken));
+        Task<Stream> OpenAsync(JStorageFileAccess fileAccess = JStorageFileAccess.ReadWrite, CancellationToken cancellationToken = default(CancellationToken));
 
         /// <summary>
         /// Copies this file's content over the destination file.
@@ -23,5 +23,10 @@ namespace IXVEVO.Jarvis.Storage
         Task CopyAsync(IHPFile destination, CancellationToken cancellationToken = default(CancellationToken));
 
         Task DeleteAsync(CancellationToken cancellationToken = default(CancellationToken));
+
+        /// <summary>
+        /// Done with the file: what was written through its streams is in it once they are closed.
+        /// </summary>
+        Task CloseAsync();
     }
 }

@@ -12,7 +12,7 @@ namespace IXVEVO.Jarvis.Storage
 
         string FullPath { get; }
 
-        Task<IHPFile> CreateFileAsync(string desiredName, JStorageCreationCollisionOption option, CancellationToken cancellationToken = default(CancellationToken));
+        Task<IHPFile> CreateFileAsync(string desiredName, JStorageCreationCollisionOption option = JStorageCreationCollisionOption.ReplaceExisting, CancellationToken cancellationToken = default(CancellationToken));
 
         Task<IHPFolder> CreateFolderAsync(string desiredName, JStorageCreationCollisionOption option, CancellationToken cancellationToken = default(CancellationToken));
 

@@ -10,12 +10,10 @@ using System.Reflection;
 using Newtonsoft.Json;
 
 using IXVEVO.OMP;
-using IXVEVO.OMP.AppBinList;
 using IXVEVO.SmartTasks;
 using IXVEVO.SmartAppVm;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.Http;
-using IXVEVO.Jarvis.Device;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;

@@ -7,7 +7,6 @@ using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.MosaicService;
 using IXVEVO.SmartTasks;
-using IXVEVO.SmartTasks.Impl;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

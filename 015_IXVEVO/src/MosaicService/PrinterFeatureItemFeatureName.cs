@@ -1,0 +1,7 @@
+namespace IXVEVO.MosaicService
+{
+    public enum PrinterFeatureItemFeatureName
+    {
+        Ocr
+    }
+}

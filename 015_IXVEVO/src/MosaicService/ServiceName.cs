@@ -1,0 +1,10 @@
+namespace IXVEVO.MosaicService
+{
+    /// <summary>
+    /// The services whose features Mosaic describes.
+    /// </summary>
+    public enum ServiceName
+    {
+        Tenzing
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXVEVO.OMP
+{
+    public class VaultLink
+    {
+        public VaultLinkRel Rel { get; set; }
+
+        public string Href { get; set; }
+    }
+}

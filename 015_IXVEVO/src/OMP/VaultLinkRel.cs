@@ -1,0 +1,8 @@
+namespace IXVEVO.OMP
+{
+    public enum VaultLinkRel
+    {
+        Self,
+        Next
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace IXVEVO.SmartTasks
+{
+    /// <summary>
+    /// A Smart Tasks service answered with an error status.
+    /// </summary>
+    public class ApiException : Exception
+    {
+        public ApiException(string message, int statusCode)
+            : base(message)
+        {
+            StatusCode = statusCode;
+        }
+
+        public int StatusCode { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace IXVEVO.SmartTasks
+{
+    public enum OcrConfigSmartName
+    {
+        PrintOn,
+        PrintOff
+    }
+}

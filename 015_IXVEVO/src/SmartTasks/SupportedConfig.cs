@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace IXVEVO.SmartTasks
+{
+    public class SupportedConfig
+    {
+        public List<SupportedRepositoryCapability> Repositories { get; set; }
+    }
+}

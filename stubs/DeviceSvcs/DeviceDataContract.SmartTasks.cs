@@ -1,0 +1,45 @@
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): what Smart Tasks reads
+// of a printer: its id, what it prints, and its cloud features. The stand-in printers are none of them
+// remote, claimed or pulling jobs from the cloud.
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+using Newtonsoft.Json;
+
+namespace IXVEVO.Jarvis.DeviceSvcs
+{
+    public partial class DeviceDataContract
+    {
+        [XmlIgnore]
+        [JsonIgnore]
+        [IgnoreDataMember]
+        public string DeviceId => Uuid;
+
+        /// <summary>
+        /// As last read with the product's characteristics; not kept when the device is saved.
+        /// </summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        [IgnoreDataMember]
+        public PrintCapabilities PrintCapabilities { get; set; }
+
+        /// <summary>
+        /// Reached over the cloud rather than from this computer.
+        /// </summary>
+        public bool IsRemotePrinter { get; set; }
+
+        /// <summary>
+        /// Claimed by the user's account.
+        /// </summary>
+        public bool IsClaimedPrinter { get; set; }
+
+        /// <summary>
+        /// Takes its jobs from the cloud when the user is at the printer (private pickup).
+        /// </summary>
+        public bool IsCloudPullEnabled { get; set; }
+
+        /// <summary>
+        /// The cloud recognises the text of what it scans.
+        /// </summary>
+        public bool IsOcrSupported { get; set; }
+    }
+}
