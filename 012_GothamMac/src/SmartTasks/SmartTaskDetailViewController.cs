@@ -46,12 +46,9 @@ namespace SmartTasks
             VM = vm;
             IsDetail = true;
             IsMaster = !IsDetail;
-            _start = NSButton.CreateButton(_resourceInstance.GetString("StartSmartTask"), Start);
-            _start.Identifier = "Start";
-            _save = NSButton.CreateButton(_resourceInstance.GetString("Save.Content"), Save);
-            _save.Identifier = "Save";
-            _delete = NSButton.CreateButton(_resourceInstance.GetString("Delete.Text"), () => VM.EditDeleteBtnClickCmd.Execute(null));
-            _delete.Identifier = "DeleteSmartTask";
+            _start = Button("StartSmartTask", "Start", Start);
+            _save = Button("Save.Content", "Save", Save);
+            _delete = Button("Delete.Text", "DeleteSmartTask", () => VM.EditDeleteBtnClickCmd.Execute(null));
         }
 
         public override void LoadView()
@@ -59,14 +56,14 @@ namespace SmartTasks
             View = new NSView(new CGRect(0, 0, 700, 700));
 
             _empty.AddSubview(NSTextField.CreateLabel(_resourceInstance.GetString("EmptySmartTasksText")));
-            _empty.AddSubview(Named(NSButton.CreateButton(_resourceInstance.GetString("CreateSmartTaskTitle"), () => VM.CreateShortcutCommand.Execute(null)), "CreateSmartTask"));
+            _empty.AddSubview(Button("CreateSmartTaskTitle", "CreateSmartTask", () => VM.CreateShortcutCommand.Execute(null)));
 
             foreach (var view in new NSView[] { _summaryTitle, _printSummary, _emailSummary, _saveToSummary, _status, _start })
             {
                 _summary.AddSubview(view);
             }
-            _summary.AddSubview(Named(NSButton.CreateButton(_resourceInstance.GetString("SmartTaskEditBtn.Content"), () => VM.EditShortcutCommand.Execute(null)), "Edit"));
-            _summary.AddSubview(Named(NSButton.CreateButton(_resourceInstance.GetString("Delete.Text"), () => VM.SmartTaskDeleteBtnClickCmd.Execute(null)), "Delete"));
+            _summary.AddSubview(Button("SmartTaskEditBtn.Content", "Edit", () => VM.EditShortcutCommand.Execute(null)));
+            _summary.AddSubview(Button("Delete.Text", "Delete", () => VM.SmartTaskDeleteBtnClickCmd.Execute(null)));
 
             _title.Changed += (sender, e) => VM.SmartTaskVm.SelectedShortcutTitle = _title.StringValue;
             _destinations.DataSource = new ListTableSource(() => VM.SmartTaskVm.DestinationList
@@ -105,14 +102,16 @@ namespace SmartTasks
             _subject.Changed += (sender, e) => VM.SmartTaskVm.SelectedShortcutDestinations.Email.Subject = _subject.StringValue;
             _message.PlaceholderString = _resourceInstance.GetString("EmailMessagePlaceholder");
             _message.Changed += (sender, e) => VM.SmartTaskVm.SelectedShortcutDestinations.Email.Message = _message.StringValue;
-            foreach (var view in new NSView[] { _email, _recipients, Named(NSButton.CreateButton(_resourceInstance.GetString("PickContact"), () => VM.PickContactCommand.Execute(null)), "Contacts"), _subject, _message })
+            var contacts = Button("PickContact", "Contacts", () => VM.PickContactCommand.Execute(null));
+            foreach (var view in new NSView[] { _email, _recipients, contacts, _subject, _message })
             {
                 _emailPane.AddSubview(view);
             }
 
             _fileType.AddItems(VM.DefaultFileTypeList.ToArray());
             Chosen(_fileType, fileType => VM.SmartTaskVm.SelectedFileType = fileType);
-            foreach (var view in new NSView[] { _title, _destinations, _printPane, _emailPane, _saveToPane, _fileType, _save, Named(NSButton.CreateButton(_resourceInstance.GetString("Cancel"), () => VM.CancelBtnClickCmd.Execute(null)), "Cancel"), _delete })
+            var cancel = Button("Cancel", "Cancel", () => VM.CancelBtnClickCmd.Execute(null));
+            foreach (var view in new NSView[] { _title, _destinations, _printPane, _emailPane, _saveToPane, _fileType, _save, cancel, _delete })
             {
                 _editor.AddSubview(view);
             }
@@ -138,10 +137,11 @@ namespace SmartTasks
             VM.SmartTaskVm.PropertyChanged -= VM_PropertyChanged;
         }
 
-        private static NSView Named(NSView view, string identifier)
+        private NSButton Button(string titleId, string identifier, Action action)
         {
-            view.Identifier = identifier;
-            return view;
+            var button = NSButton.CreateButton(_resourceInstance.GetString(titleId), action);
+            button.Identifier = identifier;
+            return button;
         }
 
         private void Checkbox(NSButton checkbox, string title, Action<bool> turned)
@@ -216,7 +216,8 @@ namespace SmartTasks
             }
             foreach (var repository in destinations.SaveTo.Repositories)
             {
-                var checkbox = new NSButton { Identifier = repository.Destination, State = repository.IsCloudDestinationSelected ? NSCellStateValue.On : NSCellStateValue.Off };
+                var checkbox = new NSButton { Identifier = repository.Destination };
+                checkbox.State = repository.IsCloudDestinationSelected ? NSCellStateValue.On : NSCellStateValue.Off;
                 Checkbox(checkbox, repository.DisplayName, on =>
                 {
                     destinations.SaveTo.SetCloudSelected(repository.Destination, on);
@@ -239,7 +240,8 @@ namespace SmartTasks
             _printSummary.StringValue = shortcut?.Destinations.Print.IsSelected == true ? shortcut.PrintString : string.Empty;
             _emailSummary.StringValue = shortcut?.Destinations.Email.IsSelected == true ? shortcut.EmailString : string.Empty;
             _saveToSummary.StringValue = shortcut?.Destinations.SaveTo.IsSelected == true ? shortcut.SaveToString : string.Empty;
-            _status.StringValue = !VM.ShowStatus ? string.Empty : _resourceInstance.GetString(VM.JobInProgress ? "SmartTaskRunning" : VM.JobDone ? "SmartTaskDone" : VM.JobError ? "SmartTaskFailed" : "SmartTaskNotRun");
+            var status = VM.JobInProgress ? "SmartTaskRunning" : VM.JobDone ? "SmartTaskDone" : VM.JobError ? "SmartTaskFailed" : "SmartTaskNotRun";
+            _status.StringValue = VM.ShowStatus ? _resourceInstance.GetString(status) : string.Empty;
             _start.Enabled = VM.EnableStartBtn && !VM.JobInProgress;
 
             _printPane.Hidden = !VM.IsPrintPaneVisible;
