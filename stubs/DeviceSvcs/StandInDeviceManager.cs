@@ -74,6 +74,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             ConnectionHelper = new StandInConnectionHelper(this);
             DeviceDiscoveryService = new StandInDeviceDiscoveryService(this);
             DeviceOperationService = new StandInDeviceOperationService(this);
+            Current = this;
         }
 
         public ILogHelper Logger { get; private set; }
@@ -234,6 +235,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.IsWiaScanSupported = printer.ScanSupported && printer.Usb != null;
             device.IsSmartSecuritySupported = printer.SmartSecuritySupported;
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
+            device.PrintCapabilities = PrintCapabilitiesOf(printer);
 
             if (sameDevice)
             {

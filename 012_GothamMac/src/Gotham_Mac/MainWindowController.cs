@@ -61,6 +61,7 @@ namespace Gotham_Mac
             _pages[PageId.HelpContentGroupPage] = param => Task.FromResult<NSViewController>(new HelpContentViewController(Hand(new HelpContentViewModel())));
             AddMaintenancePages();
             AddPrinterSettingsPages();
+            AddSmartTasksPages();
 
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));
@@ -103,7 +104,10 @@ namespace Gotham_Mac
 
         private void Page_NavigationCommandEvent(object sender, MacShellTitleBar.NavigationEventArgs e)
         {
-            _titleBar.NavigateTo(e.Page, e.Param);
+            if (AppDelegate.MainWindow == this)
+            {
+                _titleBar.NavigateTo(e.Page, e.Param);
+            }
         }
 
         private void AddMenuItem(string title, Action action)

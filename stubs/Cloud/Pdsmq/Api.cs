@@ -214,6 +214,13 @@ namespace Pdsmq
             return Task.CompletedTask;
         }
 
+        public Task ButtonClickedAsync(string appFlow, string appSubflow, string screenName, string screenMode, string buttonName, IDictionary<string, string> fields = null, string queueName = null)
+        {
+            var all = new Dictionary<string, string>(fields ?? new Dictionary<string, string>()) { { "app_flow", appFlow }, { "screen", screenName }, { "button", buttonName } };
+            Record("ButtonClicked", buttonName, all);
+            return Task.CompletedTask;
+        }
+
         private void Record(string kind, string name, IDictionary<string, string> fields)
         {
             if (IsStarted && !IsPaused)

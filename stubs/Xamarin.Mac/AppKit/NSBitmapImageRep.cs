@@ -1,4 +1,5 @@
-// Stand-in for macOS AppKit: an image's pixels, which it can write as a JPEG or PNG file's data.
+// Stand-in for macOS AppKit: an image's pixels, which it can write as a JPEG or PNG file's data; one made to
+// cache a view's drawing keeps only its size, as there is no drawing here.
 using System;
 using CoreGraphics;
 using Foundation;
@@ -8,6 +9,13 @@ namespace AppKit
     public class NSBitmapImageRep : NSImageRep
     {
         private readonly CGImage _image;
+
+        /// <summary>
+        /// A bitmap to draw into, of the size set; there is no drawing here.
+        /// </summary>
+        public NSBitmapImageRep()
+        {
+        }
 
         public NSBitmapImageRep(CGImage cgImage)
         {
@@ -27,5 +35,7 @@ namespace AppKit
         {
             return NSData.FromArray(_image.Encode(storageType == NSBitmapImageFileType.Jpeg));
         }
+
+        public CGSize Size { get; set; }
     }
 }

@@ -75,6 +75,10 @@ namespace AppKit
             }
         }
 
+        public void AddRepresentation(NSImageRep imageRep)
+        {
+        }
+
         public void LockFocus()
         {
             if (CGImage == null)
