@@ -21,6 +21,7 @@ namespace Gotham_Mac.Tests
             Server = new StandInServer();
             Server.Start();
             ProgramStartTests.StartAndEnd();
+            Agreements.AgreementsTests.AcceptFirstLaunch();
         }
 
         public static StandInServer Server { get; private set; }

@@ -12,10 +12,12 @@ using IXVEVO.AppTracking;
 using IXVEVO.AppTracking.Abstractions;
 using IXVEVO.CoreVm;
 using IXVEVO.ExtensionsVm.Conventions;
+using IXVEVO.ExtensionsVm.PrinterControlContentVm;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.DevSettings;
 using IXVEVO.Jarvis.Discovery;
+using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;
@@ -58,6 +60,11 @@ namespace Gotham_Mac
         public static MacApplicationCapabilities ApplicationCapabilities { get; private set; }
 
         public static MainWindowController MainWindow { get; private set; }
+
+        /// <summary>
+        /// The version the program's settings are saved with: the bundle's short version, such as 1.0.
+        /// </summary>
+        public static string SettingsVersion => NSBundle.MainBundle.InfoDictionary["CFBundleShortVersionString"].ToString();
 
         /// <summary>
         /// The part of the start that waits on the printers and services; done once it completes.
@@ -141,12 +148,28 @@ namespace Gotham_Mac
 
                 MainWindow = new MainWindowController(new ApplicationCapabilitiesVm(ApplicationCapabilities));
                 MainWindow.ShowWindow(null);
+                await ShowAgreements();
             }
             catch (Exception ex)
             {
                 Logger.LogException("The start failed", ex);
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The welcome or agreements page over home where the first launch, an upgrade or a newer consent
+        /// statement asks for one: the welcome page only until a first launch completes at this version.
+        /// </summary>
+        private static async Task ShowAgreements()
+        {
+            var agreements = new AgreementsPageViewModel(SystemUtilities.SystemInfo, new HttpProvider(Logger), AppSettings, Logger);
+            MainWindow.TitleBar.AddViewModel(agreements.ThisPageId, agreements);
+            await agreements.InitializeSettings(SettingsVersion, AppSettings, MainWindowController.AgreementsSettingsFile, ContentType.WelcomeContent, UserType.Unknown, MainWindow.TitleBar, ConnectionHelper);
+            var settingVersion = (await AppSettings.GetAppSetting(MainWindowController.AgreementsSettingsFile, "FirstAppLaunchComplete"))?.SettingVersion;
+            var isUpgrading = !string.IsNullOrEmpty(settingVersion) && settingVersion != SettingsVersion;
+            var firstLaunchComplete = await agreements.IsFirstLaunchComplete(isUpgrading, settingVersion);
+            await agreements.ShowWelcomeContent(isUpgrading, settingVersion, firstLaunchComplete);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's telemetry SDK (Pdsmq): instead of queueing events for upload, it keeps each
-// event it is sent, with its fields, in Events, while it is started and not paused. StartupAsync writes the
-// SDK's local settings file (with the app's deployed UUID) under IXVEVO/PDSMQ in the local data folder.
+// event it is sent, with its fields, in Events, while it is started, not paused and the user not opted out.
+// StartupAsync writes the SDK's local settings file (with the app's deployed UUID) under IXVEVO/PDSMQ in the
+// local data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,8 +67,12 @@ namespace Pdsmq
             }
         }
 
-        public Task StartupAsync(string appName, WhyType why, HowType how, bool trackSystemInfo = false, bool trackPrintQueueInfo = false)
+        /// <summary>
+        /// True where this call started the SDK, false where it was started already.
+        /// </summary>
+        public Task<bool> StartupAsync(string appName, WhyType why, HowType how, bool trackSystemInfo = false, bool trackPrintQueueInfo = false)
         {
+            var starts = !IsStarted;
             AppName = appName;
             IsStarted = true;
             if (!File.Exists(LocalSettingsFilePath))
@@ -76,7 +81,7 @@ namespace Pdsmq
                 new XDocument(new XElement("PdsmqLocalSettings", new XElement("AppDeployedUuid", Guid.NewGuid().ToString()))).Save(LocalSettingsFilePath);
             }
             Record("Startup", appName, new Dictionary<string, string> { { "why", why.ToString() }, { "how", how.ToString() } });
-            return Task.CompletedTask;
+            return Task.FromResult(starts);
         }
 
         public Task ShutdownAsync(int timeoutMsec)
@@ -117,7 +122,7 @@ namespace Pdsmq
 
         private void Record(string kind, string name, IDictionary<string, string> fields)
         {
-            if (IsStarted && !IsPaused)
+            if (IsStarted && !IsPaused && IsUserOptedIn)
             {
                 lock (_events)
                 {
@@ -155,6 +160,17 @@ namespace Pdsmq
         public Task TrackSystemInformationAsync()
         {
             Record("SystemInformation", AppName, new Dictionary<string, string> { { "os", Environment.OSVersion.VersionString }, { "processors", Environment.ProcessorCount.ToString() } });
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The user's answer the SDK keeps; while opted out it keeps no events.
+        /// </summary>
+        public bool IsUserOptedIn { get; private set; } = true;
+
+        public Task SetUserOptInAsync(bool optIn)
+        {
+            IsUserOptedIn = optIn;
             return Task.CompletedTask;
         }
     }
