@@ -14,9 +14,15 @@ namespace AppKit
         private int _threadId;
         private int _busy;
         private int _operations;
+        private bool _looking;
         private readonly Stopwatch _sinceActivity = Stopwatch.StartNew();
 
         public bool IsRunning => _queue != null && !_queue.IsAddingCompleted;
+
+        /// <summary>
+        /// Counts the runs, so that what belongs to one run can tell it from the next.
+        /// </summary>
+        public int Generation { get; private set; }
 
         private bool OnLoopThread => IsRunning && Environment.CurrentManagedThreadId == _threadId;
 
@@ -27,6 +33,7 @@ namespace AppKit
         {
             var previous = Current;
             _queue = new BlockingCollection<Action>();
+            Generation++;
             _threadId = Environment.CurrentManagedThreadId;
             _busy = 0;
             _operations = 0;
@@ -43,7 +50,14 @@ namespace AppKit
                     finally
                     {
                         Interlocked.Decrement(ref _busy);
-                        _sinceActivity.Restart();
+                        if (_looking)
+                        {
+                            _looking = false;
+                        }
+                        else
+                        {
+                            _sinceActivity.Restart();
+                        }
                     }
                 }
             }
@@ -59,27 +73,43 @@ namespace AppKit
         }
 
         /// <summary>
-        /// Waits until the loop has been idle for a while: with an async void handler still going, that
-        /// handler is taken to wait on the user once nothing has run for a few seconds. A loop kept busy
-        /// with no operation under way waits on the user too once what look gives (the screen) has stayed
-        /// the same for half a second.
+        /// Waits until the loop has been idle for a while, with no work finishing on the thread pool
+        /// meanwhile (answers, timers); with an async void handler still going, that handler is taken to
+        /// wait on the user once nothing has run on the loop for a few seconds. A loop kept busy with no operation under
+        /// way waits on the user too once what look gives (the screen) has stayed the same for half a
+        /// second.
         /// </summary>
         public void WaitUntilIdle(TimeSpan atMost, Func<string> look = null)
         {
             var waited = Stopwatch.StartNew();
+            var poolQuiet = Stopwatch.StartNew();
             var steady = Stopwatch.StartNew();
+            var looked = Stopwatch.StartNew();
+            var completed = ThreadPool.CompletedWorkItemCount;
             string seen = null;
             while (IsRunning && waited.Elapsed < atMost)
             {
-                var quiet = _operations > 0 ? 3000 : 150;
-                if (Volatile.Read(ref _busy) == 0 && _sinceActivity.ElapsedMilliseconds >= quiet)
+                var finished = ThreadPool.CompletedWorkItemCount;
+                if (finished != completed || ThreadPool.PendingWorkItemCount > 0)
+                {
+                    completed = finished;
+                    poolQuiet.Restart();
+                }
+                var waiting = _operations > 0;
+                var quiet = waiting ? 3000 : 150;
+                if (Volatile.Read(ref _busy) == 0 && _sinceActivity.ElapsedMilliseconds >= quiet && (waiting || poolQuiet.ElapsedMilliseconds >= quiet))
                 {
                     return;
                 }
-                if (look != null && _operations == 0 && waited.ElapsedMilliseconds >= 500)
+                if (look != null && _operations == 0 && waited.ElapsedMilliseconds >= 500 && looked.ElapsedMilliseconds >= 100)
                 {
+                    looked.Restart();
                     string now = null;
-                    Send(() => now = look());
+                    Send(() =>
+                    {
+                        now = look();
+                        _looking = true;
+                    });
                     if (now != seen)
                     {
                         seen = now;

@@ -40,25 +40,37 @@ namespace AppKit
                 }
                 lines.CompleteAdding();
             }) { IsBackground = true };
+            var loop = NSApplication.MainLoop;
+            var run = loop.Generation;
+            // The driver serves this run of the loop only; a run ended meanwhile leaves it.
+            bool Running() => loop.IsRunning && loop.Generation == run;
             var driver = new Thread(() =>
             {
-                var loop = NSApplication.MainLoop;
                 var start = DateTime.UtcNow;
-                while (loop.IsRunning && app.Windows.Length == 0 && DateTime.UtcNow - start < TimeSpan.FromSeconds(60))
+                while (Running() && app.Windows.Length == 0 && DateTime.UtcNow - start < TimeSpan.FromSeconds(60))
                 {
                     Thread.Sleep(50);
                 }
-                while (loop.IsRunning)
+                while (Running())
                 {
                     loop.WaitUntilIdle(TimeSpan.FromSeconds(30), () => Describe(app));
-                    if (!lines.TryTake(out var action, Timeout.Infinite))
+                    if (!lines.TryTake(out var action, Timeout.Infinite) || !Running())
                     {
                         break;
                     }
                     loop.Send(() => Execute(app, action));
                 }
-                loop.WaitUntilIdle(TimeSpan.FromSeconds(30), () => Describe(app));
-                app.Terminate(app);
+                if (Running())
+                {
+                    loop.WaitUntilIdle(TimeSpan.FromSeconds(30), () => Describe(app));
+                    loop.Post(() =>
+                    {
+                        if (loop.Generation == run)
+                        {
+                            app.Terminate(app);
+                        }
+                    });
+                }
             }) { IsBackground = true };
             reader.Start();
             driver.Start();

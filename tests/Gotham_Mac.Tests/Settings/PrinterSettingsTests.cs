@@ -131,6 +131,7 @@ namespace Gotham_Mac.Tests.Settings
         [Fact]
         public async Task SupplyStatusShowsALowSupplyAndWithConsentTheReplenishmentSettingsOfAnEnrolledPrinter()
         {
+            await AppDelegate.AppSettings.DeleteAppSetting(Settings, "VirtualAlertsPromoOptin");
             var low = Screen.Run("click PrinterSettings", "click SupplyDetail", "show");
             Assert.Contains("1  Black Ink Cartridge [K] 12% consumableAtLowThreshold\n", low);
             Assert.Contains("2  Cyan Ink Cartridge [C] 64% ", low);
