@@ -253,5 +253,14 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             }
             return true;
         }
+
+        public string FirmwareVersion { get; set; }
+
+        public string ServiceId { get; set; }
+
+        /// <summary>
+        /// A laser printer, with toner.
+        /// </summary>
+        public bool IsTonerDevice { get; set; }
     }
 }

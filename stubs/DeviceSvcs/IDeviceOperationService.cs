@@ -1,6 +1,8 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the operations the program asks a printer for.
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
@@ -39,5 +41,22 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// The usage data collection setting as XML text, or null when the printer does not answer.
         /// </summary>
         Task<string> GetUsageDataCollectionSettingsAsText(DeviceDataContract device);
+
+        /// <summary>
+        /// Answers the pending action of the supply of the action's colour; false when the printer
+        /// does not answer or waits for no such action.
+        /// </summary>
+        Task<bool> SendConsumableConfigDynAck(DeviceDataContract device, PendingConsumableActionData actionData);
+
+        /// <summary>
+        /// Answers a status alert with the user's action, the first of the alert's user actions;
+        /// false when the printer does not answer or has no such alert.
+        /// </summary>
+        Task<bool> SendAlertActionAcknowledgment(DeviceDataContract device, ProductAlert alert);
+
+        /// <summary>
+        /// Reads a ProductStatusDyn document into the statuses and the alert table it holds.
+        /// </summary>
+        Task<bool> ConvertLEDMProductStatusDyn(DeviceDataContract device, XDocument productStatusDyn, Action<List<ProductStatus>> setProductStatus, Action<ProductAlertTable> setAlertTable);
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer's status and alerts as last read from it.
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.DeviceSvcs.Services;
@@ -35,5 +36,20 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// Reads the status from the printer; false when it does not answer.
         /// </summary>
         Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol);
+
+        /// <summary>
+        /// The printer's alerts as last read; null while it does not answer.
+        /// </summary>
+        ProductAlertTable AlertTable { get; }
+
+        /// <summary>
+        /// The statuses the printer reports, its state first; null while it does not answer.
+        /// </summary>
+        List<ProductStatus> ProductStatusList { get; }
+
+        /// <summary>
+        /// The detailed reason of the printer's state, as SupportedCurrentStatus when read.
+        /// </summary>
+        StatusType StateReasons { get; set; }
     }
 }

@@ -231,6 +231,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.IsScanSupported = printer.ScanSupported;
             device.IsCaptureAppSupported = printer.CaptureAppSupported;
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
+            device.IsTonerDevice = printer.Technology == "Laser";
 
             if (sameDevice)
             {

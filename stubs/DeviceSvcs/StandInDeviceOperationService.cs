@@ -10,7 +10,7 @@ using IXVEVO.Jarvis.Logger;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceOperationService : IDeviceOperationService
+    public partial class StandInDeviceOperationService : IDeviceOperationService
     {
         private readonly StandInDeviceManager _deviceManager;
 

@@ -8,7 +8,7 @@ using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceStatus : IDeviceStatus
+    public partial class StandInDeviceStatus : IDeviceStatus
     {
         private readonly StandInDeviceManager _deviceManager;
 
@@ -41,10 +41,11 @@ namespace IXVEVO.Jarvis.DeviceSvcs
 
         /// <summary>
         /// A printer that is off or unknown reads as StatusOffline and gives false. The device's
-        /// Status is set to this object.
+        /// Status is set to this object. Like a printer's, the answer comes after the call returns.
         /// </summary>
-        public Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol)
+        public async Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol)
         {
+            await Task.Yield();
             var printer = device == null ? null : _deviceManager.FindPrinter(device);
             if (printer == null || !printer.Online)
             {
@@ -64,11 +65,12 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 IoRef = shown?.IoRef;
                 AlertDetails = shown?.Details == null ? null : StandInCopy.Of(shown.Details);
             }
+            ReadAlerts(printer != null && printer.Online ? printer : null);
             if (device != null)
             {
                 device.Status = this;
             }
-            return Task.FromResult(printer != null && printer.Online);
+            return printer != null && printer.Online;
         }
 
         public override string ToString()

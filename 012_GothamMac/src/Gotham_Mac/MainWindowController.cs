@@ -63,6 +63,7 @@ namespace Gotham_Mac
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));
             AddMenuItem("Sign in", async () => await LogonServiceActive.Instance.SignInUser(false, status => _logger.LogInfo(LogLevel.Info, $"sign-in status {status}")));
             AddMenuItem("Sign out", async () => await LogonServiceActive.Instance.Logout());
+            AddSupportPages();
         }
 
         /// <summary>

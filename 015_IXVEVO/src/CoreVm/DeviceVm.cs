@@ -167,7 +167,8 @@ namespace IXVEVO.CoreVm
         }
 
         /// <summary>
-        /// Reads the printer's status; a printer that does not answer is offline.
+        /// Reads the printer's status; a printer that does not answer is offline. Raises PrinterStatus
+        /// changed once read.
         /// </summary>
         public async Task UpdateDeviceStatus(bool calledFromSupplies)
         {
@@ -179,6 +180,8 @@ namespace IXVEVO.CoreVm
                 CompositeStatusVm.AlertDetails = PrinterStatus.AlertDetails;
                 CompositeStatusVm.IsAssociated = DeviceModel.IsAssociated;
                 SetStatus(PrinterStatus.SupportedCurrentStatus);
+                // The status object stays, read anew: its followers hear of it here.
+                OnPropertyChanged(nameof(PrinterStatus));
             }
             _logger?.LogExit(CompositeStatusVm.ToString());
         }

@@ -1,8 +1,8 @@
+using IXVEVO.ExtensionsVm.Conventions;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.SysUtils;
-using IXVEVO.SmartAppChimera;
 using IXVEVO.SolutionFinderService.Abstractions;
 using Newtonsoft.Json.Linq;
 using System;
@@ -361,7 +361,7 @@ namespace IXVEVO.SolutionFinderService
                     }
 
                     // this is a HTTP GET request
-                    _httpProvider.InitializeProtocolCapability(new Uri(@"http://support.example"), true);
+                    _httpProvider.InitializeProtocolCapability(new Uri(CommonConventionsPerServer.Singleton.SOLUTION_FINDER_URL), true);
                     _httpProvider.Port = 80;
                     _httpProvider.Timeout = new TimeSpan(0, 0, 30);
                     try
@@ -554,7 +554,7 @@ namespace IXVEVO.SolutionFinderService
                     }
 
                     // this is a HTTP GET request
-                    _httpProvider.InitializeProtocolCapability(new Uri(@"http://support.example"), true);
+                    _httpProvider.InitializeProtocolCapability(new Uri(CommonConventionsPerServer.Singleton.SOLUTION_FINDER_URL), true);
                     _httpProvider.Port = 80;
                     _httpProvider.Timeout = new TimeSpan(0, 0, 30);
                     try

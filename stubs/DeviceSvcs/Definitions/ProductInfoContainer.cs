@@ -20,5 +20,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         /// The product configuration as XML text.
         /// </summary>
         public string ProductConfigDynAsString { get; set; }
+
+        public PasswordStatusEnum IsPasswordSet { get; set; }
     }
 }

@@ -5,7 +5,7 @@ using IXVEVO.Jarvis.Discovery;
 
 namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
 {
-    public class StandInPrinter
+    public partial class StandInPrinter
     {
         public StandInPrinter()
         {

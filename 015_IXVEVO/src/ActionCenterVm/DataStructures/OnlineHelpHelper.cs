@@ -5,7 +5,6 @@ namespace IXVEVO.ActionCenterVm.DataStructures
 	using System.Collections.Generic;
 	using System.Globalization;
 
-	using IXVEVO.ExtensionsVm.Utilities;
 	using IXVEVO.CoreVm;
 	using IXVEVO.ExtensionsVm.Abstractions;
 	using IXVEVO.Jarvis.Logger;
@@ -13,10 +12,8 @@ namespace IXVEVO.ActionCenterVm.DataStructures
 	using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 	using IXVEVO.Jarvis.DeviceSvcs;
 	using IXVEVO.Jarvis.Storage;
-	using IXVEVO.SmartAppChimera.DataContracts;
 	using IXVEVO.ExtensionsVm.Conventions;
 
-	using static IXVEVO.ExtensionsVm.Utilities.HelpURLUtils;
 
     /// <summary>
     /// Convenience class for managing online help links for ActionCenter and Diagnostic alerts.
@@ -469,7 +466,7 @@ namespace IXVEVO.ActionCenterVm.DataStructures
 				Setting appUsageDataProvided = await appSettings.GetAppSetting(appSettingsFilename, "AppUsageDataOptin");
 
 				string url_base = string.Empty;
-				url_base = "http://diagnostics.example/ediags/solutions/document";
+				url_base = CommonConventionsPerServer.Singleton.BIT_TRIGGER_URL;
 				urlParms["Client"] = "01-BTM";
 				urlParms["StringID"] = ioRef.ToString();
 				urlParms["cc"] = osCountry;

@@ -19,7 +19,7 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
 
         IEnumerable<IViewModel> GetChildViewModels(PageId masterPageKey);
         
-        void NavigateTo(PageId pageKey, object parameter);
+        void NavigateTo(PageId pageKey, object parameter = null);
 
         /// <summary>
         /// Opens a page in its own window; the bool carries the outcome.

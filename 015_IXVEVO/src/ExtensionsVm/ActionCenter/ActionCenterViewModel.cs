@@ -7,11 +7,9 @@ using System.IO;
 using System.Runtime;
 
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.Concord.Mobile.DataModel.Mks.InboxItems;
 using IXVEVO.ExtensionsVm.ActionCenter;
 using IXVEVO.ExtensionsVm.Abstractions;
 using System.Diagnostics;
-using IXVEVO.CoreVm.SmartAppDashboard;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.DevSettings;
 using System.Collections.Generic;
@@ -26,18 +24,12 @@ using IXVEVO.Jarvis.DeviceSvcs.Ledm;
 
 using IXVEVO.CoreVm;
 using IXVEVO.ExtensionsVm.ActionCenter.Ui;
-using IXVEVO.ActionCenterVm.Constants;
 using IXVEVO.ActionCenterVm.DataStructures;
-using IXVEVO.ActionCenterVm.DataStructures.Constants;
-using IXVEVO.ActionCenterVm.Abstractions;
-using IXVEVO.ActionCenterVm.Helpers;
-using IXVEVO.BandGotham.Model;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.CoreVm.Converters;
 
 using PageId = IXVEVO.ExtensionViewModels.CommonUi.PageId;
-using SimpleAuth;
-using Pdsmq.Api;
+using static Pdsmq.Api;
 using IXVEVO.Diagnostics.Abstractions;
 using HpConnected.Portable;
 

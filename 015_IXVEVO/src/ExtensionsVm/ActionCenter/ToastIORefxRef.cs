@@ -3,7 +3,6 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 using Newtonsoft.Json;
-using IXVEVO.DeviceServices;
 using System.Net.Http;
 
 namespace IXVEVO.ExtensionsVm.ActionCenter

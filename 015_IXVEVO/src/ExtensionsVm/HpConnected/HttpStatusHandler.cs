@@ -2,7 +2,7 @@ using System;
 
 
 
-namespace IXVEVO.ExtensionsVm.HpConnected
+namespace IXVEVO.Jarvis.Http
 {
 	/// <summary>
 	/// Carries an HTTP status code, optional address and success flag; any integer is cast to the

@@ -5,12 +5,7 @@ using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.SwaggerSvcs;
 using HPResourceInstance.Abstractions;
-using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
-using OobeSetupAbstractions;
-using IXVEVO.SwaggerServices.TagEntitlementManager;
 using IXVEVO.Jarvis.DevSettings;
-using OobeSetup.Wrappers;
-using Xamarin.Mac;
 
 namespace IXVEVO.ExtensionsVm.PrinterControlContentVm
 {

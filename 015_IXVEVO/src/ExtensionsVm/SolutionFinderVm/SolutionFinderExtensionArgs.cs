@@ -3,7 +3,6 @@ using IXVEVO.Jarvis.Logger;
 using System;
 using IXVEVO.SolutionFinderService.Abstractions;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.SolutionFinderService.Definitions;
 
 namespace IXVEVO.ExtensionsVm.SolutionFinderVm
 {

@@ -10,16 +10,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using HttpContent = System.Net.Http.HttpContent;
 using System.Net;
 using System.Linq;
 using IXVEVO.ExtensionsVm.Abstractions;
-using IXVEVO.ExtensionsVm.Definitions.Alexa;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.ExtensionsVm.ExtensionBase;
-using IXVEVO.Jarvis.Definitions.Output;
-using IXVEVO.Jarvis.Definitions.Device;
-using IXVEVO.Jarvis.Definitions.Engine;
-using IXVEVO.Jarvis.Definitions.Search;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
@@ -44,7 +40,7 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 		private bool _waitingForData = false;
 		private string _supportUriString;
 		private string _downloadUriString;
-		const string NO_DEVICE_URI = "http://www.support.example/support";
+		static readonly string NO_DEVICE_URI = Conventions.CommonConventionsPerServer.Singleton.SUPPORT_URL;
 		private ISystemInfo _systemInfo;
 		IVirtualAgentVm _virtualAgentVm;
 		private Uri _pageUri;
@@ -331,7 +327,7 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 					string payload = JsonConvert.SerializeObject(supportInfo, Formatting.Indented);
 					// The provider is shared with the help-center request, which reconfigures
 					// protocol and headers for its own URI before posting.
-					_httpProvider.InitializeProtocolCapability(new Uri("http://productid.example"), true);
+					_httpProvider.InitializeProtocolCapability(new Uri(Conventions.CommonConventionsPerServer.Singleton.PRODUCT_IDENTIFICATION_URL), true);
 					_httpProvider.Port = 80;
 					_httpProvider.Timeout = new TimeSpan(0, 0, 30);
 
@@ -831,7 +827,7 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 
 				// Reached with resp still null when the request has no content or is not a POST,
 				// which throws here and lands in the catch, so the method returns null.
-				if (resp.StatusCode == 302)
+				if ((int)resp.StatusCode == 302)
 				{
 					string retVal = FindKeyFromHeaderIgnoreCase(resp, "Location");
 					if (!string.IsNullOrEmpty(retVal))

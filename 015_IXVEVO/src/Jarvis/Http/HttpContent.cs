@@ -23,6 +23,8 @@ namespace IXVEVO.Jarvis.Http
             set { Content.Headers.ContentType = value == null ? null : MediaTypeHeaderValue.Parse(value); }
         }
 
+        public HttpContentHeaders Headers => Content.Headers;
+
         public Task<string> ReadAsStringAsync()
         {
             return Content.ReadAsStringAsync();

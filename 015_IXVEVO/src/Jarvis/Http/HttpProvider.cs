@@ -1,5 +1,6 @@
 using System;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.Logger;
@@ -39,13 +40,30 @@ namespace IXVEVO.Jarvis.Http
 
         public bool ExpectContinueHeader { get; set; }
 
+        public bool IsSecure
+        {
+            get { return _secure; }
+            set
+            {
+                if (_secure != value)
+                {
+                    _secure = value;
+                    _client?.Dispose();
+                    _client = null;
+                }
+            }
+        }
+
+        public HttpRequestHeaders DefaultRequestHeaders => Client.DefaultRequestHeaders;
+
         private HttpClient Client
         {
             get
             {
                 if (_client == null)
                 {
-                    var handler = new HttpClientHandler();
+                    // A redirect comes back to the caller, which reads its Location itself.
+                    var handler = new HttpClientHandler { AllowAutoRedirect = false };
                     if (_secure)
                     {
                         handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => true;
@@ -59,12 +77,7 @@ namespace IXVEVO.Jarvis.Http
         public void InitializeProtocolCapability(Uri uri, bool secure)
         {
             _baseAddress = new UriBuilder(uri.Scheme, uri.Host, uri.Port);
-            if (_secure != secure)
-            {
-                _secure = secure;
-                _client?.Dispose();
-                _client = null;
-            }
+            IsSecure = secure;
         }
 
         public void AddDefaultRequestHeader(string name, string value)

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 
 namespace IXVEVO.Jarvis.Http
@@ -22,6 +25,14 @@ namespace IXVEVO.Jarvis.Http
         public string ReasonPhrase => _response.ReasonPhrase;
 
         public IHttpContent Content { get; }
+
+        public IEnumerable<KeyValuePair<string, string>> Headers => _response.Headers.Concat(_response.Content.Headers)
+            .Select(h => new KeyValuePair<string, string>(h.Key, string.Join(",", h.Value)));
+
+        /// <summary>
+        /// None: the provider throws the errors of its requests.
+        /// </summary>
+        public Exception LastError => null;
 
         public void EnsureSuccessStatusCode()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http.Headers;
 using System.Threading.Tasks;
 
 namespace IXVEVO.Jarvis.Http
@@ -10,6 +11,8 @@ namespace IXVEVO.Jarvis.Http
     public interface IHttpContent : IDisposable
     {
         string ContentTypeHeader { get; set; }
+
+        HttpContentHeaders Headers { get; }
 
         Task<string> ReadAsStringAsync();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.Logger;
@@ -21,6 +22,13 @@ namespace IXVEVO.Jarvis.Http
         int Port { get; set; }
 
         bool ExpectContinueHeader { get; set; }
+
+        /// <summary>
+        /// Whether the provider accepts a printer's own certificate.
+        /// </summary>
+        bool IsSecure { get; set; }
+
+        HttpRequestHeaders DefaultRequestHeaders { get; }
 
         /// <summary>
         /// Sets the server the relative resources go to, from the scheme, host and port of the

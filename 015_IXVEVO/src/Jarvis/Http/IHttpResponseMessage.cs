@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 
 namespace IXVEVO.Jarvis.Http
@@ -12,6 +13,16 @@ namespace IXVEVO.Jarvis.Http
         string ReasonPhrase { get; }
 
         IHttpContent Content { get; }
+
+        /// <summary>
+        /// The response's headers (with its content's), each with its values comma separated.
+        /// </summary>
+        IEnumerable<KeyValuePair<string, string>> Headers { get; }
+
+        /// <summary>
+        /// The error the request ended with, if the response carries one.
+        /// </summary>
+        Exception LastError { get; }
 
         /// <exception cref="System.Net.Http.HttpRequestException">The status is not a success.</exception>
         void EnsureSuccessStatusCode();

@@ -19,6 +19,8 @@ namespace IXVEVO.Jarvis.Logger
 
         void LogError(string message, [CallerMemberName] string method = "");
 
+        void LogError(string message, bool force, [CallerMemberName] string method = "");
+
         void LogException(string message, Exception exception, [CallerMemberName] string method = "");
 
         /// <summary>

@@ -68,6 +68,11 @@ namespace IXVEVO.Jarvis.Logger
             Write(LogLevel.Error, message, false, method);
         }
 
+        public void LogError(string message, bool force, [CallerMemberName] string method = "")
+        {
+            Write(LogLevel.Error, message, force, method);
+        }
+
         public void LogException(string message, Exception exception, [CallerMemberName] string method = "")
         {
             Write(LogLevel.Error, $"{message} {exception}", false, method);
