@@ -295,5 +295,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// Whether the printer's scanner can be used over its USB connection.
         /// </summary>
         public bool IsWiaScanSupported { get; set; }
+
+        /// <summary>
+        /// A laser printer, with toner.
+        /// </summary>
+        public bool IsTonerDevice { get; set; }
     }
 }

@@ -22,12 +22,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
 
         Task<bool> GetLedmStatusAndAlerts(DeviceDataContract device, Action<List<ProductStatus>> setStatus, Action<ProductAlertTable> setAlertTable);
 
-        /// <summary>
-        /// Gives the printer the user's answer to the alert (the alert's only user action); false
-        /// when the printer has no such alert.
-        /// </summary>
-        Task<bool> SendAlertActionAcknowledgment(DeviceDataContract device, ProductAlert productAlert);
-
         Task<bool> SetFWUpdateAutoCheckAndAutoUpdate(DeviceDataContract device, EnableDisableEnum autoCheck, EnableDisableEnum autoUpdate);
 
         /// <summary>

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.DeviceSvcs.Services;
 
@@ -84,5 +85,22 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// Aligns the print heads by the pattern picked in each row and ends the session.
         /// </summary>
         Task<bool> SetManualSelectedPatterns(DeviceDataContract device, string sessionUri, List<RowPatterns> patterns);
+
+        /// <summary>
+        /// Answers the pending action of the supply of the action's colour; false when the printer
+        /// does not answer or waits for no such action.
+        /// </summary>
+        Task<bool> SendConsumableConfigDynAck(DeviceDataContract device, PendingConsumableActionData actionData);
+
+        /// <summary>
+        /// Answers a status alert with the user's action, the first of the alert's user actions;
+        /// false when the printer does not answer or has no such alert.
+        /// </summary>
+        Task<bool> SendAlertActionAcknowledgment(DeviceDataContract device, ProductAlert alert);
+
+        /// <summary>
+        /// Reads a ProductStatusDyn document into the statuses and the alert table it holds.
+        /// </summary>
+        Task<bool> ConvertLEDMProductStatusDyn(DeviceDataContract device, XDocument productStatusDyn, Action<List<ProductStatus>> setProductStatus, Action<ProductAlertTable> setAlertTable);
     }
 }

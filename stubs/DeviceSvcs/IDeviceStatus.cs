@@ -38,8 +38,18 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol);
 
         /// <summary>
-        /// The printer's state and the status of each of its alerts, as last read.
+        /// The printer's alerts as last read; null while it does not answer.
         /// </summary>
-        List<StatusType> ProductStatusList { get; }
+        ProductAlertTable AlertTable { get; }
+
+        /// <summary>
+        /// The statuses the printer reports, its state first; null while it does not answer.
+        /// </summary>
+        List<ProductStatus> ProductStatusList { get; }
+
+        /// <summary>
+        /// The detailed reason of the printer's state, as SupportedCurrentStatus when read.
+        /// </summary>
+        StatusType StateReasons { get; set; }
     }
 }

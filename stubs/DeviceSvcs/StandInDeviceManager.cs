@@ -236,6 +236,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.IsSmartSecuritySupported = printer.SmartSecuritySupported;
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
             device.PrintCapabilities = PrintCapabilitiesOf(printer);
+            device.IsTonerDevice = printer.Technology == "Laser";
 
             if (sameDevice)
             {

@@ -63,22 +63,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             return Task.FromResult(true);
         }
 
-        /// <summary>
-        /// The answer clears the alert.
-        /// </summary>
-        public Task<bool> SendAlertActionAcknowledgment(DeviceDataContract device, ProductAlert productAlert)
-        {
-            var printer = Reach(device);
-            var alert = printer?.Alerts.FirstOrDefault(a => a.AlertId == productAlert?.ProductStatusAlertId);
-            if (alert == null)
-            {
-                return Task.FromResult(false);
-            }
-            printer.Alerts.Remove(alert);
-            Record(printer, $"alert {alert.AlertId} answered {string.Join(",", productAlert.ProductAlertDetails?.AlertDetailUserActionType ?? new List<UserAction>())}");
-            return Task.FromResult(true);
-        }
-
         public Task<bool> SetFWUpdateAutoCheckAndAutoUpdate(DeviceDataContract device, EnableDisableEnum autoCheck, EnableDisableEnum autoUpdate)
         {
             return Change(device, printer =>

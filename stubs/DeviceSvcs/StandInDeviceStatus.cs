@@ -9,7 +9,7 @@ using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
 {
-    public class StandInDeviceStatus : IDeviceStatus
+    public partial class StandInDeviceStatus : IDeviceStatus
     {
         private readonly StandInDeviceManager _deviceManager;
 
@@ -42,10 +42,11 @@ namespace IXVEVO.Jarvis.DeviceSvcs
 
         /// <summary>
         /// A printer that is off or unknown reads as StatusOffline and gives false. The device's
-        /// Status is set to this object.
+        /// Status is set to this object. Like a printer's, the answer comes after the call returns.
         /// </summary>
-        public Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol)
+        public async Task<bool> GetDeviceStatus(DeviceDataContract device, ProtocolType protocol)
         {
+            await Task.Yield();
             var printer = device == null ? null : _deviceManager.FindPrinter(device);
             if (printer == null || !printer.Online)
             {
@@ -54,7 +55,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 CurrentError = StatusType.UnknownError;
                 IoRef = null;
                 AlertDetails = null;
-                ProductStatusList = new List<StatusType>();
             }
             else
             {
@@ -65,16 +65,14 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 SupportedCurrentStatus = shown != null ? shown.Status : printer.Status;
                 IoRef = shown?.IoRef;
                 AlertDetails = shown?.Details == null ? null : StandInCopy.Of(shown.Details);
-                ProductStatusList = new[] { printer.Status }.Concat(printer.Alerts.Select(a => a.Status)).ToList();
             }
+            ReadAlerts(printer != null && printer.Online ? printer : null);
             if (device != null)
             {
                 device.Status = this;
             }
-            return Task.FromResult(printer != null && printer.Online);
+            return printer != null && printer.Online;
         }
-
-        public List<StatusType> ProductStatusList { get; private set; }
 
         public override string ToString()
         {

@@ -71,6 +71,7 @@ namespace Gotham_Mac
             AddScanPages();
             AddWebPages();
             AddAgreementsPages();
+            AddSupportPages();
         }
 
         /// <summary>

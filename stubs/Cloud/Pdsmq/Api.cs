@@ -219,13 +219,6 @@ namespace Pdsmq
             return Task.CompletedTask;
         }
 
-        public Task ButtonClickedAsync(string appFlow, string appSubflow, string screenName, string screenMode, string buttonName, IDictionary<string, string> fields = null, string queueName = null)
-        {
-            var all = new Dictionary<string, string>(fields ?? new Dictionary<string, string>()) { { "app_flow", appFlow }, { "screen", screenName }, { "button", buttonName } };
-            Record("ButtonClicked", buttonName, all);
-            return Task.CompletedTask;
-        }
-
         private void Record(string kind, string name, IDictionary<string, string> fields)
         {
             if (IsStarted && !IsPaused && IsUserOptedIn)
@@ -237,22 +230,9 @@ namespace Pdsmq
             }
         }
 
-        public Task ScreenDisplayedAsync(string appFlow, string subFlow, string screenName, string screenMode, IDictionary<string, string> context = null)
-        {
-            var fields = new Dictionary<string, string>(context ?? new Dictionary<string, string>()) { ["app_flow"] = appFlow, ["sub_flow"] = subFlow, ["screen_mode"] = screenMode };
-            Record("ScreenDisplayed", screenName, fields);
-            return Task.CompletedTask;
-        }
-
         public Task TrackPrintQueueInfoAsync()
         {
             Record("PrintQueueInfo", AppName, new Dictionary<string, string>());
-            return Task.CompletedTask;
-        }
-
-        public Task TrackSystemInformationAsync()
-        {
-            Record("SystemInformation", AppName, new Dictionary<string, string> { { "os", Environment.OSVersion.VersionString }, { "processors", Environment.ProcessorCount.ToString() } });
             return Task.CompletedTask;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): one alert of the printer's alert table, with the answers the user may give it.
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): one alert of a printer's alert table, with the answers the user may give it.
 using System.Collections.Generic;
 using IXVEVO.Jarvis.DeviceSvcs.CdmBaseTypes.CloudServices;
 
@@ -9,7 +9,19 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         public ProductStatusAlertIDEnum ProductStatusAlertId { get; set; }
 
         /// <summary>
-        /// The printer document the alert belongs to.
+        /// The alert's reference (its IORef) as text.
+        /// </summary>
+        public string StringId { get; set; }
+
+        public AlertSeverity Severity { get; set; }
+
+        /// <summary>
+        /// A lower number comes first.
+        /// </summary>
+        public uint Priority { get; set; }
+
+        /// <summary>
+        /// The resource the alert is acknowledged through (WellKnownResources).
         /// </summary>
         public string ResourceType { get; set; }
 

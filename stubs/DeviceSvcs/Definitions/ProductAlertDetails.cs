@@ -17,7 +17,13 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         public AlertDetailsSubscriptionErrorEnum AlertDetailsSubscriptionError { get; set; }
 
         /// <summary>
-        /// The answers the user may give the alert.
+        /// The colour of the supply the alert is about ("Black", "Cyan", ...); null for an alert about
+        /// no supply.
+        /// </summary>
+        public string AlertDetailsMarkerColor { get; set; }
+
+        /// <summary>
+        /// The answers the printer takes; an acknowledgment sends the chosen one.
         /// </summary>
         public List<UserAction> AlertDetailUserActionType { get; set; }
     }

@@ -22,5 +22,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         /// The product configuration as XML text.
         /// </summary>
         public string ProductConfigDynAsString { get; set; }
+
     }
 }

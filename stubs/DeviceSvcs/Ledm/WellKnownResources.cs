@@ -1,15 +1,22 @@
-// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the printer documents alerts belong to.
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the printer's resources an alert is acknowledged through.
 namespace IXVEVO.Jarvis.DeviceSvcs.Ledm
 {
-    public class WellKnownResources
+    public static class WellKnownResources
     {
-        public static readonly WellKnownResources ProductStatusDyn = new WellKnownResources("ProductStatusDyn");
-
-        private WellKnownResources(string resourceType)
+        /// <summary>
+        /// The supplies: a supply alert is acknowledged with the supply's pending action.
+        /// </summary>
+        public static class ConsumableConfigDyn
         {
-            ResourceType = resourceType;
+            public const string ResourceType = "ConsumableConfigDyn";
         }
 
-        public string ResourceType { get; }
+        /// <summary>
+        /// The printer's status: a status alert is acknowledged with the user's answer.
+        /// </summary>
+        public static class ProductStatusDyn
+        {
+            public const string ResourceType = "ProductStatusDyn";
+        }
     }
 }

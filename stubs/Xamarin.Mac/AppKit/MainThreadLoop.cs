@@ -73,8 +73,8 @@ namespace AppKit
         }
 
         /// <summary>
-        /// Waits until the loop has been idle for a while, with no work finishing on the thread pool
-        /// meanwhile (answers, timers); with an async void handler still going, that handler is taken to
+        /// Waits until the loop has been idle for a while, with no work waiting for the thread pool
+        /// meanwhile (answers, timers due); with an async void handler still going, that handler is taken to
         /// wait on the user once nothing has run on the loop for a few seconds. A loop kept busy with no operation under
         /// way waits on the user too once what look gives (the screen) has stayed the same for half a
         /// second.
@@ -85,14 +85,11 @@ namespace AppKit
             var poolQuiet = Stopwatch.StartNew();
             var steady = Stopwatch.StartNew();
             var looked = Stopwatch.StartNew();
-            var completed = ThreadPool.CompletedWorkItemCount;
             string seen = null;
             while (IsRunning && waited.Elapsed < atMost)
             {
-                var finished = ThreadPool.CompletedWorkItemCount;
-                if (finished != completed || ThreadPool.PendingWorkItemCount > 0)
+                if (ThreadPool.PendingWorkItemCount > 0)
                 {
-                    completed = finished;
                     poolQuiet.Restart();
                 }
                 var waiting = _operations > 0;

@@ -41,13 +41,28 @@ namespace IXVEVO.Jarvis.Http
 
         public bool ExpectContinueHeader { get; set; }
 
+        public bool IsSecure
+        {
+            get { return _secure; }
+            set
+            {
+                if (_secure != value)
+                {
+                    _secure = value;
+                    _client?.Dispose();
+                    _client = null;
+                }
+            }
+        }
+
         private HttpClient Client
         {
             get
             {
                 if (_client == null)
                 {
-                    var handler = new HttpClientHandler();
+                    // A redirect comes back to the caller, which reads its Location itself.
+                    var handler = new HttpClientHandler { AllowAutoRedirect = false };
                     if (_secure)
                     {
                         handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => true;
@@ -61,12 +76,7 @@ namespace IXVEVO.Jarvis.Http
         public void InitializeProtocolCapability(Uri uri, bool secure)
         {
             _baseAddress = new UriBuilder(uri.Scheme, uri.Host, uri.Port);
-            if (_secure != secure)
-            {
-                _secure = secure;
-                _client?.Dispose();
-                _client = null;
-            }
+            IsSecure = secure;
         }
 
         public IDictionary<string, string> DefaultRequestHeaders { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);

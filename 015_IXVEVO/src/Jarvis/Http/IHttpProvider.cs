@@ -24,6 +24,11 @@ namespace IXVEVO.Jarvis.Http
         bool ExpectContinueHeader { get; set; }
 
         /// <summary>
+        /// Whether the provider accepts a printer's own certificate.
+        /// </summary>
+        bool IsSecure { get; set; }
+
+        /// <summary>
         /// Sets the server the relative resources go to, from the scheme, host and port of the
         /// address; secure lets the provider accept a printer's own certificate.
         /// </summary>
