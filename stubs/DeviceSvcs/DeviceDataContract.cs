@@ -177,11 +177,18 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         /// <param name="preferIpv4">Flag indicating whether Ipv4 address should be preferred.</param>
         /// <param name="forceInit">If <code>false</code>, fields are initialized if and only if they are null or empty.
         /// Otherwise, all are always initialized.</param>
-        public void InitializeFrom(DeviceDataContract other, bool preferIpv4 = false, bool forceInit = false)
+        /// <param name="throwIfSerialsNotTheSame">If <code>true</code>, a contract of another serial number is refused.</param>
+        /// <exception cref="InvalidOperationException">The serial numbers differ and throwIfSerialsNotTheSame is set.</exception>
+        public void InitializeFrom(DeviceDataContract other, bool preferIpv4 = false, bool forceInit = false, bool throwIfSerialsNotTheSame = false)
         {
             if (other == null || ReferenceEquals(other, this))
             {
                 return;
+            }
+            if (throwIfSerialsNotTheSame && !string.IsNullOrEmpty(SerialNumber) && !string.IsNullOrEmpty(other.SerialNumber)
+                && !string.Equals(SerialNumber, other.SerialNumber, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new InvalidOperationException($"{other.SerialNumber} is not {SerialNumber}");
             }
 
             Discovery.Merge(other.Discovery, preferIpv4, forceInit);

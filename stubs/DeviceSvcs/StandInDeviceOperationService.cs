@@ -160,6 +160,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 Uuid = anonymous ? null : printer.Uuid,
                 SerialNumber = anonymous ? null : printer.SerialNumber,
                 ModelName = printer.ModelName,
+                ModelNameFamily = printer.ModelSeriesName,
                 ProductNumber = printer.ProductNumber,
                 PrivacySupported = printer.PrivacySupported,
                 ProductConfigDynAsString = config.ToString(SaveOptions.DisableFormatting)

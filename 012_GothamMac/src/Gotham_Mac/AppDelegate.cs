@@ -11,6 +11,8 @@ using IppPrintResources.OSX;
 using IXVEVO.AppTracking;
 using IXVEVO.AppTracking.Abstractions;
 using IXVEVO.CoreVm;
+using IXVEVO.Diagnostics;
+using IXVEVO.Diagnostics.Abstractions;
 using IXVEVO.ExtensionsVm.Conventions;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs;
@@ -60,6 +62,11 @@ namespace Gotham_Mac
         public static MainWindowController MainWindow { get; private set; }
 
         /// <summary>
+        /// The diagnostics kit: the computer's print queues and the printers' drivers.
+        /// </summary>
+        public static IHPDiagnostics Diagnostics { get; private set; }
+
+        /// <summary>
         /// The part of the start that waits on the printers and services; done once it completes.
         /// </summary>
         public static Task Startup { get; private set; }
@@ -91,6 +98,7 @@ namespace Gotham_Mac
             var deviceManager = new StandInDeviceManager(Logger);
             DeviceManager = deviceManager;
             ConnectionHelper = deviceManager.ConnectionHelper;
+            Diagnostics = new StandInDiagnostics((StandInDeviceManager)DeviceManager);
             LogonServiceActive.Instance = new LogonService();
             BaseViewController._logHelper = Logger;
             BaseViewController._devSettings = DeveloperSettings;

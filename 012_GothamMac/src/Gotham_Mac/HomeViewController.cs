@@ -8,15 +8,17 @@ using DevicePicker;
 using Gotham_Common;
 using IXVEVO.CoreVm;
 using IXVEVO.CoreVm.Converters;
+using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.SysUtils;
 
 namespace Gotham_Mac
 {
     /// <summary>
-    /// The home page: the selected printer with its status, the printer picker (the user's printers)
-    /// and the home tiles the application capabilities give for the printer, by group. A tile opens
-    /// the page its command names.
+    /// The home page: the selected printer with its status, the printer picker (the user's printers,
+    /// then the printers in setup mode around) with its Add Printer, and the home tiles the
+    /// application capabilities give for the printer, by group. A tile opens the page its command
+    /// names; a printer in setup mode chosen, or Add Printer, starts the printer setup.
     /// </summary>
     public class HomeViewController : BaseViewController
     {
@@ -26,6 +28,7 @@ namespace Gotham_Mac
         private readonly NSTextField _printerStatus = NSTextField.CreateLabel(string.Empty);
         private readonly NSPopUpButton _printers = new NSPopUpButton();
         private readonly NSView _tiles = new NSView();
+        private readonly NSButton _addPrinter;
         private List<PickerDeviceVm> _rows = new List<PickerDeviceVm>();
 
         public HomeViewController(IApplicationCapabilitiesVm appCaps, IShellTitleBar titleBar)
@@ -39,6 +42,9 @@ namespace Gotham_Mac
             _printers.Identifier = "Printers";
             _tiles.Identifier = "Tiles";
             _printers.Activated += Printers_Activated;
+            _addPrinter = NSButton.CreateButton(HPResourceInstance.Abstractions.ResourceModule.GetRegisteredInstance(HPResourceInstance.Abstractions.ResourceModuleId.Default).GetString("AddPrinter.Content"),
+                () => StartSetup(new OobeExtCommandEventArgs { LaunchFrom = OobeLaunchFrom.DPEntryPoint.ToString(), CanCreateOwsSession = true }));
+            _addPrinter.Identifier = "AddPrinter";
             _appCaps.TilesPersonalizedMessage += async (sender, tiles) => await LoadTilesAsync();
         }
 
@@ -53,6 +59,7 @@ namespace Gotham_Mac
             View.AddSubview(_printerName);
             View.AddSubview(_printerStatus);
             View.AddSubview(_printers);
+            View.AddSubview(_addPrinter);
             View.AddSubview(_tiles);
         }
 
@@ -70,6 +77,7 @@ namespace Gotham_Mac
             _logHelper.LogEnter();
             _rows = _deviceManager.AppUserDevices.OfType<SmartAppDeviceDataContract>()
                 .Select(d => PickerDeviceVm.GetNewDevice(d, _deviceManager, null, _connectionHelper, logHelper: _logHelper)).ToList();
+            _rows.AddRange(await SetupModePrinters());
             _printers.RemoveAllItems();
             _printers.AddItems(_rows.Select(r => $"{r.ModelName} [{r.AddressString}]").ToArray());
             var selected = _rows.FirstOrDefault(r => r.DeviceModel.Equals(_deviceManager.SelectedItem));
@@ -118,9 +126,53 @@ namespace Gotham_Mac
             {
                 return;
             }
+            if (_rows[index].IsBeaconingDevice)
+            {
+                StartSetup(new OobeExtCommandEventArgs
+                {
+                    LaunchFrom = OobeLaunchFrom.DPBeaconingClickedEntry.ToString(),
+                    BeaconingDevicePicked = _rows[index].BeaconingPrinter,
+                    CanCreateOwsSession = true
+                });
+                return;
+            }
             _deviceManager.SelectedItem = _rows[index].DeviceModel;
             await _deviceManager.SaveApplicationDevicesAsync();
             await ReloadAsync();
+        }
+
+        /// <summary>
+        /// The printers in setup mode around, with their Bluetooth LE beacons, each shown by its setup
+        /// network.
+        /// </summary>
+        private async Task<List<PickerDeviceVm>> SetupModePrinters()
+        {
+            var setupUtils = new IXVEVO.SetupUtils.SetupUtils(_deviceManager, _connectionHelper, _logHelper);
+            var found = await setupUtils.FindBeaconingPrinters(null);
+            try
+            {
+                if (found.Count > 0)
+                {
+                    await setupUtils.FindBeaconingBlePrinters(found);
+                }
+            }
+            catch (NotSupportedException e)
+            {
+                _logHelper.LogException("BLE not supported", e);
+            }
+            return found.Select(d =>
+            {
+                var row = PickerDeviceVm.GetNewDevice(d, _deviceManager, null, _connectionHelper, logHelper: _logHelper);
+                row.IsBeaconingDevice = true;
+                row.BeaconingPrinter = d;
+                row.AddressString = d.Discovery.WiFi.Ssid;
+                return row;
+            }).ToList();
+        }
+
+        private void StartSetup(OobeExtCommandEventArgs args)
+        {
+            _titleBar.NavigateTo(PageId.OobeInitialize, args);
         }
     }
 }

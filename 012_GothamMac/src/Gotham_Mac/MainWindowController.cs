@@ -64,6 +64,7 @@ namespace Gotham_Mac
             AddMenuItem("Sign in", async () => await LogonServiceActive.Instance.SignInUser(false, status => _logger.LogInfo(LogLevel.Info, $"sign-in status {status}")));
             AddMenuItem("Sign out", async () => await LogonServiceActive.Instance.Logout());
             AddOwsPages();
+            AddOobePages();
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace Pdsmq
 {
-    public class Api
+    public partial class Api
     {
         public enum WhyType
         {

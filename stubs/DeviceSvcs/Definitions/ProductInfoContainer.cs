@@ -20,5 +20,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         /// The product configuration as XML text.
         /// </summary>
         public string ProductConfigDynAsString { get; set; }
+
+        /// <summary>
+        /// The name of the printer's model family (its series).
+        /// </summary>
+        public string ModelNameFamily { get; set; }
     }
 }

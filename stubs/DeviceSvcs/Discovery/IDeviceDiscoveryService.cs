@@ -1,6 +1,7 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): runs the discovery providers and merges what they find.
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace IXVEVO.Jarvis.Discovery
 {
@@ -51,5 +52,11 @@ namespace IXVEVO.Jarvis.Discovery
         /// The provider with this id, or null.
         /// </summary>
         IDiscoveryProvider GetRegisteredProvider(Guid providerId);
+
+        /// <summary>
+        /// Reads the device's record again from what the providers see of its printer now: with
+        /// force the new record's fields replace the old ones, else they fill what it lacks.
+        /// </summary>
+        Task RefreshDeviceAsync(DiscoveredDevice device, bool force = true);
     }
 }

@@ -171,6 +171,16 @@ namespace IXVEVO.Jarvis.Discovery
             }
         }
 
+        public Task RefreshDeviceAsync(DiscoveredDevice device, bool force = true)
+        {
+            var printer = _deviceManager.FindPrinter(device);
+            if (printer != null)
+            {
+                device.Merge(StandInDiscoveryRecords.DescribeAll(printer, PreferIpV4), PreferIpV4, force);
+            }
+            return Task.CompletedTask;
+        }
+
         private async Task RunSearch(CancellationTokenSource run, List<(StandInDiscoveryProvider Provider, TimeSpan Delay, TimeSpan Duration)> providers,
             List<string> mfgFilters, bool preferIpV4)
         {

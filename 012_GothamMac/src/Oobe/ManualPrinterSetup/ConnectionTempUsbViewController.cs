@@ -4,7 +4,6 @@ using Foundation;
 using AppKit;
 using Gotham_Common;
 using Gotham_CustomControls;
-using CommonUI;
 using IXVEVO.ExtensionsVm.OobeSetup;
 
 namespace Oobe.ManualPrinterSetup
@@ -80,7 +79,7 @@ namespace Oobe.ManualPrinterSetup
 
             // Subscribed on every appearance and removed in ViewWillDisappear; the pairing must
             // stay balanced or handlers stack up on the shared view model.
-            this._vm.PropertyChanged += VM_PropertyChanged;
+            _vm.PropertyChanged += VM_PropertyChanged;
         }
 
         override public void ViewDidAppear()
@@ -105,7 +104,7 @@ namespace Oobe.ManualPrinterSetup
         {
             base.ViewWillDisappear();
 
-            this._vm.PropertyChanged -= VM_PropertyChanged;
+            _vm.PropertyChanged -= VM_PropertyChanged;
         }
 
         private void VM_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -139,7 +138,7 @@ namespace Oobe.ManualPrinterSetup
                             if (_vm.ShowCancelConfirmation)
                             {
                                 //show cancel setup confirmation
-                                Wizard.DisplayCancelConfirmation(this._vm);
+                                Wizard.DisplayCancelConfirmation(_vm);
                             }
                             break;
                         }

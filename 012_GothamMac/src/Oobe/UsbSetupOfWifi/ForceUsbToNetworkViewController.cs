@@ -7,15 +7,8 @@ using Gotham_CustomControls;
 using Gotham_Mac;
 using IXVEVO.ExtensionsVm.OobeSetup;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
-using IXVEVO.ExtensionsVm.OobeSetup.DataStructures;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using StandardStyles;
-using EI.CommonVm.LeftNav;
-using EI.CommonVm.Popup;
-using EI.ExtensionsSdk.Common.Abstractions;
-using EI.ManageDevices;
-using EI.ManageDevices.Cmd;
-using IXVEVO.ExtensionsSdk.EventManager;
 
 namespace Oobe.UsbSetupOfWifi
 {

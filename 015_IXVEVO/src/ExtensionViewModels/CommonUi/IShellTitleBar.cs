@@ -38,9 +38,9 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
         /// </summary>
         void SetAttentionNeeded(uint fElements, bool bState);
         void DisableNavigation(bool disable);
-        void HideNavigation(bool hide);
+        void HideNavigation(bool hide = true);
         void ShowShellTitleBar(bool show);
-        void HideSwBackButton(bool hide);
+        void HideSwBackButton(bool hide = true);
 
         /// <summary>
         /// Handlers added here should be removed with the matching Remove method when a page

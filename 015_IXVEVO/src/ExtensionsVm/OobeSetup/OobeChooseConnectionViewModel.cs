@@ -4,7 +4,6 @@ using System.Timers;
 using System.Threading.Tasks;
 using System.Threading;
 using IXVEVO.AppTracking.Abstractions;
-using IXVEVO.AppTracking.Abstractions.Constants;
 using IXVEVO.CoreVm;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;

@@ -18,7 +18,6 @@ using System.Threading.Tasks;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.Definitions;
-using IXVEVO.Jarvis.Auth.Definitions;
 using Newtonsoft.Json;
 using HPResourceInstance.Abstractions;
 using IXVEVO.Jarvis.Discovery.Ble;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using IXVEVO.CoreVm;
-using SimpleAuth.IdentityModel.Client;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.Logger;

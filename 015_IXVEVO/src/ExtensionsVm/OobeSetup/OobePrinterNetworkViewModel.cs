@@ -4,16 +4,12 @@ using System.Text;
 using System.Threading.Tasks;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.SmartAppVm.Abstractions;
 using System.Net.NetworkInformation;
 using IXVEVO.Jarvis.Definitions;
 using System.Diagnostics;
 using IXVEVO.Diagnostics.Abstractions;
 using IXVEVO.Jarvis.DeviceSvcs;
-using IXVEVO.SmartAppVm.Localization;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.SmartAppVm.Enums;
-using IXVEVO.Jarvis.Storage.Abstractions;
 using HPResourceInstance.Abstractions;
 using IXVEVO.Jarvis.SysUtils;
 
@@ -525,7 +521,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                 // success and the failure path.
                 WifiPassphraseResponse wifiPassPhraseResponse = await _oobeSetupHelper.Diagnostics.GetWirelessPassPhrase();
 
-                if ((wifiPassPhraseResponse != null) && (wifiPassPhraseResponse.result == WifiPassphraseResponse.Result.Ok))
+                if ((wifiPassPhraseResponse != null) && (wifiPassPhraseResponse.result == WirelessPassphraseStatus.Success))
                 {
                     DisplayAccessingDialog = false;
                     // A passphrase fetched with consent goes through the same validation and 5 GHz

@@ -1,16 +1,12 @@
 using System;
 using System.Threading.Tasks;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
-using IXVEVO.Jarvis.ABC;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DevSettings;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Discovery;
-using IXVEVO.Jarvis.Http.Client;
-using IXVEVO.Jarvis.Http.Server;
 using IXVEVO.Jarvis.Logger;
 using HPResourceInstance.Abstractions;
-using IXVEVO.Jarvis.Shared.i18n;
 using MacPSDrBindingLib;
 using Foundation;
 

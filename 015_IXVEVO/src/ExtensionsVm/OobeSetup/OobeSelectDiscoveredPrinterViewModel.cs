@@ -7,7 +7,6 @@ using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Logger;
 using HPResourceInstance.Abstractions;
-using IXVEVO.Jarvis.Utilities;
 
 namespace IXVEVO.ExtensionsVm.OobeSetup
 {

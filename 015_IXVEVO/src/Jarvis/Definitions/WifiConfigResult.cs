@@ -1,16 +1,16 @@
 namespace IXVEVO.Jarvis.Definitions
 {
     /// <summary>
-    /// Outcome of configuring a printer's or this computer's Wi-Fi.
+    /// How giving a printer its Wi-Fi network went.
     /// </summary>
     public enum WifiConfigResult
     {
+        Error,
         Success,
-        Cancelled,
         BadCredentials,
+        Cancelled,
         InternalAppError,
         OutOfBandSecurity,
-        Error,
         BusyState,
         BleQualityBad
     }

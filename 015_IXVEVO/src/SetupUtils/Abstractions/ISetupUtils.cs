@@ -17,7 +17,7 @@ namespace IXVEVO.SetupUtils.Abstractions
         /// <summary>
         /// Takes a list of provider Guids that selects which discovery providers to run.
         /// </summary>
-        Task<System.Collections.Generic.List<CoreVm.SmartAppDeviceDataContract>> DiscoverPrinters(System.Collections.Generic.List<Guid> providers);
+        Task<System.Collections.Generic.List<CoreVm.SmartAppDeviceDataContract>> DiscoverPrinters(System.Collections.Generic.List<Guid> providers = null);
 
         Task<System.Collections.Generic.List<CoreVm.SmartAppDeviceDataContract>> FindBeaconingPrinters(string ssid);
 

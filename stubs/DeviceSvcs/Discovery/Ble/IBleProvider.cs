@@ -24,5 +24,10 @@ namespace IXVEVO.Jarvis.Discovery.Ble
         void SetRssiLimit(int rssiLimit);
 
         void AddPreferredBssid(string bssid);
+
+        /// <summary>
+        /// Stops listening to the beacons.
+        /// </summary>
+        void Shutdown();
     }
 }

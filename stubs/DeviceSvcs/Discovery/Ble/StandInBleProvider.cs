@@ -52,6 +52,11 @@ namespace IXVEVO.Jarvis.Discovery.Ble
             }
         }
 
+        public void Shutdown()
+        {
+            StopSearch();
+        }
+
         protected override bool Accepts(StandInPrinter printer)
         {
             var setup = printer.WiFi;

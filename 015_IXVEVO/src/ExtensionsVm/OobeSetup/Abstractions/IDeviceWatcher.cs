@@ -1,9 +1,15 @@
 namespace IXVEVO.ExtensionsVm.OobeSetup.Abstractions
 {
     /// <summary>
-    /// Watches for the printer being set up to come and go (no members used yet).
+    /// Watches the printers while the setup runs: one coming, going or changing its connection is
+    /// told through DeviceChanged.
     /// </summary>
     public interface IDeviceWatcher
     {
+        event DeviceChangedHandler DeviceChanged;
+
+        void Start();
+
+        void Stop();
     }
 }

@@ -1,0 +1,106 @@
+using System;
+using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
+using IXVEVO.ExtensionViewModels.CommonUi;
+using IXVEVO.Jarvis.DeviceSvcs;
+using IXVEVO.Jarvis.Logger;
+using HPResourceInstance.Abstractions;
+
+namespace IXVEVO.ExtensionsVm.OobeSetup
+{
+    /// <summary>
+    /// Viewmodel for the page of the printer a search found on the network or over USB: the one
+    /// printer found (or chosen) goes on to its connection; several go to the list to choose from;
+    /// none sends the user to choose how to connect.
+    /// </summary>
+    public class OobeDiscoveredPrinterFoundViewModel : CancelPageViewModel
+    {
+        private readonly IDeviceManager _deviceManager;
+        private readonly ILogHelper _logger;
+        private IResourceInstance _resourceInstance;
+        private IOobeSetupHelper _oobeSetupHelper;
+        private OobeExtCommandEventArgs _oobeArgs;
+        private string _printerModelName;
+        private string _headerText;
+        private bool _noPrinterFound;
+
+        public OobeDiscoveredPrinterFoundViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeDiscoveredPrinterFound)
+        {
+            _deviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
+            _logger = logger ?? throw new ArgumentNullException(nameof(logger));
+        }
+
+        public string PrinterModelName
+        {
+            get { return _printerModelName; }
+            set { SetProperty(ref _printerModelName, value); }
+        }
+
+        public string HeaderText
+        {
+            get { return _headerText; }
+            set { SetProperty(ref _headerText, value); }
+        }
+
+        public bool NoPrinterFound
+        {
+            get { return _noPrinterFound; }
+            set { SetProperty(ref _noPrinterFound, value); }
+        }
+
+        public void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
+        {
+            _oobeArgs = oobeArgs ?? throw new ArgumentNullException(nameof(oobeArgs));
+            _oobeSetupHelper = oobeArgs.OobeSetupHelper ?? throw new ArgumentNullException(nameof(_oobeSetupHelper));
+            ExtensionEventArgs = _oobeArgs;
+            HelperObject = _oobeSetupHelper;
+            _resourceInstance = ResourceModule.GetRegisteredInstance(ResourceModuleId.OobeSetup);
+            _oobeSetupHelper.CanCreateOwsSession = _oobeArgs.CanCreateOwsSession;
+        }
+
+        public void Initialize()
+        {
+            _oobeSetupHelper.ShellTitleBar.SetTitleBarElements(null, PageId.OobeInitialize, false, false, null, false, true, false, false);
+            _oobeSetupHelper.ShellTitleBar.SetCancelEventhandlerAction(CancelButtonHandler);
+            _oobeSetupHelper.ShellTitleBar.HideNavigation(true);
+            _oobeSetupHelper.ShellTitleBar.HideSwBackButton(true);
+            ShowCancelConfirmation = false;
+
+            var found = _oobeSetupHelper.DiscoveredPrinters;
+            if (_oobeSetupHelper.DiscoveredPrinterInfo == null && found.Count == 1)
+            {
+                _oobeSetupHelper.CurrentDevice = found[0];
+                _oobeSetupHelper.DiscoveredPrinterInfo = found[0];
+                _oobeSetupHelper.PrinterIpAddress = found[0].IpAddress;
+            }
+            else if (_oobeSetupHelper.DiscoveredPrinterInfo == null && found.Count > 1)
+            {
+                _oobeSetupHelper.GoToPage(PageId.OobeSelectDiscoveredPrinter, _oobeArgs);
+                return;
+            }
+
+            var printer = _oobeSetupHelper.DiscoveredPrinterInfo ?? _oobeSetupHelper.CurrentDevice;
+            NoPrinterFound = printer == null;
+            PrinterModelName = printer?.ModelName ?? string.Empty;
+            HeaderText = _resourceInstance.GetString(NoPrinterFound ? "NoPrinterFound/Text" : "FindPrinterDone/Text");
+            _oobeSetupHelper.CurrentState = NoPrinterFound ? OobeProgressStates.DiscPrnNotListed : OobeProgressStates.DiscPrnChosen;
+        }
+
+        public async void CancelButtonHandler()
+        {
+            await UpdateAssociatedStatus();
+            ShowCancelConfirmation = true;
+        }
+
+        /// <summary>
+        /// The printer found goes on to its connection; with none, the user chooses how to
+        /// connect it.
+        /// </summary>
+        public void NextButtonHandler()
+        {
+            if (!_oobeSetupHelper.ExitOobeSetup)
+            {
+                _oobeSetupHelper.GoToPage(NoPrinterFound ? PageId.OobeChooseConnection : PageId.OobePrinterConnected, _oobeArgs);
+            }
+        }
+    }
+}
