@@ -35,8 +35,8 @@ namespace IXVEVO.Diagnostics
         }
 
         /// <summary>
-        /// Installs the print queue of the device's printer when the printer answers; a queue it
-        /// has already stays.
+        /// Installs the print queue of the device's printer, named after its model, when the
+        /// printer answers at the device's address.
         /// </summary>
         public async Task<InstallPrinterResponse> AutoInstallDriver(DeviceDataContract currentDevice, string launchFrom = "")
         {
@@ -46,11 +46,8 @@ namespace IXVEVO.Diagnostics
             var answers = printer != null && (await _deviceManager.ConnectionHelper.VerifyNetworkConnection(currentDevice) || await _deviceManager.ConnectionHelper.VerifyUsbConnection(currentDevice));
             if (answers)
             {
-                var queue = printer.SystemDevices.FirstOrDefault()?.Name ?? printer.ModelName;
-                if (!InstalledQueues().Contains(queue))
-                {
-                    StandInPrintQueues.Add(queue);
-                }
+                var queue = printer.ModelName;
+                StandInPrintQueues.Add(queue);
                 response = new InstallPrinterResponse { Result = DriverInstallResult.Success, PrintQueueName = queue, Done = true };
             }
             _deviceManager.Logger?.LogInfo(IXVEVO.Jarvis.Logger.LogLevel.Info, $"driver install for {currentDevice} from {launchFrom}: {response.Result} {response.PrintQueueName}");

@@ -24,6 +24,15 @@ namespace Gotham_Mac.Tests
         /// </summary>
         public static string Run(Action afterStart, params string[] lines)
         {
+            return RunWaiting(afterStart, lines);
+        }
+
+        /// <summary>
+        /// As Run; each step is a line, or a condition that holds the lines after it back until the
+        /// program gets there.
+        /// </summary>
+        public static string RunWaiting(Action afterStart, params object[] steps)
+        {
             var input = new LineFeed();
             var output = new StringWriter();
             var standardInput = Console.In;
@@ -40,12 +49,23 @@ namespace Gotham_Mac.Tests
                 {
                     NSApplication.SharedApplication.InvokeOnMainThread(afterStart);
                 }
-                foreach (var line in lines)
+                var feed = Task.Run(() =>
                 {
-                    input.Lines.Add(line);
-                }
-                input.Lines.CompleteAdding();
-                Assert.True(main.Wait(TimeSpan.FromSeconds(120)));
+                    foreach (var step in steps)
+                    {
+                        if (step is Func<bool> reached)
+                        {
+                            SpinWait.SpinUntil(() => reached() || main.IsCompleted, TimeSpan.FromSeconds(120));
+                        }
+                        else
+                        {
+                            input.Lines.Add((string)step);
+                        }
+                    }
+                    input.Lines.CompleteAdding();
+                });
+                Assert.True(main.Wait(TimeSpan.FromSeconds(240)));
+                feed.Wait();
             }
             finally
             {

@@ -77,7 +77,6 @@ namespace Gotham_Mac
             _logHelper.LogEnter();
             _rows = _deviceManager.AppUserDevices.OfType<SmartAppDeviceDataContract>()
                 .Select(d => PickerDeviceVm.GetNewDevice(d, _deviceManager, null, _connectionHelper, logHelper: _logHelper)).ToList();
-            _rows.AddRange(await SetupModePrinters());
             _printers.RemoveAllItems();
             _printers.AddItems(_rows.Select(r => $"{r.ModelName} [{r.AddressString}]").ToArray());
             var selected = _rows.FirstOrDefault(r => r.DeviceModel.Equals(_deviceManager.SelectedItem));
@@ -91,6 +90,13 @@ namespace Gotham_Mac
                 _printerStatus.StringValue = (string)new StatusToStringConverter().Convert(selected.CompositeStatusVm, typeof(string), null);
             }
             await LoadTilesAsync();
+            var rows = _rows;
+            var setupMode = await SetupModePrinters();
+            if (rows == _rows)
+            {
+                _rows.AddRange(setupMode);
+                _printers.AddItems(setupMode.Select(r => $"{r.ModelName} [{r.AddressString}]").ToArray());
+            }
             _logHelper.LogExit(selected?.ToString());
         }
 

@@ -542,13 +542,12 @@ namespace IXVEVO.ExtensionsVm.OobeSetup.Abstractions
         }
 
         /// <summary>
-        /// The printer picker has its own list of printers in setup mode, so a setup it starts
-        /// does not look for them again; bForce counts any start as one from the picker.
+        /// Whether the setup starts from a printer chosen in the printer picker, so it need not
+        /// look for one; bForce counts any start as one. The picker's Add Printer chooses none.
         /// </summary>
         public bool StartingFromDevicePicker(string launchFrom, bool bForce = false)
         {
             return bForce
-                || launchFrom == OobeLaunchFrom.DPEntryPoint.ToString()
                 || launchFrom == OobeLaunchFrom.DPDeviceClickedEntry.ToString()
                 || launchFrom == OobeLaunchFrom.DPBeaconingClickedEntry.ToString();
         }
