@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using AppKit;
-using Gotham_CustomControls;
 using IXVEVO.ExtensionsVm.OwsContentVm;
 using IXVEVO.ExtensionsVm.OobeSetup;
 

@@ -559,11 +559,11 @@ namespace IXVEVO.ExtensionsVm.OobeSetup.Abstractions
         public bool AssociateCurrentPrinterUsingPSDr()
         {
             var model = CurrentDevice?.ModelName;
-            var queues = (Foundation.NSArray)new PrintQueueManager().InstalledPrintQueues.Object;
+            var queues = (NSArray)new PrintQueueManager().InstalledPrintQueues.Object;
             string queue = null;
             for (nuint i = 0; model != null && queue == null && i < queues.Count; i++)
             {
-                var name = Foundation.NSString.FromHandle(queues.ValueAt(i));
+                var name = NSString.FromHandle(queues.ValueAt(i));
                 queue = name.Contains(model) ? name : null;
             }
             if (queue == null)
