@@ -147,6 +147,31 @@ namespace Gotham_Mac.Tests.Oobe
         }
 
         [Fact]
+        public async Task AUserOnboardingNavigationStartsTheWizardWhichRunsTheUsersSessionAndGoesHome()
+        {
+            var sessions = StartedProgram.Server.Service<StandInServices.OwsService>().Sessions.Count;
+            try
+            {
+                var shown = Screen.RunWaiting(() =>
+                    {
+                        ((LogonService)LogonServiceActive.Instance).SignInTestUser("Ada", "Lovelace", "ada@example.com");
+                        var args = new OobeExtCommandEventArgs { LaunchFrom = OobeLaunchFrom.UserOnboardingLaunch.ToString(), onBoardingType = IXVEVO.OwsCommunication.OwsSetupOnboardingType.freshInstall };
+                        AppDelegate.MainWindow.Home.RaiseNavigationCommandEvent(PageId.OobeInitialize, args);
+                    },
+                    () => Helper.CurrentState == OobeProgressStates.OwsUserCmplt, HomeLoaded, "show");
+
+                Assert.Contains("button AddPrinter", shown);
+                var session = StartedProgram.Server.Service<StandInServices.OwsService>().Sessions.Skip(sessions).Single();
+                Assert.True(session.IsUserSession);
+                AssertInOrder(Helper.CumulativeStateString.ToString(), OobeProgressStates.User, OobeProgressStates.OwsUserCmplt);
+            }
+            finally
+            {
+                await AppDelegate.AppSettings.DeleteAppSetting("HPSmartSettings.xml", "UserOnboardingCompleted");
+            }
+        }
+
+        [Fact]
         public async Task TheUsbInstanceRemovalRefusesWhileTheOldQueueIsThereAndGoesOnOnceItIsGone()
         {
             using (new SavedState())
