@@ -1,14 +1,15 @@
 namespace IXVEVO.Jarvis.Definitions
 {
     /// <summary>
-    /// How giving a printer its Wi-Fi network went.
+    /// Outcome of configuring a printer's or this computer's Wi-Fi. Error comes first, so a result
+    /// not set reads as a failure.
     /// </summary>
     public enum WifiConfigResult
     {
         Error,
         Success,
-        BadCredentials,
         Cancelled,
+        BadCredentials,
         InternalAppError,
         OutOfBandSecurity,
         BusyState,

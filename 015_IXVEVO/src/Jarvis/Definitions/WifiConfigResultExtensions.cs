@@ -3,8 +3,8 @@ namespace IXVEVO.Jarvis.Definitions
     public static class WifiConfigResultExtensions
     {
         /// <summary>
-        /// The result of joining a network as a configuration result: a join the network refused
-        /// counts as bad credentials, one that could not be tried as an error.
+        /// The configuration outcome of a join or leave: success stays success, a missing adapter
+        /// is the program's own error, anything else is an error.
         /// </summary>
         public static WifiConfigResult As(WifiConnectResult connectResult)
         {
@@ -12,8 +12,8 @@ namespace IXVEVO.Jarvis.Definitions
             {
                 case WifiConnectResult.Success:
                     return WifiConfigResult.Success;
-                case WifiConnectResult.NotSuccess:
-                    return WifiConfigResult.BadCredentials;
+                case WifiConnectResult.AdapterNotFound:
+                    return WifiConfigResult.InternalAppError;
                 default:
                     return WifiConfigResult.Error;
             }
