@@ -27,5 +27,14 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         {
             return helper.VerifyUsbConnection(device);
         }
+
+        /// <summary>
+        /// Whether the printer answers over the device's connection: its network address, else its
+        /// USB cable.
+        /// </summary>
+        public static Task<bool> VerifyDeviceConnection(IConnectionHelper connectionHelper, DeviceDataContract device, bool updateDevice)
+        {
+            return device.IsNetworkConnected ? connectionHelper.VerifyNetworkConnection(device, updateDevice) : connectionHelper.VerifyUsbConnection(device);
+        }
     }
 }

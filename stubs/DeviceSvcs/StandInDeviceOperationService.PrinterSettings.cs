@@ -56,43 +56,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             return Task.FromResult(true);
         }
 
-        /// <summary>
-        /// A connected port has the printer's address, Wi-Fi Direct its own.
-        /// </summary>
-        public Task<bool> GetIPSettings(DeviceDataContract device, List<ConnectivityPortType> ports, Action<List<IPSettings>> setSettings)
-        {
-            var printer = Reach(device);
-            if (printer == null)
-            {
-                return Task.FromResult(false);
-            }
-            var settings = (printer.Network?.Ports ?? new Dictionary<ConnectivityPortType, bool>())
-                .Where(p => ports.Contains(p.Key))
-                .Select(p => new IPSettings
-                {
-                    ConnectivityPort = p.Key,
-                    IsConnected = p.Value,
-                    IPv4Settings = new IPv4Settings
-                    {
-                        IPv4Address = new IPv4AddressSettings { IPv4Address = !p.Value ? null : p.Key == ConnectivityPortType.WifiDirectMode2 ? WifiDirectAddress : printer.Network.IpAddress }
-                    }
-                })
-                .ToList();
-            setSettings?.Invoke(settings);
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> GetActiveWifiProfile(DeviceDataContract device, Action<WifiProfileSettings> setProfile)
-        {
-            var ssid = Reach(device)?.Network?.Ssid;
-            if (string.IsNullOrEmpty(ssid))
-            {
-                return Task.FromResult(false);
-            }
-            setProfile?.Invoke(new WifiProfileSettings { SSID = ssid });
-            return Task.FromResult(true);
-        }
-
         public Task<bool> GetNetAppsInfo(DeviceDataContract device, Action<NetAppsInfoContainer> setInfo)
         {
             var printer = Reach(device);

@@ -163,6 +163,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs
                 Uuid = anonymous ? null : printer.Uuid,
                 SerialNumber = anonymous ? null : printer.SerialNumber,
                 ModelName = printer.ModelName,
+                ModelNameFamily = printer.ModelSeriesName,
                 ProductNumber = printer.ProductNumber,
                 IsPasswordSet = string.IsNullOrEmpty(printer.AdminPassword) ? PasswordStatusEnum.NotSet : PasswordStatusEnum.Set,
                 PrivacySupported = printer.PrivacySupported,

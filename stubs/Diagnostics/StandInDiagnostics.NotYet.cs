@@ -13,33 +13,11 @@ namespace IXVEVO.Diagnostics
 {
     public partial class StandInDiagnostics
     {
-        bool IHPDiagnostics.IsPsdrInstalling
-        {
-            get { throw NotYet(); }
-            set { throw NotYet(); }
-        }
-
-        event EventHandler<DriverInstallResult> IHPDiagnostics.PsdrDriverInstalled
-        {
-            add { throw NotYet(); }
-            remove { throw NotYet(); }
-        }
-
         Task<bool> IHPDiagnostics.Init(bool force) => throw NotYet();
-
-        bool IHPDiagnostics.GetSmartDriverInstallFlag() => throw NotYet();
-
-        void IHPDiagnostics.SetSmartDriverInstallFlag(bool bSet) => throw NotYet();
-
-        bool IHPDiagnostics.CanRunDiagnostics() => throw NotYet();
 
         Task<IList<DiagnoseResponse>> IHPDiagnostics.RunJustInstalledTests(string printQueueName) => throw NotYet();
 
         Task<InstallPrinterResponse> IHPDiagnostics.InstallDriver(string ipAddress, string uuid, string launchFrom) => throw NotYet();
-
-        Task<InstallPrinterResponse> IHPDiagnostics.AutoInstallDriver(DeviceDataContract currentDevice, string launchFrom) => throw NotYet();
-
-        Task<WifiPassphraseResponse> IHPDiagnostics.GetWirelessPassPhrase() => throw NotYet();
 
         Task<GetNwCategoryResponse> IHPDiagnostics.GetNetworkCategory() => throw NotYet();
 

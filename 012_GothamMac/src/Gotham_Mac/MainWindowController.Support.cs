@@ -31,7 +31,7 @@ namespace Gotham_Mac
 
         private void AddSupportPages()
         {
-            var diagnostics = new StandInDiagnostics((StandInDeviceManager)AppDelegate.DeviceManager);
+            var diagnostics = AppDelegate.Diagnostics;
             _pages[PageId.ActionCenter] = async param =>
             {
                 var device = BaseViewController.SelectedDevice?.Device;

@@ -72,6 +72,7 @@ namespace Gotham_Mac
             AddWebPages();
             AddAgreementsPages();
             AddSupportPages();
+            AddOobePages();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer's network port.
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer's network port; the two spellings of the
+// Wi-Fi and of the wired port are one value each.
 namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
 {
     public enum ConnectivityPortType
@@ -6,6 +7,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         WifiDirectMode2,
         Wifi,
         Wired,
-        TrustedWired
+        TrustedWired,
+        WiFiDirect,
+        WapManaged,
+        Ethernet = Wired,
+        PrimaryWifi = Wifi
     }
 }

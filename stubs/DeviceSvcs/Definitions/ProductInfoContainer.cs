@@ -23,5 +23,9 @@ namespace IXVEVO.Jarvis.DeviceSvcs.Definitions
         /// </summary>
         public string ProductConfigDynAsString { get; set; }
 
+        /// <summary>
+        /// The name of the printer's model family (its series).
+        /// </summary>
+        public string ModelNameFamily { get; set; }
     }
 }

@@ -66,14 +66,14 @@ namespace Gotham_Mac.Tests.Agreements
             {
                 File.Delete(SettingsPath);
 
-                var shown = Screen.Run("show", "click Continue", "show", "click UsageData", "click Accept").Split("window ");
+                var shown = Screen.Run("show", "click Continue", "show", "click UsageData", "click Accept", "").Split("window ");
 
                 Assert.Contains("label WelcomePage \"http://127.0.0.1:8977/hpc3/in-app/mac/welcome?appInstanceId=" + await Saved("AlpacaId") + "&", shown[1]);
                 Assert.Contains("&newUser=true\"", shown[1]);
                 Assert.Contains("Share how you use the app and your printer", shown[2]);
                 Assert.Contains("checkbox UsageData \"[ ] Share app usage data\"", shown[2]);
-                // On to the setup wizard's user onboarding.
-                Assert.Equal(PageId.OobeInitialize, AppDelegate.MainWindow.TitleBar.CurrentNavPageId);
+                // On to the setup wizard's user onboarding, which asks the user to sign in.
+                Assert.Contains("alert [Informational] Sign in", shown[2]);
                 Assert.Equal(new[] { "True", "2", "True" }, new[] { await Saved("AppUsageDataOptin"), await Saved("AlpacaPeptoUserConsentVersion"), await Saved("FirstAppLaunchComplete") });
                 Assert.Contains(UsageDataPurpose, await OptedInPurposes());
 

@@ -120,7 +120,7 @@ namespace Gotham_Mac.Tests.Settings
             try
             {
                 var usb = Screen.Run("choose Printers " + UsbPrinter, "click PrinterSettings", "click NetworkInformation", "show");
-                Assert.Contains("label WifiNetworkStatus \"Not supported\"\n        label EthernetNetworkStatus \"Not supported\"\n        label USBStatus \"Connected\"\n        label WifiDirectOnOff \"Off\"\n", usb);
+                Assert.Contains("label WifiNetworkStatus \"Not connected\"\n        label EthernetNetworkStatus \"Not supported\"\n        label USBStatus \"Connected\"\n        label WifiDirectOnOff \"Off\"\n", usb);
             }
             finally
             {
