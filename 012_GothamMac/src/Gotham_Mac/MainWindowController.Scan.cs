@@ -35,15 +35,21 @@ namespace Gotham_Mac
                 await _chooseSource.InitDevice(BaseViewController.SelectedDevice?.Device?.DeviceModel, AppDelegate.ConnectionHelper);
                 return new ChooseSourceViewController(_chooseSource);
             };
-            _pages[PageId.ScanStart] = param =>
+            _pages[PageId.ScanStart] = async param =>
             {
+                if (param != null && !(param is ScanCaptureNavParms))
+                {
+                    // A scan another page starts (the fax page, with its tile's command) begins a capture of its own,
+                    // as the source chooser does; going back to the scan page goes on with the capture.
+                    await _pages[PageId.ScanCaptureChooseSource](param);
+                }
                 var vm = new MacScanViewModel(BaseViewController.SelectedDevice?.Device?.DeviceModel, new BackgroundTaskHelper(), AppDelegate.FileSystem, AppDelegate.ConnectionHelper, AppDelegate.AppSettings, ScanSettingsXml, SystemInfoStatic.GetAppVersion(), _logger)
                 {
                     SettingsViewModel = new ScanSettingViewModel(),
                     SourceViewModel = _chooseSource
                 };
                 vm.Init(_titleBar);
-                return System.Threading.Tasks.Task.FromResult<NSViewController>(new ScanViewController(vm));
+                return new ScanViewController(vm);
             };
             _pages[PageId.DocExtract] = async param =>
             {

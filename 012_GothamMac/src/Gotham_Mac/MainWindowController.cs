@@ -70,6 +70,7 @@ namespace Gotham_Mac
             AddOwsPages();
             AddScanPages();
             AddWebPages();
+            AddSoftFaxPages();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,7 +19,8 @@ namespace Scan
     /// <summary>
     /// The pages scanned and imported: the selected one (else the first) can be turned a quarter
     /// clockwise, cropped (left, top, width, height in pixels), printed on the print page, and all of them
-    /// saved where the save panel says (the second page and on beside the first, numbered).
+    /// saved where the save panel says (the second page and on beside the first, numbered). A scan another
+    /// page started (the fax page) hands the pages back to it.
     /// </summary>
     public class ScanResultsViewController : BaseViewController
     {
@@ -38,6 +40,11 @@ namespace Scan
             _pages.DataSource = new ListTableSource(() => _manager.Images.Select((p, i) => $"{i + 1}. {Path.GetFileName(p.Path)} {p.Width} x {p.Height}").ToList());
         }
 
+        /// <summary>
+        /// Where the pages go back to, for a scan another page started; null for the scan's own.
+        /// </summary>
+        public Func<List<IHPFile>, Task> HandBack { get; set; }
+
         private CapturedImage Selected => _manager.Images.ElementAtOrDefault((int)_pages.SelectedRow) ?? _manager.Images.FirstOrDefault();
 
         public override void LoadView()
@@ -53,6 +60,10 @@ namespace Scan
             View.AddSubview(NSButton.CreateButton("Print", () => RaiseNavigationCommandEvent(PageId.FilePicker, Selected?.Path)));
             View.AddSubview(NSButton.CreateButton("Save", async () => await Save()));
             View.AddSubview(_saved);
+            if (HandBack != null)
+            {
+                View.AddSubview(NSButton.CreateButton("Fax", async () => await HandBack(_manager.Images.Select(p => (IHPFile)new HPFile(p.Path)).ToList())));
+            }
         }
 
         /// <summary>

@@ -62,5 +62,10 @@ namespace IXVEVO.Jarvis.Auth
         /// empty when nobody is signed in.
         /// </summary>
         KeyValuePair<string, string> GetCurrentAuthorization();
+
+        /// <summary>
+        /// SignInUser with the status callback first.
+        /// </summary>
+        Task<bool> SignInUser(Action<int> statusCode, bool createAccount);
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for the vendor's sign-in service (IXVEVO.Jarvis.Auth): there is no account server here, so no
 // user is signed in until SignInUser's prompt on the stand-in screen takes the user's e-mail address (an
 // empty line cancels, an address without @ is refused), or a test's own call to SignInTestUser signs one
-// in. Then it gives that user's names, e-mail and an access code, refreshes the code and logs out as
-// asked.
+// in. Then it gives that user's names, e-mail and an access code, which stays valid until a forced refresh
+// replaces it, and logs out as asked.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -85,7 +85,10 @@ namespace IXVEVO.Jarvis.Auth
                 statusCode?.Invoke(401);
                 return Task.FromResult(false);
             }
-            AccessCode = Guid.NewGuid().ToString("N");
+            if (forceRefresh)
+            {
+                AccessCode = Guid.NewGuid().ToString("N");
+            }
             statusCode?.Invoke(200);
             return Task.FromResult(true);
         }
@@ -133,6 +136,11 @@ namespace IXVEVO.Jarvis.Auth
         public KeyValuePair<string, string> GetCurrentAuthorization()
         {
             return AccessCode == null ? default(KeyValuePair<string, string>) : new KeyValuePair<string, string>("Bearer", AccessCode);
+        }
+
+        public Task<bool> SignInUser(Action<int> statusCode, bool createAccount)
+        {
+            return SignInUser(createAccount, statusCode);
         }
     }
 }

@@ -3,8 +3,12 @@
 // page. The navigation delegate hears when the navigation starts and when it finishes, or fails: with the
 // HTTP status as the error's code when the server answers with an error, with NSURLErrorCannotConnectToHost
 // (-1004) when nothing answers and NSURLErrorUnsupportedURL (-1002) for an address it can't fetch. A load
-// started meanwhile replaces the one before it.
+// started meanwhile replaces the one before it. The page's links show as buttons inside the view; clicking
+// one loads its address.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using CoreGraphics;
@@ -18,6 +22,7 @@ namespace WebKit
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         private WKNavigation _current;
+        private List<NSButton> _links = new List<NSButton>();
 
         public WKWebView(CGRect frame)
             : base(frame)
@@ -42,6 +47,7 @@ namespace WebKit
             _current = navigation;
             Url = request.Url;
             Title = null;
+            _links.ForEach(l => l.RemoveFromSuperview());
             NavigationDelegate?.DidStartProvisionalNavigation(this, navigation);
             Load(request.Url.AbsoluteString, navigation);
             return navigation;
@@ -50,6 +56,7 @@ namespace WebKit
         private async void Load(string address, WKNavigation navigation)
         {
             string title = null;
+            var links = new List<NSButton>();
             NSError error = null;
             if (address != "about:blank")
             {
@@ -59,6 +66,8 @@ namespace WebKit
                     {
                         var page = await response.Content.ReadAsStringAsync();
                         title = Regex.Match(page, "<title>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value.Trim();
+                        links = Regex.Matches(page, "<a\\s[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Singleline)
+                            .Select(m => Link(new Uri(new Uri(address), WebUtility.HtmlDecode(m.Groups[1].Value)), WebUtility.HtmlDecode(m.Groups[2].Value).Trim())).ToList();
                         if (!response.IsSuccessStatusCode)
                         {
                             error = new NSError(new NSString("HTTP"), (int)response.StatusCode);
@@ -80,6 +89,8 @@ namespace WebKit
             }
             _current = null;
             Title = title;
+            _links = links;
+            _links.ForEach(AddSubview);
             if (error == null)
             {
                 NavigationDelegate?.DidFinishNavigation(this, navigation);
@@ -88,6 +99,11 @@ namespace WebKit
             {
                 NavigationDelegate?.DidFailProvisionalNavigation(this, navigation, error);
             }
+        }
+
+        private NSButton Link(Uri address, string text)
+        {
+            return NSButton.CreateButton(text, () => LoadRequest(new NSUrlRequest(new NSUrl(address.AbsoluteUri))));
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using IXVEVO.Jarvis.Logger;
 
 namespace IXVEVO.Jarvis.Http
@@ -111,6 +113,12 @@ namespace IXVEVO.Jarvis.Http
         public Task<IHttpResponseMessage> PutAsync(string resource, IHttpContent content, CancellationToken cancellationToken = default(CancellationToken), TimeSpan timeout = default(TimeSpan))
         {
             return SendAsync(HttpMethod.Put, ToUri(resource), content, cancellationToken, timeout);
+        }
+
+        public Dictionary<string, string> ParseUriQuery(Uri uri)
+        {
+            var query = HttpUtility.ParseQueryString(uri.Query);
+            return query.AllKeys.Where(k => k != null).ToDictionary(k => k, k => query[k]);
         }
 
         private Uri ToUri(string resource)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 
 namespace IXVEVO.Jarvis.Http
@@ -27,6 +29,8 @@ namespace IXVEVO.Jarvis.Http
         {
             _response.EnsureSuccessStatusCode();
         }
+
+        public IEnumerable<KeyValuePair<string, string>> Headers => _response.Headers.Select(h => new KeyValuePair<string, string>(h.Key, string.Join(",", h.Value)));
 
         public void Dispose()
         {

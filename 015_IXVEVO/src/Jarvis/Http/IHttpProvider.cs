@@ -55,5 +55,10 @@ namespace IXVEVO.Jarvis.Http
         Task<IHttpResponseMessage> PostAsync(Uri uri, IHttpContent content, CancellationToken cancellationToken = default(CancellationToken), TimeSpan timeout = default(TimeSpan));
 
         Task<IHttpResponseMessage> PutAsync(string resource, IHttpContent content, CancellationToken cancellationToken = default(CancellationToken), TimeSpan timeout = default(TimeSpan));
+
+        /// <summary>
+        /// The parameters of the address's query by name, their values unescaped.
+        /// </summary>
+        Dictionary<string, string> ParseUriQuery(Uri uri);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 
 namespace IXVEVO.Jarvis.Http
@@ -15,5 +16,10 @@ namespace IXVEVO.Jarvis.Http
 
         /// <exception cref="System.Net.Http.HttpRequestException">The status is not a success.</exception>
         void EnsureSuccessStatusCode();
+
+        /// <summary>
+        /// The response's headers, a header's values joined by commas.
+        /// </summary>
+        IEnumerable<KeyValuePair<string, string>> Headers { get; }
     }
 }
