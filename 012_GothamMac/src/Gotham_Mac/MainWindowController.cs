@@ -73,6 +73,7 @@ namespace Gotham_Mac
             AddAgreementsPages();
             AddSupportPages();
             AddOobePages();
+            AddSoftFaxPages();
         }
 
         /// <summary>
