@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
+using AppKit;
 using Gotham_Common;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionsVm.OwsContentVm;
@@ -7,6 +9,7 @@ using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.DeviceSvcs.CdmBaseTypes.CloudServices;
 using IXVEVO.Jarvis.Http;
+using Settings;
 using IXVEVO.OwsCommunication;
 using StandInServices;
 using Xunit;
@@ -28,13 +31,18 @@ namespace Gotham_Mac.Tests.Ows
         public void SignedInTheSessionRunsEachActionOnThePrinterClaimsItAndGoesBack()
         {
             LogonService user = null;
-            // The page shows while the session runs (the web services registration takes ten
-            // seconds), then goes back.
-            var shown = Screen.Run(() =>
+            var sessions = Ows.Sessions.Count;
+            // The page shows the web frame once the session's first action (StartWebFrame) is done,
+            // and goes back when the session has ended.
+            Func<bool> frameShown = () => Ows.Sessions.Skip(sessions).Any(s => s.Model == NetworkPrinter && s.Completions.Count > 0);
+            Func<bool> wentBack = () => Ows.Sessions.Skip(sessions).Any(s => s.Model == NetworkPrinter && s.State == "ended")
+                && AppDelegate.MainWindow?.CurrentPage is NSViewController page && !(page is EnableWebServicesViewController)
+                && !page.ChildViewControllers.Any(c => c is EnableWebServicesViewController);
+            var shown = Screen.RunWaiting(() =>
             {
                 user = (LogonService)LogonServiceActive.Instance;
                 user.SignInTestUser("Ada", "Lovelace", "ada@example.com");
-            }, "click PrinterSettings", "click Enable Web Services", "show", "show", "show", "show", "show", "show").Split("window ");
+            }, "click PrinterSettings", "click Enable Web Services", frameShown, "show", wentBack, "show").Split("window ");
 
             Assert.Contains("label WebFrame \"http://127.0.0.1:8977/ows/v7/installs/", shown[1]);
             Assert.Contains("view SideMenu", shown.Last());
