@@ -1,8 +1,10 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer's print
 // capabilities, and the status of the user's printers read again by id.
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
+using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 
 namespace IXVEVO.Jarvis.DeviceSvcs
@@ -22,6 +24,14 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         {
             var devices = AppUserDevices.Append(SelectedItem).Where(d => d != null && d.DeviceId == deviceId).Distinct().ToList();
             return Task.WhenAll(devices.Select(RefreshAsync));
+        }
+
+        /// <summary>
+        /// As UpdateIsClaimedPrinter: a remote printer is one the user claimed.
+        /// </summary>
+        public Task<bool> UpdateIsRemotePrinter(DeviceDataContract device, Action<IConnectedRemotePrinter> setRemotePrinter)
+        {
+            return UpdateIsClaimedPrinter(device, setRemotePrinter);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using IXVEVO.Jarvis.Auth;
 
 namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
 {
-    public interface IConnectedService
+    public partial interface IConnectedService
     {
         /// <summary>
         /// Reads the printers the signed-in user's account has claimed; false when nobody is

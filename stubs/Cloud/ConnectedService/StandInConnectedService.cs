@@ -10,7 +10,7 @@ using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 
 namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
 {
-    public class StandInConnectedService : IConnectedService
+    public partial class StandInConnectedService : IConnectedService
     {
         private readonly StandInDeviceManager _deviceManager;
 

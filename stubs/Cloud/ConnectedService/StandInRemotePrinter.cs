@@ -4,7 +4,7 @@ using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 
 namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
 {
-    public class StandInRemotePrinter : IConnectedRemotePrinter
+    public partial class StandInRemotePrinter : IConnectedRemotePrinter
     {
         public StandInRemotePrinter(StandInPrinter printer)
         {
@@ -12,7 +12,14 @@ namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
             SerialNumber = printer.SerialNumber;
             Uuid = printer.Uuid;
             claimedPrinter = printer.Uuid;
-            claimedPrinterInfo = new ClaimedPrinterInfo { email_address = printer.PrinterEmail };
+            claimedPrinterInfo = new ClaimedPrinterInfo
+            {
+                email_address = printer.PrinterEmail,
+                printer_id = printer.Uuid,
+                printer_uuid = printer.Uuid,
+                make_and_model = printer.ModelName,
+                optimizedConnectivity = true
+            };
         }
 
         public string ModelName { get; }

@@ -1,7 +1,7 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a printer claimed in the user's cloud account.
 namespace IXVEVO.Jarvis.DeviceSvcs.HpConnected
 {
-    public interface IConnectedRemotePrinter
+    public partial interface IConnectedRemotePrinter
     {
         /// <summary>
         /// The claimed printer's cloud id.

@@ -3,7 +3,7 @@ using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 
 namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
 {
-    public class StandInPrintJob
+    public partial class StandInPrintJob
     {
         public string Uri { get; set; }
 

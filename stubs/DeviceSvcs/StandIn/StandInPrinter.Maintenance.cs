@@ -185,7 +185,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
                 EndAlignment(PenCalibrationState.Off);
                 return;
             }
-            PageCount++;
+            PageCount += job.Impressions;
             Log("printed " + job.Page);
             if (job != _alignment)
             {

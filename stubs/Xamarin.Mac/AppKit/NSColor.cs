@@ -37,5 +37,24 @@ namespace AppKit
         {
             return new NSColor(red / 255f, green / 255f, blue / 255f, 1);
         }
-    }
+    
+
+        [ThreadStatic]
+        private static NSColor _fill;
+
+        /// <summary>
+        /// The colour NSBezierPath fills with; black until one is set.
+        /// </summary>
+        internal static SkiaSharp.SKColor Fill => (_fill ?? Black).SkColor;
+
+        private SkiaSharp.SKColor SkColor => new SkiaSharp.SKColor((byte)(CGColor.Components[0] * 255), (byte)(CGColor.Components[1] * 255), (byte)(CGColor.Components[2] * 255), (byte)(CGColor.Alpha * 255));
+
+        /// <summary>
+        /// Makes the colour the one paths are filled with.
+        /// </summary>
+        public void SetFill()
+        {
+            _fill = this;
+        }
+}
 }

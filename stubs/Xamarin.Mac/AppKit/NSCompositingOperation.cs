@@ -3,6 +3,8 @@ namespace AppKit
 {
     public enum NSCompositingOperation : ulong
     {
-        Copy = 1
+        Copy = 1,
+        SourceOver = 2,
+        SourceAtop = 5
     }
 }

@@ -50,5 +50,14 @@ namespace AppKit
         {
             Activated?.Invoke(this, EventArgs.Empty);
         }
-    }
+    
+
+        /// <summary>
+        /// Fits the control to its content; the stand-in's controls have no drawn size to fit, so the
+        /// frame stays as it is.
+        /// </summary>
+        public virtual void SizeToFit()
+        {
+        }
+}
 }

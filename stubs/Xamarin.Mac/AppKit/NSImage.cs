@@ -88,6 +88,7 @@ namespace AppKit
                 _cgImage = new CGImage(bitmap);
             }
             _focused = this;
+            _transform = SKMatrix.Identity;
         }
 
         public void UnlockFocus()
@@ -95,6 +96,7 @@ namespace AppKit
             if (_focused == this)
             {
                 _focused = null;
+                _transform = SKMatrix.Identity;
             }
         }
 
@@ -140,27 +142,66 @@ namespace AppKit
 
         /// <summary>
         /// Draws the source part of the image (all of it for an empty rectangle) into the destination of
-        /// the image whose focus is locked.
+        /// the image whose focus is locked, through the transform concatenated there.
         /// </summary>
         public void DrawInRect(CGRect dstSpacePortionRect, CGRect srcSpacePortionRect, NSCompositingOperation op, nfloat requestedAlpha)
         {
-            var target = _focused?.CGImage;
-            if (target == null || CGImage == null)
+            if (CGImage == null)
             {
                 return;
             }
-            var height = CGImage.Bitmap.Height;
-            SKRect? source = srcSpacePortionRect.IsEmpty ? (SKRect?)null : SKRect.Create((float)srcSpacePortionRect.X, (float)(height - srcSpacePortionRect.Y - srcSpacePortionRect.Height), (float)srcSpacePortionRect.Width, (float)srcSpacePortionRect.Height);
-            var destination = SKRect.Create((float)dstSpacePortionRect.X, (float)(target.Bitmap.Height - dstSpacePortionRect.Y - dstSpacePortionRect.Height), (float)dstSpacePortionRect.Width, (float)dstSpacePortionRect.Height);
-            using (var canvas = new SKCanvas(target.Bitmap))
+            using (var canvas = FocusedCanvas())
             {
+                if (canvas == null)
+                {
+                    return;
+                }
+                var height = CGImage.Bitmap.Height;
+                SKRect? source = srcSpacePortionRect.IsEmpty ? (SKRect?)null : SKRect.Create((float)srcSpacePortionRect.X, (float)(height - srcSpacePortionRect.Y - srcSpacePortionRect.Height), (float)srcSpacePortionRect.Width, (float)srcSpacePortionRect.Height);
+                // The picture's top row goes to the top of the destination, AppKit's y running upwards.
+                canvas.Translate((float)dstSpacePortionRect.X, (float)(dstSpacePortionRect.Y + dstSpacePortionRect.Height));
+                canvas.Scale(1, -1);
+                var destination = SKRect.Create((float)dstSpacePortionRect.Width, (float)dstSpacePortionRect.Height);
                 if (op == NSCompositingOperation.Copy)
                 {
                     canvas.ClipRect(destination);
                     canvas.Clear(SKColors.Transparent);
                 }
-                CGImage.Draw(canvas, source, destination);
+                CGImage.Draw(canvas, source, destination, op == NSCompositingOperation.SourceAtop ? SKBlendMode.SrcATop : SKBlendMode.SrcOver);
             }
+        }
+
+        public void Draw(CGRect dstRect, CGRect srcRect, NSCompositingOperation op, nfloat delta)
+        {
+            DrawInRect(dstRect, srcRect, op, delta);
+        }
+
+        /// <summary>
+        /// The transform concatenated on the drawing of the image whose focus is locked.
+        /// </summary>
+        internal static SKMatrix Transform
+        {
+            get { return _transform; }
+            set { _transform = value; }
+        }
+
+        [ThreadStatic]
+        private static SKMatrix _transform;
+
+        /// <summary>
+        /// A canvas on the pixels of the image whose focus is locked, in AppKit's coordinates through the
+        /// transform concatenated there; null when no image's focus is locked.
+        /// </summary>
+        internal static SKCanvas FocusedCanvas()
+        {
+            var target = _focused?.CGImage;
+            if (target == null)
+            {
+                return null;
+            }
+            var canvas = new SKCanvas(target.Bitmap);
+            canvas.SetMatrix(new SKMatrix(1, 0, 0, 0, -1, target.Bitmap.Height, 0, 0, 1).PreConcat(_transform));
+            return canvas;
         }
     }
 }

@@ -123,5 +123,21 @@ namespace AppKit
         {
             Close();
         }
-    }
+    
+
+        /// <summary>
+        /// The title bar's button of the kind (a button of the window's own, hidden or not).
+        /// </summary>
+        public NSButton StandardWindowButton(NSWindowButton button)
+        {
+            if (!_standardButtons.TryGetValue(button, out var control))
+            {
+                control = new NSButton { Identifier = button.ToString() };
+                _standardButtons[button] = control;
+            }
+            return control;
+        }
+
+        private readonly System.Collections.Generic.Dictionary<NSWindowButton, NSButton> _standardButtons = new System.Collections.Generic.Dictionary<NSWindowButton, NSButton>();
+}
 }

@@ -53,6 +53,7 @@ namespace CoreGraphics
         /// </summary>
         public CGImage ToImage()
         {
+            ToGray();
             var bitmap = new SKBitmap(_info);
             var row = _info.Width * 4;
             var pixels = bitmap.GetPixels();
@@ -66,5 +67,35 @@ namespace CoreGraphics
         public void Dispose()
         {
         }
-    }
+    
+
+        private readonly bool _gray;
+
+        /// <summary>
+        /// A context over a buffer of its own (data IntPtr.Zero, any bytesPerRow); in a grey colour
+        /// space what is drawn keeps only its brightness.
+        /// </summary>
+        public CGBitmapContext(IntPtr data, nint width, nint height, nint bitsPerComponent, nint bytesPerRow, CGColorSpace colorSpace, CGImageAlphaInfo bitmapInfo)
+            : this(new byte[width * height * 4], width, height, 8, width * 4, colorSpace, CGBitmapFlags.PremultipliedLast)
+        {
+            if (data != IntPtr.Zero)
+            {
+                throw new ArgumentException("The stand-in draws only into a buffer of its own here", nameof(data));
+            }
+            _gray = colorSpace.IsGray;
+        }
+
+        /// <summary>
+        /// Makes each pixel grey of its brightness when the context is grey.
+        /// </summary>
+        private void ToGray()
+        {
+            for (var i = 0; _gray && i < _data.Length; i += 4)
+            {
+                var y = (byte)(0.299 * _data[i] + 0.587 * _data[i + 1] + 0.114 * _data[i + 2]);
+                _data[i] = _data[i + 1] = _data[i + 2] = y;
+                _data[i + 3] = 255;
+            }
+        }
+}
 }

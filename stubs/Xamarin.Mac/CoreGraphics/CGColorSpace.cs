@@ -17,5 +17,16 @@ namespace CoreGraphics
         public void Dispose()
         {
         }
-    }
+    
+
+        /// <summary>
+        /// Grey: a context of it keeps the brightness of what is drawn.
+        /// </summary>
+        public static CGColorSpace CreateDeviceGray()
+        {
+            return new CGColorSpace { IsGray = true };
+        }
+
+        internal bool IsGray { get; private set; }
+}
 }

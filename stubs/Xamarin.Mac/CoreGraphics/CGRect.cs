@@ -85,5 +85,11 @@ namespace CoreGraphics
             var top = Y + Height < rect.Y + rect.Height ? Y + Height : rect.Y + rect.Height;
             this = new CGRect(left, bottom, right - left, top - bottom);
         }
-    }
+    
+
+        public static implicit operator CGRect(System.Drawing.RectangleF rect)
+        {
+            return new CGRect(rect.X, rect.Y, rect.Width, rect.Height);
+        }
+}
 }

@@ -46,5 +46,11 @@ namespace CoreGraphics
         {
             return HashCode.Combine(Width, Height);
         }
-    }
+    
+
+        public static explicit operator System.Drawing.SizeF(CGSize size)
+        {
+            return new System.Drawing.SizeF((float)size.Width, (float)size.Height);
+        }
+}
 }

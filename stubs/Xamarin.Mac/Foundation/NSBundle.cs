@@ -59,5 +59,8 @@ namespace Foundation
             }
             return new NSDictionary(entries);
         }
-    }
+    
+
+        public string BundleIdentifier => InfoDictionary["CFBundleIdentifier"]?.ToString();
+}
 }

@@ -31,5 +31,43 @@ namespace Foundation
             Directory.CreateDirectory(path);
             return true;
         }
-    }
+    
+
+        /// <summary>
+        /// The folder's URL (created when create is set); null, with the error, for a folder the
+        /// stand-in does not have.
+        /// </summary>
+        public NSUrl GetUrl(NSSearchPathDirectory directory, NSSearchPathDomain domain, NSUrl appropriateForUrl, bool create, out NSError error)
+        {
+            var urls = GetUrls(directory, domain);
+            error = urls.Length == 0 ? new NSError(new NSString("NSCocoaErrorDomain"), 4) : null;
+            return urls.Length == 0 ? null : urls[0];
+        }
+
+        /// <summary>
+        /// Deletes the file or the folder with what it holds; false, with the error, when it could not.
+        /// </summary>
+        public bool Remove(string path, out NSError error)
+        {
+            error = null;
+            try
+            {
+                if (Directory.Exists(path))
+                {
+                    Directory.Delete(path, true);
+                    return true;
+                }
+                if (File.Exists(path))
+                {
+                    File.Delete(path);
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            error = new NSError(new NSString("NSCocoaErrorDomain"), 4);
+            return false;
+        }
+}
 }

@@ -102,5 +102,11 @@ namespace Foundation
                     throw new ArgumentOutOfRangeException(nameof(encoding));
             }
         }
-    }
+    
+
+        /// <summary>
+        /// The extension of the path the string holds, without the dot.
+        /// </summary>
+        public NSString PathExtension => new NSString(System.IO.Path.GetExtension(ToString()).TrimStart('.'));
+}
 }

@@ -183,5 +183,19 @@ namespace Foundation
         {
             return new NSUrl(relativeToUrl == null ? path : System.IO.Path.Combine(relativeToUrl.Path, path), isDir);
         }
-    }
+    
+
+        /// <summary>
+        /// The file URL of the path.
+        /// </summary>
+        public static NSUrl FromFilename(string path)
+        {
+            return new NSUrl(path, false);
+        }
+
+        /// <summary>
+        /// For a file URL, its path.
+        /// </summary>
+        public string RelativePath => Path;
+}
 }

@@ -4,5 +4,7 @@ namespace MobileCoreServices
     public static class UTType
     {
         public static string JPEG => "public.jpeg";
+
+        public static string PNG => "public.png";
     }
 }

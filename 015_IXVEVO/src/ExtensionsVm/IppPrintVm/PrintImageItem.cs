@@ -2,11 +2,9 @@ using AppKit;
 using CoreGraphics;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.ExtensionsVm.IppPrintVm.Abstractions;
-using IXVEVO.Jarvis.DeviceSvcs.Abstractions;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using System;
-using IXVEVO.Jarvis.Storage.Impl;
 using System.Threading.Tasks;
 
 namespace IXVEVO.ExtensionsVm.IppPrintVm

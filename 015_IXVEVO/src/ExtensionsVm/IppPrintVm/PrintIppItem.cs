@@ -6,7 +6,6 @@ using IXVEVO.ExtensionViewModels.CommonUi;
 using System.Collections.Generic;
 using IXVEVO.Jarvis.Logger;
 using Foundation;
-using CoreImage;
 using ImageIO;
 using MobileCoreServices;
 using System.IO;

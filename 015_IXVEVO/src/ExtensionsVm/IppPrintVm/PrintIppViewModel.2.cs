@@ -13,19 +13,14 @@ using System.Text;
 using IXVEVO.ExtensionsVm.IppPrintVm.Abstractions;
 using System.Linq;
 
-using static IXVEVO.Jarvis.Logger.Macros;
 using Newtonsoft.Json;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DevSettings;
-using IXVEVO.Jarvis.SwaggerSvcs;
 using IXVEVO.CoreVm;
 using Foundation;
-using IXVEVO.Jarvis.Discovery.DiscoveryAbstractions;
 using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.SysUtils;
-using MacPSDrBindingLib.PSDrMac;
 using System.Collections.Concurrent;
-using System.ServiceModel.Channels;
 using IXVEVO.Jarvis.Logger;
 
 namespace IXVEVO.ExtensionsVm.IppPrintVm
@@ -138,6 +133,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 throw new ArgumentNullException(nameof(resourceInstance));
             }
             this._resourceInstance = resourceInstance;
+            this._deviceManager = deviceManager;
             if (appSettings == null)
             {
                 throw new ArgumentNullException(nameof(appSettings));

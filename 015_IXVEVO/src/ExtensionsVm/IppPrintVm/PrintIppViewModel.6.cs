@@ -6,32 +6,19 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.CoreVm;
-using IXVEVO.ExtensionProviders;
 using IXVEVO.ExtensionsVm.Conventions;
-using IXVEVO.ExtensionsVm.Definitions.Special;
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.ExtensionViewModels.Interfaces;
 using IXVEVO.ExtensionsVm.IppPrintVm.Abstractions;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
-using IXVEVO.Jarvis.DeviceSvcs.Ipp.Http;
-using IXVEVO.Jarvis.DeviceSvcs.Logging;
-using IXVEVO.Jarvis.DeviceSvcs.Managers;
-using IXVEVO.Jarvis.DeviceSvcs.StatusParser;
 using IXVEVO.Jarvis.Discovery;
-using IXVEVO.Jarvis.HiServices;
 using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.Logger;
-using IXVEVO.Jarvis.Logger.LoggingConventions;
-using IXVEVO.Jarvis.Logger.Serialize;
 using IXVEVO.Jarvis.SysUtils;
 using IXVEVO.Roam;
-using IXVEVO.WebView.Addon.PrintWeb;
-using IXVEVO.WebView.Abstractions.Apis.AppFlow;
 
 using Newtonsoft.Json;
 
-using FsDefinitions = IXVEVO.ExtensionsVm.Definitions.FileSystemDefs;
 using PrintIppDefs = IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using PrintIppWsDefinitions = IXVEVO.Jarvis.DeviceSvcs.Ipp;
 
@@ -322,37 +309,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 IsPrivatePickup = false;
             }
             PrivatePickupOption = privatePickupSelected;
-        }
-
-        internal async Task<bool> SetOptimizedConnectivity()
-        {
-            _logger.LogEnter();
-
-            await Task.Delay(0);
-
-            // Only all-in-one printers are checked; any other device counts as having optimized
-            // connectivity.
-            if ((RemotePrintHelper.CurrentDeviceVm.DiscoveredPrinter as ConnectedDevice)?.isAio == true)
-            {
-                _logger.LogInfo(LogLevel.Info, string.Format("Printer is aio"));
-                bool optimizedConnectivity = RemotePrintHelper.CurrentDeviceVm?.RemotePrinter?.claimedPrinterInfo.optimizedConnectivity == true;
-                bool isOwner = RemotePrintHelper.CurrentDeviceVm?.RemotePrinter?.GetRole() == AuthorizedRoles.Owner;
-
-                _logger.LogInfo(LogLevel.Info, string.Format("optimizedConnectivity:{0}, isOwner:{1}, printAllowed:{2}, error:{3}, IgnoreOptConversionMsg:{4}", optimizedConnectivity, isOwner, PrintAllowed, Error, IgnoreOptConversionMsg));
-
-                // Connectivity fails only when the current user is the owner and optimization is
-                // off; a non-owner gets true, since only an owner can change it.
-                if (!optimizedConnectivity && isOwner)
-                {
-                    _logger.LogExit("false");
-                    return false;
-                }
-            }
-            
-            _logger.LogExit("true");
-            return true;
-
-
         }
 
         private async Task<bool> ShouldShowOptimizeMessageDialog()

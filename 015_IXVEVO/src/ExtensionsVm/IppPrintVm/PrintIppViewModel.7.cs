@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using IXVEVO.DiscoverySearch;
-using IXVEVO.ExtensionViewModels;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs;
@@ -10,10 +8,7 @@ using IXVEVO.Jarvis.DevSettings;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using IXVEVO.Roam;
-using IXVEVO.SmartAppVm.Shared.Common;
-using IXVEVO.SwaggerServices;
 using Newtonsoft.Json;
-using IXVEVO.Pdsmq;
 using IXVEVO.Jarvis.SysUtils;
 #if __ANDROID__
 using Android.Content;

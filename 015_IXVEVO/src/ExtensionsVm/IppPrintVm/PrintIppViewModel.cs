@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using IXVEVO.ExtensionViewModels.CommonUi;
-using IXVEVO.Scd.Client.Requests;
 using HPResourceInstance.Abstractions;
 using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
@@ -15,23 +14,11 @@ using IXVEVO.Jarvis.Discovery;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.ExtensionsVm.IppPrintVm.Abstractions;
 using IXVEVO.Jarvis.DevSettings;
-using IXVEVO.Scd.Client.NEC.ResIDs;
-using IXVEVO.Scd.Client.DynamicRights;
 using IXVEVO.Jarvis.Definitions;
-using IXVEVO.Scd.Client;
-using IXVEVO.Jarvis.UI.Extensions.Settings;
 using System.IO;
 using CoreGraphics;
 using IXVEVO.HPDrLib;
-using IXVEVO.SimpleAuth;
-using IXVEVO.Jarvis.DeviceSvcs.RemoteSvc;
-using IXVEVO.Jarvis.DeviceSvcs.HpConnected.PrintBasic;
-using Pdsmq.Api;
-using HPResourceInstance.Concrete;
-using Ext = IXVEVO.HomeAppServiceProxy;
 using System.Net.Http;
-using IXVEVO.Xmas.HttpClient;
-using IXVEVO.ExtensionsVm.Signup;
 using AppKit;
 
 namespace IXVEVO.ExtensionsVm.IppPrintVm
@@ -126,14 +113,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
         IIppRangePrinting _rangePrinting;
 
-        PrintIppItem _ippItem;
-
-        PrintPdfItem _pdfItem;
-
-        LastSelectedSettings _lastSelectedSettings;
-
-        private bool _waitingForData;
-
         private bool _docRenderingStarted;
 
         private bool _docRendered;
@@ -144,23 +123,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         #endregion
 
         #region observable xaml
-        private bool _printTimeOut;
-
-        private bool _showOptimizeMessage;
-
-        private bool _optimizationProgressInBackground;
-
-        private bool _printingFinishedOk;
-
-        private bool _printingInProgress;
-
-        private bool _printingFailed;
-
-        private bool _remotePrintSizeLimit;
-
-        private string _statusMessage;
-
-        private string _remotePrintSizeLimitMessage;
 
         private string _pageCountMessage;
 
@@ -200,41 +162,16 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
         private IPageDescription _currentPageDescription;
 
-        private bool _showWarning;
-
-        private bool _showPasswordError;
-
-        private bool _showPasswordNotSupported;
-
-        private bool _showErrorPrompt;
-
-        private bool _showPageRangeError;
-
-        private bool _passwordBoxEnabled;
-
-        private string _inputString;
-
-        private string _printButtonText;
-
-        private bool _showPrintingLimitation;
-
-        private string _originalPrintFilePath;
         #endregion
 
         #region observable Non XAML
         private const int MAX_PRINTDPI = 96;
-        private ObservableCollection<IPrintImageItem> _selectedImages;
 
         private ObservableCollection<IPrintPdfItem> _selectedPdfImages;
 
-        private bool _noPreviewAvailable;
-
         private IPageDescription _savePageDescription;
 
-        RemotePrintHelper _remotePrintHelper;
-
         private PrintBasicTaskHandle _printBasicTask;
-
 
         private string _numberOfCopiesText;
 
@@ -245,12 +182,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
         #region member varibles
         private ushort _numberOfCopies;
-
-        private string _printStatusText;
-
-        private string _printStatusSubtileText;
-
-        private string _currentFileName;
 
         private bool _retryConnectingPrinter;
 
@@ -263,20 +194,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         private string _customSizeHeight;
 
         private string _customSizeHeightPlaceholderText;
-
-        private string _printTimeoutMessage;
-
-        private string _printOptimizeTitle = string.Empty;
-
-        private string _printOptimizeMessage = string.Empty;
-
-        private string _formatErrorString;
-
-        private string _formatErrorStringTitle;
-
-        private string _pwdNotSupportedTitle;
-
-        private string _pwdNotSupportedMessage;
 
         private object _bmpImageSource;
         #endregion
@@ -291,7 +208,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
         private bool _borderlessOptionAvailable;
 
-        private string _pageRange;
         public Dictionary<string, int> RollWidthDictionary;
         public Dictionary<string, int> RollPrintableWidthDictionary;
         public PdfKit.PdfDocument PDFDocument { get { return _lockedPdfDocument; } }
@@ -314,9 +230,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         /// <summary>
         /// Width of the roll.
         /// </summary>
-        private int _rollWidth;
-
-        private int _rollPrintableWidth;
 
         private bool _isRollSelected;
 

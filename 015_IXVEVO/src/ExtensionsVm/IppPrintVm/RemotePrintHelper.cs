@@ -8,7 +8,6 @@ using IXVEVO.Jarvis.Discovery;
 using IXVEVO.CoreVm;
 using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using Newtonsoft.Json;
-using StorageClients;
 using IXVEVO.Jarvis.DeviceSvcs.Ipp;
 using System.Threading;
 using System.Linq;
@@ -17,19 +16,13 @@ using Foundation;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.SysUtils;
-using mib = IXVEVO.Jarvis.DeviceSvcs.PrintSchema.Ipp.MediaInput;
-using IXVEVO.Jarvis.PickupAC.Common;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using System.Runtime.CompilerServices;
-using RemoteJobItem = IXVEVO.Jarvis.DeviceSvcs.RemoteJob;
-using IXVEVO.Jarvis.Chimera.Storage;
 using IXVEVO.ExtensionsVm.IppPrintVm.Abstractions;
 using CGPoint = System.Drawing.PointF;
 using IXVEVO.ExtensionsVm.RemotePrintAC;
 using System.IO;
 using PrintJobItem = IXVEVO.Jarvis.DeviceSvcs.HpConnected.IConnectedRemoteJob;
-using IXVEVO.Jarvis.HomeHubVm;
-using IXVEVO.Smart.TabletsVm;
 
 namespace IXVEVO.ExtensionsVm.IppPrintVm
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
-using ExtensionResourceStrings = ActivityCenterVm.Portable.I18n.Strings;
 using HPResourceInstance.Abstractions;
 
 namespace IXVEVO.ExtensionsVm.RemotePrintAC

@@ -81,6 +81,23 @@ namespace IXVEVO.Jarvis.Http
             IsSecure = secure;
         }
 
+        public void InitializeProtocolCapability(string url, bool secure)
+        {
+            if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
+            {
+                InitializeProtocolCapability(uri, secure);
+            }
+        }
+
+        public void InitializeProtocolCapability(DeviceInfo device)
+        {
+            InitializeProtocolCapability(new Uri("http://" + (string.IsNullOrEmpty(device.IpAddress) ? device.HostName : device.IpAddress)), false);
+        }
+
+        public bool IsInitialized => _baseAddress != null;
+
+        public List<string> UserAgentHeader { get; set; } = new List<string>();
+
         public IDictionary<string, string> DefaultRequestHeaders { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public KeyValuePair<string, string> AuthorizationHeader { get; set; }
@@ -153,6 +170,10 @@ namespace IXVEVO.Jarvis.Http
             foreach (var header in DefaultRequestHeaders)
             {
                 request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+            foreach (var product in UserAgentHeader)
+            {
+                request.Headers.UserAgent.TryParseAdd(product);
             }
             if (!string.IsNullOrEmpty(AuthorizationHeader.Key))
             {

@@ -18,7 +18,7 @@ namespace IXVEVO.Jarvis.Http
             Content = new HttpContent(response.Content);
         }
 
-        public HttpStatusCode StatusCode => _response.StatusCode;
+        public int StatusCode => (int)_response.StatusCode;
 
         public bool IsSuccessStatusCode => _response.IsSuccessStatusCode;
 
@@ -33,6 +33,8 @@ namespace IXVEVO.Jarvis.Http
         /// None: the provider throws the errors of its requests.
         /// </summary>
         public Exception LastError => null;
+
+        public Uri LocationHeader => _response.Headers.Location;
 
         public void EnsureSuccessStatusCode()
         {

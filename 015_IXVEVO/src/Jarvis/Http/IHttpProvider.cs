@@ -34,6 +34,26 @@ namespace IXVEVO.Jarvis.Http
         /// </summary>
         void InitializeProtocolCapability(Uri uri, bool secure);
 
+        /// <summary>
+        /// As for the address the string gives; IsInitialized stays false for one that is no address.
+        /// </summary>
+        void InitializeProtocolCapability(string url, bool secure);
+
+        /// <summary>
+        /// Sets the server the relative resources go to: the printer at its address over HTTP.
+        /// </summary>
+        void InitializeProtocolCapability(DeviceInfo device);
+
+        /// <summary>
+        /// Whether the server the relative resources go to is set.
+        /// </summary>
+        bool IsInitialized { get; }
+
+        /// <summary>
+        /// The products of the User-Agent header sent with every request.
+        /// </summary>
+        List<string> UserAgentHeader { get; set; }
+
         void AddDefaultRequestHeader(string name, string value);
 
         /// <summary>

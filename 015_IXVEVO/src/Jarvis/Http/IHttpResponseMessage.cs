@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 
 namespace IXVEVO.Jarvis.Http
 {
     public interface IHttpResponseMessage : IDisposable
     {
-        HttpStatusCode StatusCode { get; }
+        /// <summary>
+        /// The HTTP status code (200, 303, ...).
+        /// </summary>
+        int StatusCode { get; }
 
         bool IsSuccessStatusCode { get; }
 
@@ -23,6 +25,11 @@ namespace IXVEVO.Jarvis.Http
         /// The error the request ended with, if the response carries one.
         /// </summary>
         Exception LastError { get; }
+
+        /// <summary>
+        /// The Location header, or null.
+        /// </summary>
+        Uri LocationHeader { get; }
 
         /// <exception cref="System.Net.Http.HttpRequestException">The status is not a success.</exception>
         void EnsureSuccessStatusCode();

@@ -1,5 +1,4 @@
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
-using IXVEVO.Jarvis.SysUtils.Interfaces;
 using HPResourceInstance.Abstractions;
 using System.Threading.Tasks;
 

@@ -51,6 +51,9 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm.Abstractions
         Invalid = -1,
         Off = 0,
         On = 1,
-        Required = 2
+        Required = 2,
+        releaseWhenPrivateMode = 3,
+        releaseWhenLocalAuthentication = 4,
+        printWhenPrivateMode = 5
     }
 }

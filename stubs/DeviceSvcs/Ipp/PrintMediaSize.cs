@@ -1,0 +1,7 @@
+// Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a paper size (no members used yet).
+namespace IXVEVO.Jarvis.DeviceSvcs.Ipp
+{
+    public class PrintMediaSize
+    {
+    }
+}
