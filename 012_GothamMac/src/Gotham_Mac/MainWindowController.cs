@@ -74,6 +74,7 @@ namespace Gotham_Mac
             AddSupportPages();
             AddOobePages();
             AddSoftFaxPages();
+            AddPrintPages();
         }
 
         /// <summary>

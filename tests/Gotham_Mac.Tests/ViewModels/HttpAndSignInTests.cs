@@ -45,7 +45,7 @@ namespace Gotham_Mac.Tests.ViewModels
                 }
                 using (var post = await http.PostAsync($"http://127.0.0.1:{port}/jobs", http.CreateContent("bad")))
                 {
-                    Assert.Equal(HttpStatusCode.BadRequest, post.StatusCode);
+                    Assert.Equal((int)HttpStatusCode.BadRequest, post.StatusCode);
                     Assert.Throws<System.Net.Http.HttpRequestException>(() => post.EnsureSuccessStatusCode());
                 }
                 await server;

@@ -90,7 +90,6 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             var destination = CGImageDestination.Create(NSUrl.FromFilename(path), UTType.PNG, 1);
             destination.AddImage(image.CGImage, null);
             destination.Close();
-            _ippVm.DeleteList.Add(path);
             if (IsBlank(image.CGImage))
             {
                 _emptyPages.Add(pageNumber);
