@@ -44,7 +44,8 @@ namespace StandInServices
             _listener.Prefixes.Add(Address);
             _listener.Start();
             Task.Run(() => Listen(_listener));
-            _printerListener.Prefixes.Add(PrinterAddress);
+            // A printer answers whatever host the request names (the EWS proxy names itself).
+            _printerListener.Prefixes.Add(PrinterAddress.Replace("127.0.0.1", "+"));
             try
             {
                 _printerListener.Start();
@@ -88,7 +89,7 @@ namespace StandInServices
         private void Answer(HttpListenerContext context)
         {
             var path = context.Request.Url.AbsolutePath;
-            var port = context.Request.Url.Port;
+            var port = context.Request.LocalEndPoint.Port;
             var service = _services.FirstOrDefault(s => s.Port == port && path.StartsWith(s.Prefix, StringComparison.OrdinalIgnoreCase));
             try
             {

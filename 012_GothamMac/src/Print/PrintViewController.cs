@@ -205,10 +205,11 @@ namespace Print
             }
             if (await _vm.PrintJobAsync())
             {
-                while (!await _vm.UpdatePrintJobStateAsync())
+                do
                 {
                     await Task.Delay(1000);
                 }
+                while (!await _vm.UpdatePrintJobStateAsync());
             }
             Refresh();
         }
