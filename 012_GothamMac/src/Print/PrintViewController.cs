@@ -194,7 +194,7 @@ namespace Print
 
         /// <summary>
         /// Prints, after installing the printer's print queue where the computer has none; then follows
-        /// the job until it ends.
+        /// the job.
         /// </summary>
         private async void Print()
         {
@@ -205,12 +205,21 @@ namespace Print
             }
             if (await _vm.PrintJobAsync())
             {
-                do
-                {
-                    await Task.Delay(1000);
-                }
-                while (!await _vm.UpdatePrintJobStateAsync());
+                _ = FollowJob();
             }
+            Refresh();
+        }
+
+        /// <summary>
+        /// Reads the job's state each second until it ends; the page stays free meanwhile (Cancel).
+        /// </summary>
+        private async Task FollowJob()
+        {
+            do
+            {
+                await Task.Delay(1000);
+            }
+            while (!await _vm.UpdatePrintJobStateAsync());
             Refresh();
         }
 

@@ -57,14 +57,14 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         }
 
         /// <summary>
-        /// The IPP status the job's settings get: successful, or the settings the printer cannot print.
+        /// The IPP status the job's settings get: successful, or the settings the printer cannot print (a
+        /// colour mode it has not it replaces with its own).
         /// </summary>
         public ResponseStatusCodes Validate(IIppJobInfo job)
         {
             var supported = (job.Copies >= 1 && job.Copies <= 99)
                 && (string.IsNullOrEmpty(job.Sides) || SidesSupported.Contains(job.Sides))
-                && (string.IsNullOrEmpty(job.Media) || MediaSizes.Contains(job.Media))
-                && (string.IsNullOrEmpty(job.PrintColorMode) || ColorModesSupported.Contains(job.PrintColorMode));
+                && (string.IsNullOrEmpty(job.Media) || MediaSizes.Contains(job.Media));
             return supported ? ResponseStatusCodes.successful : ResponseStatusCodes.client_attributes_or_values_not_supported;
         }
 
@@ -85,7 +85,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
                 Media = job.Media,
                 MediaSource = job.MediaSource,
                 MediaType = job.MediaType,
-                ColorMode = job.PrintColorMode,
+                ColorMode = ColorModesSupported.Contains(job.PrintColorMode) ? job.PrintColorMode : ColorModesSupported[0],
                 Quality = job.PrintQuality,
                 PageRange = job.PageRange
             };
