@@ -58,7 +58,7 @@ namespace Print
             _print.Identifier = "Print";
             _cancel = NSButton.CreateButton("Cancel", async () => await _vm.CancelJobAsync());
             _cancel.Identifier = "Cancel";
-            _done = NSButton.CreateButton("Done", () => RaiseNavigationCommandEvent(IXVEVO.ExtensionViewModels.CommonUi.PageId.HomePage));
+            _done = NSButton.CreateButton("Done", () => _goBack());
             _done.Identifier = "Done";
             _previous = NSButton.CreateButton("<", _vm.HandleLeftArrowClick);
             _previous.Identifier = "PreviousPage";

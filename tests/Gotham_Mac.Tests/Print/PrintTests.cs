@@ -33,7 +33,7 @@ namespace Gotham_Mac.Tests.Print
         private const string NetworkPrinter = "IXVEVO Velvo Works 900 [127.0.0.1]";
         private const string UsbPrinter = "IXVEVO LaserVelvo 110 [usb://IXVEVO/LaserVelvo%20110?serial=VNB3K04512]";
 
-        private static readonly Lazy<string> Pdf = new Lazy<string>(() =>
+        internal static readonly Lazy<string> Pdf = new Lazy<string>(() =>
         {
             var builder = new PdfDocumentBuilder();
             var font = builder.AddStandard14Font(Standard14Font.Helvetica);
@@ -71,7 +71,7 @@ namespace Gotham_Mac.Tests.Print
         /// <summary>
         /// Holds the lines after it back until the page's status reads the text.
         /// </summary>
-        private static Func<bool> Status(string text)
+        internal static Func<bool> Status(string text)
         {
             return () => (AppDelegate.MainWindow?.CurrentPage?.View.Subviews.OfType<AppKit.NSTextField>().Any(v => v.Identifier == "Status" && v.StringValue == text)).GetValueOrDefault();
         }

@@ -137,6 +137,25 @@ namespace Gotham_Mac.Tests.SmartTasks
         }
 
         [Fact]
+        public void ARunThatPrintsSendsTheFileToThePrintPageWithItsCopiesAndColor()
+        {
+            var config = new SmartTaskConfig { Prints = new ObservableCollection<PrintConfig> { new PrintConfig { NumberOfCopies = 2, Color = PrintConfigColor.Mono, PrintDuplex = PrintConfigPrintDuplex.None } } };
+            try
+            {
+                var shown = Screen.RunWaiting(SignedIn("print@example.com", ("Copies", config)), "click Smart Tasks", "select CollectionView 1", "click Start",
+                    Print.PrintTests.Pdf.Value, "click Print", Print.PrintTests.Status("Print job completed"), "click Done", "show");
+
+                var job = ((StandInDeviceManager)AppDelegate.DeviceManager).Printers.Single(p => p.ModelName == "IXVEVO Velvo Works 900").Jobs.Single(j => j.JobId > 0);
+                Assert.Equal((2, "monochrome", 2), (job.Copies, job.ColorMode, job.Pages));
+                Assert.Contains("toolbar: [Back] [Home] [Smart Tasks]", shown);
+            }
+            finally
+            {
+                AppDelegate.AppSettings.DeleteSettingsFile("HPPrintSavedSettings.xml").Wait();
+            }
+        }
+
+        [Fact]
         public void TheDestinationCheckRefusesUnsupportedDuplexAndAnOfflinePrinter()
         {
             var config = Email("bob@example.com");

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using HPResourceInstance.Abstractions;
+using IXVEVO.ExtensionsVm.Conventions;
 using IXVEVO.ExtensionsVm.SmartTasks.Utils;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.Auth;
@@ -1007,19 +1008,37 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
                     JobError = false;
                     JobInProgress = true;
                     ShowStatus = true;
-                    // The print page's print of the files joins here; without it the run leaves
-                    // the print destination out.
-                    await ExecuteShortcutAsync(SelectedShortcut, (result, showNotifications) =>
+                    var shortcut = SelectedShortcut;
+                    await ExecuteShortcutAsync(shortcut, (result, showNotifications) =>
                     {
                         JobInProgress = false;
                         ShowNotifications = showNotifications;
                         JobDone = result;
                         JobError = !result;
-                    }, files, null);
+                    }, files, printed => PrintFilesAsync(shortcut, files, printed));
                     JobInProgress = false;
                 }
             }
             Logger?.LogExit("Exit RunSelectedSmartTaskAsync");
+        }
+
+        /// <summary>
+        /// Sends the files to the print page with the Smart Task's copies, colour and sides; the page
+        /// reports through printed whether they printed when it is left.
+        /// </summary>
+        private Task PrintFilesAsync(ShortcutViewModel shortcut, List<IHPFile> files, Action<bool> printed)
+        {
+            int.TryParse(shortcut.Destinations.Print.Copies, out var copies);
+            var args = new CustomPrintArgs
+            {
+                NoOfCopies = (uint)Math.Max(copies, 1),
+                Color = shortcut.Destinations.Print.Color == PrintConfigColor.Mono ? "monochrome" : "color",
+                Duplex = shortcut.Destinations.Print.Duplex == PrintConfigPrintDuplex.LongEdge ? "two-sided-long-edge"
+                    : shortcut.Destinations.Print.Duplex == PrintConfigPrintDuplex.ShortEdge ? "two-sided-short-edge" : "one-sided",
+                PrintCallback = printed
+            };
+            ShellTitleBar.NavigateTo(PageId.FilePicker, new KeyValuePair<CustomPrintArgs, List<IHPFile>>(args, files));
+            return Task.CompletedTask;
         }
 
         private async void PvemSkipPrintClick()
