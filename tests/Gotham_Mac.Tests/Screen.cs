@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -55,7 +56,18 @@ namespace Gotham_Mac.Tests
                     {
                         if (step is Func<bool> reached)
                         {
-                            SpinWait.SpinUntil(() => reached() || main.IsCompleted, TimeSpan.FromSeconds(120));
+                            // Looked at on the main thread, as the pages are built there.
+                            var waited = Stopwatch.StartNew();
+                            var seen = false;
+                            while (!main.IsCompleted && waited.Elapsed < TimeSpan.FromSeconds(120))
+                            {
+                                NSApplication.SharedApplication.InvokeOnMainThread(() => seen = reached());
+                                if (seen)
+                                {
+                                    break;
+                                }
+                                Thread.Sleep(200);
+                            }
                         }
                         else
                         {

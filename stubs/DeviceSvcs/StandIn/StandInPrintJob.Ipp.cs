@@ -1,5 +1,7 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): an IPP print job on a stand-in printer: its id,
-// the document and the settings it was sent with, the pages of the document it prints.
+// the document and the settings it was sent with, the pages of the document it prints, two seconds a page.
+using System;
+
 namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
 {
     public partial class StandInPrintJob
@@ -36,5 +38,15 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         /// The pages the printer prints for the job.
         /// </summary>
         public int Impressions => Pages * Copies;
+
+        /// <summary>
+        /// When the printer took the document.
+        /// </summary>
+        public DateTime Sent { get; set; }
+
+        /// <summary>
+        /// The printer has had the time to print the job's pages, two seconds a page.
+        /// </summary>
+        public bool Printed => DateTime.UtcNow - Sent >= TimeSpan.FromSeconds(2 * Impressions);
     }
 }

@@ -108,6 +108,7 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
             job.Pages = string.IsNullOrEmpty(job.PageRange) ? pages : IXVEVO.HPDrLib.PrintHelper.GetPagesFromRange(job.PageRange).Count(p => p <= pages);
             job.Page = $"{job.Document}: {job.Pages} pages x {job.Copies}, {job.Sides}, {job.Media}, {job.ColorMode}";
             job.State = FWJobState.PROCESSING;
+            job.Sent = DateTime.UtcNow;
             return true;
         }
 

@@ -48,13 +48,13 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
 
         /// <summary>
         /// The job as it stands now, null for a job the printer does not have; then the printer gets on
-        /// with it.
+        /// with it (a document sent over IPP once its pages have had the time to print).
         /// </summary>
         public StandInPrintJob Report(string jobUri)
         {
             var job = Jobs.FirstOrDefault(j => j.Uri == jobUri);
             var seen = StandInCopy.Of(job);
-            if (job?.State == FWJobState.PROCESSING)
+            if (job?.State == FWJobState.PROCESSING && (job.JobId == 0 || job.Printed))
             {
                 Finish(job);
             }

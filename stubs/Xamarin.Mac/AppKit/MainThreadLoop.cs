@@ -1,8 +1,10 @@
 // Stand-in for the macOS main run loop: one thread that runs what is sent to the main thread, with a
 // SynchronizationContext of its own so that awaits and captured contexts come back to it. It knows when
-// it is idle: nothing queued or running, and no async void handler still going, for a short while.
+// it is idle: nothing queued or running, no web request under way and no async void handler still going,
+// for a short while.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 
@@ -16,6 +18,12 @@ namespace AppKit
         private int _operations;
         private bool _looking;
         private readonly Stopwatch _sinceActivity = Stopwatch.StartNew();
+        private static int _requests;
+
+        static MainThreadLoop()
+        {
+            DiagnosticListener.AllListeners.Subscribe(new HttpRequestCounter());
+        }
 
         public bool IsRunning => _queue != null && !_queue.IsAddingCompleted;
 
@@ -73,11 +81,11 @@ namespace AppKit
         }
 
         /// <summary>
-        /// Waits until the loop has been idle for a while, with no work waiting for the thread pool
-        /// meanwhile (answers, timers due); with an async void handler still going, that handler is taken to
-        /// wait on the user once nothing has run on the loop for a few seconds. A loop kept busy with no operation under
-        /// way waits on the user too once what look gives (the screen) has stayed the same for half a
-        /// second.
+        /// Waits until the loop has been idle for a while, with no work waiting for or done by the
+        /// thread pool meanwhile (answers, timers due) and no web request under way; with an async void
+        /// handler still going, that handler is taken to wait on the user once nothing has run on the loop
+        /// for a few seconds. A loop kept busy waits on the user too once what look gives (the screen) has
+        /// stayed the same for half a second, or those few seconds with an async void handler going.
         /// </summary>
         public void WaitUntilIdle(TimeSpan atMost, Func<string> look = null)
         {
@@ -85,20 +93,27 @@ namespace AppKit
             var poolQuiet = Stopwatch.StartNew();
             var steady = Stopwatch.StartNew();
             var looked = Stopwatch.StartNew();
+            var answered = Stopwatch.StartNew();
+            var completed = ThreadPool.CompletedWorkItemCount;
             string seen = null;
             while (IsRunning && waited.Elapsed < atMost)
             {
-                if (ThreadPool.PendingWorkItemCount > 0)
+                if (ThreadPool.PendingWorkItemCount > 0 || ThreadPool.CompletedWorkItemCount != completed)
                 {
+                    completed = ThreadPool.CompletedWorkItemCount;
                     poolQuiet.Restart();
+                }
+                if (Volatile.Read(ref _requests) > 0)
+                {
+                    answered.Restart();
                 }
                 var waiting = _operations > 0;
                 var quiet = waiting ? 3000 : 150;
-                if (Volatile.Read(ref _busy) == 0 && _sinceActivity.ElapsedMilliseconds >= quiet && (waiting || poolQuiet.ElapsedMilliseconds >= quiet))
+                if (Volatile.Read(ref _busy) == 0 && answered.ElapsedMilliseconds >= 150 && _sinceActivity.ElapsedMilliseconds >= quiet && (waiting || poolQuiet.ElapsedMilliseconds >= quiet))
                 {
                     return;
                 }
-                if (look != null && _operations == 0 && waited.ElapsedMilliseconds >= 500 && looked.ElapsedMilliseconds >= 100)
+                if (look != null && answered.ElapsedMilliseconds >= 150 && waited.ElapsedMilliseconds >= 500 && looked.ElapsedMilliseconds >= 100)
                 {
                     looked.Restart();
                     string now = null;
@@ -112,7 +127,7 @@ namespace AppKit
                         seen = now;
                         steady.Restart();
                     }
-                    else if (steady.ElapsedMilliseconds >= 500)
+                    else if (steady.ElapsedMilliseconds >= (waiting ? quiet : 500))
                     {
                         return;
                     }
@@ -219,6 +234,40 @@ namespace AppKit
         public override SynchronizationContext CreateCopy()
         {
             return this;
+        }
+
+        /// <summary>
+        /// Counts the web requests under way (HttpClient's diagnostics events), which the loop waits for.
+        /// </summary>
+        private class HttpRequestCounter : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this, (Predicate<string>)(name => name == "System.Net.Http.Request" || name == "System.Net.Http.Response"));
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> value)
+            {
+                if (value.Key == "System.Net.Http.Request")
+                {
+                    Interlocked.Increment(ref _requests);
+                }
+                else if (value.Key == "System.Net.Http.Response")
+                {
+                    Interlocked.Decrement(ref _requests);
+                }
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+
+            public void OnCompleted()
+            {
+            }
         }
     }
 }

@@ -32,9 +32,10 @@ namespace Gotham_Mac.Tests.Ows
         {
             LogonService user = null;
             var sessions = Ows.Sessions.Count;
-            // The page shows the web frame once the session's first action (StartWebFrame) is done,
-            // and goes back when the session has ended.
-            Func<bool> frameShown = () => Ows.Sessions.Skip(sessions).Any(s => s.Model == NetworkPrinter && s.Completions.Count > 0);
+            string frame = null;
+            // The page shows the session's web frame while the session runs (the web services
+            // registration takes ten seconds), then goes back once it has ended.
+            Func<bool> frameShown = () => (frame = WebFrame(AppDelegate.MainWindow?.CurrentPage?.View)) != null;
             Func<bool> wentBack = () => Ows.Sessions.Skip(sessions).Any(s => s.Model == NetworkPrinter && s.State == "ended")
                 && AppDelegate.MainWindow?.CurrentPage is NSViewController page && !(page is EnableWebServicesViewController)
                 && !page.ChildViewControllers.Any(c => c is EnableWebServicesViewController);
@@ -42,9 +43,9 @@ namespace Gotham_Mac.Tests.Ows
             {
                 user = (LogonService)LogonServiceActive.Instance;
                 user.SignInTestUser("Ada", "Lovelace", "ada@example.com");
-            }, "click PrinterSettings", "click Enable Web Services", frameShown, "show", wentBack, "show").Split("window ");
+            }, "click PrinterSettings", "click Enable Web Services", frameShown, wentBack, "show").Split("window ");
 
-            Assert.Contains("label WebFrame \"http://127.0.0.1:8977/ows/v7/installs/", shown[1]);
+            Assert.StartsWith("http://127.0.0.1:8977/ows/v7/installs/", frame);
             Assert.Contains("view SideMenu", shown.Last());
 
             var session = Ows.Sessions.Last(s => s.Model == NetworkPrinter);
@@ -65,6 +66,18 @@ namespace Gotham_Mac.Tests.Ows
             Assert.True(printer.OwsCompleted);
             Assert.Equal("ada@example.com", printer.ClaimedBy);
             Assert.True(BaseViewController.SelectedDevice.Device.DeviceModel.IsClaimedPrinter);
+        }
+
+        /// <summary>
+        /// The address in the page's web frame, while it shows.
+        /// </summary>
+        private static string WebFrame(NSView view)
+        {
+            if (view is NSTextField field && field.Identifier == "WebFrame")
+            {
+                return field.Hidden ? null : field.StringValue;
+            }
+            return view?.Subviews.Select(WebFrame).FirstOrDefault(f => f != null);
         }
 
         [Fact]
