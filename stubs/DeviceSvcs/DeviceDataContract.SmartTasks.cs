@@ -1,6 +1,5 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): what Smart Tasks reads
-// of a printer: its id, what it prints, and its cloud features. The stand-in printers are none of them
-// pulling jobs from the cloud.
+// of a printer: its id, what it prints, and its cloud features.
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using Newtonsoft.Json;

@@ -237,6 +237,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             device.IsIppSupported = printer.IppSupported ? SupportState.supported : SupportState.No;
             device.PrintCapabilities = PrintCapabilitiesOf(printer);
             device.IsTonerDevice = printer.Technology == "Laser";
+            // Discovery lists a printer reached through the cloud only while the user who claimed it is signed in.
+            device.IsRemotePrinter = device.IsRemoteOnly = printer.Remote;
+            device.IsClaimedPrinter = device.IsClaimedPrinter || printer.Remote;
+            device.IsCloudPullSupported = device.IsCloudPullEnabled = printer.CloudPullEnabled;
 
             if (sameDevice)
             {

@@ -239,13 +239,17 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         }
 
         /// <summary>
-        /// The next local address no stand-in printer has.
+        /// The first local address no stand-in printer has.
         /// </summary>
         private string NextAddress()
         {
-            var last = _deviceManager.Printers.Where(p => p.Network?.IpAddress?.StartsWith("127.0.0.", StringComparison.Ordinal) == true)
-                .Select(p => int.Parse(p.Network.IpAddress.Substring(8))).DefaultIfEmpty(0).Max();
-            return "127.0.0." + (last + 1);
+            var taken = _deviceManager.Printers.Select(p => p.Network?.IpAddress).ToList();
+            var next = 1;
+            while (taken.Contains("127.0.0." + next))
+            {
+                next++;
+            }
+            return "127.0.0." + next;
         }
     }
 }

@@ -11,12 +11,13 @@ using Gotham_Mac;
 using HPCloudPhotos.PCL;
 using IXVEVO.ExtensionsVm.Conventions;
 using IXVEVO.ExtensionsVm.SocialMedia;
+using IXVEVO.ExtensionViewModels.CommonUi;
 
 namespace FilePicker
 {
     /// <summary>
     /// Files from a cloud source: the user signs in to it, opens its folders (albums), lists their files
-    /// (photos), downloads one and prints what was downloaded. A refusal of the service is told in an
+    /// (photos), downloads one and prints what was downloaded on the print page. A refusal of the service is told in an
     /// alert, as is the lack of an internet connection.
     /// </summary>
     public class FilePickerViewController : BaseViewController
@@ -55,7 +56,7 @@ namespace FilePicker
             View.AddSubview(_items);
             View.AddSubview(NSButton.CreateButton("More", () => Run(() => _vm.GetMoreItemsAsync(false))));
             View.AddSubview(NSButton.CreateButton("Download", () => Run(Download)));
-            View.AddSubview(NSButton.CreateButton("Print", () => _vm.HandlePrint(_downloaded)));
+            View.AddSubview(NSButton.CreateButton("Print", Print));
             View.AddSubview(NSButton.CreateButton("Sign out", () => Run(SignOut)));
             View.AddSubview(NSButton.CreateButton("Cancel", () => _vm.CancelCommand.Execute(null)));
             View.AddSubview(_state);
@@ -99,6 +100,19 @@ namespace FilePicker
                     _downloaded.Add(path);
                     _state.StringValue = "Downloaded " + path;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Keeps the downloaded files among the recent ones (the view model goes back), then opens the
+        /// print page with the first, as the scan results' Print does.
+        /// </summary>
+        private void Print()
+        {
+            _vm.HandlePrint(_downloaded);
+            if (_downloaded.Count > 0)
+            {
+                RaiseNavigationCommandEvent(PageId.FilePicker, _downloaded[0]);
             }
         }
 

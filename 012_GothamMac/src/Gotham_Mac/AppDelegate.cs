@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
@@ -142,12 +143,8 @@ namespace Gotham_Mac
                 await ApplicationCapabilities.GetSupportedAppItems();
 
                 await DeviceManager.LoadApplicationDevicesAsync();
-                var found = await new IXVEVO.SetupUtils.SetupUtils(DeviceManager, ConnectionHelper, Logger).DiscoverPrinters();
-                foreach (var printer in found.Where(p => !DeviceManager.AppUserDevices.Contains(p)))
-                {
-                    DeviceManager.AppUserDevices.Add(printer);
-                }
-                DeviceManager.SelectedItem = ChosenPrinter() ?? DeviceManager.SelectedItem ?? DeviceManager.AppUserDevices.FirstOrDefault();
+                var found = await DiscoverPrinters();
+                DeviceManager.SelectedItem = ChosenPrinter() ?? DeviceManager.SelectedItem;
                 await DeviceManager.SaveApplicationDevicesAsync();
 
                 UsageTracker.Instance.Initialize(pdsmq, new UtBackgroundTaskBuilder(Logger, AppSettings, version, pdsmq));
@@ -163,6 +160,27 @@ namespace Gotham_Mac
                 Logger.LogException("The start failed", ex);
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Runs discovery and adds the printers it finds to the user's printers; a printer reached through
+        /// the cloud that it no longer finds (its owner signed out) leaves them, and the selection falls to
+        /// the first printer where it left.
+        /// </summary>
+        internal static async Task<List<SmartAppDeviceDataContract>> DiscoverPrinters()
+        {
+            var found = await new IXVEVO.SetupUtils.SetupUtils(DeviceManager, ConnectionHelper, Logger).DiscoverPrinters();
+            foreach (var gone in DeviceManager.AppUserDevices.Where(d => d.IsRemotePrinter && !found.Any(f => f.Equals(d))).ToList())
+            {
+                DeviceManager.AppUserDevices.Remove(gone);
+                DeviceManager.SelectedItem = gone.Equals(DeviceManager.SelectedItem) ? null : DeviceManager.SelectedItem;
+            }
+            foreach (var printer in found.Where(p => !DeviceManager.AppUserDevices.Contains(p)))
+            {
+                DeviceManager.AppUserDevices.Add(printer);
+            }
+            DeviceManager.SelectedItem = DeviceManager.SelectedItem ?? DeviceManager.AppUserDevices.FirstOrDefault();
+            return found;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -55,8 +56,16 @@ namespace Gotham_Mac
             {
                 return null;
             }
-            var vm = new PrintIppViewModel(AppDelegate.DeviceManager, BaseViewController.SelectedDevice?.Device, ResourceModule.GetRegisteredInstance(ResourceModuleId.IppPrint),
-                AppDelegate.ConnectionHelper, AppDelegate.AppSettings, SystemInfoStatic.GetAppVersion(), AppDelegate.FileSystem, BaseViewController.SelectedDevice?.Device?.DeviceModel?.Status,
+            // A picture prints as a photo: its preview, and the job in the picture's format.
+            if (jobType == PrintingJobType.Document && !string.Equals(Path.GetExtension(file.Name), ".pdf", StringComparison.OrdinalIgnoreCase))
+            {
+                jobType = PrintingJobType.Photo;
+            }
+            // The setup's first print prints on the printer just set up.
+            var picked = (param as OobeExtCommandEventArgs)?.DevicePicked;
+            var device = picked == null ? BaseViewController.SelectedDevice?.Device : PickerDeviceVm.GetNewDevice(picked, AppDelegate.DeviceManager, null, AppDelegate.ConnectionHelper, logHelper: _logger);
+            var vm = new PrintIppViewModel(AppDelegate.DeviceManager, device, ResourceModule.GetRegisteredInstance(ResourceModuleId.IppPrint),
+                AppDelegate.ConnectionHelper, AppDelegate.AppSettings, SystemInfoStatic.GetAppVersion(), AppDelegate.FileSystem, device?.DeviceModel?.Status,
                 _titleBar, AppDelegate.DeveloperSettings, new HttpProvider(_logger), AppDelegate.SystemUtilities, _logger, jobType)
             {
                 CustomPrintArguments = (param as KeyValuePair<CustomPrintArgs, List<IHPFile>>?)?.Key

@@ -65,8 +65,16 @@ namespace Gotham_Mac
 
             AddMenuItem("Personalize", () => _titleBar.NavigateTo(PageId.Personalize));
             AddMenuItem(ResourceModule.GetRegisteredInstance(ResourceModuleId.Default).GetString("HELP.Content"), () => _titleBar.NavigateTo(PageId.HelpContentGroupPage));
-            AddMenuItem("Sign in", async () => await LogonServiceActive.Instance.SignInUser(false, status => _logger.LogInfo(LogLevel.Info, $"sign-in status {status}")));
-            AddMenuItem("Sign out", async () => await new HpcSignOutVm(AppDelegate.DeviceManager).LogOutHpcUser());
+            AddMenuItem("Sign in", async () =>
+            {
+                await LogonServiceActive.Instance.SignInUser(false, status => _logger.LogInfo(LogLevel.Info, $"sign-in status {status}"));
+                await PrintersChanged();
+            });
+            AddMenuItem("Sign out", async () =>
+            {
+                await new HpcSignOutVm(AppDelegate.DeviceManager).LogOutHpcUser();
+                await PrintersChanged();
+            });
             AddOwsPages();
             AddScanPages();
             AddWebPages();
@@ -105,6 +113,20 @@ namespace Gotham_Mac
             vm.Navigation = _titleBar;
             _titleBar.AddViewModel(vm.ThisPageId, vm);
             return vm;
+        }
+
+        /// <summary>
+        /// The user's printers again once the user signed in or out (a printer reached through the cloud
+        /// comes and goes with its owner), and home with them where it shows.
+        /// </summary>
+        private async Task PrintersChanged()
+        {
+            await AppDelegate.DiscoverPrinters();
+            await AppDelegate.DeviceManager.SaveApplicationDevicesAsync();
+            if (CurrentPage == _home)
+            {
+                _titleBar.NavigateTo(PageId.HomePage);
+            }
         }
 
         private void Page_NavigationCommandEvent(object sender, MacShellTitleBar.NavigationEventArgs e)

@@ -198,7 +198,7 @@ namespace Print
         /// </summary>
         private async void Print()
         {
-            var device = SelectedDevice?.Device?.DeviceModel;
+            var device = _vm.RemotePrintHelper.CurrentDevice;
             if (device != null && !device.IsRemotePrinter && device.Discovery.SystemDevices.Count == 0 && !await Install(device))
             {
                 return;

@@ -31,9 +31,9 @@ namespace Print
             ToolbarItems = new List<ToolbarItem> { ToolbarItem.Navigation, ToolbarItem.Home, ToolbarItem.Title };
             _noJobs.Identifier = "NoJobs";
             _detail.Identifier = "Detail";
-            _cancel = NSButton.CreateButton("Cancel", async () => await _vm.CancelRemoteJob(_vm.LastSelectedItem.EntryID));
+            _cancel = NSButton.CreateButton("Cancel", async () => await _vm.CancelRemoteJob(Selected.EntryID));
             _cancel.Identifier = "CancelJob";
-            _clear = NSButton.CreateButton("Clear", async () => await _vm.ClearNotification(_vm.LastSelectedItem.EntryID));
+            _clear = NSButton.CreateButton("Clear", async () => await _vm.ClearNotification(Selected.EntryID));
             _clear.Identifier = "Clear";
             _refresh = NSButton.CreateButton("Refresh", async () => await _vm.UpdateJobStatus());
             _refresh.Identifier = "Refresh";
@@ -73,7 +73,7 @@ namespace Print
         {
             _noJobs.StringValue = _vm.ShowNoJobsMessage ? ResourceModule().GetString("NoPrintActivityAvailable/Text") : string.Empty;
             _jobs.ReloadData();
-            var selected = _vm.LastSelectedIndex >= 0 ? _vm.ActivityCenterList.ElementAtOrDefault(_vm.LastSelectedIndex) : null;
+            var selected = Selected;
             if (selected != null)
             {
                 _jobs.SelectRow(_vm.LastSelectedIndex, false);
@@ -82,6 +82,11 @@ namespace Print
             _cancel.Hidden = selected?.HasCancelBtn != true;
             _clear.Hidden = selected?.HasClearNotificationBtn != true;
         }
+
+        /// <summary>
+        /// The job selected in the list; null with none.
+        /// </summary>
+        private ActivityViewRec Selected => _vm.LastSelectedIndex >= 0 ? _vm.ActivityCenterList.ElementAtOrDefault(_vm.LastSelectedIndex) : null;
 
         private static HPResourceInstance.Abstractions.IResourceInstance ResourceModule()
         {

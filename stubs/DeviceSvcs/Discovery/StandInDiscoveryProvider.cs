@@ -3,7 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.DeviceSvcs;
+using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
 using IXVEVO.Jarvis.DeviceSvcs.StandIn;
 using IXVEVO.Jarvis.Logger;
 
@@ -86,7 +88,8 @@ namespace IXVEVO.Jarvis.Discovery
         }
 
         /// <summary>
-        /// The printers the provider sees now, each with the record the provider makes of it.
+        /// The printers the provider sees now, each with the record the provider makes of it; a printer
+        /// reached through the cloud only while the user who claimed it is signed in.
         /// </summary>
         internal List<KeyValuePair<StandInPrinter, DiscoveredDevice>> Find()
         {
@@ -94,7 +97,7 @@ namespace IXVEVO.Jarvis.Discovery
             foreach (var printer in DeviceManager.Printers)
             {
                 var device = StandInDiscoveryRecords.Describe(printer, ProviderId);
-                if (device != null && Accepts(printer))
+                if (device != null && Accepts(printer) && (!printer.Remote || ((StandInConnectedService)DeviceManager.ConnectedService).ClaimedPrinter(printer, LogonServiceActive.Instance) != null))
                 {
                     found.Add(new KeyValuePair<StandInPrinter, DiscoveredDevice>(printer, device));
                 }

@@ -1,8 +1,9 @@
 // Stand-in for macOS AppKit: a modal alert. On the stand-in screen it writes its texts and buttons and
 // takes the next input line as the button pressed (its title or number; the first button on an empty
-// line or at the end of input). With no screen running it writes to standard error and answers with its
-// first button. An alert with a text field as its accessory view takes the line as the field's text
-// instead and presses its first button, or its last on an empty line.
+// line); the end of input quits the program and dismisses the alert with its last button. With no screen
+// running it writes to standard error and answers with its first button. An alert with a text field as its
+// accessory view takes the line as the field's text instead and presses its first button, or its last on an
+// empty line.
 using System;
 using System.Collections.Generic;
 using Foundation;
@@ -57,7 +58,13 @@ namespace AppKit
             while (true)
             {
                 var answer = StandInScreen.ReadLine()?.Trim();
-                if (string.IsNullOrEmpty(answer))
+                if (answer == null)
+                {
+                    // The end of input quits: the alert is dismissed with its last button.
+                    NSApplication.SharedApplication.Terminate(this);
+                    return FirstButtonReturn + Math.Max(_buttons.Count - 1, 0);
+                }
+                if (answer.Length == 0)
                 {
                     return FirstButtonReturn;
                 }

@@ -1,6 +1,7 @@
 // Stand-in for macOS AppKit: the open panel. On the stand-in screen it asks for the files to open and
 // takes the next input line: one path, or several separated by ';' where it allows more than one (an empty
-// line cancels; a path of no file is refused and asked again).
+// line cancels; a path of no file, or of a file whose extension is not among the allowed types, is refused and
+// asked again).
 using System;
 using System.IO;
 using System.Linq;
@@ -32,12 +33,14 @@ namespace AppKit
                 }
                 var paths = answer.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
                 var missing = paths.FirstOrDefault(p => !File.Exists(p) && !(CanChooseDirectories && Directory.Exists(p)));
-                if (missing == null && (AllowsMultipleSelection || paths.Length == 1))
+                var refused = paths.FirstOrDefault(p => File.Exists(p) && AllowedFileTypes?.Length > 0
+                    && !AllowedFileTypes.Contains(Path.GetExtension(p).TrimStart('.'), StringComparer.OrdinalIgnoreCase));
+                if (missing == null && refused == null && (AllowsMultipleSelection || paths.Length == 1))
                 {
                     base.Urls = paths.Select(FileUrl).ToArray();
                     return OKButton;
                 }
-                Console.Out.WriteLine(missing != null ? "? no file at " + missing : "? only one file can be opened here");
+                Console.Out.WriteLine(missing != null ? "? no file at " + missing : refused != null ? "? not a file of the types this panel opens: " + refused : "? only one file can be opened here");
             }
         }
     }

@@ -1,5 +1,6 @@
-// Stand-in for macOS PdfKit: a PDF document, read with PdfPig: its pages, whether it is locked by a password and what
-// its permissions allow; a document made in code from pages of others or of images, written as a PDF file.
+// Stand-in for macOS PdfKit: a PDF document, read with PdfPig (leniently, as a viewer would, past fonts it names without
+// embedding): its pages, whether it is locked by a password and what its permissions allow; a document made in code from
+// pages of others or of images, written as a PDF file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,7 +99,7 @@ namespace PdfKit
             }
             try
             {
-                var document = Pig.PdfDocument.Open(_data, new Pig.ParsingOptions { Password = options.Password, ClipPaths = true });
+                var document = Pig.PdfDocument.Open(_data, new Pig.ParsingOptions { Password = options.Password, ClipPaths = true, UseLenientParsing = true, SkipMissingFonts = true });
                 document.AddSkiaPageFactory();
                 _pages.Clear();
                 for (var number = 1; number <= document.NumberOfPages; number++)

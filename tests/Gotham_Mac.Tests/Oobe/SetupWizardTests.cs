@@ -61,14 +61,14 @@ namespace Gotham_Mac.Tests.Oobe
         }
 
         [Fact]
-        public void APrinterInSetupModeIsSetUpOnTheMacsWifiThroughToCongrats()
+        public void APrinterInSetupModeIsSetUpOnTheMacsWifiThroughToCongratsAndItsFirstPrint()
         {
             using (new SavedState())
             {
                 var shown = Screen.RunWaiting(() => ((LogonService)LogonServiceActive.Instance).SignInTestUser("Ada", "Lovelace", "ada@example.com"),
                     HomeLoaded, "choose Printers " + SetupModePrinter, Shows<OobePrinterFoundViewController>(), "click Continue", "No", "type Password " + Password, "click Continue",
                     Shows<OobePrinterConnectedViewController>(), "click Continue", Shows<OobeOwsDoneViewController>(), "click Continue", "click Continue", "click Continue",
-                    Shows<OobeCongratsViewController>(), "show", "click Skip", "show").Split("window ");
+                    Shows<OobeCongratsViewController>(), "show", "click Print", "click Print", Print.PrintTests.Status("Print job completed"), "click Home", "show").Split("window ");
 
                 AssertInOrder(Helper.CumulativeStateString.ToString(), OobeProgressStates.BeacFromPicker, OobeProgressStates.PrnChosen, OobeProgressStates.NetwPassword,
                     OobeProgressStates.AwcConnBle, OobeProgressStates.AwcCmplt, OobeProgressStates.StartOws, OobeProgressStates.OwsCmplt, OobeProgressStates.Invite,
@@ -78,6 +78,7 @@ namespace Gotham_Mac.Tests.Oobe
                 Assert.Equal(("Harbor View", "127.0.0.3"), (printer.WifiSsid, printer.Network.IpAddress));
                 Assert.Contains("IXVEVO Velvo Smart 4100", StandInPrintQueues.Names());
                 Assert.Contains("label FirstPrint \"hp_smart.pdf\"", shown[1]);
+                Assert.Single(printer.Jobs, j => j.JobId > 0);
                 Assert.Contains("[*IXVEVO Velvo Smart 4100 [127.0.0.3]]", shown[2]);
             }
         }

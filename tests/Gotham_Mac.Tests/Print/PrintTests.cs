@@ -32,6 +32,7 @@ namespace Gotham_Mac.Tests.Print
     {
         private const string NetworkPrinter = "IXVEVO Velvo Works 900 [127.0.0.1]";
         private const string UsbPrinter = "IXVEVO LaserVelvo 110 [usb://IXVEVO/LaserVelvo%20110?serial=VNB3K04512]";
+        private const string RemotePrinter = "IXVEVO Velvo Pro 8600 [127.0.0.4]";
 
         internal static readonly Lazy<string> Pdf = new Lazy<string>(() =>
         {
@@ -179,21 +180,20 @@ namespace Gotham_Mac.Tests.Print
         }
 
         [Fact]
-        public void ARemotePrintIsUploadedRenderedPrintedAndListedInTheActivity()
+        public void ARemotePrinterIsListedWhileItsOwnerIsSignedInAndPrintsThroughTheCloud()
         {
             var jobsFile = Path.Combine(AppDelegate.FileSystem.GetLocalStorageFolderPath(), new ConnectedRemoteJobStorage().StorageFileName);
             try
             {
-                var shown = Screen.RunWaiting(() =>
-                {
-                    ((LogonService)LogonServiceActive.Instance).SignInTestUser("Ann", "Smith", "ann.smith@example.com");
-                    BaseViewController.SelectedDevice.Device.DeviceModel.IsRemotePrinter = true;
-                }, "click Print Documents", Pdf.Value, "click Print", Status("Print job completed"), "click Print activity", "show");
+                var shown = Screen.RunWaiting(null, "show", "click Sign in", "ann.smith@example.com", "choose Printers " + RemotePrinter, "click Print Documents", Pdf.Value,
+                    "click Print", Status("Print job completed"), "click Print activity", "select Jobs 1", "show", "click Clear", "show", "click Sign out", "click Home", "show").Split("window ");
 
-                Assert.Equal(2, Jobs("IXVEVO Velvo Works 900").Single().Pages);
+                Assert.DoesNotContain(RemotePrinter, shown[1]);
+                Assert.Equal(2, Jobs("IXVEVO Velvo Pro 8600").Single().Pages);
                 Assert.NotEmpty(Directory.GetFiles(Path.Combine(AppDelegate.FileSystem.GetLocalStorageFolderPath(), "CloudStorage", "ann.smith@example.com"), "letter.pdf", SearchOption.AllDirectories));
-                Assert.Contains("Job Printed: letter.pdf printed successfully.", shown);
-                Assert.Contains("\"StatusID\": 30004", File.ReadAllText(jobsFile));
+                Assert.Contains("1* Job Printed: letter.pdf printed successfully.", shown[2]);
+                Assert.Contains("label NoJobs \"No Print Activity\"", shown[3]);
+                Assert.DoesNotContain(RemotePrinter, shown[4]);
             }
             finally
             {

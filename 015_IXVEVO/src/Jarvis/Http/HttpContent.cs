@@ -23,7 +23,7 @@ namespace IXVEVO.Jarvis.Http
             set { Content.Headers.ContentType = value == null ? null : MediaTypeHeaderValue.Parse(value); }
         }
 
-        public HttpContentHeaders Headers => Content.Headers;
+        public HttpContentHeaderList Headers => new HttpContentHeaderList(Content.Headers);
 
         public Task<string> ReadAsStringAsync()
         {

@@ -26,7 +26,7 @@ namespace IXVEVO.Jarvis.Http
 
         public IHttpContent Content { get; }
 
-        public IEnumerable<KeyValuePair<string, string>> Headers => _response.Headers.Concat(_response.Content.Headers)
+        public IEnumerable<KeyValuePair<string, string>> Headers => _response.Headers
             .Select(h => new KeyValuePair<string, string>(h.Key, string.Join(",", h.Value)));
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
 
 namespace IXVEVO.Jarvis.Http
@@ -12,7 +11,7 @@ namespace IXVEVO.Jarvis.Http
     {
         string ContentTypeHeader { get; set; }
 
-        HttpContentHeaders Headers { get; }
+        HttpContentHeaderList Headers { get; }
 
         Task<string> ReadAsStringAsync();
 

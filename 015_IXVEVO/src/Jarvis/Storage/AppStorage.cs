@@ -45,7 +45,7 @@ namespace IXVEVO.Jarvis.Storage
                 var path = PathOf(fileName);
                 if (!File.Exists(path))
                 {
-                    return Task.FromResult<List<T>>(null);
+                    return Task.FromResult(new List<T>());
                 }
                 using (var stream = File.OpenRead(path))
                 {

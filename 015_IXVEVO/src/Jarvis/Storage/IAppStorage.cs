@@ -13,7 +13,7 @@ namespace IXVEVO.Jarvis.Storage
         Task<bool> SaveList<T>(string fileName, List<T> list);
 
         /// <summary>
-        /// The list saved under the name, or null where there is none.
+        /// The list saved under the name, or an empty one where there is none.
         /// </summary>
         Task<List<T>> Restore<T>(string fileName);
     }
