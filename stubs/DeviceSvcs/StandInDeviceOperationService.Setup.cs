@@ -24,8 +24,8 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             var printer = Reach(device);
             return Task.FromResult(printer == null ? null : new XElement("OobeStatus",
                 new XElement("Stage", printer.SetupStage),
-                new XElement("Country", printer.Country),
-                new XElement("Language", printer.Language),
+                new XElement("Country", printer.Settings?.CountryRegion),
+                new XElement("Language", printer.Settings?.Language),
                 new XElement("OwsCompleted", printer.OwsCompleted)).ToString(SaveOptions.DisableFormatting));
         }
 
@@ -198,24 +198,24 @@ namespace IXVEVO.Jarvis.DeviceSvcs
 
         public Task<bool> GetSupportedLocales(DeviceDataContract device, Action<List<string>> setCountries, Action<List<string>> setLanguages)
         {
-            var printer = Reach(device);
-            if (printer == null)
+            var settings = Reach(device)?.Settings;
+            if (settings == null)
             {
                 return Task.FromResult(false);
             }
-            setCountries?.Invoke(printer.SupportedCountries.ToList());
-            setLanguages?.Invoke(printer.SupportedLanguages.ToList());
+            setCountries?.Invoke(settings.CountriesAndRegions.ToList());
+            setLanguages?.Invoke(settings.Languages.ToList());
             return Task.FromResult(true);
         }
 
         public Task<bool> SetCountryAndRegionName(DeviceDataContract device, string country)
         {
-            return SetLocale(device, country, p => p.SupportedCountries, (p, value) => p.Country = value);
+            return SetLocale(device, country, s => s.CountriesAndRegions, (s, value) => s.CountryRegion = value);
         }
 
         public Task<bool> SetDeviceLanguage(DeviceDataContract device, string language)
         {
-            return SetLocale(device, language, p => p.SupportedLanguages, (p, value) => p.Language = value);
+            return SetLocale(device, language, s => s.Languages, (s, value) => s.Language = value);
         }
 
         public Task<bool> SetCalibrationState(DeviceDataContract device, PenCalibrationState state)
@@ -232,6 +232,15 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             return Change(device, printer =>
             {
                 printer.OwsCompleted = completed;
+                if (completed && printer.Status == StatusType.StatusPrinterSetupIncomplete)
+                {
+                    // Set up, the printer reads ready and drops its setup alert.
+                    printer.Status = StatusType.StatusReady;
+                    foreach (var alert in printer.Alerts.Where(a => a.Status == StatusType.StatusPrinterSetupIncomplete).ToList())
+                    {
+                        printer.ClearAlert(alert, "setup alert cleared");
+                    }
+                }
                 return $"online setup completed: {completed}";
             });
         }
@@ -250,16 +259,16 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             return Task.FromResult(Reach(device)?.CdmSupported == true);
         }
 
-        private Task<bool> SetLocale(DeviceDataContract device, string value, Func<StandInPrinter, List<string>> supported, Action<StandInPrinter, string> set)
+        private Task<bool> SetLocale(DeviceDataContract device, string value, Func<StandInSystemSettings, List<string>> supported, Action<StandInSystemSettings, string> set)
         {
             var printer = Reach(device);
-            var offered = printer == null ? null : supported(printer);
-            if (printer == null || (offered.Count > 0 && !offered.Contains(value, StringComparer.OrdinalIgnoreCase)))
+            var settings = printer?.Settings;
+            if (settings == null || (supported(settings).Count > 0 && !supported(settings).Contains(value, StringComparer.OrdinalIgnoreCase)))
             {
                 return Task.FromResult(false);
             }
-            set(printer, value);
-            Record(printer, $"locale {printer.Country} {printer.Language}");
+            set(settings, value);
+            Record(printer, $"locale {settings.CountryRegion} {settings.Language}");
             return Task.FromResult(true);
         }
 

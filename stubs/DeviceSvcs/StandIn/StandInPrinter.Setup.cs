@@ -1,5 +1,5 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): the state of a stand-in printer that its
-// online setup changes: its setup stage and locale, firmware updates, web services registration, claim, calibration and
+// online setup changes: its setup stage, firmware updates, web services registration, claim, calibration and
 // the answers given to its offers.
 using System.Collections.Generic;
 using IXVEVO.Jarvis.DeviceSvcs.CdmBaseTypes.CloudServices;
@@ -18,20 +18,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         /// Whether the online setup has told the printer it is done.
         /// </summary>
         public bool OwsCompleted { get; set; }
-
-        public string Country { get; set; }
-
-        public string Language { get; set; }
-
-        /// <summary>
-        /// The countries the printer can be set to; any when empty.
-        /// </summary>
-        public List<string> SupportedCountries { get; set; } = new List<string>();
-
-        /// <summary>
-        /// The languages the printer can be set to; any when empty.
-        /// </summary>
-        public List<string> SupportedLanguages { get; set; } = new List<string>();
 
         public EnableDisableEnum AutoFirmwareUpdateCheck { get; set; }
 

@@ -20,6 +20,7 @@ namespace Gotham_Mac.Tests.Maintenance
     {
         private const string NetworkPrinter = "TH9A1B2C3D";
         private const string OfflinePrinter = "VC26B00913";
+        private const string RemotePrinter = "TH86P0R4E7";
 
         private static StandInPrinter Printer(string serialNumber) => ((StandInDeviceManager)AppDelegate.DeviceManager).Printers.Single(p => p.SerialNumber == serialNumber);
 
@@ -47,7 +48,7 @@ namespace Gotham_Mac.Tests.Maintenance
             var (shown, done) = Run(NetworkPrinter, null, "show", "click Align", "Close", "show");
 
             Assert.Contains("button Align \"Align Printheads\"", shown);
-            Assert.Contains("alert [Informational] Alignment Complete", shown);
+            Assert.Single(shown.Split("alert [Informational] Alignment Complete").Skip(1));
             Assert.Equal(new[] { "printed alignment page", "read the alignment page, aligned the print heads" }, done);
             Assert.Equal(PenCalibrationState.IDLE, Printer(NetworkPrinter).CalibrationState);
         }
@@ -77,14 +78,17 @@ namespace Gotham_Mac.Tests.Maintenance
         }
 
         [Fact]
-        public void ManualAlignmentSendsThePatternsPickedInEveryRow()
+        public void TheActionCentersAlignOpensTheToolsWhereAManualAlignmentSendsThePatternsPicked()
         {
-            var (shown, done) = Run(NetworkPrinter, p => p.PenAlignmentMode = PenAlignmentMode.Manual,
-                "click Align", "show", "choose RowA A3", "choose RowC C5", "click Done", "Close", "choose RowB B2", "click Done", "Close");
+            var shown = Screen.Run("click Sign in", "ann.smith@example.com", "choose Printers IXVEVO Velvo Pro 8600 [127.0.0.4]", "click PrinterSettings", "click ActionCenter",
+                "select Alerts 1", "click idAlignCartridges", "show", "click Align", "show", "choose RowA A3", "choose RowC C5", "click Done", "Close", "choose RowB B2",
+                "click Done", "Close", "click Sign out").Split("window ");
 
-            Assert.Contains("popup RowB \"[*-] [B1] [B2] [B3] [B4] [B5]\"", shown);
-            Assert.Contains("Select a pattern for each row.", shown);
-            Assert.Equal(new[] { "printed manual alignment page", "aligned the print heads to patterns A3 B2 C5" }, done);
+            Assert.Contains("toolbar: [Back] [Home] [Print Quality Tools]", shown[1]);
+            Assert.Contains("popup RowB \"[*-] [B1] [B2] [B3] [B4] [B5]\"", shown[2]);
+            Assert.Contains("Select a pattern for each row.", shown[2]);
+            Assert.Equal(new[] { "printed manual alignment page", "aligned the print heads to patterns A3 B2 C5" },
+                Printer(RemotePrinter).EventLog.Select(e => e.Substring(e.IndexOf(' ') + 1)));
         }
 
         [Fact]

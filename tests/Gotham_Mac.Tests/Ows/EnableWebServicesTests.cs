@@ -61,7 +61,7 @@ namespace Gotham_Mac.Tests.Ows
 
             var printer = ((StandInDeviceManager)AppDelegate.DeviceManager).Printers.Single(p => p.ModelName == NetworkPrinter);
             Assert.Equal(EPrintRegistrationState.Registered, printer.WebServicesRegistration);
-            Assert.Equal(("DE", "de"), (printer.Country, printer.Language));
+            Assert.Equal(("DE", "de"), (printer.Settings.CountryRegion, printer.Settings.Language));
             Assert.Equal(OobeNameEnum.LoadTray, printer.SetupStage);
             Assert.True(printer.OwsCompleted);
             Assert.Equal("ada@example.com", printer.ClaimedBy);

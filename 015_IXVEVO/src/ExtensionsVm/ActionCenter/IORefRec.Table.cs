@@ -32,6 +32,14 @@ namespace IXVEVO.ExtensionsVm.ActionCenter
                 },
                 new IORefRec
                 {
+                    ioRef = 65570, alertID = ProductStatusAlertIDEnum.None, severity = AlertSeverity.Info, priority = 25,
+                    titleTextResID = "DeviceStatus_AlignCartridges",
+                    summaryTextResIDs = new List<ResRec> { new ResRec("ActionCenter_AlignCartridges_Summary") },
+                    fullTextResIDs = new List<ResRec> { new ResRec("ActionCenter_AlignCartridges_Full") },
+                    buttons = eAlignBtn | eHelpBtn
+                },
+                new IORefRec
+                {
                     ioRef = 65585, alertID = ProductStatusAlertIDEnum.PaperJam, severity = AlertSeverity.Error, priority = 5,
                     titleTextResID = "DeviceStatus_PrinterJam",
                     summaryTextResIDs = new List<ResRec> { new ResRec("ActionCenter_PaperJam_Summary") },

@@ -655,9 +655,8 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
         public BindableCommand InfoDialogCloseCommand => _infoDialogCloseCommand ?? (_infoDialogCloseCommand = new BindableCommand(OnInfoDialogClose));
         private void OnInfoDialogClose()
         {
-            // The dialog is hidden before the state changes here, the reverse of the cancel path.
-            // Navigation stays disabled because HideInformationDialog is not called.
-            ShowInfoDialog = false;
+            // Only the state changes here: the helper's exit state hides the dialog. Hidden first, it
+            // would be raised once more by the helper's done state before the helper saw the change.
             InformationDialogButtonHandler(ButtonType.Close);
         }
         #endregion
