@@ -303,18 +303,6 @@ namespace IXVEVO.Jarvis.DeviceSvcs
         }
 
         /// <summary>
-        /// The record a search over every provider gives of the printer with this serial number
-        /// or UUID, or null. Wrap it (AsDeviceDataContract, AsSmartAppDeviceDataContract) to get a
-        /// device to select.
-        /// </summary>
-        public DiscoveredDevice GetDiscoveryRecord(string serialNumberOrUuid)
-        {
-            var printer = _printers.FirstOrDefault(p => string.Equals(p.SerialNumber, serialNumberOrUuid, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(p.Uuid, serialNumberOrUuid, StringComparison.OrdinalIgnoreCase));
-            return printer == null ? null : StandInDiscoveryRecords.DescribeAll(printer, DeviceDiscoveryService.PreferIpV4);
-        }
-
-        /// <summary>
         /// Reads the device's online state, status and supplies from its printer.
         /// </summary>
         private async Task RefreshAsync(DeviceDataContract device)

@@ -71,8 +71,6 @@ namespace AppKit
 
         public NSButtonType ButtonType { get; private set; }
 
-        public NSButtonCell Cell { get; set; } = new NSButtonCell();
-
         public override string ScreenKind => ButtonType == NSButtonType.Switch ? "checkbox" : ButtonType == NSButtonType.Radio ? "radio" : "button";
 
         public override string ScreenText

@@ -1,7 +1,7 @@
 // Stand-in for macOS AppKit: a collection view. Its items come from its data source, each item's view
-// shown as its subview; the item class is the one registered for the identifier, else the class
-// registered to Objective-C under that name (as a nib names its class). Selecting an item tells the
-// delegate; the stand-in screen shows the selected items' numbers (from 1).
+// shown as its subview; the item class is the class registered to Objective-C under the identifier
+// (as a nib names its class). Selecting an item tells the delegate; the stand-in screen shows the
+// selected items' numbers (from 1).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,6 @@ namespace AppKit
 {
     public class NSCollectionView : NSView
     {
-        private readonly Dictionary<string, Type> _itemClasses = new Dictionary<string, Type>();
         private readonly List<NSIndexPath> _shown = new List<NSIndexPath>();
         private NSScrollView _enclosingScrollView;
 
@@ -70,19 +69,11 @@ namespace AppKit
             }
         }
 
-        public void RegisterClassForItem(Type itemClass, string identifier)
-        {
-            _itemClasses[identifier] = itemClass;
-        }
-
         public NSCollectionViewItem MakeItem(string identifier, NSIndexPath indexPath)
         {
-            if (!_itemClasses.TryGetValue(identifier, out var type))
-            {
-                type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetExportedTypes())
-                    .FirstOrDefault(t => t.GetCustomAttribute<RegisterAttribute>()?.Name == identifier && typeof(NSCollectionViewItem).IsAssignableFrom(t))
-                    ?? throw new InvalidOperationException($"No item class for '{identifier}'");
-            }
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetExportedTypes())
+                .FirstOrDefault(t => t.GetCustomAttribute<RegisterAttribute>()?.Name == identifier && typeof(NSCollectionViewItem).IsAssignableFrom(t))
+                ?? throw new InvalidOperationException($"No item class for '{identifier}'");
             return (NSCollectionViewItem)Activator.CreateInstance(type);
         }
 

@@ -36,8 +36,6 @@ namespace AppKit
 
         public NSTextAlignment Alignment { get; set; }
 
-        public nint Tag { get; set; }
-
         public void PerformClick(NSObject sender)
         {
             if (Enabled)

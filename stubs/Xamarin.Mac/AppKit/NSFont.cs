@@ -20,15 +20,5 @@ namespace AppKit
         {
             return new NSFont(fontName, fontSize);
         }
-
-        public static NSFont SystemFontOfSize(nfloat fontSize)
-        {
-            return new NSFont("System", fontSize);
-        }
-
-        public static NSFont BoldSystemFontOfSize(nfloat fontSize)
-        {
-            return new NSFont("System-Bold", fontSize);
-        }
     }
 }

@@ -28,11 +28,6 @@ namespace AppKit
             _items.Add(newItem);
         }
 
-        public void RemoveItem(NSMenuItem item)
-        {
-            _items.Remove(item);
-        }
-
         public void RemoveAllItems()
         {
             _items.Clear();

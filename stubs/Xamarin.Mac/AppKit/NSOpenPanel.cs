@@ -12,8 +12,6 @@ namespace AppKit
     {
         public static NSOpenPanel OpenPanel => new NSOpenPanel();
 
-        public bool CanChooseFiles { get; set; } = true;
-
         public bool CanChooseDirectories { get; set; }
 
         public bool AllowsMultipleSelection { get; set; }

@@ -70,10 +70,5 @@ namespace AppKit
         {
             SelectItem(Array.IndexOf(ItemTitles(), title));
         }
-
-        public NSMenuItem ItemAtIndex(nint index)
-        {
-            return Menu.ItemAt(index);
-        }
     }
 }

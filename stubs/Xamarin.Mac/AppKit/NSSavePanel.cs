@@ -23,10 +23,6 @@ namespace AppKit
 
         public string[] AllowedFileTypes { get; set; }
 
-        public NSUrl DirectoryUrl { get; set; }
-
-        public bool CanCreateDirectories { get; set; }
-
         public NSUrl Url => Urls.FirstOrDefault();
 
         protected NSUrl[] Urls { get; set; } = new NSUrl[0];

@@ -38,8 +38,6 @@ namespace AppKit
             }
         }
 
-        public bool HasVerticalScroller { get; set; }
-
         public NSBorderType BorderType { get; set; }
 
         public NSClipView ContentView { get; } = new NSClipView();

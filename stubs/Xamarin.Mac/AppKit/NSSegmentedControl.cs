@@ -58,11 +58,6 @@ namespace AppKit
             return _labels[(int)segment];
         }
 
-        public void SetSelected(bool selected, nint segment)
-        {
-            SelectedSegment = selected ? segment : (SelectedSegment == segment ? -1 : SelectedSegment);
-        }
-
         internal int IndexOfLabel(string label)
         {
             return _labels.IndexOf(label);

@@ -38,13 +38,6 @@ namespace AppKit
 
         public override string ScreenKind => "table";
 
-        public NSTableColumn[] TableColumns() => _columns.ToArray();
-
-        public void AddColumn(NSTableColumn tableColumn)
-        {
-            _columns.Add(tableColumn);
-        }
-
         public void ReloadData()
         {
             if (SelectedRow >= RowCount)

@@ -49,12 +49,6 @@ namespace AppKit
 
         public string PlaceholderString { get; set; }
 
-        public NSAttributedString AttributedStringValue
-        {
-            get { return new NSAttributedString(StringValue); }
-            set { StringValue = value?.Value ?? string.Empty; }
-        }
-
         public override string ScreenKind => Editable ? "field" : "label";
 
         public override string ScreenText => StringValue;

@@ -74,8 +74,6 @@ namespace AppKit
 
         internal NSWindow _window;
 
-        public NSTrackingArea[] TrackingAreas() => _trackingAreas.ToArray();
-
         /// <summary>
         /// What the stand-in screen calls the view (its kind), and the text it shows of it.
         /// </summary>
@@ -119,11 +117,6 @@ namespace AppKit
         public void AddTrackingArea(NSTrackingArea trackingArea)
         {
             _trackingAreas.Add(trackingArea);
-        }
-
-        public void RemoveTrackingArea(NSTrackingArea trackingArea)
-        {
-            _trackingAreas.Remove(trackingArea);
         }
 
         /// <summary>

@@ -61,8 +61,6 @@ namespace AppKit
 
         public NSViewController[] ChildViewControllers => _children.ToArray();
 
-        public NSStoryboard Storyboard { get; internal set; }
-
         public virtual void LoadView()
         {
             _view = NibLoader.CreateRootView(this, NibName, new CGRect(0, 0, 800, 600));
@@ -99,12 +97,6 @@ namespace AppKit
             _children.Add(childViewController);
         }
 
-        public void RemoveFromParentViewController()
-        {
-            ParentViewController?._children.Remove(this);
-            ParentViewController = null;
-        }
-
         /// <summary>
         /// Shows the controller as a sheet over this controller's window; the stand-in screen acts on
         /// the sheet until it is dismissed.
@@ -115,22 +107,12 @@ namespace AppKit
             NSApplication.SharedApplication.PresentSheet(viewController);
         }
 
-        public void PresentViewControllerAsModalWindow(NSViewController viewController)
-        {
-            PresentViewControllerAsSheet(viewController);
-        }
-
         public void DismissViewController(NSViewController viewController)
         {
             if (viewController != null && NSApplication.SharedApplication.DismissSheet(viewController))
             {
                 viewController.PresentingViewController = null;
             }
-        }
-
-        public void DismissController(NSObject sender)
-        {
-            (PresentingViewController ?? this).DismissViewController(this);
         }
 
         public virtual bool ShouldPerformSegue(string identifier, NSObject sender)

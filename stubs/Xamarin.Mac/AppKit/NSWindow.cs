@@ -98,11 +98,6 @@ namespace AppKit
             }
         }
 
-        public void OrderFront(NSObject sender)
-        {
-            MakeKeyAndOrderFront(sender);
-        }
-
         public void Center()
         {
         }

@@ -9,10 +9,6 @@ namespace CoreAnimation
     {
         public CGColor BackgroundColor { get; set; }
 
-        public CGColor BorderColor { get; set; }
-
-        public nfloat BorderWidth { get; set; }
-
         public nfloat CornerRadius { get; set; }
 
         public bool MasksToBounds { get; set; }

@@ -7,10 +7,6 @@ namespace Foundation
 {
     public class NSAffineTransform : NSObject
     {
-        public nfloat TranslateX => Matrix.TransX;
-
-        public nfloat TranslateY => Matrix.TransY;
-
         public nfloat ScaleX => Matrix.ScaleX;
 
         public nfloat ScaleY => Matrix.ScaleY;

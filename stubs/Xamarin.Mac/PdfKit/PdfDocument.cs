@@ -49,14 +49,6 @@ namespace PdfKit
         public nint PageCount => _pages.Count;
 
         /// <summary>
-        /// Opens a locked document with the password; false when it is not the password.
-        /// </summary>
-        public bool Unlock(string password)
-        {
-            return Open(new Pig.ParsingOptions { Password = password }) && !IsLocked;
-        }
-
-        /// <summary>
         /// The page (from 0), or null when there is no such page.
         /// </summary>
         public PdfPage GetPage(nint index)

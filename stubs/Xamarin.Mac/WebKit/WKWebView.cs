@@ -35,8 +35,6 @@ namespace WebKit
 
         public string Title { get; private set; }
 
-        public bool IsLoading => _current != null;
-
         public override string ScreenKind => "web";
 
         public override string ScreenText => string.IsNullOrEmpty(Title) ? Url?.AbsoluteString : $"{Url?.AbsoluteString} | {Title}";
