@@ -78,6 +78,10 @@ namespace IXVEVO.CoreVm
         Task<bool> UpdateDeviceSupplies();
         Task<bool> UpdateDevicePaperLevels();
         Task<bool> UpdateInstantInkCapability(bool isCurrentRegionIISupported);
+        /// <summary>
+        /// As UpdateInstantInkCapability(true): the region taken to offer the ink subscription.
+        /// </summary>
+        Task<bool> UpdateInstantInkCapability();
         Task<bool> UpdateDeviceArsEnrollment(bool virtualAlertPromoOptinSetting);
         Task UpdateSetupButton(CarouselDeviceVm newDeviceVm);
 

@@ -28,7 +28,7 @@ namespace IXVEVO.ExtensionsVm.VirtualAlerts
             _region = systemInfo.GetCurrentRegion();
         }
 
-        public Task<int> CheckForPromotions(MessageType msgType, ActionType actionType)
+        public Task<int> CheckForPromotions(MessageType msgType, ActionType actionType, bool sendLedmData)
         {
             var device = _deviceManager.SelectedItem;
             if (_region == null || device == null)

@@ -646,7 +646,7 @@ namespace IXVEVO.ExtensionsVm.Alpaca
             Logger?.LogEnter("baseUri passed in:" + baseUri);
             // A null baseUri falls back to the client's BaseUrl, so Initialize must set BaseUrl
             // before calling this. The timeout is 30 s for both the provider and the client.
-            _swagger.Client.InitializeProtocolCapability(new Uri(baseUri ?? _swagger.BaseUrl), true);
+            _swagger.Client.InitializeProtocolCapability(new Uri(baseUri ?? _swagger.BaseUrl), allowRedirect: true);
             _httpProvider.Timeout = TimeSpan.FromSeconds(30);
             _swagger.Timeout = _httpProvider.Timeout;
             Logger?.LogExit("baseUri:" + _swagger.BaseUrl + " Timeout:30sec");

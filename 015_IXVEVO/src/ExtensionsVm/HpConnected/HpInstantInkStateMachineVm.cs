@@ -87,7 +87,7 @@ namespace IXVEVO.ExtensionsVm.HpConnected
 			if (_currentDeviceVm != null)
 			{
 				await _currentDeviceVm.Initialize();
-				var capability = await _currentDeviceVm.UpdateInstantInkCapability(true);
+				var capability = await _currentDeviceVm.UpdateInstantInkCapability();
 				// Enrollment is only read when the device reports the capability; otherwise
 				// IsEnrolled keeps its previous value.
 				if (capability == true)

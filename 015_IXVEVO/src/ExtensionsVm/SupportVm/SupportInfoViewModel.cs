@@ -827,7 +827,7 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 
 				// Reached with resp still null when the request has no content or is not a POST,
 				// which throws here and lands in the catch, so the method returns null.
-				if ((int)resp.StatusCode == 302)
+				if (resp.StatusCode == 302)
 				{
 					string retVal = FindKeyFromHeaderIgnoreCase(resp, "Location");
 					if (!string.IsNullOrEmpty(retVal))

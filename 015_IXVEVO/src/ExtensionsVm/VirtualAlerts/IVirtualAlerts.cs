@@ -39,7 +39,7 @@ namespace IXVEVO.ExtensionsVm.VirtualAlerts
         /// Returns an int count. The message filter and the triggering action are separate
         /// arguments.
         /// </summary>
-        Task<int> CheckForPromotions(MessageType msgType, ActionType actionType);
+        Task<int> CheckForPromotions(MessageType msgType, ActionType actionType, bool sendLedmData = false);
 	}
 
 

@@ -75,17 +75,17 @@ namespace IXVEVO.Jarvis.Http
             }
         }
 
-        public void InitializeProtocolCapability(Uri uri, bool secure)
+        public void InitializeProtocolCapability(Uri uri, bool allowRedirect)
         {
             _baseAddress = new UriBuilder(uri.Scheme, uri.Host, uri.Port);
-            IsSecure = secure;
+            IsSecure = allowRedirect;
         }
 
-        public void InitializeProtocolCapability(string url, bool secure)
+        public void InitializeProtocolCapability(string url, bool allowRedirect)
         {
             if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
             {
-                InitializeProtocolCapability(uri, secure);
+                InitializeProtocolCapability(uri, allowRedirect);
             }
         }
 

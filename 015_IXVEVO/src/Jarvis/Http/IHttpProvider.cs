@@ -30,14 +30,14 @@ namespace IXVEVO.Jarvis.Http
 
         /// <summary>
         /// Sets the server the relative resources go to, from the scheme, host and port of the
-        /// address; secure lets the provider accept a printer's own certificate.
+        /// address; allowRedirect sets IsSecure (the provider accepts a printer's own certificate).
         /// </summary>
-        void InitializeProtocolCapability(Uri uri, bool secure);
+        void InitializeProtocolCapability(Uri uri, bool allowRedirect);
 
         /// <summary>
         /// As for the address the string gives; IsInitialized stays false for one that is no address.
         /// </summary>
-        void InitializeProtocolCapability(string url, bool secure);
+        void InitializeProtocolCapability(string url, bool allowRedirect);
 
         /// <summary>
         /// Sets the server the relative resources go to: the printer at its address over HTTP.
