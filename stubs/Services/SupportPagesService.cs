@@ -1,5 +1,5 @@
 // Stand-in server for the vendor's web services: the support site's pages (product, software, solution
-// documents, forums, the alerts' help pages), each a plain page naming what was asked for.
+// documents), each a plain page naming what was asked for.
 using System.Net;
 
 namespace StandInServices

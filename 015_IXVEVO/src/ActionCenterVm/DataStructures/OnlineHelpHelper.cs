@@ -466,7 +466,7 @@ namespace IXVEVO.ActionCenterVm.DataStructures
 				Setting appUsageDataProvided = await appSettings.GetAppSetting(appSettingsFilename, "AppUsageDataOptin");
 
 				string url_base = string.Empty;
-				url_base = CommonConventionsPerServer.Singleton.BIT_TRIGGER_URL;
+				url_base = "http://diagnostics.example/ediags/solutions/document";
 				urlParms["Client"] = "01-BTM";
 				urlParms["StringID"] = ioRef.ToString();
 				urlParms["cc"] = osCountry;

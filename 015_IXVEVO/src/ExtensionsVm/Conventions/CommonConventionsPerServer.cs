@@ -110,27 +110,9 @@ namespace IXVEVO.ExtensionsVm.Conventions
 
         public string VAULT_BASE_URL => Get();
 
-        public string BIT_TRIGGER_URL => Get();
-
         public string PRODUCT_IDENTIFICATION_URL => Get();
 
         public string SOLUTION_FINDER_URL => Get();
-
-        public string SUPPORT_URL => Get();
-
-        public string SUPPORTFORUM_LINK_FROM_VA_EN => Get();
-
-        public string SUPPORTFORUM_LINK_FROM_VA_ES => Get();
-
-        public string SUPPORTFORUM_LINK_FROM_VA_PT => Get();
-
-        public string SUPPORTFORUM_LINK_FROM_VA_DE => Get();
-
-        public string SUPPORTFORUM_LINK_FROM_VA_FR => Get();
-
-        public string SUPPORTFORUM_LINK_FROM_VA_CN => Get();
-
-        public string SUPPORTFORUM_LINK_FROM_VA_KO => Get();
 
         /// <summary>
         /// The program's service discovery: the addresses are the settings file's, read again when

@@ -14,13 +14,13 @@ namespace IXVEVO.ExtensionsVm.PsDrSoftwareVm
     {
         private ILogHelper _logger;
         private IVirtualAgentVm _virtualAgentVm;
-        private static readonly string SUPPORTFORUM_LINK_FROM_VA_EN = Conventions.CommonConventionsPerServer.Singleton.SUPPORTFORUM_LINK_FROM_VA_EN;
-        private static readonly string SUPPORTFORUM_LINK_FROM_VA_ES = Conventions.CommonConventionsPerServer.Singleton.SUPPORTFORUM_LINK_FROM_VA_ES;
-        private static readonly string SUPPORTFORUM_LINK_FROM_VA_PT = Conventions.CommonConventionsPerServer.Singleton.SUPPORTFORUM_LINK_FROM_VA_PT;        
-        private static readonly string SUPPORTFORUM_LINK_FROM_VA_DE = Conventions.CommonConventionsPerServer.Singleton.SUPPORTFORUM_LINK_FROM_VA_DE;
-        private static readonly string SUPPORTFORUM_LINK_FROM_VA_FR = Conventions.CommonConventionsPerServer.Singleton.SUPPORTFORUM_LINK_FROM_VA_FR;
-        private static readonly string SUPPORTFORUM_LINK_FROM_VA_CN = Conventions.CommonConventionsPerServer.Singleton.SUPPORTFORUM_LINK_FROM_VA_CN;
-        private static readonly string SUPPORTFORUM_LINK_FROM_VA_KO = Conventions.CommonConventionsPerServer.Singleton.SUPPORTFORUM_LINK_FROM_VA_KO;
+        private const string SUPPORTFORUM_LINK_FROM_VA_EN = "http://www.vendor.example/supportcommunity";
+        private const string SUPPORTFORUM_LINK_FROM_VA_ES = "http://www.vendor.example/foro";
+        private const string SUPPORTFORUM_LINK_FROM_VA_PT = "http://www.vendor-br.example/forum";        
+        private const string SUPPORTFORUM_LINK_FROM_VA_DE = "http://www.vendor.example/de/supportforum";
+        private const string SUPPORTFORUM_LINK_FROM_VA_FR = "http://www.vendor.example/fr/assistance/forum";
+        private const string SUPPORTFORUM_LINK_FROM_VA_CN = "http://www.vendor-cn.example/community";
+        private const string SUPPORTFORUM_LINK_FROM_VA_KO = "http://www.vendor-kr.example/community";
 
         private bool _showVirtualAgentLink;
         public bool ShowVirtualAgentLink

@@ -40,7 +40,7 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 		private bool _waitingForData = false;
 		private string _supportUriString;
 		private string _downloadUriString;
-		static readonly string NO_DEVICE_URI = Conventions.CommonConventionsPerServer.Singleton.SUPPORT_URL;
+		const string NO_DEVICE_URI = "http://www.support.example/support";
 		private ISystemInfo _systemInfo;
 		IVirtualAgentVm _virtualAgentVm;
 		private Uri _pageUri;
