@@ -105,7 +105,7 @@ namespace Scan
         {
             get
             {
-                // The cast throws if the nib's root view is not an ImportIntroView.
+                // The cast throws if the nib's root view is not an ImportView.
                 return (ImportView)base.View;
             }
         }

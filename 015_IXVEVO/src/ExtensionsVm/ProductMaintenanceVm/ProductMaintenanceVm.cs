@@ -141,8 +141,8 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 		string      GetErrorString(StatusType errorStatus);
 		string      GetErrorString(IDeviceStatus status);
 		/// <summary>
-		/// callDisableNav defaults to true. Pass false when another dialog is about to be shown
-		/// right away, so navigation is not toggled in between.
+		/// withAnimation defaults to true; the view model takes it as callDisableNav. Pass false when
+		/// another dialog is about to be shown right away, so navigation is not toggled in between.
 		/// </summary>
 		Task        HideInformationDialog(bool withAnimation = true);
 		Task        HideErrorDialog(bool withAnimation = true);
