@@ -172,7 +172,6 @@ namespace IXVEVO.Diagnostics.Abstractions
         OperationTimedout,              //operation exceeded threshold
         DesktopExtensionNotRunning,     //desktop extension might not run yet
         UserDeclinedUAC,                //user declined UAC when trying to launch desktop extension as admin
-        None,                           //no result yet
     }
 
     /// <summary>
@@ -267,7 +266,6 @@ namespace IXVEVO.Diagnostics.Abstractions
         OperationTimedout,              //operation exceeded threshold
         DesktopExtensionNotRunning,     //desktop extension might not run yet
         UserDeclinedUAC,                //user declined UAC when trying to launch desktop extension as admin
-        None,                           //no result yet
     }
 
     /// <summary>
@@ -286,6 +284,6 @@ namespace IXVEVO.Diagnostics.Abstractions
         OperationTimedout,              //operation exceeded threshold
         DesktopExtensionNotRunning,     //desktop extension might not run yet
         UserDeclinedUAC,                //user declined UAC when trying to launch desktop extension as admin
-        None,                           //no result yet
+        None,                           //taken as having got the passphrase (WifiPassphraseResponse)
     }
 }
