@@ -7,6 +7,7 @@ using AppKit;
 using CoreGraphics;
 using Gotham_CustomControls;
 using IXVEVO.ExtensionsVm.OobeSetup;
+using IXVEVO.ExtensionsVm.OwsContentVm;
 
 namespace Oobe
 {
@@ -21,6 +22,7 @@ namespace Oobe
         private readonly List<NSView> _views = new List<NSView>();
         private readonly List<KeyValuePair<string, Action>> _followers = new List<KeyValuePair<string, Action>>();
         private readonly Dictionary<string, Action> _alerts = new Dictionary<string, Action>();
+        private NSTextField _webFrame;
         protected readonly TVm _vm;
 
         protected OobePageViewController(TVm vm)
@@ -155,6 +157,34 @@ namespace Oobe
         }
 
         /// <summary>
+        /// A label of the address of the online setup's web frame, hidden until a session shows one.
+        /// </summary>
+        protected void AddWebFrame()
+        {
+            _webFrame = NSTextField.CreateLabel(string.Empty);
+            _webFrame.Identifier = "WebFrame";
+            _webFrame.Hidden = true;
+            _views.Add(_webFrame);
+        }
+
+        /// <summary>
+        /// Runs the session step with the page of its web frame shown (AddWebFrame) while the
+        /// session shows one.
+        /// </summary>
+        protected async Task Session(OwsWebContentVm content, Func<Task> step)
+        {
+            if (content != null)
+            {
+                content.PropertyChanged += Content_PropertyChanged;
+            }
+            await step();
+            if (content != null)
+            {
+                content.PropertyChanged -= Content_PropertyChanged;
+            }
+        }
+
+        /// <summary>
         /// A progress indicator shown while running gives true.
         /// </summary>
         protected void AddProgress(string identifier, string property, Func<bool> running)
@@ -194,6 +224,16 @@ namespace Oobe
                     show();
                 }
             };
+        }
+
+        private void Content_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var content = (OwsWebContentVm)sender;
+            InvokeOnMainThread(() =>
+            {
+                _webFrame.StringValue = content.NavigateUri ?? string.Empty;
+                _webFrame.Hidden = !content.ShowWebFrame;
+            });
         }
 
         private void Vm_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -1,8 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using System.ComponentModel;
-using AppKit;
-using IXVEVO.ExtensionsVm.OwsContentVm;
 using IXVEVO.ExtensionsVm.OobeSetup;
 
 namespace Oobe
@@ -16,46 +13,14 @@ namespace Oobe
             : base(vm)
         {
             AddLabel("Status", string.Empty, () => Text("ConnectToOws/Text"));
-            AddView(_webFrame);
-            _webFrame.Identifier = "WebFrame";
-            _webFrame.Hidden = true;
+            AddWebFrame();
             Follow(string.Empty, () => Wizard.RightButtonVisible = false);
         }
 
-        private readonly NSTextField _webFrame = NSTextField.CreateLabel(string.Empty);
-
         protected override Task Initialize()
         {
-            return Session(_vm.Initialize);
+            return Session(_vm.OwsContentVm, _vm.Initialize);
         }
-
-        /// <summary>
-        /// Runs the session step with the page of its web frame shown while the session shows one.
-        /// </summary>
-        private async Task Session(Func<Task> step)
-        {
-            var content = _vm.OwsContentVm;
-            if (content != null)
-            {
-                content.PropertyChanged += Content_PropertyChanged;
-            }
-            await step();
-            if (content != null)
-            {
-                content.PropertyChanged -= Content_PropertyChanged;
-            }
-        }
-
-        private void Content_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            var content = (OwsWebContentVm)sender;
-            InvokeOnMainThread(() =>
-            {
-                _webFrame.StringValue = content.NavigateUri ?? string.Empty;
-                _webFrame.Hidden = !content.ShowWebFrame;
-            });
-        }
-
 
         public override void HandleHomeButtonClick(object sender, EventArgs args)
         {

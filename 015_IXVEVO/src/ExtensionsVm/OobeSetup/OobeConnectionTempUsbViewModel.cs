@@ -1,9 +1,7 @@
-using System;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Logger;
-using HPResourceInstance.Abstractions;
 
 namespace IXVEVO.ExtensionsVm.OobeSetup
 {
@@ -11,13 +9,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
     /// Viewmodel for the USB connection page in OOBE flow: the user connects the printer with a
     /// USB cable, then the setup waits for it.
     /// </summary>
-    public class OobeConnectionTempUsbViewModel : CancelPageViewModel
+    public class OobeConnectionTempUsbViewModel : OobeSetupPageViewModel
     {
-        private readonly IDeviceManager _deviceManager;
-        private readonly ILogHelper _logger;
-        private IResourceInstance _resourceInstance;
-        private IOobeSetupHelper _oobeSetupHelper;
-        private OobeExtCommandEventArgs _oobeArgs;
         private string _header;
         private bool _showOkButton;
         private bool _enableContinueButton;
@@ -26,10 +19,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
         private bool _showUsbInfoHelpOverlay;
         private bool _displayHelpButton;
 
-        public OobeConnectionTempUsbViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeConnectionTempUsb)
+        public OobeConnectionTempUsbViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeConnectionTempUsb, deviceManager, logger)
         {
-            _deviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
-            _logger = logger ?? throw new ArgumentNullException(nameof(logger));
         }
 
         public string TextHeader
@@ -77,13 +68,9 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             set { SetProperty(ref _displayHelpButton, value); }
         }
 
-        public void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
+        public override void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
         {
-            _oobeArgs = oobeArgs ?? throw new ArgumentNullException(nameof(oobeArgs));
-            _oobeSetupHelper = oobeArgs.OobeSetupHelper ?? throw new ArgumentNullException(nameof(_oobeSetupHelper));
-            ExtensionEventArgs = _oobeArgs;
-            HelperObject = _oobeSetupHelper;
-            _resourceInstance = ResourceModule.GetRegisteredInstance(ResourceModuleId.OobeSetup);
+            base.FirstTimeInit(oobeArgs);
             _oobeSetupHelper.CanCreateOwsSession = _oobeArgs.CanCreateOwsSession;
         }
 
@@ -114,12 +101,6 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
         public void BackButtonHandler()
         {
             _oobeSetupHelper.GoBack(_oobeArgs);
-        }
-
-        public async void CancelButtonHandler()
-        {
-            await UpdateAssociatedStatus();
-            ShowCancelConfirmation = true;
         }
 
         public void UsbInfoButtonHandler()

@@ -1,9 +1,7 @@
-using System;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Logger;
-using HPResourceInstance.Abstractions;
 
 namespace IXVEVO.ExtensionsVm.OobeSetup
 {
@@ -11,19 +9,12 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
     /// Viewmodel for the Wi-Fi connection page in OOBE flow: the user connects the printer to the
     /// Wi-Fi network from its control panel, then the setup waits for it on the network.
     /// </summary>
-    public class OobeConnectionWifiViewModel : CancelPageViewModel
+    public class OobeConnectionWifiViewModel : OobeSetupPageViewModel
     {
-        private readonly IDeviceManager _deviceManager;
-        private readonly ILogHelper _logger;
-        private IResourceInstance _resourceInstance;
-        private IOobeSetupHelper _oobeSetupHelper;
-        private OobeExtCommandEventArgs _oobeArgs;
         private string _header;
 
-        public OobeConnectionWifiViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeConnectionWifi)
+        public OobeConnectionWifiViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeConnectionWifi, deviceManager, logger)
         {
-            _deviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
-            _logger = logger ?? throw new ArgumentNullException(nameof(logger));
         }
 
         public string TextHeader
@@ -32,13 +23,9 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             set { SetProperty(ref _header, value); }
         }
 
-        public void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
+        public override void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
         {
-            _oobeArgs = oobeArgs ?? throw new ArgumentNullException(nameof(oobeArgs));
-            _oobeSetupHelper = oobeArgs.OobeSetupHelper ?? throw new ArgumentNullException(nameof(_oobeSetupHelper));
-            ExtensionEventArgs = _oobeArgs;
-            HelperObject = _oobeSetupHelper;
-            _resourceInstance = ResourceModule.GetRegisteredInstance(ResourceModuleId.OobeSetup);
+            base.FirstTimeInit(oobeArgs);
             _oobeSetupHelper.CanCreateOwsSession = _oobeArgs.CanCreateOwsSession;
         }
 
@@ -65,12 +52,6 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
         public void BackButtonHandler()
         {
             _oobeSetupHelper.GoBack(_oobeArgs);
-        }
-
-        public async void CancelButtonHandler()
-        {
-            await UpdateAssociatedStatus();
-            ShowCancelConfirmation = true;
         }
     }
 }

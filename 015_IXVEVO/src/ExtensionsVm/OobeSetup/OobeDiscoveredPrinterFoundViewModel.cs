@@ -1,9 +1,7 @@
-using System;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Logger;
-using HPResourceInstance.Abstractions;
 
 namespace IXVEVO.ExtensionsVm.OobeSetup
 {
@@ -12,21 +10,14 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
     /// printer found (or chosen) goes on to its connection; several go to the list to choose from;
     /// none sends the user to choose how to connect.
     /// </summary>
-    public class OobeDiscoveredPrinterFoundViewModel : CancelPageViewModel
+    public class OobeDiscoveredPrinterFoundViewModel : OobeSetupPageViewModel
     {
-        private readonly IDeviceManager _deviceManager;
-        private readonly ILogHelper _logger;
-        private IResourceInstance _resourceInstance;
-        private IOobeSetupHelper _oobeSetupHelper;
-        private OobeExtCommandEventArgs _oobeArgs;
         private string _printerModelName;
         private string _headerText;
         private bool _noPrinterFound;
 
-        public OobeDiscoveredPrinterFoundViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeDiscoveredPrinterFound)
+        public OobeDiscoveredPrinterFoundViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeDiscoveredPrinterFound, deviceManager, logger)
         {
-            _deviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
-            _logger = logger ?? throw new ArgumentNullException(nameof(logger));
         }
 
         public string PrinterModelName
@@ -47,13 +38,9 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             set { SetProperty(ref _noPrinterFound, value); }
         }
 
-        public void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
+        public override void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
         {
-            _oobeArgs = oobeArgs ?? throw new ArgumentNullException(nameof(oobeArgs));
-            _oobeSetupHelper = oobeArgs.OobeSetupHelper ?? throw new ArgumentNullException(nameof(_oobeSetupHelper));
-            ExtensionEventArgs = _oobeArgs;
-            HelperObject = _oobeSetupHelper;
-            _resourceInstance = ResourceModule.GetRegisteredInstance(ResourceModuleId.OobeSetup);
+            base.FirstTimeInit(oobeArgs);
             _oobeSetupHelper.CanCreateOwsSession = _oobeArgs.CanCreateOwsSession;
         }
 
@@ -83,12 +70,6 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             PrinterModelName = printer?.ModelName ?? string.Empty;
             HeaderText = _resourceInstance.GetString(NoPrinterFound ? "NoPrinterFound/Text" : "FindPrinterDone/Text");
             _oobeSetupHelper.CurrentState = NoPrinterFound ? OobeProgressStates.DiscPrnNotListed : OobeProgressStates.DiscPrnChosen;
-        }
-
-        public async void CancelButtonHandler()
-        {
-            await UpdateAssociatedStatus();
-            ShowCancelConfirmation = true;
         }
 
         /// <summary>

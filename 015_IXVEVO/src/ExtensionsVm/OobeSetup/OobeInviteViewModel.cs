@@ -1,9 +1,6 @@
-using System;
-using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
 using IXVEVO.Jarvis.Logger;
-using HPResourceInstance.Abstractions;
 
 namespace IXVEVO.ExtensionsVm.OobeSetup
 {
@@ -11,34 +8,18 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
     /// Viewmodel for the page that invites others to print to the printer set up; it goes back to
     /// the setup page that opened it.
     /// </summary>
-    public class OobeInviteViewModel : CancelPageViewModel
+    public class OobeInviteViewModel : OobeSetupPageViewModel
     {
-        private readonly IDeviceManager _deviceManager;
-        private readonly ILogHelper _logger;
-        private IResourceInstance _resourceInstance;
-        private IOobeSetupHelper _oobeSetupHelper;
-        private OobeExtCommandEventArgs _oobeArgs;
         private string _inviteText;
 
-        public OobeInviteViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeInvite)
+        public OobeInviteViewModel(IDeviceManager deviceManager, ILogHelper logger) : base(PageId.OobeInvite, deviceManager, logger)
         {
-            _deviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
-            _logger = logger ?? throw new ArgumentNullException(nameof(logger));
         }
 
         public string InviteText
         {
             get { return _inviteText; }
             set { SetProperty(ref _inviteText, value); }
-        }
-
-        public void FirstTimeInit(OobeExtCommandEventArgs oobeArgs)
-        {
-            _oobeArgs = oobeArgs ?? throw new ArgumentNullException(nameof(oobeArgs));
-            _oobeSetupHelper = oobeArgs.OobeSetupHelper ?? throw new ArgumentNullException(nameof(_oobeSetupHelper));
-            ExtensionEventArgs = _oobeArgs;
-            HelperObject = _oobeSetupHelper;
-            _resourceInstance = ResourceModule.GetRegisteredInstance(ResourceModuleId.OobeSetup);
         }
 
         public void Initialize()
@@ -60,12 +41,6 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             {
                 _oobeSetupHelper.GoBack(_oobeArgs);
             }
-        }
-
-        public async void CancelButtonHandler()
-        {
-            await UpdateAssociatedStatus();
-            ShowCancelConfirmation = true;
         }
     }
 }
