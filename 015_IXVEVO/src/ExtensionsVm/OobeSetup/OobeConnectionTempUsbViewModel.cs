@@ -76,12 +76,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 
         public void Initialize()
         {
-            _oobeSetupHelper.ShellTitleBar.SetTitleBarElements(null, PageId.OobeInitialize, false, false, null, false, true, false, false);
-            _oobeSetupHelper.ShellTitleBar.SetCancelEventhandlerAction(CancelButtonHandler);
-            _oobeSetupHelper.ShellTitleBar.HideNavigation(true);
-            _oobeSetupHelper.ShellTitleBar.HideSwBackButton(true);
-
-            ShowCancelConfirmation = false;
+            ShowTitleBar();
             ShowUsbInfoHelpOverlay = false;
             TextHeader = _resourceInstance.GetString("UsbClientTitle/Text");
             ShowBackButton = true;

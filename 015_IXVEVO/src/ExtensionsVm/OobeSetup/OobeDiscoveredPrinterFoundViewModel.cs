@@ -46,11 +46,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 
         public void Initialize()
         {
-            _oobeSetupHelper.ShellTitleBar.SetTitleBarElements(null, PageId.OobeInitialize, false, false, null, false, true, false, false);
-            _oobeSetupHelper.ShellTitleBar.SetCancelEventhandlerAction(CancelButtonHandler);
-            _oobeSetupHelper.ShellTitleBar.HideNavigation(true);
-            _oobeSetupHelper.ShellTitleBar.HideSwBackButton(true);
-            ShowCancelConfirmation = false;
+            ShowTitleBar();
 
             var found = _oobeSetupHelper.DiscoveredPrinters;
             if (_oobeSetupHelper.DiscoveredPrinterInfo == null && found.Count == 1)

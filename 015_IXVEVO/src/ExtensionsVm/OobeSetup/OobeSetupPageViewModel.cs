@@ -9,7 +9,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 {
     /// <summary>
     /// The base of the setup pages' view models the first commit lacks: each takes the wizard's
-    /// arguments and setup helper once a run (FirstTimeInit) and asks before cancelling.
+    /// arguments and setup helper once a run (FirstTimeInit), shows the wizard's title bar and asks
+    /// before cancelling.
     /// </summary>
     public abstract class OobeSetupPageViewModel : CancelPageViewModel
     {
@@ -32,6 +33,18 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             ExtensionEventArgs = _oobeArgs;
             HelperObject = _oobeSetupHelper;
             _resourceInstance = ResourceModule.GetRegisteredInstance(ResourceModuleId.OobeSetup);
+        }
+
+        /// <summary>
+        /// The wizard's title bar for the page: no navigation and no back button; Cancel asks first.
+        /// </summary>
+        protected void ShowTitleBar()
+        {
+            _oobeSetupHelper.ShellTitleBar.SetTitleBarElements(null, PageId.OobeInitialize, false, false, null, false, true, false, false);
+            _oobeSetupHelper.ShellTitleBar.SetCancelEventhandlerAction(CancelButtonHandler);
+            _oobeSetupHelper.ShellTitleBar.HideNavigation(true);
+            _oobeSetupHelper.ShellTitleBar.HideSwBackButton(true);
+            ShowCancelConfirmation = false;
         }
 
         public async void CancelButtonHandler()
