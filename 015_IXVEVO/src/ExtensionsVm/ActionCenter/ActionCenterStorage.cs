@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using IXVEVO.ActionCenterVm.DataStructures;
 using IXVEVO.CoreVm;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
+using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using Newtonsoft.Json;
 
@@ -208,6 +209,7 @@ namespace IXVEVO.ExtensionsVm.ActionCenter
             }
             catch (Exception e) when (e is IOException || e is JsonException)
             {
+                LogHelper.Default?.LogException(name, e);
             }
             Reset();
             return false;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using IXVEVO.HpConnected;
 using IXVEVO.Jarvis.DeviceSvcs.HpConnected;
+using IXVEVO.Jarvis.Logger;
 using IXVEVO.Jarvis.Storage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -134,8 +135,9 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
                 LastWriteTime = File.GetLastWriteTime(path);
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogHelper.Default?.LogException(path, ex);
                 return false;
             }
         }

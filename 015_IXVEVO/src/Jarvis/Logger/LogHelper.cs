@@ -37,7 +37,14 @@ namespace IXVEVO.Jarvis.Logger
             {
                 throw new FileLoadException($"{SettingsFileName} is missing or malformed: {ex.Message}", settingsPath, ex);
             }
+            Default = this;
         }
+
+        /// <summary>
+        /// The program's log, for code that is handed none: the last LogHelper made (the start makes
+        /// one), or null before it.
+        /// </summary>
+        public static ILogHelper Default { get; private set; }
 
         public string LogFilePath { get; }
 
