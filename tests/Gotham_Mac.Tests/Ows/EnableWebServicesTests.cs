@@ -3,6 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
 using Gotham_Common;
+using IXVEVO.AppTracking;
+using IXVEVO.AppTracking.Abstractions;
 using IXVEVO.ExtensionsVm.OobeSetup.Abstractions;
 using IXVEVO.ExtensionsVm.OwsContentVm;
 using IXVEVO.Jarvis.Auth;
@@ -28,10 +30,13 @@ namespace Gotham_Mac.Tests.Ows
         private static OwsService Ows => StartedProgram.Server.Service<OwsService>();
 
         [Fact]
-        public void SignedInTheSessionRunsEachActionOnThePrinterClaimsItAndGoesBack()
+        public async Task SignedInTheSessionRunsEachActionOnThePrinterClaimsItAndGoesBack()
         {
             LogonService user = null;
             var sessions = Ows.Sessions.Count;
+            // With the app usage data chosen, the session's sign-in step reports the login, naming
+            // the user.
+            await AppDelegate.AppSettings.SaveAppSetting("HPSmartSettings.xml", "1", "AppUsageDataOptin", bool.TrueString);
             string frame = null;
             // The page shows the session's web frame while the session runs (the web services
             // registration takes ten seconds), then goes back once it has ended.
@@ -39,11 +44,22 @@ namespace Gotham_Mac.Tests.Ows
             Func<bool> wentBack = () => Ows.Sessions.Skip(sessions).Any(s => s.Model == NetworkPrinter && s.State == "ended")
                 && AppDelegate.MainWindow?.CurrentPage is NSViewController page && !(page is EnableWebServicesViewController)
                 && !page.ChildViewControllers.Any(c => c is EnableWebServicesViewController);
-            var shown = Screen.RunWaiting(() =>
+            string[] shown;
+            string loginUser;
+            try
             {
-                user = (LogonService)LogonServiceActive.Instance;
-                user.SignInTestUser("Ada", "Lovelace", "ada@example.com");
-            }, "click PrinterSettings", "click Enable Web Services", frameShown, wentBack, "show").Split("window ");
+                shown = Screen.RunWaiting(() =>
+                {
+                    user = (LogonService)LogonServiceActive.Instance;
+                    user.SignInTestUser("Ada", "Lovelace", "ada@example.com");
+                }, "click PrinterSettings", "click Enable Web Services", frameShown, wentBack, "show").Split("window ");
+                loginUser = Tracker.Instance.PdsmqApi.Events.Last(e => e.Name == "hpclogin_summary").Fields["hpid_sub"];
+            }
+            finally
+            {
+                await AppDelegate.AppSettings.DeleteAppSetting("HPSmartSettings.xml", "AppUsageDataOptin");
+                await TrackerSingleton.SetUserOptInAsync(false);
+            }
 
             Assert.StartsWith("http://127.0.0.1:8977/ows/v7/installs/", frame);
             Assert.Contains("view SideMenu", shown.Last());
@@ -57,6 +73,7 @@ namespace Gotham_Mac.Tests.Ows
                 "GetClaimPostcard:0", "EnableWebServices:0", "SetOWSSetupCompletedFlag:0", "PerformPostOwsActivities:0", "StopWebFrame:0"
             }, session.Completions.Select(c => c.ToString()));
             Assert.Equal(user.IdToken, (string)session.Data["user"]["hpid_id_token"]);
+            Assert.Equal(user.Sub, loginUser);
             Assert.NotNull((string)session.Data["device"]["claimPostcard"]);
 
             var printer = ((StandInDeviceManager)AppDelegate.DeviceManager).Printers.Single(p => p.ModelName == NetworkPrinter);

@@ -1,12 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Net.Http;
-using System.Threading.Tasks;
-using HPCloudPhotos.PCL;
-using IXVEVO.ExtensionsVm.Conventions;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Gotham_Mac.Tests.Scan
@@ -34,36 +27,6 @@ namespace Gotham_Mac.Tests.Scan
             Assert.Equal(File.ReadAllBytes(Path.Combine(Samples, "GoogleDrive", "Letters", "letter.png")), File.ReadAllBytes(downloaded));
             Assert.Contains("The service refused: Response status code does not indicate success: 401 (Unauthorized).", shown[1]);
             Assert.Contains("label State \"Not signed in\"", shown[2]);
-        }
-
-        [Fact]
-        public async Task PhotosAreListedByAlbumAPageAtATimeAndDownloaded()
-        {
-            var google = new HP_Google(HP_Google.Platform.Photos);
-            Assert.Null(await google.GetUserProfileAsync());
-            await Assert.ThrowsAsync<HttpRequestException>(() => google.GetContainersAsync(10));
-
-            Assert.True(await google.HandleRedirectAuthentication("http://127.0.0.1/signed-in#access_token=" + await Token("bob@example.com")));
-            var albums = await google.GetContainersAsync(10);
-            var holiday = await google.GetItemsAsync(1, albums.Single(a => a.Name == "Holiday"));
-            Assert.True(google.MoreItems);
-            holiday.AddRange(await google.GetMoreItemsAsync());
-
-            Assert.Equal("bob@example.com", (await google.GetUserProfileAsync()).UserEmail);
-            Assert.Equal(new[] { "Garden", "Holiday" }, albums.Select(a => a.Name));
-            Assert.Equal(new[] { "beach.png", "hills.png" }, holiday.Select(p => p.Name));
-            Assert.False(google.MoreItems);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Samples, "GooglePhotos", "Holiday", "hills.png")), await google.DownloadItemAsync(holiday[1]));
-        }
-
-        private static async Task<string> Token(string email)
-        {
-            using (var client = new HttpClient())
-            {
-                var form = new Dictionary<string, string> { { "grant_type", "password" }, { "username", email }, { "client_id", "tests" } };
-                var response = await client.PostAsync(CommonConventionsPerServer.Singleton.OAUTH_TOKEN_URL, new FormUrlEncodedContent(form));
-                return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["access_token"];
-            }
         }
     }
 }

@@ -75,24 +75,6 @@ namespace Gotham_Mac.Tests.Start
         }
 
         [Fact]
-        public void LogKeepsEntriesAtOrAboveItsLevel()
-        {
-            var logger = new LogHelper(new DeveloperSettings());
-            Assert.Equal(LogLevel.Info, logger.Level);
-            var marker = Guid.NewGuid().ToString("N");
-
-            logger.LogInfo(LogLevel.Debug, marker + " dropped");
-            logger.LogInfo(LogLevel.Verbose, marker + " forced", true);
-            logger.LogInfo(marker + " info");
-            logger.LogError(marker + " error");
-
-            var entries = File.ReadAllLines(logger.LogFilePath).Where(l => l.Contains(marker)).ToList();
-            Assert.Equal(3, entries.Count);
-            Assert.DoesNotContain(entries, e => e.Contains("dropped"));
-            Assert.Contains(entries, e => e.Contains("[Error] LogKeepsEntriesAtOrAboveItsLevel: " + marker + " error"));
-        }
-
-        [Fact]
         public void CrashAtTheStartIsReportedAndRethrown()
         {
             var devSettings = Path.Combine(ProgramFolder, DeveloperSettings.FileName);

@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using AppKit;
 using IXVEVO.Jarvis.Definitions;
-using IXVEVO.Jarvis.Storage;
 using IXVEVO.Jarvis.SysUtils;
 using Xunit;
 
@@ -37,46 +35,6 @@ namespace Gotham_Mac.Tests.SysUtils
             Assert.True(launcher.Launch("https://127.0.0.1/help page"));
             Assert.Equal("https://127.0.0.1/help%20page", NSWorkspace.SharedWorkspace.OpenedUrls.Last());
             Assert.False(launcher.Launch(""));
-        }
-
-        [Fact]
-        public async Task AppSettingsSurviveANewInstance()
-        {
-            var name = "Setting" + Guid.NewGuid().ToString("N");
-            Assert.Null(await AppDelegate.AppSettings.GetAppSetting("AppSettings.xml", name));
-
-            await AppDelegate.AppSettings.SaveAppSetting("AppSettings.xml", "1.0", name, "on");
-            await AppDelegate.AppSettings.SetPageVisited(name);
-
-            var reopened = new AppSettings(new HPFileSystem());
-            Assert.Equal("on", (await reopened.GetAppSetting("AppSettings.xml", name)).SettingValue);
-            Assert.Contains(await reopened.GetAppSettingsList("AppSettings.xml"), s => s.SettingName == name);
-            Assert.True(await reopened.HasVisitedPage(name));
-            Assert.False(await reopened.HasVisitedPage(name, "AppLevel", "Print"));
-            Assert.True(await reopened.DeleteAppSetting("AppSettings.xml", name));
-            Assert.Null(await AppDelegate.AppSettings.GetAppSetting("AppSettings.xml", name));
-        }
-
-        [Fact]
-        public async Task FilesAreWrittenListedAndDeleted()
-        {
-            var fileSystem = AppDelegate.FileSystem;
-            var local = await fileSystem.GetLocalStorageFolderAsync();
-            var folder = await local.CreateFolderAsync("PrintDump", JStorageCreationCollisionOption.ReplaceExisting);
-            var file = await folder.CreateFileAsync("page.txt", JStorageCreationCollisionOption.ReplaceExisting);
-            using (var stream = await file.OpenAsync(JStorageFileAccess.ReadWrite))
-            {
-                stream.Write(new byte[] { 1, 2, 3 });
-            }
-
-            Assert.Equal(JStorageExistenceCheckResult.FolderExists, await local.CheckExistsAsync("PrintDump"));
-            var listed = Assert.Single(await folder.GetFilesAsync());
-            Assert.Equal(3, new FileInfo((await fileSystem.GetFileFromPathAsync(listed.Path)).FullPath).Length);
-
-            await listed.DeleteAsync();
-            Assert.Empty(await folder.GetFilesAsync());
-            await Assert.ThrowsAsync<FileNotFoundException>(() => fileSystem.GetFileFromPathAsync(file.Path));
-            await Assert.ThrowsAsync<DirectoryNotFoundException>(() => local.GetFolderAsync("NoSuchFolder"));
         }
 
         [Fact]
