@@ -40,7 +40,7 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 		private bool _waitingForData = false;
 		private string _supportUriString;
 		private string _downloadUriString;
-		static readonly string NO_DEVICE_URI = Conventions.CommonConventionsPerServer.Singleton.SUPPORT_URL;
+		const string NO_DEVICE_URI = "http://www.support.example/support";
 		private ISystemInfo _systemInfo;
 		IVirtualAgentVm _virtualAgentVm;
 		private Uri _pageUri;
@@ -827,7 +827,7 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 
 				// Reached with resp still null when the request has no content or is not a POST,
 				// which throws here and lands in the catch, so the method returns null.
-				if ((int)resp.StatusCode == 302)
+				if (resp.StatusCode == 302)
 				{
 					string retVal = FindKeyFromHeaderIgnoreCase(resp, "Location");
 					if (!string.IsNullOrEmpty(retVal))
