@@ -230,11 +230,6 @@ namespace IXVEVO.CoreVm
             return Task.FromResult(IsInstantInkEligible);
         }
 
-        public Task<bool> UpdateInstantInkCapability()
-        {
-            return UpdateInstantInkCapability(true);
-        }
-
         /// <summary>
         /// Asks the replenishment service, with the user's consent, whether the printer is enrolled
         /// in automatic supply replenishment; its answer gives the address of the printer's

@@ -77,11 +77,7 @@ namespace IXVEVO.CoreVm
         IConnectedRemotePrinter RemotePrinter { get; set; }
         Task<bool> UpdateDeviceSupplies();
         Task<bool> UpdateDevicePaperLevels();
-        Task<bool> UpdateInstantInkCapability(bool isCurrentRegionIISupported);
-        /// <summary>
-        /// As UpdateInstantInkCapability(true): the region taken to offer the ink subscription.
-        /// </summary>
-        Task<bool> UpdateInstantInkCapability();
+        Task<bool> UpdateInstantInkCapability(bool isCurrentRegionIISupported = true);
         Task<bool> UpdateDeviceArsEnrollment(bool virtualAlertPromoOptinSetting);
         Task UpdateSetupButton(CarouselDeviceVm newDeviceVm);
 
