@@ -17,8 +17,8 @@ namespace FilePicker
 {
     /// <summary>
     /// Files from a cloud source: the user signs in to it, opens its folders (albums), lists their files
-    /// (photos), downloads one and prints what was downloaded on the print page. A refusal of the service is told in an
-    /// alert, as is the lack of an internet connection.
+    /// (photos), downloads one and prints what was downloaded on the print page. A refusal of the service
+    /// is told in an alert, as is the lack of an internet connection.
     /// </summary>
     public class FilePickerViewController : BaseViewController
     {

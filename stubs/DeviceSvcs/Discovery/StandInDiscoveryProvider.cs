@@ -97,7 +97,8 @@ namespace IXVEVO.Jarvis.Discovery
             foreach (var printer in DeviceManager.Printers)
             {
                 var device = StandInDiscoveryRecords.Describe(printer, ProviderId);
-                if (device != null && Accepts(printer) && (!printer.Remote || ((StandInConnectedService)DeviceManager.ConnectedService).ClaimedPrinter(printer, LogonServiceActive.Instance) != null))
+                var listed = !printer.Remote || ((StandInConnectedService)DeviceManager.ConnectedService).ClaimedPrinter(printer, LogonServiceActive.Instance) != null;
+                if (device != null && Accepts(printer) && listed)
                 {
                     found.Add(new KeyValuePair<StandInPrinter, DiscoveredDevice>(printer, device));
                 }
