@@ -240,7 +240,9 @@ namespace IXVEVO.Jarvis.DeviceSvcs
             // Discovery lists a printer reached through the cloud only while the user who claimed it is signed in.
             device.IsRemotePrinter = device.IsRemoteOnly = printer.Remote;
             device.IsClaimedPrinter = device.IsClaimedPrinter || printer.Remote;
-            device.IsCloudPullSupported = device.IsCloudPullEnabled = printer.CloudPullEnabled;
+            device.IsCloudPullSupported = printer.CloudPullEnabled || printer.CloudPullSettable;
+            device.IsCloudPullEnabled = printer.CloudPullEnabled;
+            device.IsCloudPullSettable = printer.CloudPullSettable;
 
             if (sameDevice)
             {

@@ -16,9 +16,11 @@ using IXVEVO.Jarvis.Storage;
 namespace Print
 {
     /// <summary>
-    /// The print page for one file: its preview (a document page by page), the choices of the job
-    /// (paper, type, source, quality, colour, orientation, sides, pages, copies; for a photo its size
-    /// and fit), and Print, Cancel and Done. Print to a printer the computer has no print queue for
+    /// The print page for one file: its preview (a document page by page, drawn again when the paper,
+    /// orientation, fit or borders change), the choices of the job (paper, type, source, quality,
+    /// colour, orientation, sides, pages, copies; for a photo its size and fit; borderless and private
+    /// pickup where the printer offers them; custom paper sizes where it takes them), the password of a
+    /// locked PDF, and Print, Cancel and Done. Print to a printer the computer has no print queue for
     /// first asks to install one. The page loads the printer's settings and the file when it appears.
     /// </summary>
     public class PrintViewController : BaseViewController
@@ -33,6 +35,12 @@ namespace Print
         private readonly NSTextField _rangeError = NSTextField.CreateLabel(string.Empty);
         private readonly NSTextField _copies = new NSTextField { Identifier = "Copies" };
         private readonly NSTextField _pageRange = new NSTextField { Identifier = "PageRange" };
+        private readonly NSSecureTextField _password = new NSSecureTextField { Identifier = "Password" };
+        private readonly NSTextField _passwordError = NSTextField.CreateLabel(string.Empty);
+        private readonly NSTextField _customWidth = new NSTextField { Identifier = "CustomWidth" };
+        private readonly NSTextField _customHeight = new NSTextField { Identifier = "CustomHeight" };
+        private readonly NSTextField _customWidthError = NSTextField.CreateLabel(string.Empty);
+        private readonly NSTextField _customHeightError = NSTextField.CreateLabel(string.Empty);
         private readonly NSProgressIndicator _waiting = new NSProgressIndicator { Identifier = "Waiting", Indeterminate = true };
         private readonly List<Action> _refreshChoices = new List<Action>();
         private readonly NSButton _print;
@@ -40,6 +48,10 @@ namespace Print
         private readonly NSButton _done;
         private readonly NSButton _previous;
         private readonly NSButton _next;
+        private readonly NSButton _customSizeLink;
+        private readonly NSButton _addCustomSize;
+        private readonly NSButton _cancelCustomSize;
+        private readonly NSButton _deleteCustomSize;
         private bool _loaded;
 
         public PrintViewController(PrintIppViewModel vm, IHPFile file, Action goBack)
@@ -66,24 +78,56 @@ namespace Print
             _next.Identifier = "NextPage";
             _copies.EditingEnded += (sender, e) => _vm.NumberOfCopies = ushort.TryParse(_copies.StringValue, out var copies) && copies > 0 ? copies : _vm.NumberOfCopies;
             _pageRange.EditingEnded += (sender, e) => _vm.PageRange = _pageRange.StringValue;
+            _password.PlaceholderString = vm.GetString("Password");
+            _password.EditingEnded += (sender, e) => Unlock();
+            _passwordError.Identifier = "PasswordError";
+            _customSizeLink = NSButton.CreateButton(vm.CustomSizeLink, async () => await _vm.AddCustomSizeLinkHandler());
+            _customSizeLink.Identifier = "CustomSizeLink";
+            _customWidth.PlaceholderString = vm.CustomSizeWidthPlaceholderText;
+            _customWidth.EditingEnded += async (sender, e) => _vm.CustomSizeWidth = await _vm.CustomSizeWidthChangeHandler(_customWidth.StringValue);
+            _customHeight.PlaceholderString = vm.CustomSizeHeightPlaceholderText;
+            _customHeight.EditingEnded += async (sender, e) => _vm.CustomSizeHeight = await _vm.CustomSizeHeightChangeHandler(_customHeight.StringValue);
+            _customWidthError.Identifier = "CustomWidthError";
+            _customHeightError.Identifier = "CustomHeightError";
+            _addCustomSize = NSButton.CreateButton("Add", async () =>
+            {
+                await _vm.CustomSizeAddHandler();
+                await _vm.RecreatePreview(true);
+            });
+            _addCustomSize.Identifier = "AddCustomSize";
+            _cancelCustomSize = NSButton.CreateButton("Cancel", async () => await _vm.AddCustomsizeCancelHandler());
+            _cancelCustomSize.Identifier = "CancelCustomSize";
+            _deleteCustomSize = NSButton.CreateButton("Delete", async () =>
+            {
+                await _vm.DeleteCustomSizeHandler();
+                await _vm.RecreatePreview(true);
+            });
+            _deleteCustomSize.Identifier = "DeleteCustomSize";
         }
 
         public override void LoadView()
         {
             View = new NSView(new CGRect(0, 0, 1024, 700));
-            foreach (var view in new NSView[] { _fileName, _waiting, _status, _preview, _pageCount, _previous, _next })
+            foreach (var view in new NSView[] { _fileName, _waiting, _status, _password, _passwordError, _preview, _pageCount, _previous, _next })
             {
                 View.AddSubview(view);
             }
-            Choice("Paper", () => _vm.MediaSizeCollection, s => s.LocalizedName, () => _vm.MediaSize, s => _vm.MediaSize = s);
+            Choice("Paper", () => _vm.MediaSizeCollection, s => s.LocalizedName, () => _vm.MediaSize, s => _vm.MediaSize = s, true);
+            foreach (var view in new NSView[] { _customSizeLink, _customWidth, _customWidthError, _customHeight, _customHeightError, _addCustomSize, _cancelCustomSize, _deleteCustomSize })
+            {
+                View.AddSubview(view);
+            }
             Choice("PhotoSize", () => _vm.JobType == PrintingJobType.Photo ? _vm.PhotoSizeCollection : new System.Collections.ObjectModel.ObservableCollection<IIppPhotoSize>(), s => s.LocalizedName, () => _vm.PhotoSize, s => _vm.PhotoSize = s);
             Choice("PaperType", () => _vm.MediaTypeCollection, s => s.LocalizedName, () => _vm.MediaType, s => _vm.MediaType = s);
             Choice("Tray", () => _vm.MediaSourceCollection, s => s.LocalizedName, () => _vm.MediaSource, s => _vm.MediaSource = s);
             Choice("Quality", () => _vm.PrintQualityCollection, s => s.LocalizedName, () => _vm.PrintQuality, s => _vm.PrintQuality = s);
             Choice("Color", () => _vm.ColorModeCollection, s => s.LocalizedName, () => _vm.ColorMode, s => _vm.ColorMode = s);
-            Choice("Orientation", () => _vm.OrientationCollection, s => s.LocalizedName, () => _vm.Orientation, s => _vm.Orientation = s);
+            Choice("Orientation", () => _vm.OrientationCollection, s => s.LocalizedName, () => _vm.Orientation, s => _vm.Orientation = s, true);
             Choice("Sides", () => _vm.DuplexPrintingCollection, s => s.LocalizedName, () => _vm.DuplexPrinting, s => _vm.DuplexPrinting = s);
-            Choice("Fit", () => _vm.JobType == PrintingJobType.Photo ? _vm.FitPageCollection : new System.Collections.ObjectModel.ObservableCollection<IIppFitPage>(), s => s.LocalizedName, () => _vm.FitPage, s => _vm.FitPage = s);
+            Choice("Fit", () => _vm.JobType == PrintingJobType.Photo ? _vm.FitPageCollection : new System.Collections.ObjectModel.ObservableCollection<IIppFitPage>(), s => s.LocalizedName, () => _vm.FitPage, s => _vm.FitPage = s, true);
+            Choice("Borderless", () => _vm.BorderlessOptionAvailable ? _vm.BorderLessOptionCollection : new System.Collections.ObjectModel.ObservableCollection<IIppBorderLessMode>(), s => s.LocalizedName, () => _vm.BorderLessMode, s => _vm.BorderLessMode = s, true);
+            var privatePickup = Choice("PrivatePickup", () => _vm.PrivatePickupOptionAvailable ? _vm.PrivatePickupOptionCollection : new System.Collections.ObjectModel.ObservableCollection<IIppPrivatePickupMode>(), s => s.LocalizedName, () => _vm.PrivatePickupOption, async s => await _vm.PrivatePickupComboSelChangeHandler((IppPrivatePickupMode)s));
+            _refreshChoices.Add(() => privatePickup.Enabled = _vm.PrivatePickupOptionEnable);
             Choice("Pages", () => _vm.JobType == PrintingJobType.Document ? _vm.RangePrintingCollection : new System.Collections.ObjectModel.ObservableCollection<IIppRangePrinting>(), s => s.LocalizedName, () => _vm.RangePrinting, s => _vm.RangePrinting = s);
             foreach (var view in new NSView[] { _pageRange, _rangeError, _copies, _print, _cancel, _done })
             {
@@ -116,6 +160,10 @@ namespace Print
         private async Task Load()
         {
             await _vm.InitializeSettings();
+            if (_vm.PrivatePickupOptionAvailable)
+            {
+                await _vm.PrivatePickupComboSelChangeHandler((IppPrivatePickupMode)_vm.PrivatePickupOption);
+            }
             await _vm.CopyFileTolocalStorage(_file);
             _vm.CurrentFileName = _file.Name;
             var local = (HPFile)await HPFile.FromPathAsync(_vm.LocalPrintFilePath);
@@ -137,6 +185,12 @@ namespace Print
                 case nameof(PrintIppViewModel.ShowPrintingFailed) when _vm.ShowPrintingFailed:
                     Tell(_vm.PrintStatusText, _vm.StatusMessage, () => _vm.ShowPrintingFailed = false);
                     break;
+                case nameof(PrintIppViewModel.ShowPasswordNotSupportedPrompt) when _vm.ShowPasswordNotSupportedPrompt:
+                    Tell(_vm.PwdNotSupportedTitle, _vm.PwdNotSupportedMessage, () => _vm.ShowPasswordNotSupportedPrompt = false);
+                    break;
+                case nameof(PrintIppViewModel.ShowRemotePrintSizeLimit) when _vm.ShowRemotePrintSizeLimit:
+                    Tell(_vm.PrintButtonName, _vm.RemotePrintSizeLimitMessage, () => _vm.ShowRemotePrintSizeLimit = false);
+                    break;
             }
         }
 
@@ -151,6 +205,13 @@ namespace Print
             _copies.StringValue = _vm.NumberOfCopies.ToString();
             _pageRange.StringValue = _vm.PageRange ?? string.Empty;
             _pageRange.Hidden = _vm.RangePrinting?.IppIdentifier != "range";
+            _password.Hidden = _passwordError.Hidden = !_vm.PasswordBoxEnabled;
+            _passwordError.StringValue = _vm.ShowPasswordError ? _vm.GetString("IppPrint_WrongPassword") : string.Empty;
+            _customSizeLink.Hidden = !_vm.ShowCustomSizeOption || _vm.ShowAddCustomSizeGrid;
+            _customWidth.Hidden = _customHeight.Hidden = _customWidthError.Hidden = _customHeightError.Hidden = _addCustomSize.Hidden = _cancelCustomSize.Hidden = !_vm.ShowAddCustomSizeGrid;
+            _customWidthError.StringValue = _vm.ShowCustomWidthMismatch ? _vm.CustomWidthMismatchMessage ?? string.Empty : string.Empty;
+            _customHeightError.StringValue = _vm.ShowCustomHeightMismatch ? _vm.CustomHeightMismatchMessage ?? string.Empty : string.Empty;
+            _deleteCustomSize.Hidden = !_vm.CustomSizeCollection.Any(s => s.IppIdentifier == _vm.MediaSize?.IppIdentifier);
             _previous.Hidden = _next.Hidden = (_vm.DocPageList?.Count ?? 0) < 2;
             _print.Enabled = _vm.IsPrintEnabled;
             _print.Hidden = _vm.IsDoneVisible;
@@ -172,12 +233,20 @@ namespace Print
         }
 
         /// <summary>
-        /// A popup of the view model's choices, showing and setting its selection.
+        /// A popup of the view model's choices, showing and setting its selection; the preview is drawn
+        /// again after a choice that changes it.
         /// </summary>
-        private void Choice<T>(string identifier, Func<IList<T>> items, Func<T, string> title, Func<T> selected, Action<T> select)
+        private NSPopUpButton Choice<T>(string identifier, Func<IList<T>> items, Func<T, string> title, Func<T> selected, Action<T> select, bool redraw = false)
         {
             var popup = new NSPopUpButton { Identifier = identifier };
-            popup.Activated += (sender, e) => select(items().ElementAtOrDefault((int)popup.IndexOfSelectedItem));
+            popup.Activated += async (sender, e) =>
+            {
+                select(items().ElementAtOrDefault((int)popup.IndexOfSelectedItem));
+                if (redraw)
+                {
+                    await _vm.RecreatePreview(true);
+                }
+            };
             _refreshChoices.Add(() =>
             {
                 var titles = items().Select(title).ToArray();
@@ -190,14 +259,27 @@ namespace Print
                 popup.Hidden = titles.Length == 0;
             });
             View.AddSubview(popup);
+            return popup;
         }
 
         /// <summary>
         /// Prints, after installing the printer's print queue where the computer has none; then follows
-        /// the job.
+        /// the job. Settings the printer can't print together stop it with their status; a file too large
+        /// for the cloud says so and goes back.
         /// </summary>
         private async void Print()
         {
+            if (!_vm.VerifySettingsSelection())
+            {
+                Refresh();
+                return;
+            }
+            if (_vm.RemotePrintHelper.ShouldPrintRemotely() && !await _vm.ValidateSelectedFileSize(_file))
+            {
+                await _vm.WaitForRemotePrintSizeLimitMessageDissmiss();
+                _goBack();
+                return;
+            }
             var device = _vm.RemotePrintHelper.CurrentDevice;
             if (device != null && !device.IsRemotePrinter && device.Discovery.SystemDevices.Count == 0 && !await Install(device))
             {
@@ -249,6 +331,19 @@ namespace Print
             var port = device.IsNetworkConnected ? $"ipp://{device.IpAddress}/ipp/print" : device.Discovery.Usb?.Address;
             device.Discovery.SystemDevices.Add(new SystemDeviceInfo { Name = response.PrintQueueName, PrinterPort = port });
             return true;
+        }
+
+        /// <summary>
+        /// Opens the locked PDF with the password typed and goes on with it; a wrong one says so.
+        /// </summary>
+        private async void Unlock()
+        {
+            _vm.ShowPasswordError = !_vm.PDFDocument.Unlock(_password.StringValue);
+            if (!_vm.ShowPasswordError)
+            {
+                await _vm.PrintAsync(_vm.JobType, (HPFile)await HPFile.FromPathAsync(_vm.LocalPrintFilePath));
+            }
+            Refresh();
         }
 
         private async void AskRetry()

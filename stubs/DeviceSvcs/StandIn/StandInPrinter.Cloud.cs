@@ -1,5 +1,6 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a stand-in printer's cloud side, read from Printers.json:
-// whether it offers the vendor's Smart Security, whether it is reached through the cloud only, and whether it takes its jobs from the cloud.
+// whether it offers the vendor's Smart Security, whether it is reached through the cloud only, and whether it takes its jobs from the cloud
+// (or can be set to).
 namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
 {
     public partial class StandInPrinter
@@ -15,5 +16,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         /// Takes its jobs from the cloud when the user is at the printer (private pickup).
         /// </summary>
         public bool CloudPullEnabled { get; set; }
+
+        /// <summary>
+        /// Private pickup can be switched on and off for each job.
+        /// </summary>
+        public bool CloudPullSettable { get; set; }
     }
 }

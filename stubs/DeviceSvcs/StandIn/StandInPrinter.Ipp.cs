@@ -1,10 +1,12 @@
 // Stand-in for the printer protocol stack (IXVEVO.Jarvis.DeviceSvcs / Discovery): a stand-in printer as an IPP printer: what it prints
-// (its kind decides the papers, a colour supply colour, a duplex unit both sides), the paper loaded in its sources, and the jobs sent
-// to it, whose pages it counts from the document.
+// (its kind decides the papers, a colour supply colour, a duplex unit both sides; custom sizes in its range), the paper loaded in its
+// sources (and its roll), and the jobs sent to it, whose pages it counts from the document.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using IXVEVO.Jarvis.DeviceSvcs.Definitions;
 using IXVEVO.Jarvis.DeviceSvcs.Ipp;
 
@@ -27,9 +29,9 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         {
             return new PrinterCapabilites
             {
-                MediaSizesSupported = MediaSizes.ToList(),
+                MediaSizesSupported = MediaSizes.Concat(new[] { CustomMin, CustomMax }.Where(s => s != null)).ToList(),
                 MediaTypesSupported = Inkjet ? new List<string> { "stationery", "photographic-glossy", "photographic-matte" } : new List<string> { "stationery" },
-                MediaSourcesSupported = Inkjet ? new List<string> { "auto", "main", "photo" } : new List<string> { "auto", "main" },
+                MediaSourcesSupported = (Inkjet ? new List<string> { "auto", "main", "photo" } : new List<string> { "auto", "main" }).Concat(RollWidth > 0 ? new[] { "main-roll" } : new string[0]).ToList(),
                 ColorModesSupported = ColorModesSupported,
                 PrintQualitiesSupported = new List<string> { "draft", "normal", "high" },
                 DocFormatSupported = DocumentFormats.ToList(),
@@ -40,8 +42,8 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         }
 
         /// <summary>
-        /// Letter paper in the main tray, 4x6 photo paper in an inkjet's photo tray (sizes and margins in
-        /// hundredths of a millimetre).
+        /// Letter paper in the main tray, 4x6 photo paper in an inkjet's photo tray, a roll where it has one
+        /// (sizes and margins in hundredths of a millimetre).
         /// </summary>
         public List<IMediaCollection> MediaReady()
         {
@@ -52,6 +54,10 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
             if (Inkjet)
             {
                 ready.Add(new MediaCollection { MediaSource = "photo", Media = new MediaSizeCollection { xDim = 10160, yDim = 15240 } });
+            }
+            if (RollWidth > 0)
+            {
+                ready.Add(new MediaCollection { MediaSource = "main-roll", Media = new MediaSizeCollection { xDim = RollWidth }, MediaLeftMargin = 500, MediaRightMargin = 500 });
             }
             return ready;
         }
@@ -64,8 +70,26 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         {
             var supported = (job.Copies >= 1 && job.Copies <= 99)
                 && (string.IsNullOrEmpty(job.Sides) || SidesSupported.Contains(job.Sides))
-                && (string.IsNullOrEmpty(job.Media) || MediaSizes.Contains(job.Media));
+                && (string.IsNullOrEmpty(job.Media) || MediaSizes.Contains(job.Media) || TakesCustom(job.Media));
             return supported ? ResponseStatusCodes.successful : ResponseStatusCodes.client_attributes_or_values_not_supported;
+        }
+
+        /// <summary>
+        /// A custom size ("..._WxHin") within its custom range.
+        /// </summary>
+        private bool TakesCustom(string media)
+        {
+            var size = Inches(media);
+            var min = Inches(CustomMin);
+            var max = Inches(CustomMax);
+            return media.Contains("custom") && size != null && min != null && max != null
+                && size.Value.Width >= min.Value.Width && size.Value.Width <= max.Value.Width && size.Value.Height >= min.Value.Height && size.Value.Height <= max.Value.Height;
+        }
+
+        private static (float Width, float Height)? Inches(string name)
+        {
+            var match = Regex.Match(name ?? string.Empty, @"_(\d+(?:\.\d+)?)x(\d+(?:\.\d+)?)in\s*$");
+            return match.Success ? (float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture)) : null;
         }
 
         /// <summary>

@@ -8,5 +8,18 @@ namespace IXVEVO.Jarvis.DeviceSvcs.StandIn
         /// Whether it prints on both sides of the paper.
         /// </summary>
         public bool DuplexSupported { get; set; }
+
+        /// <summary>
+        /// The smallest and the largest custom paper size it takes ("custom_min_WxHin", "custom_max_WxHin"); none
+        /// without them.
+        /// </summary>
+        public string CustomMin { get; set; }
+
+        public string CustomMax { get; set; }
+
+        /// <summary>
+        /// The width of the paper roll loaded (hundredths of a millimetre); 0 without one.
+        /// </summary>
+        public uint RollWidth { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for macOS PdfKit: a PDF document, read with PdfPig (leniently, as a viewer would, past fonts it names without
-// embedding): its pages, whether it is locked by a password and what its permissions allow; a document made in code from
-// pages of others or of images, written as a PDF file.
+// embedding): its pages, whether it is locked by a password (opened with it) and what its permissions allow; a document made in
+// code from pages of others or of images, written as a PDF file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,6 +55,14 @@ namespace PdfKit
         public PdfPage GetPage(nint index)
         {
             return index >= 0 && index < _pages.Count ? _pages[(int)index] : null;
+        }
+
+        /// <summary>
+        /// Opens a document locked by a password with the password; false when it is not the one.
+        /// </summary>
+        public bool Unlock(string password)
+        {
+            return Open(new Pig.ParsingOptions { Password = password });
         }
 
         public void InsertPage(PdfPage page, nint index)

@@ -24,8 +24,9 @@ namespace Gotham_Mac.Tests.Print
     /// <summary>
     /// The print page: documents and photos printed with the settings chosen, the page range checked,
     /// a job canceled, the settings kept for the next print, the install prompt for a printer with no
-    /// print queue; remote print through the cloud and its activity list; print on the go; the
-    /// printer's web page through the EWS proxy.
+    /// print queue, borderless and private pickup, custom sizes, a locked PDF; remote print through the
+    /// cloud, its size limit and its activity list; print on the go; the printer's web page through the
+    /// EWS proxy.
     /// </summary>
     [Collection("Program")]
     public class PrintTests
@@ -81,6 +82,8 @@ namespace Gotham_Mac.Tests.Print
         {
             AppDelegate.AppSettings.DeleteSettingsFile("HPPrintSavedSettings.xml").Wait();
         }
+
+        private static string CloudStorage => Path.Combine(AppDelegate.FileSystem.GetLocalStorageFolderPath(), "CloudStorage");
 
         private static void SignOut()
         {
@@ -199,6 +202,102 @@ namespace Gotham_Mac.Tests.Print
             {
                 SignOut();
                 File.Delete(jobsFile);
+                ForgetSettings();
+            }
+        }
+
+        [Fact]
+        public void BorderlessOnPaperThePrinterPrintsOnlyWithBordersIsAConflict()
+        {
+            try
+            {
+                var shown = Screen.RunWaiting(null, "click Sign in", "ann.smith@example.com", "click Print Documents", Pdf.Value, "choose Borderless Borderless", "click Print", "show",
+                    "choose PaperType Glossy photo paper", "click Print", Status("Print job completed"), "click Sign out");
+                Assert.Contains("label Status \"The selected settings conflict. Change the settings and try again.\"", shown);
+                Assert.Equal("photographic-glossy", Jobs("IXVEVO Velvo Works 900").Single().MediaType);
+            }
+            finally
+            {
+                SignOut();
+                ForgetSettings();
+            }
+        }
+
+        [Fact]
+        public void PrivatePickupOffPrintsStraightToThePrinter()
+        {
+            try
+            {
+                var shown = Screen.RunWaiting(null, "click Sign in", "ann.smith@example.com", "click Print Documents", Pdf.Value, "show", "choose PrivatePickup Private pickup off",
+                    "click Print", Status("Print job completed"), "click Sign out");
+                Assert.Contains("popup PrivatePickup \"[*Private pickup on] [Private pickup off]\"", shown);
+                Assert.Equal(FWJobState.COMPLETED, Jobs("IXVEVO Velvo Works 900").Single().State);
+                Assert.False(Directory.Exists(CloudStorage));
+            }
+            finally
+            {
+                SignOut();
+                ForgetSettings();
+            }
+        }
+
+        [Fact]
+        public void ACustomSizeAddedPrintsAndIsOfferedAgainUntilDeleted()
+        {
+            try
+            {
+                var shown = Screen.RunWaiting(null, "click Sign in", "ann.smith@example.com", "choose Printers " + RemotePrinter, "click Print Documents", Pdf.Value,
+                    "click CustomSizeLink", "type CustomWidth 30", "show", "type CustomWidth 8", "type CustomHeight 10", "click AddCustomSize", "show", "click Print", Status("Print job completed"),
+                    "click Done", "click Print Documents", Pdf.Value, "choose Paper Custom (oe_custom_8x10in)", "click DeleteCustomSize", "show", "click Sign out").Split("window ");
+                Assert.Contains("label CustomWidthError \"Enter a width between 3 and 24.\"", shown[1]);
+                Assert.Contains("[*Custom (oe_custom_8x10in)]", shown[2]);
+                Assert.Contains("label Preview \"Preview 1963x2540\"", shown[2]);
+                Assert.Equal("oe_custom_8x10in", Jobs("IXVEVO Velvo Pro 8600").Single().Media);
+                Assert.DoesNotContain("Custom (", shown[3]);
+            }
+            finally
+            {
+                SignOut();
+                Screen.Run("choose Printers " + NetworkPrinter);
+                File.Delete(Path.Combine(AppDelegate.FileSystem.GetLocalStorageFolderPath(), "CustomMediaSizes.json"));
+                ForgetSettings();
+            }
+        }
+
+        [Fact]
+        public void ALockedPdfPrintsOnceItsPasswordIsTyped()
+        {
+            var locked = Path.Combine(AppContext.BaseDirectory, "Print", "locked.pdf");
+            var shown = Screen.RunWaiting(null, "click Print Documents", locked, "type Password wrong", "show", "type Password secret", "click Print", Status("Print job completed"));
+            Assert.Contains("label PasswordError \"The password is not correct.\"", shown);
+            Assert.Equal(1, Jobs("IXVEVO Velvo Works 900").Single().Pages);
+            ForgetSettings();
+        }
+
+        [Fact]
+        public void AFileOverTheCloudsLimitIsNotSent()
+        {
+            var pdf = File.ReadAllBytes(Pdf.Value);
+            var big = Path.Combine(TestEnvironment.DataHome, "big.pdf");
+            var trailer = System.Text.Encoding.ASCII.GetString(pdf, pdf.Length - 64, 64);
+            var startxref = trailer.Substring(trailer.LastIndexOf("startxref"));
+            using (var file = File.Create(big))
+            {
+                file.Write(pdf);
+                file.Write(System.Text.Encoding.ASCII.GetBytes("%" + new string(' ', 81 << 20) + "\n" + startxref));
+            }
+            try
+            {
+                var shown = Screen.Run("click Sign in", "ann.smith@example.com", "choose Printers " + RemotePrinter, "click Print Documents", big, "click Print", "", "show", "click Sign out");
+                Assert.Contains("The file is too large to print remotely.", shown);
+                Assert.Contains("button PrintDocuments", shown.Split("window ")[1]);
+                Assert.Empty(Jobs("IXVEVO Velvo Pro 8600"));
+            }
+            finally
+            {
+                SignOut();
+                Screen.Run("choose Printers " + NetworkPrinter);
+                File.Delete(big);
                 ForgetSettings();
             }
         }

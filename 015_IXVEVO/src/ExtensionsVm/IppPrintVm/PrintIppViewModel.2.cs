@@ -627,7 +627,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 // The identifier is built with the invariant culture, so the decimal separator is
                 // always a dot whatever the locale. For example, 8.5 and 11 produce
                 // "oe_custom_8.5x11in".
-                var newIdentifier = FormattableString.Invariant($"oe_custom_{Math.Round(width, 2, MidpointRounding.AwayFromZero)}x{Math.Round(height, 2, MidpointRounding.AwayFromZero)}in ");
+                var newIdentifier = FormattableString.Invariant($"oe_custom_{Math.Round(width, 2, MidpointRounding.AwayFromZero)}x{Math.Round(height, 2, MidpointRounding.AwayFromZero)}in");
                 try
                 {
                     // First throws when nothing matches, so the catch block below is the add path.

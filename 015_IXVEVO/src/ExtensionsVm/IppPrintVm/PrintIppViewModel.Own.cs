@@ -220,7 +220,8 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
         /// <summary>
         /// The printer's range of custom sizes (inches), from its "custom_min_" and "custom_max_" sizes;
-        /// the custom size is offered only where it names both.
+        /// the custom size is offered only where it names both, with the custom sizes the user added
+        /// before among the sizes it supports.
         /// </summary>
         private void UpdateCustomSizeProperites(PrinterCapabilites capabilities)
         {
@@ -231,6 +232,15 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             {
                 CustomMediaMinSize = Inches(_supportedMediaSizes.GetMediaSize(min));
                 CustomMediaMaxSize = Inches(_supportedMediaSizes.GetMediaSize(max));
+                var path = Path.Combine(_fileSystem.GetLocalStorageFolderPath(), "CustomMediaSizes.json");
+                var added = File.Exists(path) ? JsonConvert.DeserializeObject<List<string>>(File.ReadAllText(path)) : new List<string>();
+                foreach (var identifier in added.Where(a => !CustomSizeCollection.Any(s => s.IppIdentifier == a)))
+                {
+                    var size = new IppMediaSize { IppIdentifier = identifier, LocalizedName = _resourceInstance.GetString("IppMediaSize_Custom") + " (" + identifier + ")", MediaSize = _supportedMediaSizes.GetMediaSize(identifier) };
+                    CustomSizeCollection.Add(size);
+                    _supportedMediaSizes.SupportedMediaSizeList.Add(size);
+                    capabilities.MediaSizesSupported.Add(identifier);
+                }
             }
         }
 
