@@ -46,6 +46,7 @@ namespace Support
             View.AddSubview(_links);
             View.AddSubview(_supportAddress);
             View.AddSubview(_supportWebsite);
+            View.AddSubview(NSButton.CreateButton("Printer software", async () => _sysUtils.Launcher.Launch(await _vm.GetSoftwareDownloadUrl())));
             Refresh();
         }
 
