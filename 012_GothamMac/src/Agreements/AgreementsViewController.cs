@@ -5,8 +5,10 @@ using AppKit;
 using CoreGraphics;
 using Gotham_Common;
 using Gotham_CustomControls;
+using Gotham_Mac;
 using HPResourceInstance.Abstractions;
 using IXVEVO.ExtensionsVm.PrinterControlContentVm;
+using IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses;
 
 namespace Agreements
 {
@@ -87,7 +89,10 @@ namespace Agreements
             var optedIn = _usageData.State == NSCellStateValue.On;
             _vm.IsAppUsageDataOptedIn = optedIn;
             await _vm.SaveAppUsageDataSetting();
-            await _vm.UpdatePeptoConsent(optedIn);
+            if (!await _vm.UpdatePeptoConsent(optedIn))
+            {
+                await new ContentCommonHelper(AppDelegate.AppSettings, AppDelegate.SettingsVersion) { AppSettingsXml = MainWindowController.AgreementsSettingsFile }.SaveTemporaryAlpacaValue(optedIn);
+            }
         }
 
         private async Task ShowNoInternet()

@@ -192,6 +192,7 @@ namespace Gotham_Mac
             var agreements = new AgreementsPageViewModel(SystemUtilities.SystemInfo, new HttpProvider(Logger), AppSettings, Logger);
             MainWindow.TitleBar.AddViewModel(agreements.ThisPageId, agreements);
             await agreements.InitializeSettings(SettingsVersion, AppSettings, MainWindowController.AgreementsSettingsFile, ContentType.WelcomeContent, UserType.Unknown, MainWindow.TitleBar, ConnectionHelper);
+            await agreements.CheckAlpacaBackupSetting();
             var settingVersion = (await AppSettings.GetAppSetting(MainWindowController.AgreementsSettingsFile, "FirstAppLaunchComplete"))?.SettingVersion;
             var isUpgrading = !string.IsNullOrEmpty(settingVersion) && settingVersion != SettingsVersion;
             var firstLaunchComplete = await agreements.IsFirstLaunchComplete(isUpgrading, settingVersion);

@@ -133,6 +133,26 @@ namespace Gotham_Mac.Tests.Agreements
         }
 
         [Fact]
+        public async Task UsageDataTurnedOnInTheMenuWhileOfflineIsSentAtTheNextStart()
+        {
+            var saved = File.ReadAllText(SettingsPath);
+            try
+            {
+                Screen.Run("click App usage data", "click UsageData", "click UsageData");
+                await StartedProgram.Offline(() => Task.FromResult(Screen.Run("click App usage data", "click UsageData")));
+                Assert.DoesNotContain(UsageDataPurpose, await OptedInPurposes());
+
+                Screen.Run();
+                Assert.Contains(UsageDataPurpose, await OptedInPurposes());
+            }
+            finally
+            {
+                File.WriteAllText(SettingsPath, saved);
+                await TrackerSingleton.SetUserOptInAsync(false);
+            }
+        }
+
+        [Fact]
         public async Task PersonalDataOptInIsSaved()
         {
             try
