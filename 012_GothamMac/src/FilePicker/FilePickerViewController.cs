@@ -12,54 +12,65 @@ using HPCloudPhotos.PCL;
 using IXVEVO.ExtensionsVm.Conventions;
 using IXVEVO.ExtensionsVm.SocialMedia;
 using IXVEVO.ExtensionViewModels.CommonUi;
+using IXVEVO.Jarvis.Storage;
 
 namespace FilePicker
 {
     /// <summary>
     /// Files from a cloud source: the user signs in to it, opens its folders (albums), lists their files
-    /// (photos), downloads one and prints what was downloaded on the print page. A refusal of the service
-    /// is told in an alert, as is the lack of an internet connection.
+    /// (photos), downloads one and prints what was downloaded on the print page. On My Mac takes the files
+    /// from the open panel instead, and a recent file selected prints again. For a scan session the files
+    /// go back to the scan instead of the print page. A refusal of the service is told in an alert, as is
+    /// the lack of an internet connection.
     /// </summary>
     public class FilePickerViewController : BaseViewController
     {
         private const int PageSize = 20;
 
         private readonly SocialMediaVm _vm;
+        private readonly SocialMediaContext _context;
         private readonly NSPopUpButton _sources = new NSPopUpButton { Identifier = "Sources" };
         private readonly NSTableView _folders = new NSTableView { Identifier = "Folders" };
         private readonly NSTableView _items = new NSTableView { Identifier = "Items" };
+        private readonly NSTableView _recents = new NSTableView { Identifier = "Recents" };
+        private readonly List<NSButton> _cloudOnly = new List<NSButton>();
         private readonly NSTextField _state = NSTextField.CreateLabel(string.Empty);
         private readonly List<string> _downloaded = new List<string>();
 
-        public FilePickerViewController(SocialMediaVm vm)
+        public FilePickerViewController(SocialMediaVm vm, SocialMediaContext context)
         {
             _vm = vm;
+            _context = context;
             Name = "Files";
             ToolbarItems = new List<ToolbarItem> { ToolbarItem.Navigation, ToolbarItem.Home, ToolbarItem.Title };
             _state.Identifier = "State";
             _folders.DataSource = new ListTableSource(() => _vm.FolderList.Select(f => f.Name).ToList());
             _items.DataSource = new ListTableSource(() => _vm.ItemList.Select(i => i.Name).ToList());
+            _recents.DataSource = new ListTableSource(() => _vm.RecentList.Select(r => r.BaseUrl).ToList());
             _sources.AddItems(_vm.SocialMediaList.Select(s => s.Title).ToArray());
             _sources.SelectItem(0);
-            _vm.SetSelectedSource(_vm.SocialMediaList[0]);
-            _sources.Activated += (s, e) => _vm.SetSelectedSource(_vm.SocialMediaList[(int)_sources.IndexOfSelectedItem]);
+            _sources.Activated += (s, e) => SelectSource();
             _vm.PropertyChanged += Vm_PropertyChanged;
+            _vm.GetRecents();
         }
 
         public override void LoadView()
         {
             View = new NSView(new CGRect(0, 0, 1024, 700));
             View.AddSubview(_sources);
-            View.AddSubview(NSButton.CreateButton("Sign in", () => Run(SignIn)));
+            View.AddSubview(CloudOnly("Sign in", SignIn));
             View.AddSubview(_folders);
-            View.AddSubview(NSButton.CreateButton("Open", () => Run(() => _vm.GetItemsAsync(PageSize, _vm.FolderList.ElementAtOrDefault((int)_folders.SelectedRow)))));
+            View.AddSubview(CloudOnly("Open", () => _vm.GetItemsAsync(PageSize, _vm.FolderList.ElementAtOrDefault((int)_folders.SelectedRow))));
             View.AddSubview(_items);
-            View.AddSubview(NSButton.CreateButton("More", () => Run(() => _vm.GetMoreItemsAsync(false))));
-            View.AddSubview(NSButton.CreateButton("Download", () => Run(Download)));
-            View.AddSubview(NSButton.CreateButton("Print", Print));
-            View.AddSubview(NSButton.CreateButton("Sign out", () => Run(SignOut)));
-            View.AddSubview(NSButton.CreateButton("Cancel", () => _vm.CancelCommand.Execute(null)));
+            View.AddSubview(CloudOnly("More", () => _vm.GetMoreItemsAsync(false)));
+            View.AddSubview(CloudOnly("Download", Download));
+            View.AddSubview(_recents);
+            View.AddSubview(NSButton.CreateButton("Delete recents", () => _vm.DeleteRecentsCommand.Execute(null)));
+            View.AddSubview(NSButton.CreateButton(_context == SocialMediaContext.Scan ? "Import" : "Print", Print));
+            View.AddSubview(CloudOnly("Sign out", SignOut));
+            View.AddSubview(NSButton.CreateButton("Cancel", Cancel));
             View.AddSubview(_state);
+            SelectSource();
         }
 
         public override void ViewWillDisappear()
@@ -104,16 +115,63 @@ namespace FilePicker
         }
 
         /// <summary>
-        /// Keeps the downloaded files among the recent ones (the view model goes back), then opens the
-        /// print page with the first, as the scan results' Print does.
+        /// The recent file selected, else On My Mac's files from the open panel, else the downloaded
+        /// ones: kept among the recent ones (the view model goes back), then the print page opens with
+        /// the first, as the scan results' Print does; a scan session takes them as its photos instead.
         /// </summary>
-        private void Print()
+        private async void Print()
         {
-            _vm.HandlePrint(_downloaded);
-            if (_downloaded.Count > 0)
+            var recent = _vm.RecentList.ElementAtOrDefault((int)_recents.SelectedRow);
+            var files = recent != null ? new List<string> { recent.BaseUrl }
+                : _vm.GetSelectedSource().Media == SocialMediaItem.OnMyMac ? await PickOnMyMac()
+                : _downloaded;
+            if (_context == SocialMediaContext.Scan)
             {
-                RaiseNavigationCommandEvent(PageId.FilePicker, _downloaded[0]);
+                _vm.AddedSelectedPhotos(files);
             }
+            _vm.HandlePrint(files);
+            if (_context != SocialMediaContext.Scan && files.Count > 0)
+            {
+                RaiseNavigationCommandEvent(PageId.FilePicker, files[0]);
+            }
+        }
+
+        /// <summary>
+        /// The files the user chooses in the open panel, of the types the context allows.
+        /// </summary>
+        private async Task<List<string>> PickOnMyMac()
+        {
+            var types = _context == SocialMediaContext.Documents ? new List<string> { "pdf", "jpg", "jpeg", "png" } : new List<string> { "jpg", "jpeg", "png" };
+            var files = await AppDelegate.FileSystem.CreateFilePicker(_vm.GetSelectedSource().Title).PickOpen(true, types, FilePickerLocation.Default);
+            return files.Select(f => f.Path).ToList();
+        }
+
+        /// <summary>
+        /// Goes back; a scan session learns that the picker was cancelled.
+        /// </summary>
+        private void Cancel()
+        {
+            _vm.SetCancelledFlag(_context == SocialMediaContext.Scan);
+            _vm.CancelCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// The source chosen in the popup; the buttons that work on a cloud source act only on one.
+        /// </summary>
+        private void SelectSource()
+        {
+            _vm.SetSelectedSource(_vm.SocialMediaList[(int)_sources.IndexOfSelectedItem]);
+            foreach (var button in _cloudOnly)
+            {
+                button.Enabled = _vm.GetSelectedSource().Media != SocialMediaItem.OnMyMac;
+            }
+        }
+
+        private NSButton CloudOnly(string title, Func<Task> work)
+        {
+            var button = NSButton.CreateButton(title, () => Run(work));
+            _cloudOnly.Add(button);
+            return button;
         }
 
         /// <summary>
@@ -137,7 +195,11 @@ namespace FilePicker
 
         private void Vm_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(SocialMediaVm.DisplayNoInternet) && _vm.DisplayNoInternet)
+            if (e.PropertyName == nameof(SocialMediaVm.RecentList))
+            {
+                _recents.ReloadData();
+            }
+            else if (e.PropertyName == nameof(SocialMediaVm.DisplayNoInternet) && _vm.DisplayNoInternet)
             {
                 var alert = new AlertArguments(AlertStyle.Warning, _vm.GetSelectedSource().Title, "There is no internet connection.");
                 alert.AddButton(AlertButtonStyle.Primary, "OK", 1, callback: r => _vm.HandleNoInternetAcknowledged());

@@ -22,14 +22,28 @@ namespace Gotham_Mac
         private ChooseSourceViewModel _chooseSource;
 
         /// <summary>
+        /// The cloud file picker's view model, which hands a scan session the photos picked.
+        /// </summary>
+        private SocialMediaVm _socialMedia;
+
+        /// <summary>
         /// Scanning and import: the Scan tile's source chooser, the scan, document and results pages
-        /// (sharing the pages of one capture), and the cloud file picker, which the menu opens.
+        /// (sharing the pages of one capture), and the cloud file picker, which the menu opens (and the
+        /// source chooser, for a scan session).
         /// </summary>
         private void AddScanPages()
         {
             var pages = ImageObjectsLocator.GetImageObjectManagerInstance(AppDelegate.FileSystem, _logger);
+            _socialMedia = new SocialMediaVm(AppDelegate.AppStorage, AppDelegate.ConnectionHelper, _logger);
             _pages[PageId.ScanCaptureChooseSource] = async param =>
             {
+                // Back from the file picker: the photo picked goes on to the document page, as Import's file does.
+                var photos = _socialMedia.GetAndClearSelectedPhotos();
+                if (!_socialMedia.GetAndResetCancelledFlag() && photos.Count > 0 && await DocExtractViewController.Import(pages, AppDelegate.FileSystem, photos[0]))
+                {
+                    _titleBar.NavigateTo(PageId.DocExtract);
+                    return null;
+                }
                 pages.Clear();
                 _chooseSource = new ChooseSourceViewModel(SystemInfoStatic.GetAppVersion(), AppDelegate.AppSettings, AppDelegate.SystemUtilities, _titleBar, AppDelegate.FileSystem, _logger);
                 await _chooseSource.InitDevice(BaseViewController.SelectedDevice?.Device?.DeviceModel, AppDelegate.ConnectionHelper);
@@ -66,11 +80,11 @@ namespace Gotham_Mac
             _pages[PageId.ScanResults] = param => System.Threading.Tasks.Task.FromResult<NSViewController>(new ScanResultsViewController(pages, AppDelegate.FileSystem));
             _pages[PageId.FilePickerIpp] = param =>
             {
-                var vm = new SocialMediaVm(AppDelegate.AppStorage, AppDelegate.ConnectionHelper, _logger);
                 var savePath = Path.Combine(AppDelegate.FileSystem.GetLocalStorageFolderPath(), "CloudFiles");
                 Directory.CreateDirectory(savePath);
-                vm.Initialize(param is SocialMediaContext context ? context : SocialMediaContext.Documents, _titleBar, savePath);
-                return System.Threading.Tasks.Task.FromResult<NSViewController>(new FilePickerViewController(vm));
+                var context = param is SocialMediaContext c ? c : SocialMediaContext.Documents;
+                _socialMedia.Initialize(context, _titleBar, savePath);
+                return System.Threading.Tasks.Task.FromResult<NSViewController>(new FilePickerViewController(_socialMedia, context));
             };
             AddMenuItem("Files from the cloud", () => _titleBar.NavigateTo(PageId.FilePickerIpp));
         }

@@ -6,12 +6,15 @@ using Gotham_Common;
 using Gotham_CustomControls;
 using HPResourceInstance.Abstractions;
 using IXVEVO.ExtensionsVm.ScanCapture.ViewModels;
+using IXVEVO.ExtensionsVm.SocialMedia;
+using IXVEVO.ExtensionViewModels.CommonUi;
 
 namespace Scan
 {
     /// <summary>
-    /// Where the pages come from: the printer's scanner, the camera or a file. The not-connected notice
-    /// shows while the view model asks for it; the import tip shows as a sheet the first time.
+    /// Where the pages come from: the printer's scanner, the camera, a file or the file picker (a photo
+    /// from the Mac or Google Photos). The not-connected notice shows while the view model asks for it;
+    /// the import tip shows as a sheet the first time.
     /// </summary>
     public class ChooseSourceViewController : BaseViewController
     {
@@ -38,6 +41,7 @@ namespace Scan
             View.AddSubview(_scan);
             View.AddSubview(_camera);
             View.AddSubview(NSButton.CreateButton("Import", _vm.LaunchImport));
+            View.AddSubview(NSButton.CreateButton("Photos from the cloud", () => RaiseNavigationCommandEvent(PageId.FilePickerIpp, SocialMediaContext.Scan)));
             _notConnected.AddSubview(new NSTextField { Identifier = "NotConnectedText", Editable = false, StringValue = _resources.GetString("NotConnected.Text") });
             _notConnected.AddSubview(NSButton.CreateButton(_resources.GetString("OK"), () => _vm.DeviceErrorOkCommand.Execute(null)));
             View.AddSubview(_notConnected);

@@ -50,12 +50,13 @@ namespace Scan
         public List<Corner> Corners { get; } = new List<Corner>();
 
         /// <summary>
-        /// Adds the image file the user chooses in the open panel as the current page; false when the
-        /// user chooses none.
+        /// Adds the image file the user chooses in the open panel (or the photo given, picked in the file
+        /// picker) as the current page; false when the user chooses none.
         /// </summary>
-        public static async Task<bool> Import(ImageObjectManager manager, IHPFileSystem fileSystem)
+        public static async Task<bool> Import(ImageObjectManager manager, IHPFileSystem fileSystem, string photo = null)
         {
-            var files = await fileSystem.CreateFilePicker("Import").PickOpen(false, new List<string> { "jpg", "jpeg", "png" }, FilePickerLocation.Default);
+            var files = photo != null ? new List<IHPFile> { await fileSystem.GetFileFromPathAsync(photo) }
+                : await fileSystem.CreateFilePicker("Import").PickOpen(false, new List<string> { "jpg", "jpeg", "png" }, FilePickerLocation.Default);
             if (files.Count == 0)
             {
                 return false;
