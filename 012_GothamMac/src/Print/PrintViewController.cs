@@ -126,7 +126,7 @@ namespace Print
             Choice("Sides", () => _vm.DuplexPrintingCollection, s => s.LocalizedName, () => _vm.DuplexPrinting, s => _vm.DuplexPrinting = s);
             Choice("Fit", () => _vm.JobType == PrintingJobType.Photo ? _vm.FitPageCollection : new System.Collections.ObjectModel.ObservableCollection<IIppFitPage>(), s => s.LocalizedName, () => _vm.FitPage, s => _vm.FitPage = s, true);
             Choice("Borderless", () => _vm.BorderlessOptionAvailable ? _vm.BorderLessOptionCollection : new System.Collections.ObjectModel.ObservableCollection<IIppBorderLessMode>(), s => s.LocalizedName, () => _vm.BorderLessMode, s => _vm.BorderLessMode = s, true);
-            var privatePickup = Choice("PrivatePickup", () => _vm.PrivatePickupOptionAvailable ? _vm.PrivatePickupOptionCollection : new System.Collections.ObjectModel.ObservableCollection<IIppPrivatePickupMode>(), s => s.LocalizedName, () => _vm.PrivatePickupOption, async s => await _vm.PrivatePickupComboSelChangeHandler((IppPrivatePickupMode)s));
+            var privatePickup = Choice("PrivatePickup", () => PrivatePickupOffered ? _vm.PrivatePickupOptionCollection : new System.Collections.ObjectModel.ObservableCollection<IIppPrivatePickupMode>(), s => s.LocalizedName, () => _vm.PrivatePickupOption, async s => await _vm.PrivatePickupComboSelChangeHandler((IppPrivatePickupMode)s));
             _refreshChoices.Add(() => privatePickup.Enabled = _vm.PrivatePickupOptionEnable);
             Choice("Pages", () => _vm.JobType == PrintingJobType.Document ? _vm.RangePrintingCollection : new System.Collections.ObjectModel.ObservableCollection<IIppRangePrinting>(), s => s.LocalizedName, () => _vm.RangePrinting, s => _vm.RangePrinting = s);
             foreach (var view in new NSView[] { _pageRange, _rangeError, _copies, _print, _cancel, _done })
@@ -135,6 +135,12 @@ namespace Print
             }
             Refresh();
         }
+
+        /// <summary>
+        /// Private pickup is chosen on a printer of the signed-in user's account, whose jobs the cloud can
+        /// hold.
+        /// </summary>
+        private bool PrivatePickupOffered => _vm.PrivatePickupOptionAvailable && _vm.RemotePrintHelper.RemotePrinter != null;
 
         public override async void ViewWillAppear()
         {
@@ -160,7 +166,7 @@ namespace Print
         private async Task Load()
         {
             await _vm.InitializeSettings();
-            if (_vm.PrivatePickupOptionAvailable)
+            if (PrivatePickupOffered)
             {
                 await _vm.PrivatePickupComboSelChangeHandler((IppPrivatePickupMode)_vm.PrivatePickupOption);
             }

@@ -2,13 +2,11 @@ using System.Collections.ObjectModel;
 using IXVEVO.CoreVm;
 using HPResourceInstance.Abstractions;
 using IXVEVO.ExtensionsVm.IppPrintVm.Abstractions;
-using IXVEVO.Jarvis.Auth;
 
 namespace IXVEVO.ExtensionsVm.IppPrintVm
 {
     /// <summary>
-    /// The private pickup modes offered for a printer that can hold jobs for pickup in the cloud, while
-    /// a user is signed in to the cloud.
+    /// The private pickup modes offered for a printer that can hold jobs for pickup in the cloud.
     /// </summary>
     public class PrivatePickupModeMapping
     {
@@ -22,7 +20,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         public void CreateCollection(ObservableCollection<IIppPrivatePickupMode> collection, SmartAppDeviceDataContract device)
         {
             collection.Clear();
-            if (device?.IsCloudPullSupported == true && !string.IsNullOrEmpty(LogonServiceActive.Instance?.AccessCode))
+            if (device?.IsCloudPullSupported == true)
             {
                 collection.Add(new IppPrivatePickupMode { IppIdentifier = PrivatePickupMode.On, LocalizedName = _resourceInstance.GetString("IppPrivatePickup_On") });
                 collection.Add(new IppPrivatePickupMode { IppIdentifier = PrivatePickupMode.Off, LocalizedName = _resourceInstance.GetString("IppPrivatePickup_Off") });
