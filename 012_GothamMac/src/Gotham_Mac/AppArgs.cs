@@ -125,9 +125,8 @@ namespace Gotham_Mac
             {
                 if (splitArg.Contains(prefixString))
                 {
-                    // Only the text between the first and second '=' is kept, so a value that
-                    // itself contains '=' is cut short; a missing key yields null.
-                    var kvp = splitArg.Split('=');
+                    // Everything after the first '=' is kept as the value; a missing key yields null.
+                    var kvp = splitArg.Split(new[] { '=' }, 2);
                     if (kvp.Count() > 1)
                     {
                         result = kvp[1];
