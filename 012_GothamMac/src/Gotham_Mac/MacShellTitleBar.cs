@@ -100,9 +100,9 @@ namespace Gotham_Mac
                 {
                     var list = new List<PageId>(_navStack.ToArray());
                     var index = list.IndexOf(_currPageId);
-                    // True whenever the current page is anywhere in the history, including when it
-                    // is the only entry, so GoBack can run with nothing earlier to return to.
-                    if (index >= 0)
+                    // True only when the current page is in the history and an earlier page lies
+                    // below it, so GoBack always has a page to return to.
+                    if (index >= 0 && index < list.Count - 1)
                     {
                         can = true;
                     }
@@ -126,9 +126,9 @@ namespace Gotham_Mac
                     List<PageId> list = new List<PageId>(_navStack.ToArray());
                     int index = list.IndexOf(_currPageId);
 
-                    // IndexOf gives -1 when the current page is absent, which also passes this
-                    // test, so an empty-looking position still reports true.
-                    if (index <= (_navStack.Count - 2))
+                    // A later page exists only when the current page is present and is not the
+                    // top of the stack (index 0).
+                    if (index > 0)
                     {
                         can = true;
                     }
@@ -297,8 +297,6 @@ namespace Gotham_Mac
                 var pageid = _navStack.Pop();
                 if (_navStack.Count > 0)
                 {
-                    // With one entry in the history the first pop leaves it empty, and the current
-                    // page is navigated to again.
                     pageid = _navStack.Pop();
                 }
 
