@@ -23,6 +23,8 @@ public class LongGreyButtonWithIconAndText : NSButton
     [Export("initWithCoder:")]
     public LongGreyButtonWithIconAndText(NSCoder coder) : base(coder) => Initialize();
 
+    NSTrackingArea trackingArea;
+
     void Initialize()
     {
     }
@@ -34,10 +36,9 @@ public class LongGreyButtonWithIconAndText : NSButton
     public override void ViewWillDraw ()
 	{
         base.ViewWillDraw();
-        // Layer is read before WantsLayer is set, so this line depends on a layer already being
-        // present on the first draw.
-        Layer.BackgroundColor = NSColor.Clear.CGColor;
+        // WantsLayer is set before Layer is read, so a layer is present on the first draw.
         WantsLayer = true;
+        Layer.BackgroundColor = NSColor.Clear.CGColor;
 		Bordered = false;
 		var textColor = NSColor.FromRgb(78, 78, 78);
 		if (Enabled)
@@ -70,8 +71,11 @@ public class LongGreyButtonWithIconAndText : NSButton
 		SetTitle(textColor);
 		NSTrackingAreaOptions options = NSTrackingAreaOptions.MouseEnteredAndExited | NSTrackingAreaOptions.MouseMoved | NSTrackingAreaOptions.InVisibleRect | NSTrackingAreaOptions.ActiveInKeyWindow;
 		// The rectangle is copied from the layer frame, which is in the superview's coordinates. A
-		// tracking area is added on every draw and none is ever removed.
+		// tracking area is added on every draw and the one from the previous draw is removed.
 		NSTrackingArea tracker = new NSTrackingArea(new CGRect(Layer.Frame.Location.X, Layer.Frame.Location.Y, Layer.Frame.Width, Layer.Frame.Height), options, this.Self, null);
+		if (trackingArea != null)
+			this.RemoveTrackingArea(trackingArea);
+		trackingArea = tracker;
 		this.AddTrackingArea(tracker);
 	}
 

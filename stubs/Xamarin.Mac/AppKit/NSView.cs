@@ -119,6 +119,11 @@ namespace AppKit
             _trackingAreas.Add(trackingArea);
         }
 
+        public void RemoveTrackingArea(NSTrackingArea trackingArea)
+        {
+            _trackingAreas.Remove(trackingArea);
+        }
+
         /// <summary>
         /// This view and its visible subviews, depth first.
         /// </summary>
