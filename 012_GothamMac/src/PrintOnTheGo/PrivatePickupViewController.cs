@@ -20,6 +20,7 @@ namespace PrintOnTheGo
     {
         IResourceInstance _resourceInstance;
         CloudQueueViewModel _vm;
+        JWebView _webView;
 
         /// <summary>
         /// Starts with an empty handler, so invoking the event never sees null even when nothing
@@ -101,15 +102,17 @@ namespace PrintOnTheGo
         }
 
         /// <summary>
-        /// A new web view and a new view model are created on every appearance, and none are
-        /// removed or unsubscribed here, so showing the screen again stacks them.
+        /// A new web view and a new view model are created on every appearance. The previous web
+        /// view is removed, but view models are not unsubscribed here, so showing the screen again stacks them.
         /// </summary>
         public override void ViewDidAppear()
         {
             base.ViewDidAppear();
 
             // Initialize and setup the webview
+            _webView?.RemoveFromSuperview();
             JWebView webView = new JWebView(View.Bounds);
+            _webView = webView;
             webView.NameTag = "JWebRef";
             webView.EnforceNavigationWhitelist = false;
             webView.NavigationCompleted += (sender, args) => { };
