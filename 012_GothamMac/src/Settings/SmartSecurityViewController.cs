@@ -88,15 +88,17 @@ namespace Settings
 				}
 
 			}
-			// Runs whether or not Init succeeded, so the view model's current page URI is always
-			// assigned.
-			webView.PageSource = _vm.JWebPageUri;
+			// Runs whether or not Init succeeded, so the view model's current page URI is assigned
+			// whenever a web view exists.
+			if (webView != null)
+				webView.PageSource = _vm.JWebPageUri;
 		}
 
 		
 
 		public void AddSmartWebView()
 		{
+				webView?.RemoveFromSuperview();
 				webView = new JWebView(View.Bounds);
 				webView.NameTag = "JWebRef";
 				webView.EnforceNavigationWhitelist = false;
