@@ -139,6 +139,7 @@ namespace SmartTasks
       VM.Shortcuts.CollectionChanged += ShortcutsVmList_CollectionChanged;
 
       // Adds the current shortcuts on each appearance.
+      _cvHelper.DeleteAll ();
       foreach (var smarttask in VM.Shortcuts) {
         Console.WriteLine ("SmartTask: " + smarttask.Title);
         _cvHelper.AddItem (0, smarttask);
