@@ -46,7 +46,7 @@ namespace SmartTasks
       base.WindowDidLoad ();
 
       // Register Notification - Window closing
-      NSNotificationCenter.DefaultCenter.AddObserver (this, new ObjCRuntime.Selector ("CloseWindow:"), NSWindow.WillCloseNotification, null);
+      NSNotificationCenter.DefaultCenter.AddObserver (this, new ObjCRuntime.Selector ("CloseWindow:"), NSWindow.WillCloseNotification, Window);
     }
     [Export ("CloseWindow:")]
     public void CloseWindow (NSNotification notification)
