@@ -178,10 +178,10 @@ namespace IXVEVO.Jarvis.SysUtils
 				// and initialize the RSA provider/service
 				var rsa = RSA.Create();
 				// BigInteger.ToByteArray is big-endian but may add a leading zero sign byte, for
-				// example 257 bytes for a 2048-bit modulus.
+				// example 257 bytes for a 2048-bit modulus, so the modulus uses the unsigned form.
 				var rsaParams = new RSAParameters()
 				{
-					Modulus = publicKey.Modulus.ToByteArray(),
+					Modulus = publicKey.Modulus.ToByteArrayUnsigned(),
 					Exponent = publicKey.Exponent.ToByteArray()
 				};
 
