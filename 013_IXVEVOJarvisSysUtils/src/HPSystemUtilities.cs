@@ -61,8 +61,8 @@ namespace IXVEVO.Jarvis.SysUtils
 
             using (var store = new CNContactStore())
             {
-                // Item1 is the access-granted flag; when denied, nothing resets Done and the
-                // picker is not shown.
+                // Item1 is the access-granted flag; when denied, the picker is not shown and
+                // null is returned.
                 if ((await store.RequestAccessAsync(CNEntityType.Contacts))?.Item1 == true)
                 {
                     // Reset before showing so a previous pick or close is not read as this one.
@@ -87,10 +87,13 @@ namespace IXVEVO.Jarvis.SysUtils
                     TheContactPicker.Show(NSApplication.SharedApplication.MainWindow.ContentView.Frame, NSApplication.SharedApplication.MainWindow.ContentView, NSRectEdge.MinXEdge);
 
                 }
+                else
+                {
+                    return null;
+                }
             }
 
-            // Polls every 100 ms until the delegate reports a selection or close; if access was
-            // denied and Done is still false, this never ends.
+            // Polls every 100 ms until the delegate reports a selection or close.
             while (!TheContactPickerDelegate.Done)
             {
                 await Task.Delay(100);
