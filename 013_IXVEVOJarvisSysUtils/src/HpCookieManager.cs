@@ -132,7 +132,7 @@ namespace IXVEVO.Jarvis.SysUtils
             var values = new object[] { hpCookie.Name,
                                         (hpCookie.Value != null ? hpCookie.Value : DateTime.Now.ToString()),
                                         hpCookie.Path, hpCookie.Domain,
-                                        (hpCookie.Expiry != null ? (NSDate)DateTime.SpecifyKind((hpCookie.Expiry.Value).DateTime, DateTimeKind.Local) : (NSDate)DateTime.SpecifyKind((DateTime.Now + TimeSpan.FromDays(1)), DateTimeKind.Local)) };
+                                        (hpCookie.Expiry != null ? (NSDate)(hpCookie.Expiry.Value).UtcDateTime : (NSDate)DateTime.SpecifyKind((DateTime.Now + TimeSpan.FromDays(1)), DateTimeKind.Local)) };
 
             var cookieProperties = NSDictionary.FromObjectsAndKeys(values, keys);
             // If Name, Path or Domain is null and no existing cookie supplied them, the properties
