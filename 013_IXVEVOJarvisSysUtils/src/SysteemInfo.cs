@@ -31,8 +31,8 @@ namespace IXVEVO.Jarvis.SysUtils
 
         public string GetCurrentRegion()
         {
-            // CountryCode can be null for some locales, which would throw here.
-            return NSLocale.CurrentLocale.CountryCode.ToUpper();
+            // CountryCode can be null for some locales; an empty region is returned then.
+            return NSLocale.CurrentLocale.CountryCode?.ToUpper() ?? string.Empty;
         }
 
         public Processor GetProcessorArchitecture()
