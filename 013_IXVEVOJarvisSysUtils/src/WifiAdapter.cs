@@ -250,7 +250,7 @@ namespace IXVEVO.Jarvis.SysUtils
 
             if (GetEthernetConnectionInfo() != null)
             {
-                var info = new NetworkInfo() { IsWifi = false, IsConnected = true };
+                var info = new NetworkInfo() { IsWifi = false, IsConnected = true, NetworkIdGuid = NetworkInterface.GetAllNetworkInterfaces().Select(i => i.Description).FirstOrDefault(d => NetworkUtils.GetNetInterfaceInfo(d) != null && !_interfacesList.Any(cf => !string.IsNullOrEmpty(cf.InterfaceName) && cf.InterfaceName.Equals(d))) };
 
                 Logger?.LogInfo(LogLevel.INFO, "Found an ethernet connection.");
                 connected.Add(info);
