@@ -207,7 +207,7 @@ namespace IXVEVO.AppTracking
                 {
                     await PdsmqApi.PauseAsync();
                     await PdsmqApi.StartupAsync(TrackerSingleton.OnRampData.AppName, TrackerSingleton.OnRampData.Why, TrackerSingleton.OnRampData.How, false, false);
-                    PdsmqApi.ShutdownAsync(500);
+                    await PdsmqApi.ShutdownAsync(500);
                     await PdsmqApi.ResumeAsync();
                 }
 
