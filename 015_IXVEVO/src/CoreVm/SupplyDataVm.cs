@@ -404,7 +404,7 @@ namespace IXVEVO.CoreVm
 			// one.
 			if (Supply.RechargeStateData != null && Supply.RechargeStateData.NumRechargesAllowed != old?.RechargeStateData?.NumRechargesAllowed)
 			{
-				OnPropertyChanged("NumRechargesAllowed");
+				NumRechargesAllowed = Supply.RechargeStateData.NumRechargesAllowed;
 			}
 			// These two are raised on every change of instance. The list is not compared, and the
 			// image is derived from SupplyState.
