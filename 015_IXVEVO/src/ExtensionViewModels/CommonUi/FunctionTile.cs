@@ -198,15 +198,19 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
         }
 
         /// <summary>
-        /// Copies only what the constructor takes. IsFeatureChangedByUser, IsFeatureEnabledByUser
-        /// and IsToggleHidden go back to false, so a clone loses the user's choice.
+        /// Copies what the constructor takes plus IsFeatureChangedByUser and IsFeatureEnabledByUser.
+        /// IsToggleHidden goes back to false.
         /// </summary>
         public static FunctionTile Clone(FunctionTile t)
         {
             if (t == null) { return null; }
 
             return new FunctionTile(t.SortId, t.IsFeatureEnabledByDefault, t.ResourceId, t.IsService, t.HidePerRegion,
-                    t.HideInPersonalize, t.Title, t.Description, t.TileColor, t.TileGlyph, t.TileImage, t.TextColor);
+                    t.HideInPersonalize, t.Title, t.Description, t.TileColor, t.TileGlyph, t.TileImage, t.TextColor)
+            {
+                IsFeatureChangedByUser = t.IsFeatureChangedByUser,
+                IsFeatureEnabledByUser = t.IsFeatureEnabledByUser
+            };
         }
 
     }
