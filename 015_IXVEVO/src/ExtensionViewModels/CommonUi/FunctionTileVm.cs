@@ -28,6 +28,7 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
                 SortId = tile.SortId;
                 IsFeatureEnabledByDefault = tile.IsFeatureEnabledByDefault;
                 IsFeatureEnabledByUser = tile.IsFeatureEnabledByUser;
+                IsFeatureChangedByUser = tile.IsFeatureChangedByUser;
                 ResourceId = tile.ResourceId;
                 IsService = tile.IsService;
                 HidePerRegion = tile.HidePerRegion;
