@@ -219,8 +219,8 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
                 return;
             }
             IViewModel current = GetViewModel(GetNavCurrentPageId());
-            // The next page is looked up with GetNavPreviousPageId, not GetNavNextPageId.
-            IViewModel next = GetViewModel(GetNavPreviousPageId());
+            // The next page is looked up with GetNavNextPageId.
+            IViewModel next = GetViewModel(GetNavNextPageId());
 
 
             // Leaving master-only view of the current page takes the place of a forward step when
