@@ -339,8 +339,8 @@ namespace IXVEVO.ExtensionsVm.AccountDashboard
                     await Task.Delay(10);
                     _errorRetriesAvailable = prevAvailretries;
 
-                    // Unlike Init, this reads DeviceDiscoveryService without a null check.
-                    if (!_deviceManager.DeviceDiscoveryService.ConnectionHelper.IsInternetAvailable()) // using default namespace as we do not want to check device network
+                    // Like Init, a missing DeviceDiscoveryService counts as no internet.
+                    if (_deviceManager?.DeviceDiscoveryService == null || !_deviceManager.DeviceDiscoveryService.ConnectionHelper.IsInternetAvailable()) // using default namespace as we do not want to check device network
                     {
                         // Each failed retry uses one retry, and the no-retry dialog appears once
                         // none are left. With the default of 2, the checks see 2, 1 and 0, so the
@@ -358,8 +358,10 @@ namespace IXVEVO.ExtensionsVm.AccountDashboard
                     }
                     else
                     {
-                        // Once the internet is back, the flag is set but nothing below calls
-                        // Startup again, so the web page URI is not reloaded here.
+                        // Once the internet is back, Startup runs again and reloads the web page
+                        // URI.
+                        await Startup();
+                        bSuccess = true;
                         bRetryOperation = true;
                     }
                     break;
