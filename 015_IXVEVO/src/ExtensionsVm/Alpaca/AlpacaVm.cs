@@ -13,6 +13,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Linq;
+using System.Globalization;
 using IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses;
 using IXVEVO.ExtensionViewModels.CommonUi;
 
@@ -587,7 +588,7 @@ namespace IXVEVO.ExtensionsVm.Alpaca
                                     // three times. Only the first record's MinVersion is compared,
                                     // and a stored version lower than the server minimum forces
                                     // the consent screen.
-                                    if (float.Parse(swagResponse.Result.Records[0].Verbiage.MinVersion) > float.Parse(consentVersion))
+                                    if (float.Parse(swagResponse.Result.Records[0].Verbiage.MinVersion, CultureInfo.InvariantCulture) > float.Parse(consentVersion, CultureInfo.InvariantCulture))
                                     {
                                         //pepto consent statement version has been incremeneted. Must show consents agian so user can reevaluate.
                                         Logger?.LogInfo(LogLevel.Info, "New consent minimum version: " + swagResponse.Result.Records[0].Verbiage.MinVersion + ". Show new consents");
