@@ -481,11 +481,16 @@ namespace IXVEVO.ExtensionsVm.CustomerFeedback
                 {
                     await TrackerSingleton.SetUserOptInAsync(true, true);
 
-                    await TrackerSingleton.Instance.PdsmqApi.FormSubmittedAsync("cscr",
-                        "gotham",
-                        "customer_feedback", "1.0", customerFeedbackInfo, null, null);
-                
-                    await TrackerSingleton.SetUserOptInAsync(false, false);
+                    try
+                    {
+                        await TrackerSingleton.Instance.PdsmqApi.FormSubmittedAsync("cscr",
+                            "gotham",
+                            "customer_feedback", "1.0", customerFeedbackInfo, null, null);
+                    }
+                    finally
+                    {
+                        await TrackerSingleton.SetUserOptInAsync(false, false);
+                    }
                 }
                 else
                 {
