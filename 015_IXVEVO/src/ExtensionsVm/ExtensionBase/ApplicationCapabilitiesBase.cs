@@ -192,7 +192,7 @@ namespace IXVEVO.ExtensionsVm.ExtensionBase
                 foreach ( var item in newTiles.Tiles )
                 {
                     //check if tiles hidden have to be added back in order
-                    if (bHidden && (hiddenTile.Key == index))
+                    while (bHidden && (hiddenTile.Key == finalTiles.Tiles.Count))
                     {
                         finalTiles.Tiles.Add(hiddenTile.Value);
                         sbnew.Append(hiddenTile.Value.SortId + ", ");
