@@ -238,9 +238,9 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             get
             {
                 string mediaSizeName = string.Empty;
-                // Only MediaSizeId is null-checked after the two conditional accesses, so a null
-                // LastPrintSettings throws here.
-                if (ItemToPrint?.LastSavedSettings?.LastPrintSettings.MediaSizeId != null)
+                // Each step up to MediaSizeId is null-checked, so a missing part leaves the name
+                // empty.
+                if (ItemToPrint?.LastSavedSettings?.LastPrintSettings?.MediaSizeId != null)
                 {
                     mediaSizeName = _supportedMediaSizes.GetUserFriendlyName(ItemToPrint.LastSavedSettings.LastPrintSettings.MediaSizeId);
                 }
@@ -880,6 +880,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 // on LastSavedSettings go to the same object.
                 LastSavedSettings = _lastSelectedSettings;
             }
+            LastSavedSettings = LastSavedSettings ?? _lastSelectedSettings;
 
             // Private pickup is decided before the saved print settings load, from the device's
             // claimed and cloud-pull flags.
@@ -931,8 +932,8 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                         retries = 5;
                     }
                 }
-                // LastSavedSettings is dereferenced here without a null check; it is set only by
-                // the saved-settings branch or the cached-defaults branch above.
+                // LastSavedSettings is not null here: when no saved store was given it fell back
+                // to the selected-settings store above.
                 LastSavedSettings.LastPrinterCapabilites = value;
             }
 
