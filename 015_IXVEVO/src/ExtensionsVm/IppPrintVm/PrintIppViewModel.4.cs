@@ -342,7 +342,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                             SingleOptionInDuplex = false;
                         }
 
-                        var dplxDefault = _claimedPrinterSettings?.print_default_settings?.input_bins.input_bin_default.plex_default;
+                        var dplxDefault = _claimedPrinterSettings?.print_default_settings?.input_bins?.input_bin_default?.plex_default;
 
                         // As with colour, caller arguments replace the printer's two-sided default
                         // whenever they are present.
@@ -369,7 +369,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                         // is ignored, and the first option is used.
                         if (dplxDefault != null)
                         {
-                            DuplexPrinting = defaultDuplexPrinting;
+                            DuplexPrinting = defaultDuplexPrinting ?? DuplexPrintingCollection.First();
                         }
                         else
                         {
