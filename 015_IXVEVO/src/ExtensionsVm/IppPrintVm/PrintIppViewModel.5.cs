@@ -329,9 +329,9 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         public async Task PrintAsync(PrintingJobType jobType, bool nonPDfDoc = false)
         {
             _logger.LogEnter($"{jobType}");
-            // && binds tighter than ||, so a non-null PdfToPrint enters this block even for a
-            // non-photo job. ItemToPrint is then used without a null check.
-            if (jobType == PrintingJobType.Photo && ItemToPrint != null || PdfToPrint != null)
+            // A photo job or a job with a PDF enters this block only when an item to print
+            // exists, since ItemToPrint is used below.
+            if (ItemToPrint != null && (jobType == PrintingJobType.Photo || PdfToPrint != null))
             {
                 IsPrintEnabled = false;
 
@@ -486,9 +486,10 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                         StatusMessage = "";
                     }
 
-                    // The status is cleared even when printing stays disabled, so a refusal
-                    // message set above does not survive rendering.
-                    StatusMessage = string.Empty;
+                    // The status is cleared only when the printer accepts jobs, so a refusal
+                    // message set above survives rendering.
+                    if (isPrinterAcceptingJobs)
+                        StatusMessage = string.Empty;
                 }
 
 
