@@ -438,9 +438,9 @@ namespace IXVEVO.ExtensionsVm.NetworkInformation
                                 }
                                 else
                                 {
-                                    // This branch also runs for null entries. setting is
-                                    // dereferenced here without the null check used above.
-                                    if (setting.ConnectivityPort == ConnectivityPortType.Wired || setting.ConnectivityPort == ConnectivityPortType.TrustedWired)
+                                    // This branch also runs for null entries, which are skipped
+                                    // by the null check below.
+                                    if (setting != null && (setting.ConnectivityPort == ConnectivityPortType.Wired || setting.ConnectivityPort == ConnectivityPortType.TrustedWired))
                                     {
                                         _ethernetSupported = true;
                                     }
@@ -500,8 +500,11 @@ namespace IXVEVO.ExtensionsVm.NetworkInformation
                             {
                                 foreach (IPSettings setting in _setIpSettingsList)
                                 {
-                                    // Unlike the network branch, entries are not null-checked
-                                    // here, and connection state is ignored.
+                                    // Null entries are skipped, and connection state is ignored.
+                                    if (setting == null)
+                                    {
+                                        continue;
+                                    }
                                     if (setting.ConnectivityPort == ConnectivityPortType.Wired || setting.ConnectivityPort == ConnectivityPortType.TrustedWired)
                                     {
                                         _ethernetSupported = true;
@@ -596,7 +599,7 @@ namespace IXVEVO.ExtensionsVm.NetworkInformation
         /// <summary>
         /// Resets per-collection state so that results from a previously selected printer do not
         /// leak into this one. The text properties such as IpAddress, HostName, MacAddress and the
-        /// statuses are not cleared here.
+        /// statuses, and BonjourName, are cleared here as well.
         /// </summary>
         private void Initialize()
         {
@@ -614,6 +617,13 @@ namespace IXVEVO.ExtensionsVm.NetworkInformation
                 _setWifiProfileSettingsFromDevice = null;
                 _ethernetSupported = false;
                 _wifiSupported = false;
+                IpAddress = null;
+                HostName = null;
+                MacAddress = null;
+                BonjourName = null;
+                WifiNetworkStatus = null;
+                EthernetNetworkStatus = null;
+                USBStatus = null;
             }
         }
 
