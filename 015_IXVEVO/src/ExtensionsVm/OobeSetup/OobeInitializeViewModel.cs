@@ -332,6 +332,10 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                             // For a beaconing printer chosen in the picker, the discovered Wi-Fi
                             // AP list has served its purpose (dual-band detection), so it is
                             // replaced with just the picked printer.
+                            if (beaconingPrinters == null)
+                            {
+                                beaconingPrinters = new List<SmartAppDeviceDataContract>();
+                            }
                             beaconingPrinters.Clear();
                             beaconingPrinters.Add(_oobeSetupHelper.PrinterInfo);
                             _oobeSetupHelper.WifiNetworksList = beaconingPrinters;
@@ -368,7 +372,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                             {
                                 _logger?.LogException("BLE not supported", ex);
                             }
-                            if (_oobeSetupHelper.WifiNetworksList != null && _oobeSetupHelper.WifiNetworksList.Count <= 0)
+                            if (_oobeSetupHelper.WifiNetworksList == null || _oobeSetupHelper.WifiNetworksList.Count <= 0)
                             {
                                 _logger?.LogInfo($"call time # {_oobeSetupHelper.BeaconingSearchDone} : 0 beaconing printers found");
                                 // The first empty beaconing search sends the user to the
@@ -403,7 +407,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                             });
                         }
                     }
-                    else if (connectedList.Count == 0)
+                    else if (connectedList == null || connectedList.Count == 0)
                     {
                         await AsyncUiContext.Default.ExecuteOnUiThread(() =>
                         {
@@ -515,7 +519,10 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                 _deviceList.Clear();
             }
             var devices = await _oobeSetupHelper.SetupUtils.DiscoverPrinters();
-            _deviceList.AddRange(devices);
+            if (devices != null)
+            {
+                _deviceList.AddRange(devices);
+            }
             if (_deviceList.Count <= 0)
             {
                 // Zero printers found by the general discovery sends the user to choose a
