@@ -208,7 +208,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                     // The business-model check runs only for a USB printer with no network
                     // connection. Every other case, and any model without a special page, falls
                     // through to OobeStartOws.
-                    if ((_oobeSetupHelper.CurrentDevice.IsNetworkConnected == false) && (_oobeSetupHelper.ConnectionTypeSelected == ConnectionType.Usb))
+                    if ((_oobeSetupHelper.CurrentDevice != null) && (_oobeSetupHelper.CurrentDevice.IsNetworkConnected == false) && (_oobeSetupHelper.ConnectionTypeSelected == ConnectionType.Usb))
                     {
                         if (await _oobeSetupHelper.CheckPrinterBizModel())
                         {
