@@ -164,10 +164,10 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 				_oobeSetupHelper.WifiNetworksList = await _oobeSetupHelper.SetupUtils.FindBeaconingPrinters(_oobeSetupHelper.ConnectedSsid);
 				try
 				{
-					// BLE search runs only when the Wi-Fi beacon search found printers. Outside
+					// BLE search runs after the Wi-Fi beacon search. Outside
 					// BLE-only mode the loop ends after one pass; in that mode it repeats until
 					// FindBeaconingBlePrinters returns true.
-					bool foundBeaconPrinterableToConfigure = _oobeSetupHelper.WifiNetworksList.Count == 0;
+					bool foundBeaconPrinterableToConfigure = false;
 					while (!foundBeaconPrinterableToConfigure)
 					{
 						foundBeaconPrinterableToConfigure = await _oobeSetupHelper.SetupUtils.FindBeaconingBlePrinters(_oobeSetupHelper.WifiNetworksList) || !_devSettings.IsAwcByBleOnlyMode;
