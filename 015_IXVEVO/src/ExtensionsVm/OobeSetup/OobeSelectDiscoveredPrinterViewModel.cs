@@ -26,7 +26,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 		ObservableCollection<OobeDeviceVm> _devices = new ObservableCollection<OobeDeviceVm>();
 		/// <summary>
 		/// Set when the user leaves during a fill; after that the fill loop skips every remaining
-		/// printer.
+		/// printer until Initialize clears it.
 		/// </summary>
 		bool _cancelPendingRequests;
 		bool _isVerifying;
@@ -102,6 +102,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 			this._oobeSetupHelper.ShellTitleBar.HideNavigation(true);
 			this._oobeSetupHelper.ShellTitleBar.HideSwBackButton(true);
 			WaitingForData = true;
+			this._cancelPendingRequests = false;
 			_oobeSetupHelper.CurrentState = OobeProgressStates.DiscMultiple;
 			this.Devices.Clear();
 
