@@ -207,9 +207,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                     _oobeSetupHelper.GoHome(_oobeArgs);
                     return;
                 }
-                // Dereferences the current device without a null check, unlike the association
-                // check above.
-                if (_oobeSetupHelper.SkipInvitePrint && _oobeSetupHelper.CurrentDevice.IsAssociated)
+                // Checks the current device for null, like the association check above.
+                if (_oobeSetupHelper.SkipInvitePrint && _oobeSetupHelper.CurrentDevice?.IsAssociated == true)
                 {
                     _owsWebContentVm = null;    
                     _logger?.LogInfo(LogLevel.Error, "_owsWebContentVm SkipInvitePrint set to null");
