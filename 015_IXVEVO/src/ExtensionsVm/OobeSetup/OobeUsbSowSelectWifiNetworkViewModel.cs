@@ -275,7 +275,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             WaitingForData = true;
 
             // The list is cleared before the CurrentDevice check. With no current device it stays
-            // empty, and the busy flags stay set because the else branch is never reached.
+            // empty, and the busy flags are cleared and the no-network state is shown.
             WirelessNetworksSource.Clear();
             if (_oobeSetupHelper.CurrentDevice != null)
             {
@@ -309,8 +309,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                 }
 
                 // Cleared after the loop whether or not a network was found.
-                // SearchingForWifiNetworks is left true.
                 WaitingForData = false;
+                SearchingForWifiNetworks = false;
 
                 // Files with duplicate SSIDs are removed in the Serp Service
                 if (result && listWifiNetworks != null && listWifiNetworks.Count > 0)
@@ -334,6 +334,12 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                     WifiNetworkSelected = false;
                     NoWirelessNetworkFound = true;
                 }
+            }
+            else
+            {
+                WaitingForData = false;
+                SearchingForWifiNetworks = false;
+                NoWirelessNetworkFound = true;
             }
         }
 
