@@ -303,10 +303,10 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                 });
                 return;
             }
-            // This checks the page's own CurrentState, not the state the session ended in. The
+            // This checks the page's own CurrentState and the state the session ended in. The
             // MinLedm check after it runs last, so it overrides this failure state when both
             // apply.
-            if (CurrentState == OobeOwsState.Error)
+            if (CurrentState == OobeOwsState.Error || endkingState == OobeOwsState.Error)
             {
                 _oobeSetupHelper.CurrentState = OobeProgressStates.OwsUserFailSession;
             }
