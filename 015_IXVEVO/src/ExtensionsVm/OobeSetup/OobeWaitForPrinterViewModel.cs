@@ -406,6 +406,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                                         ShowEthernetError = true;
                                         return;
                                     });
+                                    return;
                                 }
                             }
                             else
@@ -441,8 +442,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                                 }
                             }
                         }
-                        // Also reached after the Ethernet prompt above is shown, so that prompt's
-                        // flag is set before this navigation.
+                        // Not reached after the Ethernet prompt above is shown, so that prompt
+                        // stays on this page.
                         await AsyncUiContext.Default.ExecuteOnUiThread(() =>
                         {
                             WaitingForData = false;
