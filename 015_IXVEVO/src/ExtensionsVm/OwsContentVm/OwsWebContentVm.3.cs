@@ -616,21 +616,24 @@ namespace IXVEVO.ExtensionsVm.OwsContentVm
                         // disposed, so the continuation may still write result or base64Result
                         // after this point.
                         await Task.WhenAny(tasks);
+                        if (task.IsFaulted)
+                        {
+                            this._logger?.LogException("PerformTriggerFwUpdate", task.Exception);
+                            success = false;
+                        }
                     }
 
-                    // No step in this method sets TimedOut, so this branch is reached only if
-                    // result held that value from elsewhere.
-                    if (result == CompletionCodeEnum.TimedOut)
+                    // This branch keeps the code set when the timeout elapsed before the upgrade
+                    // started, or a TimedOut value held from elsewhere.
+                    if (result == CompletionCodeEnum.TimedOut || result == CompletionCodeEnum.SucessfullUpgradeProcessNotStarted)
                     {
                         _logger?.LogInfo(LogLevel.small, "kick AFU timed out");
                     }
                     else
                     {
                         this._logger?.LogInfo(LogLevel.small, $"kick AFU returned success:{success} with {fwUpdStatus.ToString()}");
-                        // success still holds the status-query outcome here, not the upgrade
-                        // outcome. This block sits inside "if (success)", so the Success branch is
-                        // the one taken and it overwrites any code the timeout continuation set
-                        // before this line.
+                        // success holds the status-query outcome, cleared if the upgrade call
+                        // faulted before the timeout.
                         if (success)
                         {
                             result = CompletionCodeEnum.Success;
