@@ -379,6 +379,11 @@ namespace IXVEVO.ExtensionsVm.OwsContentVm
                 gotActions = false;
                 _logger?.LogException("---PerformGetProductStatus OperationCanceledException:", e);
             }
+            catch (AggregateException e)
+            {
+                gotActions = false;
+                _logger?.LogException("---PerformGetProductStatus AggregateException:", e);
+            }
 
             if (!gotActions)
             {
