@@ -1835,14 +1835,30 @@ namespace IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses
                         // false again. It sends opt_in=true, then the full report, then
                         // opt_in=false, flushing after each state so both transitions leave the
                         // queue in order. The tracker ends up opted out, matching the saved value.
-                        // The work is not awaited, and nothing inside it is caught.
+                        // The work is not awaited. Errors inside it are logged, and the opt-out
+                        // step still runs when the opt-in report fails.
                         Task.Run(async () =>
                         {
-                            await TrackerSingleton.SetUserOptInAsync(true, true);                  // Report opt_in=true as if user became opted in (bypasses GetUserOptIn() == optin check)
-                            await TrackOptinChange();                                              // Also update all other optin settings like actually becoming opted in
-                            await TrackerSingleton.FlushAsync(10000);
-                            await TrackerSingleton.SetUserOptInAsync(false, false);                // Report opt_in=false same as before (bypasses GetUserOptIn() == optin check)
-                            await TrackerSingleton.FlushAsync(10000);
+                            try
+                            {
+                                await TrackerSingleton.SetUserOptInAsync(true, true);                  // Report opt_in=true as if user became opted in (bypasses GetUserOptIn() == optin check)
+                                await TrackOptinChange();                                              // Also update all other optin settings like actually becoming opted in
+                                await TrackerSingleton.FlushAsync(10000);
+                            }
+                            catch (Exception reportEx)
+                            {
+                                _logHelper?.LogException("", reportEx);
+                            }
+
+                            try
+                            {
+                                await TrackerSingleton.SetUserOptInAsync(false, false);                // Report opt_in=false same as before (bypasses GetUserOptIn() == optin check)
+                                await TrackerSingleton.FlushAsync(10000);
+                            }
+                            catch (Exception optOutEx)
+                            {
+                                _logHelper?.LogException("", optOutEx);
+                            }
                         }).ConfigureAwait(false);
                     }
                 }
