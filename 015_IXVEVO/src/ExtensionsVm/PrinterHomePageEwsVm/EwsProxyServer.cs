@@ -186,7 +186,7 @@ namespace IXVEVO.ExtensionsVm.PrinterHomePageEwsVm
             _device = device;
             _logger = logger;
             _httpProvider = httpProvider;
-            _listener = listener ?? TcpListenerFacade.Create(new TcpListener(IPAddress.Any, PROXYPORT));
+            _listener = listener ?? TcpListenerFacade.Create(new TcpListener(IPAddress.Loopback, PROXYPORT));
             _socketMock = socket;
             _fileSystem = hpFileSystem;
             CreateListener();
@@ -447,10 +447,14 @@ namespace IXVEVO.ExtensionsVm.PrinterHomePageEwsVm
                             if (headerMap.ContainsKey("Content-Length"))
                             {
                                 var len = Convert.ToUInt32(headerMap["Content-Length"]);
-                                if (reqContent.Length < len)
+                                while (Encoding.UTF8.GetByteCount(reqContent) < len)
                                 {
                                     var nextChunk = await RequestFunc(socket);
                                     _logger.LogInfo(LogLevel.All, "Received request body chunk of " + nextChunk.Length + " characters");
+                                    if (nextChunk.Length == 0)
+                                    {
+                                        break;
+                                    }
                                     reqContent += nextChunk;
                                 }
                             }
@@ -589,13 +593,17 @@ namespace IXVEVO.ExtensionsVm.PrinterHomePageEwsVm
 
                                             if (contentFIle != null && headerFile != null)
                                             {
-                                                var headerStream =
-                                                    await contentFIle.OpenAsync(JStorageFileAccess.ReadWrite);
-                                                await headerStream.WriteAsync(replybytes, 0, replybytes.Length);
-                                                headerStream.Flush();
-                                                var contentStream = await headerFile.OpenAsync(JStorageFileAccess.ReadWrite);
-                                                await contentStream.WriteAsync(respByte, 0, respByte.Length);
-                                                contentStream.Flush();
+                                                using (var headerStream =
+                                                    await contentFIle.OpenAsync(JStorageFileAccess.ReadWrite))
+                                                {
+                                                    await headerStream.WriteAsync(replybytes, 0, replybytes.Length);
+                                                    headerStream.Flush();
+                                                }
+                                                using (var contentStream = await headerFile.OpenAsync(JStorageFileAccess.ReadWrite))
+                                                {
+                                                    await contentStream.WriteAsync(respByte, 0, respByte.Length);
+                                                    contentStream.Flush();
+                                                }
                                             }
                                         }
                                     }
