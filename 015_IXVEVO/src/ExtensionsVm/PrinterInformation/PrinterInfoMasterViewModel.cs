@@ -211,8 +211,8 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
                                             && _lastRemotePrinterState == _deviceManager.SelectedItem?.IsRemotePrinter
                                              && _lastRemoteOnlyState == _deviceManager.SelectedItem?.IsRemoteOnly
                                             && _lastLoggedInState == !string.IsNullOrEmpty(LogonServiceActive.Instance?.AccessCode)
-                                            && _lastIsSmartSecuritySupported == _currentDevice.IsSmartSecuritySupported
-                                            && _lastIsPrinterClaimed == _currentDevice.IsClaimedPrinter
+                                            && _lastIsSmartSecuritySupported == _deviceManager.SelectedItem?.IsSmartSecuritySupported
+                                            && _lastIsPrinterClaimed == _deviceManager.SelectedItem?.IsClaimedPrinter
                                             && _lastIsOwner == (_appCaps.CurrentDevice?.RemotePrinter?.claimedPrinter != null)
                                             && _lastIsUserUCDEorHpPlus != (Jarvis.SwaggerSvcs.Portal.Program_level.Free ==
                                                                            _appCaps.Entitlements?.PlanInfo?.ProgramLevel)
