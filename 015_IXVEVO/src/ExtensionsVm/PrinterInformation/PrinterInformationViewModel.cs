@@ -613,7 +613,10 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 			_settingsVm.SetCountryEnabled = true;
 			_settingsVm.SetLanguageEnabled = true;
 			// Closing the popup reverts every selection to its default and re-enables both
-			// dropdowns, but the pending indexes are left as they are.
+			// dropdowns, and clears the pending indexes.
+			_selectedCountryIndex = -1;
+			_selectedLangIndex = -1;
+			_selectedAutoIndex = -1;
 			_settingsVm.SelectedLang = _settingsVm.DefaultLang;
 			_settingsVm.SelectedCountryAndRegion = _settingsVm.DefaultCountryAndRegion;
 			_settingsVm.SelectedAutoInterval = _settingsVm.DefaultAutoInterval;
