@@ -167,10 +167,10 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 							// screen.
 							CurrentState = MaintenanceState.Exit;
 						} 
-						else if(CurrentStatus != StatusType.StatusPrinterBusy)
+						else if(CurrentStatus == StatusType.StatusPrinterBusy)
 						{
-							//User canceled
-							CurrentState = MaintenanceState.WaitingOnJobDone;
+							//Job still in progress: monitor it again, the last notification ended the monitoring
+							CurrentState = MaintenanceState.StartMonitorJob;
 						} 
 						else 
 						{
