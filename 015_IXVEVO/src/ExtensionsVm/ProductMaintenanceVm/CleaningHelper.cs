@@ -77,10 +77,9 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 							CurrentState = MaintenanceState.FrontPanelPrompt;
 							break;
 						default:
-							// STATUS_UNKNOWN rather than StatusOk is the value that starts
-							// cleaning here, so a failed status read also continues to the first
-							// level.
-							if (CurrentError == StatusType.STATUS_UNKNOWN) 
+							// StatusOk is the value that starts cleaning here; any other status
+							// shows the status error.
+							if (CurrentError == StatusType.StatusOk) 
 							{
 								CurrentState = MaintenanceState.InitiateCleanningLevel;
 							} 
@@ -398,13 +397,13 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 						{
 							CurrentState = MaintenanceState.FailPrinterOffLine;
 						}
-						else if(CurrentStatus != StatusType.STATUS_PRINTER_BUSY || CurrentError != StatusType.StatusOk || await _intPrintServiceProvider.IsDeviceInErrorCondition(DeviceManager.SelectedItem))
+						else if(CurrentError != StatusType.StatusOk || await _intPrintServiceProvider.IsDeviceInErrorCondition(DeviceManager.SelectedItem))
 						{
 							CurrentState = MaintenanceState.Exit;
 						}
-						else if(CurrentStatus != StatusType.StatusPrinterBusy)
+						else if(CurrentStatus == StatusType.StatusPrinterBusy)
 						{
-							CurrentState = MaintenanceState.WaitingOnJobDone; // User canceled
+							CurrentState = MaintenanceState.StartMonitorJob; // Job still in progress: monitor it again
 						}
 						else 
 						{
