@@ -271,13 +271,17 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
                     case MaintenanceState.WaitingOnCalibrationStateChange:
                         PenCalibrationState currentCalibrationState = await DeviceManager.DeviceOperationService.GetCalibrationState(Device);
                         // The callback records the session URI that the job reports, so later
-                        // calls can use it. A COMPLETED job clears it straight afterwards.
+                        // calls can use it. A COMPLETED job clears it straight afterwards, except
+                        // for the CLEAN pattern print, whose session is still needed.
                         FWJobState jstate = await DeviceManager.DeviceOperationService.GetJobState(Device, CurrentJobUri, (string value) => { CurrentSessionUri = value; });
                         bool jobFailed = false;
                         switch (jstate)
                         {
                             case IXVEVO.Jarvis.DeviceSvcs.Definitions.FWJobState.COMPLETED:
-                                CurrentSessionUri = null;
+                                if (calibrationState != PenCalibrationState.CLEAN)
+                                {
+                                    CurrentSessionUri = null;
+                                }
                                 break;
                             case IXVEVO.Jarvis.DeviceSvcs.Definitions.FWJobState.PROCESSING_STOPPED:
                             case IXVEVO.Jarvis.DeviceSvcs.Definitions.FWJobState.ABORTED:
