@@ -504,17 +504,17 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
             break;
           case 30006:
             TitleText = _resourceInstance.GetString("ErrorPrinting");
-            fmt = _resourceInstance.GetString("FilePasswordProtected");
+            fmt = _resourceInstance.GetString("FileCannotPrintRemotely");
             BodyText = string.Format(fmt, strDocName);
             break;
           case 30007:
             TitleText = _resourceInstance.GetString("ErrorPrinting");
-            fmt = _resourceInstance.GetString("FileCannotPrintRemotely");
+            fmt = _resourceInstance.GetString("FileExceedsRemotePrintingSize");
             BodyText = string.Format(fmt, strDocName);
             break;
           case 30008:
             TitleText = _resourceInstance.GetString("ErrorPrinting");
-            fmt = _resourceInstance.GetString("FileExceedsRemotePrintingSize");
+            fmt = _resourceInstance.GetString("FilePasswordProtected");
             BodyText = string.Format(fmt, strDocName);
             break;
           case 30009:
