@@ -275,10 +275,10 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
                     //Let's go through each list entry and request the status of the jobs that are still being tracked
                     foreach (ActivityViewRec vRec in this.ActivityCenterList)
                     {
-                        // Only jobs still in a tracked status are polled; 30003 and 30002 are the
-                        // values the state table maps the non-final states to, so finished jobs
+                        // Only jobs still in a tracked status are polled; 30003 is the value
+                        // the state table maps the non-final states to, so finished jobs
                         // are not requested again.
-                        if (vRec.StatusID == 30003u || vRec.StatusID == 30002u)
+                        if (vRec.StatusID == 30003u)
                         {
                             if (await GetJobStatus(vRec))
                             {
@@ -667,7 +667,7 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
 
                 if (rec != null)
                 {
-                    // The card is removed from view first; storage flag 1 on the job is then saved
+                    // The card is removed from view first; flag 64 on the job is then saved
                     // so the clear survives a reload. Saving happens only when SetFlag reports a
                     // change.
                     this.ActivityCenterList.Remove(rec);
@@ -676,7 +676,7 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
                     LastSelectedItem = new RemotePrintAC.ActivityViewRec();
                     LastSelectedIndex = -1;
 
-                    if (rec.RemoteJob.SetFlag(1u, true))
+                    if (rec.RemoteJob.SetFlag(64u, true))
                     {
                         await this._connectedRemoteJobStorage.Save(_fileSystem);
                     }
@@ -705,9 +705,8 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
         /// <param name="state">true to show the button, false to hide it</param>
         public async void SetShowClearGlyph(uint entryID, bool state)
         {
-            // Index is resolved before the lock, so it can point at a different card if the list
-            // changes while waiting.
-            Int32 index = FindIndex(entryID);
+            // Index is resolved once the lock is held, so the list cannot change under it.
+            Int32 index = -1;
 
             Logger?.LogEnter();
             try
@@ -716,6 +715,7 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
                 await _listLockAccess.WaitAsync();
                 Logger?.LogInfo(LogLevel.Info, string.Format("List Lock Access granted"));
 
+                index = FindIndex(entryID);
                 if (index >= 0)
                 {
                     // Display flag 4 shows the clear button, and only on cards that offer it; any
