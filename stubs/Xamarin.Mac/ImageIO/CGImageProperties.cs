@@ -9,6 +9,7 @@ namespace ImageIO
 
         public static NSString PixelHeight { get; } = new NSString("PixelHeight");
 
-        public static NSString ExifFocalPlaneXResolution { get; } = new NSString("FocalPlaneXResolution");
+        public static NSString DPIWidth { get; } = new NSString("DPIWidth");
+
     }
 }

@@ -149,10 +149,10 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                                 var width = (PW != null) ? Convert.ToInt32(PW.ToString()):0;
 		                        var PH = properties.ObjectForKey(CGImageProperties.PixelHeight);
                                 var height = (PH != null) ? Convert.ToInt32(PH.ToString()) : 0;
-		                        var xDpi = properties.ObjectForKey(CGImageProperties.ExifFocalPlaneXResolution);
-                                // When the EXIF focal-plane resolution is absent, width / 8 stands
-                                // in for it, so a 2400-pixel-wide image reports 300.
-                                var resolution = (xDpi != null) ? Convert.ToInt32(xDpi.ToString()) : width / 8;
+		                        var xDpi = properties.ObjectForKey(CGImageProperties.DPIWidth) as NSNumber;
+                                // When the image records no DPI, width / 8 stands in for it, so a
+                                // 2400-pixel-wide image reports 300.
+                                var resolution = (xDpi != null) ? xDpi.Int32Value : width / 8;
 		                        setWidth?.Invoke(width);
 		                        setHeight?.Invoke(height);
 		                        setResolution?.Invoke(resolution);
