@@ -1185,7 +1185,7 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                                     });
                                     _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: Exited ADF Resolution");
                                 }
-                                else if (scannerCaps.supportedFlatbedResolutions.Count == 0)
+                                else if (fuType != ICScannerFunctionalUnitType.DocumentFeeder && scannerCaps.supportedFlatbedResolutions.Count == 0)
                                 {
                                     int ndx = 0;
                                     fu.SupportedResolutions.EnumerateIndexes(delegate (nuint idx, ref bool stop)
@@ -1444,8 +1444,15 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                 try
                 {
                     // Cleared first, so the waiting loop in StartScan or StartPreviewScan ends
-                    // even if tracking throws.
+                    // even if tracking throws. A preview ends here without tracking or navigation,
+                    // with navigation enabled again.
+                    bool inPreview = _inPreview;
                     Scanning = false;
+                    if (inPreview)
+                    {
+                        _shellTitleBar?.DisableNavigation(false);
+                        return;
+                    }
 
                     if (TrackerSingleton.Instance != null)
                     {
