@@ -251,7 +251,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks.Utils
                         }
 
                         string repositories = string.Join(", ",
-                            resp.Result.SupportedConfig.Repositories.Select(r => r.Type));
+                            resp.Result.SupportedConfig.Repositories.Where(r => r != null).Select(r => r.Type));
                         _logger?.LogInfo(LogLevel.INFORM, "GetTenzingCapabilitiesFromDiscoveryService : repositories supported " + repositories);
                     }
                 }
