@@ -412,6 +412,7 @@ namespace IXVEVO.ExtensionsVm.SoftFax
                             catch (Exception ex)
                             {
                                 Logger?.LogException("", ex);
+                                throw;
                             }
                         }
                     }
