@@ -420,7 +420,7 @@ namespace IXVEVO.ExtensionsVm.SolutionFinderVm
             // The cache is static, so it is shared by every instance for the rest of the process;
             // entries are keyed first by model name, then by status within a list of single-entry
             // dictionaries.
-            if (CachedSolutions.ContainsKey(device.ModelName))
+            if (device.ModelName != null && CachedSolutions.ContainsKey(device.ModelName))
             {
                 // Only the first dictionary that holds this status is used; because a list is
                 // added only on a cache miss, each status appears at most once per model.
@@ -430,7 +430,7 @@ namespace IXVEVO.ExtensionsVm.SolutionFinderVm
                     modelSolutions.TryGetValue(device.Status, out cachedSolutions);
                 }
             }
-            else
+            else if (device.ModelName != null)
             {
                 // A model seen for the first time gets an empty status list here, so the Add below
                 // can index the model key without checking for it.
@@ -453,7 +453,10 @@ namespace IXVEVO.ExtensionsVm.SolutionFinderVm
                 var solutionsForStatus = new Dictionary<StatusType, List<ISfsSolution>>();
                 solutionsForStatus[device.Status] = cachedSolutions;
 
-                CachedSolutions[device.ModelName].Add(solutionsForStatus);
+                if (device.ModelName != null)
+                {
+                    CachedSolutions[device.ModelName].Add(solutionsForStatus);
+                }
             }
 
             // Any solution whose UriType is "ProductPage" is pulled out of the displayed list and
