@@ -8,8 +8,9 @@ using HPResourceInstance.Abstractions;
 namespace IXVEVO.ExtensionsVm.SupplyDetail
 {
     /// <summary>
-    /// Shows one supply. Display strings, icons and visibility flags are rebuilt from SupplyData
-    /// whenever UpdateSupplyLevels sees a new level.
+    /// Shows one supply. The name and type strings are rebuilt from SupplyData on every
+    /// UpdateSupplyLevels call; the letter, icons and visibility flags whenever it sees a new
+    /// level or state.
     /// </summary>
     public class SupplyDetailDataVm : BindableBase, ISupplyDetailDataVm
     {
@@ -210,6 +211,10 @@ namespace IXVEVO.ExtensionsVm.SupplyDetail
             SupplyDataModel = supplyData;
             SupplyName = supplyData.SupplyName;
             SupplyType = supplyData.SupplyType;
+            // Runs after the raw name and type were assigned above, so the localized text
+            // overwrites them.
+            GetSupplyLocalizedStrings();
+            bool stateChanged = _supplyState != supplyData.SupplyState;
             SupplyState = supplyData.SupplyState;
 
             // A null list leaves the previous string in place. An empty list resets it to null.
@@ -230,15 +235,11 @@ namespace IXVEVO.ExtensionsVm.SupplyDetail
                     SupportedSupplyString = SupportedSupplyString.Remove(SupportedSupplyString.Length - 2);
                 }
             }
-            // SupplyState was assigned above, so in practice only a level change enters this
-            // branch.
-            if (_supplyLevel != supplyData.SupplyLevel || _supplyState != supplyData.SupplyState)
+            // The state change was recorded before SupplyState was assigned above.
+            if (_supplyLevel != supplyData.SupplyLevel || stateChanged)
             {
                 // SupplyLabelCode must not be null here. An empty code is shown as "U".
                 Letter =  supplyData.SupplyLabelCode.Length > 0 ? supplyData.SupplyLabelCode : "U";
-                // Runs after the raw name and type were assigned above, so the localized text
-                // overwrites them.
-                GetSupplyLocalizedStrings();
 
                 SupplyLevel = supplyData.SupplyLevel;
                 // The icons and flags are reset first, so values left over from a previous supply
