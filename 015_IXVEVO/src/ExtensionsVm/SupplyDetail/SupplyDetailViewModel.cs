@@ -305,6 +305,7 @@ namespace IXVEVO.ExtensionsVm.SupplyDetail
 			if (CurrentDeviceVm != null)
 			{
 				_currentDevice = CurrentDeviceVm.DeviceModel;
+				_deviceVm = CurrentDeviceVm;
 			}
 			else
 			{
