@@ -264,6 +264,8 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 			}
             Logger.LogEnter();
 			string lang = _resourceInstance.GetString("SupportUriLangCode");
+			SupportUriString = "";
+			SoftwareDownloadUriString = "";
 			await UpdateSupportInfo(lang);
 
 			// If we didn't find a special link above, create a generic IXVEVO link based on Model Name
@@ -492,12 +494,18 @@ namespace IXVEVO.ExtensionsVm.SupportVm
 			Uri ret = null;
 			if (!string.IsNullOrEmpty(response))
 			{
-                // Cookie-banner state is checked against the help-center link before it is handed
-                // to the page.
-                await Utilities.CheckAndUpdateCookieBanner(response, _systemUtilities, _appSettings, Logger);
-				// The response is a redirect location; a relative or malformed value makes this
-				// constructor throw out of the method with WaitingForData already false.
-				ret = new Uri(response);
+				// The response is a redirect location; a relative or malformed value is logged and
+				// no page link is returned.
+				if (Uri.TryCreate(response, UriKind.Absolute, out ret))
+				{
+					// Cookie-banner state is checked against the help-center link before it is handed
+					// to the page.
+					await Utilities.CheckAndUpdateCookieBanner(response, _systemUtilities, _appSettings, Logger);
+				}
+				else
+				{
+					Logger.LogError("Ignoring help center link that is not an absolute URI");
+				}
 			}
 			return ret;
 		}
