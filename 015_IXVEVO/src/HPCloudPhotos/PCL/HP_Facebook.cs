@@ -370,6 +370,7 @@ namespace HPCloudPhotos.PCL
             // leaves an empty list and the new mode.
             CurrentPhotosContent = PhotosContent.Photos;
             CloudContents.Clear();
+            _nextPageUrl = string.Empty;
             try
             {
                 var testUrl = "https://graph.facebook.com/me/photos?access_token=" + _accessToken + "&limit=" + pageSize;
@@ -473,6 +474,7 @@ namespace HPCloudPhotos.PCL
             // from each album.
             CurrentPhotosContent = PhotosContent.Albums;
             CloudContents.Clear();
+            _nextPageUrl = string.Empty;
             try
             {
                 var testUrl = "https://graph.facebook.com/me/albums?access_token=" + _accessToken + "&limit=" + pageSize;
@@ -568,6 +570,7 @@ namespace HPCloudPhotos.PCL
             // accepts a container until GetContainersAsync lists the albums again.
             CurrentPhotosContent = PhotosContent.AlbumPhotos;
             CloudContents.Clear();
+            _nextPageUrl = string.Empty;
             try
             {
                 var testUrl = "https://graph.facebook.com/" + selectedAlbum.Id + "/photos?access_token=" + _accessToken + "&limit=" + pageSize;
@@ -657,6 +660,7 @@ namespace HPCloudPhotos.PCL
         {
             CurrentPhotosContent = PhotosContent.Photos;
             CloudContents.Clear();
+            _nextPageUrl = string.Empty;
             try
             {
                 // Fetch enough number of items so that we could capture enough number of important items because the 
