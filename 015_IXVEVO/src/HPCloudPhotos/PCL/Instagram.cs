@@ -179,9 +179,8 @@ namespace HPCloudPhotos.PCL
 
 		public async Task<List<CloudContent>> GetItemsAsync(int pageSize, CloudContent selectedContainer = null)
 		{
-			// Each call requests the first page again and appends to CloudContents without
-			// clearing it, so calling this twice lists the same photos twice. The pageSize value
-			// goes straight into the count query parameter.
+			// Each call requests the first page again and replaces what CloudContents held with
+			// it. The pageSize value goes straight into the count query parameter.
 			string url = "https://api.instagram.com/v1/users/self/media/recent/?access_token=" + _accessToken + "&count=" + pageSize;
 			_cts = new CancellationTokenSource(_httpTimout);
 			HttpResponseMessage response = await _httpClient.GetAsync(url, _cts.Token);
@@ -189,6 +188,7 @@ namespace HPCloudPhotos.PCL
 			response.EnsureSuccessStatusCode();
 
 			InstaMedia mediaData = JsonConvert.DeserializeObject<InstaMedia>(json);
+			CloudContents.Clear();
 			foreach (InstaMediaData pic in mediaData.data)
 			{
 				// Thumbnails are fetched one at a time, in page order, before each item is added.
