@@ -144,6 +144,8 @@ namespace IXVEVO.OwsCommunication
                         }
 
                     }
+                    if (exists)
+                        break;
                 }
             }
             return exists;
@@ -195,8 +197,8 @@ namespace IXVEVO.OwsCommunication
         }
 
         /// <summary>
-        /// The result codes must be equal and must not be Unknown. A failure recorded with Unknown
-        /// therefore never matches.
+        /// The result codes must be equal, unless the searched result is Unknown, which matches a
+        /// failure recorded with any result code.
         /// </summary>
         bool Compare(OwsAction action1, CompletionCodeEnum result1, OwsAction action2, CompletionCodeEnum result2)
         {
@@ -204,7 +206,7 @@ namespace IXVEVO.OwsCommunication
             if (action1?.command == action2.command)
             {
                 // The same command recorded with a different result code is a separate failure.
-                if (action1?.resultUrl == action2.resultUrl && result1 != CompletionCodeEnum.Unknown && result1 == result2)
+                if (action1?.resultUrl == action2.resultUrl && (result2 == CompletionCodeEnum.Unknown || result1 == result2))
                 {
                     if (action1?.Params == null && action2.Params == null)
                         match = true;
