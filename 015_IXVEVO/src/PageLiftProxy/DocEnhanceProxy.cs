@@ -154,7 +154,7 @@ namespace IXVEVO.PageLiftProxy
 
             public static Quadrilateral Create(int width, int height, int blX, int blY, int brX, int brY, int tlX, int tlY, int trX, int trY)
             {
-                return new Quadrilateral(CreateQuadrilateral(width, height, blX, blY, brX, brY, tlX, tlY, trX, trY));
+                return new Quadrilateral(CreateQuadrilateral(width, height, tlX, tlY, blX, blY, brX, brY, trX, trY));
             }
 
             #region IDisposable Support
