@@ -69,6 +69,8 @@ namespace IXVEVO.Pepper.OSX
                 TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
                 onDeviceDocumentClassificationTask.TaskCompletion += (result, Error) =>
                 {
+                    try
+                    {
                     // The orientation type maps to a rotation in degrees: 0 to 0, 1 to 90, 2 to
                     // 180 and 3 to 270. Any other value falls back to 0. Only the first
                     // orientation and the first class in the result are read.
@@ -102,6 +104,11 @@ namespace IXVEVO.Pepper.OSX
                     // Setting the result is what lets the awaiting caller return true. This
                     // handler is the only place it is set.
                     tcs.SetResult(true);
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.TrySetException(ex);
+                    }
                     
                 };
                 // autorotate_used is the lowercased bool text, "true" or "false", and is true for
