@@ -73,12 +73,12 @@ namespace IXVEVO.SetupUtils
                             ret = false;
                             message = "invalid - empty password";
                         }
-                        else if (securityKey.Length == 5 || securityKey.Length == 10)
+                        else if (securityKey.Length == 5 || securityKey.Length == 13)
                         {
                             if (!IsAscii(securityKey))
                             {
                                 ret = false;
-                                message = "invalid - 5/10/non-ascii";
+                                message = "invalid - 5/13/non-ascii";
                             }
                         }
                         else if (securityKey.Length == 10 || securityKey.Length == 26)
@@ -239,9 +239,9 @@ namespace IXVEVO.SetupUtils
                 {
                     foreach (var device in wifiDevices)
                     {
-                        // Only set when an SSID was supplied. The compared value is the lowercased
-                        // form of that SSID.
-                        device.Discovery.WiFi.Info.IsCurrentWifiNetwork = device.Discovery.WiFi.Ssid == localSsid;
+                        // Only set when an SSID was supplied. The SSIDs are compared
+                        // case-insensitively.
+                        device.Discovery.WiFi.Info.IsCurrentWifiNetwork = string.Equals(device.Discovery.WiFi.Ssid, localSsid, StringComparison.OrdinalIgnoreCase);
                     }
                 }
             }
@@ -383,7 +383,7 @@ namespace IXVEVO.SetupUtils
                 printerIpAddress == "192.168.223.1" ||
                 printerIpAddress == "0.0.0.0" ||
                 printerIpAddress.StartsWith("169.254.") ||
-                Convert.ToUInt32(printerIpAddress.Split('.')[0]) > 223u)
+                (uint.TryParse(printerIpAddress.Split('.')[0], out var firstOctet) && firstOctet > 223u))
             {
                 return true;
             }
@@ -438,7 +438,7 @@ namespace IXVEVO.SetupUtils
             {
                 // Adds a device only once; the existing check compares stored entries with the
                 // discovered device.
-                if (_deviceList.FirstOrDefault(d => d.Equals(args.Device)) == null)
+                if (_deviceList.FirstOrDefault(d => d.Equals(discoveredDevice)) == null)
                 {
                     _logger?.LogInfo(LogLevel.Debug, "OnDeviceFound Posting " + deviceAddress + " " + args.Device.ModelName);
                     _deviceList.Add(discoveredDevice);
