@@ -111,7 +111,12 @@ namespace IXVEVO.SmartAppVm
                     {
                         // Devices seen on both USB and the network are left out. Of the rest, only
                         // associated devices are kept.
-                        foreach (var dev in tempDevices)
+                        List<DiscoveredDevice> snapshot;
+                        using (await _macAssociatedProviderDevicesLock.LockAsync())
+                        {
+                            snapshot = tempDevices.ToList();
+                        }
+                        foreach (var dev in snapshot)
                         {
                             if (dev.IsNetworkConnected && dev.IsUsbConnected)
                             {
