@@ -59,13 +59,20 @@ namespace IXVEVO.UsageTracking
             }
         }
 
-        protected virtual async void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             // Dispose of any managed objects here.
             if (disposing)
             {
                 // Dispose of managed resources.
-                await _pdsmqApi.FlushAsync(10000);
+                try
+                {
+                    Task.Run(() => _pdsmqApi.FlushAsync(10000)).GetAwaiter().GetResult();
+                }
+                catch (Exception e)
+                {
+                    _logger?.LogException("Dispose exception", e);
+                }
             }
         }
         #endregion
@@ -146,6 +153,7 @@ namespace IXVEVO.UsageTracking
             // The time is saved only after the send completes, so a failed send leaves the device
             // due at the next check.
             await _appSettings.SaveAppSetting(USAGE_SETTINGS_FILE, _versionString, deviceId + LAST_UPLOAD_TIME, DateTime.Now.Ticks.ToString());
+            await _appSettings.SaveAppSetting(USAGE_SETTINGS_FILE, _versionString, deviceId + LAST_UPLOAD_PAGE_COUNT, devicePageCount);
         }
 
         public string ComputeHash(string strMsg)
