@@ -156,8 +156,6 @@ namespace IXVEVO.UsageTracking
                     if (!_usageTrackerSem.WaitOne(TimeSpan.FromMinutes(3.0)))
                     {
                         _logger?.LogError("UsageTracker _usageTrackerSem is locked more than 3 minutes");
-
-                        _usageTrackerSem.Dispose();
                     }
                     else
                     {
@@ -262,7 +260,19 @@ namespace IXVEVO.UsageTracking
                                     discoveredDevice.InitializeFrom(_deviceManager.SelectedItem);
                                 }
 
-                                if (await GetNewUsageDataMessageAsync(discoveredDevice, _usageDataMessage))
+                                UserConsentEnum putOptedIn = UserConsentEnum.None;
+                                UsageDataCollectionSettingsContainer setUsageDataCollectionSetting = null;
+
+                                if (await _deviceManager.DeviceOperationService.GetUsageDataCollectionSettings(
+                                        discoveredDevice,
+                                        (value) => { setUsageDataCollectionSetting = value; }) &&
+                                    setUsageDataCollectionSetting != null)
+                                {
+                                    putOptedIn = setUsageDataCollectionSetting.UserConsent;
+                                }
+
+                                if (putOptedIn != UserConsentEnum.OptedOut &&
+                                    await GetNewUsageDataMessageAsync(discoveredDevice, _usageDataMessage))
                                     await _usageTrackerHelper.UploadUsageData(
                                         _usageDataMessage,
                                         "dev_detail_ledm",
