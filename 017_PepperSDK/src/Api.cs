@@ -22,6 +22,7 @@ namespace PepperSDK
         [return: NullAllowed]
         string AccessTokenWithError ([NullAllowed] out NSError error);
 
+        [Abstract]
         // @required -(BOOL)setAccessToken:(NSString * _Nullable)accessToken tokenType:(PPTokenTypeEnum)tokenType error:(NSError * _Nullable * _Nullable)error;
         [Export ("setAccessToken:tokenType:error:")]
         bool SetAccessToken ([NullAllowed] string accessToken, PPTokenTypeEnum tokenType, [NullAllowed] out NSError error);
