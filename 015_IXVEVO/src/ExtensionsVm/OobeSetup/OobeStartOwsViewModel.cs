@@ -318,9 +318,9 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             }
             else
             {
-                // This checks this page's own CurrentState, not resultObj. Only the minimum-LEDM
-                // check also looks at the session result.
-                if (CurrentState == OobeOwsState.Error)
+                // This checks this page's own CurrentState and resultObj, as the minimum-LEDM
+                // check does.
+                if (CurrentState == OobeOwsState.Error || resultObj == OobeOwsState.Error)
                 {
                     _oobeSetupHelper.CurrentState = OobeProgressStates.OwsFailSession;
                 }
