@@ -28,15 +28,18 @@ public class SortCustomView : NSView
     {
         Initialize();
     }
+    NSTrackingArea trackingArea;
     void Initialize()
     {
     }
     public override void DrawRect(CGRect dirtyRect){
         base.DrawRect(dirtyRect);
-        // Each redraw adds another tracking area and never removes the earlier ones, so the area
-        // list grows with every DrawRect call.
+        // Each redraw adds another tracking area and removes the one from the previous draw.
         NSTrackingAreaOptions options = NSTrackingAreaOptions.MouseEnteredAndExited | NSTrackingAreaOptions.MouseMoved | NSTrackingAreaOptions.InVisibleRect | NSTrackingAreaOptions.ActiveInKeyWindow;
         NSTrackingArea tracker = new NSTrackingArea(this.Frame, options, this.Self, null);
+        if (trackingArea != null)
+            this.RemoveTrackingArea(trackingArea);
+        trackingArea = tracker;
         this.AddTrackingArea(tracker);
     }
     public override void MouseEntered(NSEvent theEvent)
