@@ -30,7 +30,9 @@ namespace PepperSDK
 
         public override void Main()
         {
-            using (var bitmap = SKBitmap.Decode(_image.Bytes))
+            // SkiaSharp finds no codec for data that is no image, and Decode throws on a missing codec.
+            using (var codec = SKCodec.Create(new SKMemoryStream(_image.Bytes)))
+            using (var bitmap = codec != null ? SKBitmap.Decode(codec) : null)
             {
                 if (bitmap == null)
                 {
