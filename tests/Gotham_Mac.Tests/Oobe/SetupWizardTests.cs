@@ -225,6 +225,22 @@ namespace Gotham_Mac.Tests.Oobe
             Assert.False(vm.WaitingForData);
         }
 
+        [Fact]
+        public async Task ThePrinterListFillsAgainAfterPrinterNotListedWasPressedDuringALoad()
+        {
+            var helper = NewHelper(new MacShellTitleBar());
+            helper.DiscoveredPrinters.AddRange(await helper.SetupUtils.DiscoverPrinters());
+            var vm = new OobeSelectDiscoveredPrinterViewModel(Printers, AppDelegate.Logger);
+            vm.FirstTimeInit(new OobeExtCommandEventArgs { OobeSetupHelper = helper });
+
+            var loading = vm.Initialize();
+            vm.PrinterNotListedButtonHandler();
+            await loading;
+            await vm.Initialize();
+
+            Assert.NotEmpty(vm.Devices);
+        }
+
         private static OobeSetupHelper NewHelper(IShellTitleBar titleBar)
         {
             return new OobeSetupHelper(titleBar, Printers, AppDelegate.ConnectionHelper, new WifiAdapter(), new IXVEVO.SetupUtils.SetupUtils(Printers, AppDelegate.ConnectionHelper, AppDelegate.Logger),

@@ -84,8 +84,20 @@ namespace Gotham_Mac.Tests.Printers
             Assert.True(setup.IsInvalidIpAddress("192.168.223.1"));
             Assert.True(setup.IsInvalidIpAddress("230.1.1.1"));
             Assert.False(setup.IsInvalidIpAddress("10.0.0.8"));
+            Assert.False(setup.IsInvalidIpAddress("2001:db8::8"));
             Assert.True(setup.IsInvalidUuid(Guid.Empty.ToString()));
             Assert.False(setup.IsInvalidUuid(NetworkPrinter.Uuid));
+        }
+
+        [Fact]
+        public void SetupUtilsTakesAWepKeyOfTenHexDigitsOrThirteenCharacters()
+        {
+            var setup = new IXVEVO.SetupUtils.SetupUtils(AppDelegate.DeviceManager, AppDelegate.ConnectionHelper, AppDelegate.Logger);
+            var wep = new IXVEVO.Jarvis.SysUtils.WifiNetworkInfo("Harbor View", null, default, 1, default, default, IXVEVO.Jarvis.Definitions.WifiEncryptionType.Wep);
+
+            Assert.True(setup.ValidateSecurityKey(wep, "0a1b2c3d4e"));
+            Assert.False(setup.ValidateSecurityKey(wep, "harborview"));
+            Assert.True(setup.ValidateSecurityKey(wep, "harbor-view-1"));
         }
 
         [Fact]
@@ -149,6 +161,31 @@ namespace Gotham_Mac.Tests.Printers
             }
             finally
             {
+                await TrackerSingleton.SetUserOptInAsync(false);
+            }
+        }
+
+        [Fact]
+        public async Task UsageDataOfAUsbPrinterOptedOutIsNotUploaded()
+        {
+            var tracker = UsageTracker.Instance;
+            SpinWait.SpinUntil(() => !tracker.IsActive, TimeSpan.FromSeconds(30));
+            await AppDelegate.AppSettings.DeleteSettingsFile("UsageSettings.xml");
+            await TrackerSingleton.SetUserOptInAsync(true);
+            var usb = Manager.Printers.Single(p => p.SerialNumber == "VNB3K04512");
+            usb.UsageDataConsent = UserConsentEnum.OptedOut;
+            try
+            {
+                var events = tracker.PdsmqApi.Events.Count;
+                tracker.EventUsageTrackerCompleted = new AutoResetEvent(false);
+                await tracker.Start(AppDelegate.DeviceManager, AppDelegate.ConnectionHelper, AppDelegate.AppSettings, "1.0");
+                Assert.True(tracker.EventUsageTrackerCompleted.WaitOne(TimeSpan.FromSeconds(30)));
+
+                Assert.DoesNotContain(tracker.PdsmqApi.Events.Skip(events), e => e.Name == "dev_detail_ledm" && e.Fields["dev_uuid"] == usb.Uuid);
+            }
+            finally
+            {
+                usb.UsageDataConsent = UserConsentEnum.None;
                 await TrackerSingleton.SetUserOptInAsync(false);
             }
         }

@@ -167,6 +167,18 @@ namespace Gotham_Mac.Tests.Scan
         }
 
         [Fact]
+        public async Task AnImageThatCannotBeReadIsNotClassifiedAndTheCallerGoesOn()
+        {
+            var path = Path.Combine(TestEnvironment.DataHome, "unreadable.jpg");
+            File.WriteAllText(path, "not an image");
+
+            var classified = PepperTools.AutoEnhancement(await AppDelegate.FileSystem.GetFileFromPathAsync(path), AppDelegate.Logger);
+
+            Assert.Same(classified, await Task.WhenAny(classified, Task.Delay(TimeSpan.FromSeconds(10))));
+            Assert.False(await classified);
+        }
+
+        [Fact]
         public async Task ImportShowsItsTipOnceThenFindsThePageInAPhotoAndStraightensIt()
         {
             var photo = Path.Combine(TestEnvironment.DataHome, "photo.png");

@@ -71,6 +71,23 @@ namespace Gotham_Mac.Tests.Settings
         }
 
         [Fact]
+        public void ACancelledChangeIsNotSentWithTheNextSave()
+        {
+            try
+            {
+                Screen.Run("click PrinterSettings", "click PrinterInformation", "choose RegionPopupId Canada", "Cancel",
+                    "choose AutoOffPopupId 30 minutes", "Save");
+
+                Assert.Equal("US", Printer("TH9A1B2C3D").Settings.CountryRegion);
+                Assert.Equal(30, Printer("TH9A1B2C3D").Settings.AutoOffMinutes);
+            }
+            finally
+            {
+                Printer("TH9A1B2C3D").Settings.AutoOffMinutes = 120;
+            }
+        }
+
+        [Fact]
         public void APrinterWithAnAdministratorPasswordTakesTheChangeOnlyWithIt()
         {
             try

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -25,6 +26,21 @@ namespace Gotham_Mac.Tests.SysUtils
             Assert.Equal(HP_Platform.Mac, info.GetPlatform());
             Assert.Matches(@"^\d+\.\d+", await info.GetOsVersion());
             Assert.Equal("Gotham_Mac.1.0.1", info.GetAppVersion());
+        }
+
+        [Fact]
+        public void ALocaleWithoutACountryGivesAnEmptyRegion()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en");
+            try
+            {
+                Assert.Equal(string.Empty, AppDelegate.SystemUtilities.SystemInfo.GetCurrentRegion());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -51,6 +51,23 @@ namespace Gotham_Mac.Tests.ViewModels
         }
 
         [Fact]
+        public async Task TwoAdjacentHiddenTilesAreSavedInPlace()
+        {
+            await AppDelegate.AppStorage.SaveList<SortedTiles>("SortedTiles.xml", new List<SortedTiles>());
+            var shipped = await AppDelegate.ApplicationCapabilities.GetSortedTiles();
+
+            // The user hides Scan and PrintDocuments (at 6 and 7), the two before the last tile.
+            var shown = new SortedTiles(shipped);
+            var hidden = new Dictionary<int, FunctionTile> { { 6, shown.Tiles[6] }, { 7, shown.Tiles[7] } };
+            shown.Tiles.RemoveRange(6, 2);
+            Assert.True(await AppDelegate.ApplicationCapabilities.UpdateTiles(shipped, shown, hidden));
+
+            var reloaded = await (await LoadCapabilities()).GetSortedTiles();
+            Assert.Equal(shipped.Tiles.Select(t => t.SortId), reloaded.Tiles.Select(t => t.SortId));
+            await AppDelegate.AppStorage.SaveList<SortedTiles>("SortedTiles.xml", new List<SortedTiles>());
+        }
+
+        [Fact]
         public async Task CommandsComeFromTheExtensionXmlAndRun()
         {
             var items = await AppDelegate.ApplicationCapabilities.GetSupportedAppItems();

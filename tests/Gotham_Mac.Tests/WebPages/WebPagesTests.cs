@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
+using Gotham_Common;
 using HPResourceInstance.Abstractions;
 using IXVEVO.CoreVm;
 using IXVEVO.ExtensionsVm.CloudQueue;
@@ -10,6 +11,7 @@ using IXVEVO.HpConnected;
 using IXVEVO.Jarvis.Auth;
 using IXVEVO.Jarvis.Http;
 using IXVEVO.Jarvis.Storage.Credentials;
+using IXVEVO.Jarvis.WebView;
 using Xunit;
 
 namespace Gotham_Mac.Tests.WebPages
@@ -77,6 +79,24 @@ namespace Gotham_Mac.Tests.WebPages
                 Assert.Contains("InstantInk", entries);
                 Assert.Equal(printer.IsSmartSecuritySupported, entries.Contains("SmartSecurity"));
                 Assert.Equal(printer.SerialNumber == "TH9A1B2C3D", printer.IsSmartSecuritySupported);
+            }
+        }
+
+        [Fact]
+        public async Task SmartSecurityOpenedWhileTheWindowIsMiniaturizedMakesNoWebView()
+        {
+            var state = BaseViewController.LastNSWinState;
+            BaseViewController.LastNSWinState = LAST_NSWIN_STATE.Did_Miniaturize;
+            try
+            {
+                var page = new global::Settings.SmartSecurityViewController();
+                await page.InitializeWebView();
+
+                Assert.DoesNotContain(page.View.Subviews, v => v is JWebView);
+            }
+            finally
+            {
+                BaseViewController.LastNSWinState = state;
             }
         }
 
