@@ -207,9 +207,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                     _oobeSetupHelper.GoHome(_oobeArgs);
                     return;
                 }
-                // Dereferences the current device without a null check, unlike the association
-                // check above.
-                if (_oobeSetupHelper.SkipInvitePrint && _oobeSetupHelper.CurrentDevice.IsAssociated)
+                // Checks the current device for null, like the association check above.
+                if (_oobeSetupHelper.SkipInvitePrint && _oobeSetupHelper.CurrentDevice?.IsAssociated == true)
                 {
                     _owsWebContentVm = null;    
                     _logger?.LogInfo(LogLevel.Error, "_owsWebContentVm SkipInvitePrint set to null");
@@ -319,9 +318,9 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             }
             else
             {
-                // This checks this page's own CurrentState, not resultObj. Only the minimum-LEDM
-                // check also looks at the session result.
-                if (CurrentState == OobeOwsState.Error)
+                // This checks this page's own CurrentState and resultObj, as the minimum-LEDM
+                // check does.
+                if (CurrentState == OobeOwsState.Error || resultObj == OobeOwsState.Error)
                 {
                     _oobeSetupHelper.CurrentState = OobeProgressStates.OwsFailSession;
                 }
