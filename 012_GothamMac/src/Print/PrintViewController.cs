@@ -95,7 +95,7 @@ namespace Print
                 await _vm.RecreatePreview(true);
             });
             _addCustomSize.Identifier = "AddCustomSize";
-            _cancelCustomSize = NSButton.CreateButton("Cancel", async () => await _vm.AddCustomsizeCancelHandler());
+            _cancelCustomSize = NSButton.CreateButton("Cancel", async () => await _vm.AddCustomSizeCancelHandler());
             _cancelCustomSize.Identifier = "CancelCustomSize";
             _deleteCustomSize = NSButton.CreateButton("Delete", async () =>
             {
@@ -207,7 +207,7 @@ namespace Print
             _pageCount.StringValue = _vm.PageCountMessage ?? string.Empty;
             var image = _vm.BmpImageSource as NSImage;
             _preview.StringValue = image == null ? string.Empty : $"Preview {(int)image.Size.Width}x{(int)image.Size.Height}";
-            _rangeError.StringValue = _vm.ShowPageRangeError ? _vm.PageRageErrorMessage ?? string.Empty : string.Empty;
+            _rangeError.StringValue = _vm.ShowPageRangeError ? _vm.PageRangeErrorMessage ?? string.Empty : string.Empty;
             _copies.StringValue = _vm.NumberOfCopies.ToString();
             _pageRange.StringValue = _vm.PageRange ?? string.Empty;
             _pageRange.Hidden = _vm.RangePrinting?.IppIdentifier != "range";
@@ -282,7 +282,7 @@ namespace Print
             }
             if (_vm.RemotePrintHelper.ShouldPrintRemotely() && !await _vm.ValidateSelectedFileSize(_file))
             {
-                await _vm.WaitForRemotePrintSizeLimitMessageDissmiss();
+                await _vm.WaitForRemotePrintSizeLimitMessageDismiss();
                 _goBack();
                 return;
             }

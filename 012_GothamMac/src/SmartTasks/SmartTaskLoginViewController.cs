@@ -57,7 +57,7 @@ namespace SmartTasks
       NSArray assets = NSArray.FromStrings (new string [] { "welcome1.png", "welcome2.png", "welcome3.png" });
 
       // set up the content view
-      NSView contetView = new NSView (new CGRect (0, 0, ImageScrollView.Frame.Width * 3, 200));
+      NSView contentView = new NSView (new CGRect (0, 0, ImageScrollView.Frame.Width * 3, 200));
 
       // Builds one image view per asset, each one scroll-view width wide, placed side by side; the
       // content view is sized for exactly three pages, so adding an asset means widening it too.
@@ -66,11 +66,11 @@ namespace SmartTasks
         NSImageView imageView = new NSImageView ();
         imageView.Image = new NSImage (assets.GetItem<NSString> (i));
         imageView.Frame = new CGRect (ImageScrollView.Frame.Width * i, 0, ImageScrollView.Frame.Width, 200);
-        contetView.AddSubview (imageView);
+        contentView.AddSubview (imageView);
         }
 
         // set the scroll view
-        ImageScrollView.DocumentView = contetView;
+        ImageScrollView.DocumentView = contentView;
 
         FirstDotButton.Image = BlueColourImage ();
         SecondDotButton.Image = GreyColourImage ();

@@ -26,7 +26,7 @@ namespace Chimera.Scan
         /// <summary>
         /// The page sizes offered, each with the resource id of its name.
         /// </summary>
-        public Dictionary<ScanPageSize, string> DictDispalyPageSizeMac { get; } = new Dictionary<ScanPageSize, string>();
+        public Dictionary<ScanPageSize, string> DictDisplayPageSizeMac { get; } = new Dictionary<ScanPageSize, string>();
 
         /// <summary>
         /// The source chosen, as an InputPaperSource value.
@@ -99,7 +99,7 @@ namespace Chimera.Scan
         private void ApplyPageSize()
         {
             var name = _macUsbPageSizeCollection?.ElementAtOrDefault(_userPageSizeSelectionMacUsb);
-            foreach (var size in DictDispalyPageSizeMac.Where(s => name != null && (_resources?.GetString(s.Value) ?? s.Value) == name))
+            foreach (var size in DictDisplayPageSizeMac.Where(s => name != null && (_resources?.GetString(s.Value) ?? s.Value) == name))
             {
                 Settings.PageSize = size.Key;
             }

@@ -425,8 +425,8 @@ namespace IXVEVO.SetupUtils
 
             // Devices whose product characteristics cannot be retrieved are never added to the
             // list.
-            var charsRetrevied = await _deviceManager.GetProductCharacteristics(discoveredDevice, discoveredDevice.ModelName);
-            if (!charsRetrevied)
+            var charsRetrieved = await _deviceManager.GetProductCharacteristics(discoveredDevice, discoveredDevice.ModelName);
+            if (!charsRetrieved)
             {
                 _logger?.LogInfo(LogLevel.Debug, "** ignoring discoveredDevice " + discoveredDevice?.ToString());
                 return;  //  Ignore discovering printers by the above address

@@ -99,7 +99,7 @@ namespace IXVEVO.ActionCenterVm.DataStructures
 				// This table value is the base; the switch below may replace it outright or add a
 				// small offset to it.
 				iORef = LaserXRef[alert.ProductStatusAlertId];
-				AlertDetailsConsumableTypeEnum consumType;
+				AlertDetailsConsumableTypeEnum consumableType;
 				// The fixed 85xxx cases repeat the table entries, except CorrectPaperSize, whose
 				// table value 75165 is replaced here by 85017.
 				switch (alert.ProductStatusAlertId)
@@ -145,8 +145,8 @@ namespace IXVEVO.ActionCenterVm.DataStructures
 					case ProductStatusAlertIDEnum.ConsumableOut:
 						// Reads ProductAlertDetails without a null check, so these alerts must
 						// carry details.
-						consumType = alert.ProductAlertDetails.AlertDetailsConsumableType;
-						switch (consumType)
+						consumableType = alert.ProductAlertDetails.AlertDetailsConsumableType;
+						switch (consumableType)
 						{
 							// A print collection unit takes the next reference, e.g. ConsumableOut
 							// 75190 becomes 75191.

@@ -136,7 +136,7 @@ namespace IXVEVO.CoreVm.Converters
         /// Entries win over the drum and toner dictionaries because this check runs after them, as
         /// long as alertDetails is not null.
         /// </summary>
-        private static readonly IDictionary<StatusType, string> RechargableTonerStatusStringDictionary = new Dictionary<StatusType, string>
+        private static readonly IDictionary<StatusType, string> RechargeableTonerStatusStringDictionary = new Dictionary<StatusType, string>
         {
             {StatusType.StatusReplaceCartridgeInIH, "DeviceStatus_CartridgeLow_RechargableToner"},
             {StatusType.StatusSupplyOutTimed, "DeviceStatus_CartridgeVeryLow_RechargableToner"},
@@ -230,8 +230,8 @@ namespace IXVEVO.CoreVm.Converters
                     if (supplyType == "rechargeableToner" ||
                         alertDetails.AlertDetailsConsumableType == AlertDetailsConsumableTypeEnum.Rechargeable_Toner)
                     {
-                        if (RechargableTonerStatusStringDictionary.ContainsKey(statusType))
-                            statusString = GetString(RechargableTonerStatusStringDictionary[statusType]);
+                        if (RechargeableTonerStatusStringDictionary.ContainsKey(statusType))
+                            statusString = GetString(RechargeableTonerStatusStringDictionary[statusType]);
                     }
                     // A door location other than front or rear keeps the text chosen so far, which
                     // is the generic door-open message.

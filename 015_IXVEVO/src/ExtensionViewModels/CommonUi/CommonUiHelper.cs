@@ -11,13 +11,13 @@ namespace IXVEVO.ExtensionViewModels.CommonUi {
         public CommonUiHelper() {
             var type = typeof(CommonUiHelper);
             string assemblyQualifiedName = type.AssemblyQualifiedName;
-            string classNameWithNpameSpace = type.Name;
+            string className = type.Name;
             // AssemblyQualifiedName starts with the namespace-qualified type name, so cutting just
             // before the first match of the short name, minus one for the dot, leaves only the
             // namespace. For example, "IXVEVO.ExtensionViewModels.CommonUi.CommonUiHelper, ..."
             // gives "IXVEVO.ExtensionViewModels.CommonUi". The type must sit in a namespace, or
             // the length becomes -1 and Substring throws.
-            string locationPath = assemblyQualifiedName.Substring(0, assemblyQualifiedName.IndexOf(classNameWithNpameSpace, StringComparison.Ordinal) - 1);
+            string locationPath = assemblyQualifiedName.Substring(0, assemblyQualifiedName.IndexOf(className, StringComparison.Ordinal) - 1);
             // This builds an app-package URI from that namespace, with the Assets folder below it.
             _assetsPath = "ms-appx:///"+ locationPath + @"/Assets";
         }

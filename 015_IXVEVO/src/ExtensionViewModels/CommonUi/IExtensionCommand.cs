@@ -17,7 +17,7 @@ namespace IXVEVO.ExtensionViewModels.CommonUi
         Uri ImageResourceUri { get; }
         PageId CommandPageType { get; }
         string SecondaryWindowTitle { get; }
-        IDictionary<string, string> CommmandPropertiesDictionary { get; }
+        IDictionary<string, string> CommandPropertiesDictionary { get; }
         event ExecuteCallback ExecuteCallbackEvent;
         /// <summary>
         /// Raises ExecuteCallbackEvent; subscribers are called with the given args.

@@ -493,7 +493,7 @@ namespace IXVEVO.ExtensionsVm.AccountDashboard
 
 
 
-        #region Run Starup Code
+        #region Run Startup Code
 
         /// <summary>
         /// Clears any dialog, including its retry count, then points the web view at the dashboard
@@ -529,7 +529,7 @@ namespace IXVEVO.ExtensionsVm.AccountDashboard
             Logger.LogExit();
         }
 
-        #endregion Run Starup Code 
+        #endregion Run Startup Code 
 
         /// <summary>
         /// Only logs the URI being opened.

@@ -284,7 +284,7 @@ namespace IXVEVO.ExtensionsVm.ActionCenter
                     TriggerDeviceUpdate();
                     // Runs after LoadAlertData, so the launch toast can select its matching row by
                     // IORef, overriding the restored selection.
-                    FindPossibleToastMesssageEntry(sToastMessage);
+                    FindPossibleToastMessageEntry(sToastMessage);
                 }
                 await CheckOnlineStatus();
             }
@@ -334,12 +334,12 @@ namespace IXVEVO.ExtensionsVm.ActionCenter
         /// notification opens its alert. An empty message or an unknown IORef set leaves the
         /// selection unchanged.
         /// </summary>
-        private void FindPossibleToastMesssageEntry(String sToastMessage)
+        private void FindPossibleToastMessageEntry(String sToastMessage)
         {
             if (!String.IsNullOrEmpty(sToastMessage))
             {
                 List<uint> iorefs = ToastIORefxRef.ToastIORefs(sToastMessage);
-                Logger?.LogInfo(LogLevel.Info, "FindPossibleToastMesssageEntry: " + sToastMessage);
+                Logger?.LogInfo(LogLevel.Info, "FindPossibleToastMessageEntry: " + sToastMessage);
                 if (iorefs != null)
                 {
                     for (int i = 0; i < this.ActionCenterList.Count; i++)

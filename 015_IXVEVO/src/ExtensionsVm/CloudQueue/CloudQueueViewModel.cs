@@ -32,8 +32,8 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
         private IDeviceManager _deviceManager { get; set; }
         private ILogHelper _logger { get; set; }
         private IHPDiagnostics _diagnostics{ get; set; }
-        private HPResourceInstance.Abstractions.IResourceInstance _resouceInstanceJwebView { get; set; }
-        private HPResourceInstance.Abstractions.IResourceInstance _resouceInstanceCloudQueue { get; set; }
+        private HPResourceInstance.Abstractions.IResourceInstance _resourceInstanceJwebView { get; set; }
+        private HPResourceInstance.Abstractions.IResourceInstance _resourceInstanceCloudQueue { get; set; }
 
         private string _cloudQueueUri = string.Empty;
         public string CloudQueueUri
@@ -48,11 +48,11 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
             set { SetProperty(ref _cloudQueueSettingsUri, value); }
         }
         
-        private string _privatePickupUrii = string.Empty;
+        private string _privatePickupUri = string.Empty;
         public string PrivatePickupUri
         {
-            get { return _privatePickupUrii; }
-            set { SetProperty(ref _privatePickupUrii, value); }
+            get { return _privatePickupUri; }
+            set { SetProperty(ref _privatePickupUri, value); }
         }
 
 
@@ -94,11 +94,11 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
         }
 
 
-        private bool _roamQueueInsatllError;
-        public bool RoamQueueInsatllError
+        private bool _roamQueueInstallError;
+        public bool RoamQueueInstallError
         {
-            get { return _roamQueueInsatllError; }
-            set { SetProperty(ref _roamQueueInsatllError, value); }
+            get { return _roamQueueInstallError; }
+            set { SetProperty(ref _roamQueueInstallError, value); }
         }
 
         private bool _showErrorModal;
@@ -222,8 +222,8 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
             _diagnostics = diagnostics;
             // Both resource instances must be registered before construction, because Initialize
             // reads strings from the JWebViews one without a null check.
-            _resouceInstanceCloudQueue = HPResourceInstance.Abstractions.ResourceModule.GetRegisteredInstance(HPResourceInstance.Abstractions.ResourceModuleId.CloudQueue);
-            _resouceInstanceJwebView = HPResourceInstance.Abstractions.ResourceModule.GetRegisteredInstance(HPResourceInstance.Abstractions.ResourceModuleId.JWebViews);
+            _resourceInstanceCloudQueue = HPResourceInstance.Abstractions.ResourceModule.GetRegisteredInstance(HPResourceInstance.Abstractions.ResourceModuleId.CloudQueue);
+            _resourceInstanceJwebView = HPResourceInstance.Abstractions.ResourceModule.GetRegisteredInstance(HPResourceInstance.Abstractions.ResourceModuleId.JWebViews);
         }
         public CancellationTokenSource CancelSource { get; set; }
         private Action _setUri { get; set; }
@@ -240,11 +240,11 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
             _cloudQueueUri = CommonConventionsPerServer.Singleton.HPC3_BASE_URI + @"gateway/services/print-on-the-go/printers";
             PrivatePickupUri = CommonConventionsPerServer.Singleton.HPC3_BASE_URI + @"gateway/services/print-on-the-go/jobQueue";
 
-            ErrorTitleText = _resouceInstanceJwebView.GetString("InternetErrorTitle");
-            ErrorBodyText = _resouceInstanceJwebView.GetString("InternetDisconnectedWithRetryMsg");
-            ChangeNetworkBtn = _resouceInstanceJwebView.GetString("ChangeNetworkBtn/Content");
-            CancelBtn = _resouceInstanceJwebView.GetString("CancelBtn/Content");
-            TryAgainBtn = _resouceInstanceJwebView.GetString("TryAgainBtn/Content");
+            ErrorTitleText = _resourceInstanceJwebView.GetString("InternetErrorTitle");
+            ErrorBodyText = _resourceInstanceJwebView.GetString("InternetDisconnectedWithRetryMsg");
+            ChangeNetworkBtn = _resourceInstanceJwebView.GetString("ChangeNetworkBtn/Content");
+            CancelBtn = _resourceInstanceJwebView.GetString("CancelBtn/Content");
+            TryAgainBtn = _resourceInstanceJwebView.GetString("TryAgainBtn/Content");
 
             _setUri = setUri;
             // A null device manager or discovery service is treated as offline and shows the error
@@ -288,7 +288,7 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
             }
             else
             {
-                RoamQueueInsatllError = true;
+                RoamQueueInstallError = true;
             }
 
         }
@@ -305,7 +305,7 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
         {
             // Clears the error before rerunning setup so the error state can be raised again on
             // another failure.
-            RoamQueueInsatllError = false;
+            RoamQueueInstallError = false;
             await SetupGetStartedHandler();
         }
 
@@ -318,7 +318,7 @@ namespace IXVEVO.ExtensionsVm.CloudQueue
         }
         public async Task SetupDoneButtonHandler()
         {
-            RoamQueueInsatllError = false;
+            RoamQueueInstallError = false;
             ShellTitleBar?.GoHome();
         }
 

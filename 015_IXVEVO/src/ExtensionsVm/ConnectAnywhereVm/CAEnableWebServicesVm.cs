@@ -356,9 +356,9 @@ namespace IXVEVO.ExtensionsVm.ConnectAnywhereVm
                         await StartOwsSession(true);
                         // The tag comes from whatever state StartOwsSession left behind, for
                         // example "Result_EndSession" or "Result_Cancelled".
-                        string _tagval = "Result_" + _currentState.ToString();
+                        string tagValue = "Result_" + _currentState.ToString();
                         TrackerSingleton.Instance?.PdsmqApi.ScreenDisplayedAsync(TrackerSingleton.Instance.AppFlow, null,
-                            "PostOobePage", _tagval, TrackerSingleton.Instance.LocalContext);
+                            "PostOobePage", tagValue, TrackerSingleton.Instance.LocalContext);
                         WaitingForData = false;
                     }
                     else

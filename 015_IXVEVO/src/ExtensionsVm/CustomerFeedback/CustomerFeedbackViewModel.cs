@@ -36,9 +36,9 @@ namespace IXVEVO.ExtensionsVm.CustomerFeedback
         bool _isFeedbackComplete;
         bool _showThankYou;
         bool _showInternetError;
-        bool _forumLinkVisiblity;
+        bool _forumLinkVisible;
         string _printerName;
-        string _oprationgSystem;
+        string _operatingSystem;
         string _language;
         string _country;
         string _appVersion;
@@ -194,10 +194,10 @@ namespace IXVEVO.ExtensionsVm.CustomerFeedback
 
         public string OperatingSystem
         {
-            get { return _oprationgSystem; }
+            get { return _operatingSystem; }
             set
             {
-                _oprationgSystem = value;
+                _operatingSystem = value;
                 OnPropertyChanged("OperatingSystem");
             }
         }
@@ -267,9 +267,9 @@ namespace IXVEVO.ExtensionsVm.CustomerFeedback
         /// </summary>
         public bool ForumLinkVisible
         {
-            get { return _forumLinkVisiblity; }
+            get { return _forumLinkVisible; }
             set {
-                _forumLinkVisiblity = value;
+                _forumLinkVisible = value;
             }
         }
 
@@ -342,11 +342,11 @@ namespace IXVEVO.ExtensionsVm.CustomerFeedback
             // including a regional form, hides it.
             if (_systemInfo.GetCurrentLanguage() == "en")
             {
-                _forumLinkVisiblity = true;
+                _forumLinkVisible = true;
             }
             else
             {
-                _forumLinkVisiblity = false;
+                _forumLinkVisible = false;
             }
 
             if (_logger != null)

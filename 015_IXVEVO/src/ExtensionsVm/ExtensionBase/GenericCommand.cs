@@ -44,7 +44,7 @@ namespace IXVEVO.ExtensionsVm.ExtensionBase
         /// <summary>
         /// Returns the dictionary passed to the constructor, not a copy, and may be null.
         /// </summary>
-        public IDictionary<string, string> CommmandPropertiesDictionary { get { return _commandProperties; } }
+        public IDictionary<string, string> CommandPropertiesDictionary { get { return _commandProperties; } }
         public Uri ImageResourceUri { get; set; }
         public PageId CommandPageType { get; set; }
         public string SecondaryWindowTitle { get; set; }        

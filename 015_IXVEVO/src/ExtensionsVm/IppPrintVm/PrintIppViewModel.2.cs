@@ -85,7 +85,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         }
 
         public Action<bool> PrintCallback { get; set; }
-        public bool PrintSucceded { get; set; }
+        public bool PrintSucceeded { get; set; }
         private ObservableCollection<IIppMediaSize> _mediaSizeCollection = new ObservableCollection<IIppMediaSize>();
         private ObservableCollection<IIppPhotoSize> _photoSizeCollection = new ObservableCollection<IIppPhotoSize>();
         private ObservableCollection<IIppFitPage> _fitPageCollection = new ObservableCollection<IIppFitPage>();
@@ -220,7 +220,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             // Private pickup is checked during construction, once the mapping objects above exist.
             CheckNSetPrivatePickup();
 
-            PrintSucceded = false;
+            PrintSucceeded = false;
             // CleanedUp starts false. Code that runs after teardown reads it to tell whether this
             // instance is still in use.
             CleanedUp = false;
@@ -341,7 +341,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         /// ShowRemotePrintSizeLimit. It returns CleanedUp so the caller can tell the screen was
         /// torn down during the wait.
         /// </summary>
-        public async Task<bool> WaitForRemotePrintSizeLimitMessageDissmiss()
+        public async Task<bool> WaitForRemotePrintSizeLimitMessageDismiss()
         {
             RemotePrintSizeLimitMessage = _resourceInstance.GetString("IppPrint_FileSizeLimitation/Text");
             ShowRemotePrintSizeLimit = true;
@@ -738,7 +738,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             set { SetProperty(ref _rollPrintableWidth, value); }
         }
 
-        public async Task AddCustomsizeCancelHandler()
+        public async Task AddCustomSizeCancelHandler()
         {
             await Task.Delay(0);
             ShowAddCustomSizeGrid = false;

@@ -569,15 +569,15 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         /// Gets or sets the Print Error message dislayed to the user when 
         /// the Page range entered is incorrect.
         /// </summary>
-        public string PageRageErrorMessage
+        public string PageRangeErrorMessage
         {
             get
             {
-                return _pageRageErrorMessage;
+                return _pageRangeErrorMessage;
             }
             set
             {
-                SetProperty(ref _pageRageErrorMessage, value);
+                SetProperty(ref _pageRangeErrorMessage, value);
             }
         }
 
@@ -841,7 +841,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                RangePrinting = null;
 
                BmpImageSource = null;
-               PrintJobCancelTocken = null;
+               PrintJobCancelToken = null;
                StatusMessage = string.Empty;
                PageCountMessage = string.Empty;
                SingleOptionInDuplex = true;
@@ -924,7 +924,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                             await Task.Delay(100);
                         }
                         // Declining the retry leaves value null, and the null capabilities are
-                        // still stored and passed to UpdateCustomSizeProperites and SetDefaults.
+                        // still stored and passed to UpdateCustomSizeProperties and SetDefaults.
                         if (!RetryConnectingPrinter)
                             break;
                         // Accepting the retry restarts the full budget, giving another four
@@ -938,7 +938,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             }
 
             // update custom size properties for width, height and dropdown
-            UpdateCustomSizeProperites(value);
+            UpdateCustomSizeProperties(value);
 
             LastSavedSettings.LastPrinterCapabilites = value;
             this.LastSelectedSettings.LastPrinterCapabilites = value;

@@ -31,35 +31,35 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 // Each roll source adds one entry to both dictionaries, and Dictionary.Add throws
                 // on a key that is already present. The same source name must not appear twice,
                 // and the dictionaries must not already hold it from an earlier call.
-                foreach (var wu in mediaColReady)
+                foreach (var mediaCol in mediaColReady)
                 {
                     // Only sources whose name contains "roll" count. The match is case-sensitive,
                     // so "Roll" is skipped.
-                    if (wu.MediaSource.Contains("roll"))
+                    if (mediaCol.MediaSource.Contains("roll"))
                     {
                         int rollBaseWidth = 0;
 
                         // This clamps the width so the cast to Int32 below cannot overflow when
                         // xDim is larger than an int can hold.
-                        if (wu.Media.xDim > Int32.MaxValue)
+                        if (mediaCol.Media.xDim > Int32.MaxValue)
                         {
                             rollBaseWidth = Int32.MaxValue - 1;
                         }
                         else
                         {
-                            rollBaseWidth = (Int32)wu.Media.xDim;
+                            rollBaseWidth = (Int32)mediaCol.Media.xDim;
                         }
 
                         // Margins are subtracted before dividing by 10, and integer division
                         // truncates. For example, xDim 61000 with margins 500 and 500 gives (61000
                         // - 1000) / 10 = 6000. The property keeps the value of the last roll
                         // found.
-                        RollPrintableWidth = (rollBaseWidth - (wu.MediaLeftMargin + wu.MediaRightMargin)) / 10;
+                        RollPrintableWidth = (rollBaseWidth - (mediaCol.MediaLeftMargin + mediaCol.MediaRightMargin)) / 10;
                         // With several roll sources, the method returns the width of the last one
                         // only, not a sum. For example, 61000 gives 6100.
                         totalRollWidth = rollBaseWidth / 10;
-                        RollWidthDictionary.Add(wu.MediaSource, rollBaseWidth / 10);
-                        RollPrintableWidthDictionary.Add(wu.MediaSource, RollPrintableWidth);
+                        RollWidthDictionary.Add(mediaCol.MediaSource, rollBaseWidth / 10);
+                        RollPrintableWidthDictionary.Add(mediaCol.MediaSource, RollPrintableWidth);
                     }
                 }
                 return totalRollWidth;
@@ -243,11 +243,11 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                         // printer default overrides it and stops the loop. If a later item matches
                         // the printer default, the saved match from an earlier item still gets
                         // replaced.
-                        IIppPrintQuality defaultQulity = null;
+                        IIppPrintQuality defaultQuality = null;
                         foreach (var pq in PrintQualityCollection)
                         {
                             if (pq.PrintQualityEnum == LastSavedSettings.LastPrintSettings.PrintQualityId)
-                                defaultQulity = pq;
+                                defaultQuality = pq;
                             //default settings from the printer capability
                             PrintQualitySupported printQualitySupported = PrintQualitySupported.Normal;
                             // The printer default is read again on every pass. An unknown or
@@ -272,13 +272,13 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                            
                             if (pq.PrintQualityEnum == printQualitySupported)
                             {
-                                defaultQulity = pq;
+                                defaultQuality = pq;
                                 break;
                             }
                         }
-                        // When no candidate was found, defaultQulity is null, nothing matches, and
+                        // When no candidate was found, defaultQuality is null, nothing matches, and
                         // the first quality is used.
-                        var defaultPrintQuality = PrintQualityCollection.Where(t => t.Equals(defaultQulity));
+                        var defaultPrintQuality = PrintQualityCollection.Where(t => t.Equals(defaultQuality));
                         PrintQuality = defaultPrintQuality.DefaultIfEmpty(PrintQualityCollection.First()).FirstOrDefault();
                         _logger.LogInfo(LogLevel.Info, "PrintQuality - " + PrintQuality?.LocalizedName);
                     }

@@ -20,7 +20,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 {
     public partial class PrintIppViewModel : BindableBase
     {
-        public CancellationTokenSource PrintJobCancelTocken { get; private set; }
+        public CancellationTokenSource PrintJobCancelToken { get; private set; }
         public object BmpImageSource
         {
             get { return _bmpImageSource; }
@@ -309,7 +309,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
                 // This runs after filtering, so custom-size properties see only the filtered media
                 // lists.
-                UpdateCustomSizeProperites(printerCapabilites);
+                UpdateCustomSizeProperties(printerCapabilites);
                 _lastSelectedSettings.LastPrinterCapabilites = printerCapabilites;
 
                 await _lastSelectedSettings.SaveLastSettings("PrinterCapabilities");
@@ -326,7 +326,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             _logger.LogExit();
             return printerCapabilites;
         }
-        public async Task PrintAsync(PrintingJobType jobType, bool nonPDfDoc = false)
+        public async Task PrintAsync(PrintingJobType jobType, bool nonPdfDoc = false)
         {
             _logger.LogEnter($"{jobType}");
             // A photo job or a job with a PDF enters this block only when an item to print
@@ -417,7 +417,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 // The upload runs only for non-PDF documents, and RemoteJob is what gets printed
                 // remotely.
                 var isRemoteEnabledTask = Task.Run(async () => {
-                    if (nonPDfDoc)
+                    if (nonPdfDoc)
                     {
                         RemotePrintHelper.RemoteJob = await RemotePrintHelper.UploadToSierra(ItemToPrint.IppCopiedFilePath, true, (PrintSettings)_lastSelectedSettings.LastPrintSettings);
                         
@@ -433,7 +433,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 // sequence; a second failure is not reported here.
                 if (RemotePrintHelper.RemoteJob == null || string.IsNullOrEmpty(RemotePrintHelper.RemoteJob?.DownloadLink))
                 {
-                    if (nonPDfDoc)
+                    if (nonPdfDoc)
                     {
                         RemotePrintHelper.RemoteJob = await RemotePrintHelper.UploadToSierra(ItemToPrint.IppCopiedFilePath, true, (PrintSettings)_lastSelectedSettings.LastPrintSettings);
                     }
@@ -586,8 +586,8 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                         {
                             status_string = "PrintJobCanceled";
                             string str = string.Format("{0}{1}", PRINT_OPERATION_STATUS_RESOURCES_PATH_WP8, status_string);
-                            string resourseSTring = _resourceInstance.GetString(str);
-                            StatusMessage = resourseSTring;
+                            string resourceString = _resourceInstance.GetString(str);
+                            StatusMessage = resourceString;
                             IsCancelEnabled = false;
                             IsDoneVisible = true;
                             WaitingForData = false;
@@ -607,14 +607,14 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                                 // string is shown instead.
                                 status_string = Enum.GetName(typeof(ResponseStatusCodes), JobInfo.StatusCode);
                                 string str = string.Format("{0}{1}", PRINT_OPERATION_STATUS_RESOURCES_PATH_WP8, status_string);
-                                string resourseSTring = _resourceInstance.GetString(str);
-                                if (string.IsNullOrEmpty(resourseSTring))
+                                string resourceString = _resourceInstance.GetString(str);
+                                if (string.IsNullOrEmpty(resourceString))
                                 {
                                     StatusMessage = JobInfo.jobStateString;
                                 }
                                 else
                                 {
-                                    StatusMessage = resourseSTring;
+                                    StatusMessage = resourceString;
                                 }
 
                                 IsCancelEnabled = false;

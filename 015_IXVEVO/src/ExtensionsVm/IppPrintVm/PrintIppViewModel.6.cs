@@ -79,7 +79,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             // Resolution is always taken from the capabilities, even when saved settings held a
             // different value.
             printSettings.Resolution = printerCaps.DefaultResolution;
-            UpdateCustomSizeProperites(printerCaps);
+            UpdateCustomSizeProperties(printerCaps);
             // VerifyDefaults reports whether it had to change anything to fit the capabilities;
             // only then are the settings written back, which avoids a save on every open.
             bool updated = printSettings.VerifyDefaults(jobType, printerCaps);

@@ -40,8 +40,8 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 return false;
             }
             await SaveSettings();
-            PrintJobCancelTocken = new CancellationTokenSource();
-            PrintSucceded = false;
+            PrintJobCancelToken = new CancellationTokenSource();
+            PrintSucceeded = false;
             IsPrintEnabled = false;
             IsDoneVisible = false;
             IsCancelVisible = true;
@@ -55,7 +55,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 if (RemotePrintHelper.ShouldPrintRemotely())
                 {
                     RemotePrintHelper.RemoteJob = RemotePrintHelper.RemoteJob ?? await RemotePrintHelper.UploadToSierra(LocalPrintFilePath, false, settings);
-                    sent = await RemotePrintHelper.SendPrint(RemotePrintHelper.RemoteJob, JobInfo, PrintJobCancelTocken.Token);
+                    sent = await RemotePrintHelper.SendPrint(RemotePrintHelper.RemoteJob, JobInfo, PrintJobCancelToken.Token);
                 }
                 else
                 {
@@ -75,7 +75,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
         /// <summary>
         /// Reads the state of the job sent; true once it has ended (printed, canceled or failed), its
-        /// outcome then shown and PrintSucceded set.
+        /// outcome then shown and PrintSucceeded set.
         /// </summary>
         public async Task<bool> UpdatePrintJobStateAsync()
         {
@@ -100,7 +100,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             switch (JobInfo.jobState)
             {
                 case 9:
-                    PrintSucceded = true;
+                    PrintSucceeded = true;
                     PrintStatusText = StatusMessage = GetStatusMessage(0, nameof(ResponseStatusCodes.PrintJobCompleted));
                     ShowPrintingInProgress = false;
                     ShowPrintingFinishedOk = true;
@@ -145,14 +145,14 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             JobInfo.PageRange = settings.PageRange;
             JobInfo.IsBorderless = settings.BorderLessEnabled;
             JobInfo.jobImpressions = JobImpressions;
-            JobInfo.cts = PrintJobCancelTocken;
+            JobInfo.cts = PrintJobCancelToken;
             if (!await operations.GetIppStatus(device, false) || !await operations.ValidateJob(device, JobInfo, false))
             {
                 return false;
             }
             JobInfo = await operations.CreateJob(device, JobInfo, false);
             return JobInfo.jobID != -1
-                && !PrintJobCancelTocken.IsCancellationRequested
+                && !PrintJobCancelToken.IsCancellationRequested
                 && await operations.SendJob(device, JobInfo, false)
                 && await operations.CloseJob(device, JobInfo, false);
         }
@@ -177,7 +177,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             }
             PageRangeError = !valid;
             ShowPageRangeError = !valid;
-            PageRageErrorMessage = valid ? string.Empty : string.Format(_resourceInstance.GetString("IppPrint_PageRangeError"), PdfToPrint?.PageCount ?? 1);
+            PageRangeErrorMessage = valid ? string.Empty : string.Format(_resourceInstance.GetString("IppPrint_PageRangeError"), PdfToPrint?.PageCount ?? 1);
             RangeMessageColor = valid ? "Gray" : "Red";
             return valid;
         }
@@ -223,7 +223,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         /// the custom size is offered only where it names both, with the custom sizes the user added
         /// before among the sizes it supports.
         /// </summary>
-        private void UpdateCustomSizeProperites(PrinterCapabilites capabilities)
+        private void UpdateCustomSizeProperties(PrinterCapabilites capabilities)
         {
             var min = capabilities?.MediaSizesSupported?.FirstOrDefault(m => m.StartsWith("custom_min_"));
             var max = capabilities?.MediaSizesSupported?.FirstOrDefault(m => m.StartsWith("custom_max_"));

@@ -175,12 +175,12 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
         private string _numberOfCopiesText;
 
-        private string _pageRageErrorMessage;
+        private string _pageRangeErrorMessage;
 
         private string _rangeMessageColor;
         #endregion
 
-        #region member varibles
+        #region member variables
         private ushort _numberOfCopies;
 
         private bool _retryConnectingPrinter;
@@ -306,11 +306,11 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
             // priority over PrintCallback, and either receives whether printing succeeded.
             if (CustomPrintArguments != null)
             {
-                (CustomPrintArguments?.PrintCallback as Action<bool>)?.Invoke(PrintSucceded);
+                (CustomPrintArguments?.PrintCallback as Action<bool>)?.Invoke(PrintSucceeded);
             }
             else
             {
-                PrintCallback?.Invoke(PrintSucceded);
+                PrintCallback?.Invoke(PrintSucceeded);
             }
 
             // Rendered page images exist only for document jobs. Image references are dropped
@@ -511,15 +511,15 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                                 unlockedPdfDocument.InsertPage(page, index);
                             }
                             unlockedPdfDocument.Write(LocalPrintFilePath);
-                            IHPFile fileWihoutPassword = await _fileSystem.GetFileFromPathAsync(LocalPrintFilePath);
+                            IHPFile fileWithoutPassword = await _fileSystem.GetFileFromPathAsync(LocalPrintFilePath);
 
                             // Save the file name
-                            CurrentFileName = fileWihoutPassword.Name;
+                            CurrentFileName = fileWithoutPassword.Name;
 
                             if (jobType == PrintingJobType.Document)
                             {
                                 InputString = string.Empty;
-                                PdfToPrint = new PrintPdfItem((HPFile)fileWihoutPassword, _fileSystem, _logger, this, false);
+                                PdfToPrint = new PrintPdfItem((HPFile)fileWithoutPassword, _fileSystem, _logger, this, false);
 
                                 // Pages with no text characters are counted so they can be
                                 // compared with the pages that render as empty. Example: a 3-page
@@ -551,10 +551,10 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 
                             // ItemToPrint is rebuilt against the unlocked copy, so the job prints
                             // the file without the password and not the original.
-                            ItemToPrint = new PrintIppItem(fileWihoutPassword, _logger, jobType, this)
+                            ItemToPrint = new PrintIppItem(fileWithoutPassword, _logger, jobType, this)
                             {
                                 LastSavedSettings = _lastSelectedSettings,
-                                IppCopiedFilePath = string.IsNullOrEmpty(LocalPrintFilePath) ? fileWihoutPassword.Path : LocalPrintFilePath,
+                                IppCopiedFilePath = string.IsNullOrEmpty(LocalPrintFilePath) ? fileWithoutPassword.Path : LocalPrintFilePath,
                                 MediaColReady = this.MediaColReady
                             };
                         }
@@ -713,7 +713,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                         {
                             // A cancel request stops rendering the remaining pages. The pages
                             // already added stay in DocPageList and are still shown.
-                            if (null != PrintJobCancelTocken && PrintJobCancelTocken.IsCancellationRequested)
+                            if (null != PrintJobCancelToken && PrintJobCancelToken.IsCancellationRequested)
                             {
                                 StatusMessage = GetStatusMessage(0, "PrintJobCanceled");
                                 break;

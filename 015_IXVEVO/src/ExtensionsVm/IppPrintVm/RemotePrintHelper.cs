@@ -385,7 +385,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 {
                     if (remoteJob != null && !string.IsNullOrEmpty(remoteJob.JobLink))
                     {
-                        if (_ippVm.PrintJobCancelTocken?.IsCancellationRequested == true)
+                        if (_ippVm.PrintJobCancelToken?.IsCancellationRequested == true)
                         {
                             break;
                         }
@@ -559,12 +559,12 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                             // The roll width counts hundredths of a centimetre, so 9144 / 100 /
                             // 2.54 = 36 inches. A height of 0 makes an open-ended custom size such
                             // as "oe_custom_36x0in" for a roll.
-                            double widthinInch = (double)rollWidth / 2.54 / 100;
+                            double widthInInches = (double)rollWidth / 2.54 / 100;
                             int height = 0;
                             // Invariant formatting keeps a '.' as the decimal separator in the
                             // media name on every locale. A comma-decimal culture would otherwise
                             // produce a name like "36,5".
-                            var mediaName = FormattableString.Invariant($"oe_custom_{widthinInch}x{height}in");
+                            var mediaName = FormattableString.Invariant($"oe_custom_{widthInInches}x{height}in");
                             RemoteJob.AutoMediaSize = mediaName;
                             RemoteJob.Media = mediaName;
                         }
@@ -584,7 +584,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
         /// sequence: status, validate, create, send, then close. Cancellation is checked between
         /// the steps so that no further IPP operation starts once it is requested.
         /// </summary>
-        public async Task<bool> SendPrint(IConnectedRemoteJob remoteJob, IIppJobInfo jobInfo, CancellationToken cancelTocken)
+        public async Task<bool> SendPrint(IConnectedRemoteJob remoteJob, IIppJobInfo jobInfo, CancellationToken cancelToken)
         {
             _logger?.LogEnter("Send Print");
             RemoteJob = remoteJob;
@@ -602,7 +602,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                     if (!string.IsNullOrEmpty(renderJob.JobRetrievalLink))
                         jobInfo.DocumentUri = renderJob.JobRetrievalLink;
                 }
-                if (cancelTocken.IsCancellationRequested)
+                if (cancelToken.IsCancellationRequested)
                     return false;
             }
             if (RemoteJob != null && _deviceManager != null && jobInfo != null && renderJob != null && !string.IsNullOrEmpty(renderJob.JobRetrievalLink))
@@ -616,7 +616,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                 // A jobID of -1 marks that no job exists yet. If CreateJob leaves it at -1, the
                 // printer did not create a job.
                 jobInfo.jobID = -1;
-                jobInfo.cts = _ippVm.PrintJobCancelTocken;
+                jobInfo.cts = _ippVm.PrintJobCancelToken;
                 jobInfo.jobImpressions = _ippVm.JobImpressions;
                 jobInfo.releaseIntent = GetReleaseIntent();
                 if (string.IsNullOrEmpty(jobInfo.DocumentUri))
@@ -626,19 +626,19 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
                     _logger?.LogExit($"success:{success}");
                     return success;
                 }
-                if (cancelTocken.IsCancellationRequested)
+                if (cancelToken.IsCancellationRequested)
                     return false;
                 success = await _deviceManager.DeviceOperationService.GetIppStatus(CurrentDevice, true);
                 if (success)
                 {
                     _logger?.LogInfo(LogLevel.Info, "Got Ipp Status");
                     success = false;
-                    if (cancelTocken.IsCancellationRequested)
+                    if (cancelToken.IsCancellationRequested)
                         return false;
                     // A failed validation is only logged. Job creation goes ahead either way.
                     success = await _deviceManager.DeviceOperationService.ValidateJob(CurrentDevice, jobInfo, true);
                     _logger?.LogInfo(LogLevel.Info, $"Job validated ret:{success}");
-                    if (cancelTocken.IsCancellationRequested)
+                    if (cancelToken.IsCancellationRequested)
                         return false;
                     jobInfo = await _deviceManager.DeviceOperationService.CreateJob(CurrentDevice, jobInfo, true);
                     if (jobInfo.jobID != -1)

@@ -636,18 +636,18 @@ namespace IXVEVO.ExtensionsVm.NetworkInformation
         /// </summary>
         public static string FormatMacAddress(string macAddress)
         {
-            string formattMacAddress = macAddress;
+            string formattedMacAddress = macAddress;
             // Starting at Length - 2 and walking left keeps the earlier insert positions valid,
             // because each new dash goes in before the ones already placed.
             int i = macAddress.Length - 2, count = 0;
             while (count < 5)
             {
-                formattMacAddress = formattMacAddress.Insert(i, "-");
+                formattedMacAddress = formattedMacAddress.Insert(i, "-");
                 i -= 2;
                 count++;
             }
 
-            return formattMacAddress;
+            return formattedMacAddress;
         }
 
     }

@@ -131,7 +131,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 
 				// The previous network is kept so it can be restored if no suitable connected
 				// profile is found.
-				WifiEncryptionType oldEcryptionType = _oobeSetupHelper.MappedEncryptionType;
+				WifiEncryptionType oldEncryptionType = _oobeSetupHelper.MappedEncryptionType;
 				String oldSSID = _oobeSetupHelper.ConnectedSsid;
 
 				_oobeSetupHelper.ConnectedSsid = String.Empty;
@@ -157,7 +157,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 				if (String.IsNullOrEmpty(_oobeSetupHelper.ConnectedSsid))
 				{
 					_oobeSetupHelper.ConnectedSsid = oldSSID;
-					_oobeSetupHelper.MappedEncryptionType = oldEcryptionType;
+					_oobeSetupHelper.MappedEncryptionType = oldEncryptionType;
 				}
 
 				var availableNetworks = await _oobeSetupHelper.WifiAdapter.GetAvailableNetworksAsync(_oobeSetupHelper.ConnectedSsid, true);

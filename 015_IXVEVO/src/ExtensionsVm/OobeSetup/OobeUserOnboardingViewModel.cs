@@ -262,7 +262,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             _logger?.LogEnter("UserOnboardingSession");
 
             var succeeded = false;
-            var endkingState = await _owsWebContentVm.StartUserOnboardingSession(_oobeArgs, false);
+            var endingState = await _owsWebContentVm.StartUserOnboardingSession(_oobeArgs, false);
             if (_owsWebContentVm != null)
             {
                 _oobeSetupHelper.CumulativeStateString.Append(_owsWebContentVm.CumulativeStateString);
@@ -277,7 +277,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             }
 
             // Only a clean EndSession with no cancel copies the session results into the helper.
-            if (endkingState == OobeOwsState.EndSession && !IsFlowCancelled)
+            if (endingState == OobeOwsState.EndSession && !IsFlowCancelled)
             {
                 _oobeSetupHelper.CurrentState = OobeProgressStates.OwsUserCmplt;
                 if (_owsWebContentVm != null)
@@ -291,7 +291,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                 succeeded = true;
             }
             // A cancelled session returns here without the failure warnings or the exit log entry.
-            if (endkingState == OobeOwsState.Cancelled)
+            if (endingState == OobeOwsState.Cancelled)
             {
                 _oobeSetupHelper.CurrentState = OobeProgressStates.Cancel;
                 await AsyncUiContext.Default.ExecuteOnUiThread(() =>
@@ -306,11 +306,11 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             // This checks the page's own CurrentState and the state the session ended in. The
             // MinLedm check after it runs last, so it overrides this failure state when both
             // apply.
-            if (CurrentState == OobeOwsState.Error || endkingState == OobeOwsState.Error)
+            if (CurrentState == OobeOwsState.Error || endingState == OobeOwsState.Error)
             {
                 _oobeSetupHelper.CurrentState = OobeProgressStates.OwsUserFailSession;
             }
-            if (CurrentState == OobeOwsState.ErrorMinLedm || endkingState == OobeOwsState.ErrorMinLedm)
+            if (CurrentState == OobeOwsState.ErrorMinLedm || endingState == OobeOwsState.ErrorMinLedm)
             {
                 _oobeSetupHelper.CurrentState = OobeProgressStates.OwsUserFailMinLEDM;
             }

@@ -143,7 +143,7 @@ namespace IXVEVO.ExtensionsVm.OwsContentVm
 
         private async Task<CompletionCodeEnum> PerformEPrintRegistrationForGen1(int suggestedTimeout,
                                                             Action<EPrintRegistrationState> setEPrintRegState,
-                                                            Action<string> setPrnterId,
+                                                            Action<string> setPrinterId,
                                                             Action<RegistrationStateReasonEnum> setStateReason)
         {
             CompletionCodeEnum retValue = CompletionCodeEnum.LostCommunication;
@@ -211,7 +211,7 @@ namespace IXVEVO.ExtensionsVm.OwsContentVm
                             setEPrintRegState(ePrintRegState);
                             // The printer id is passed on only when registration succeeds. The
                             // failure path reports just the state.
-                            setPrnterId(printerId);
+                            setPrinterId(printerId);
                             retValue = CompletionCodeEnum.Success;
                         }
                         else if (ePrintSettings!=null && (ePrintSettings.StateReason != RegistrationStateReasonEnum.None))

@@ -393,7 +393,7 @@ namespace IXVEVO.ExtensionsVm.PrinterHomePageEwsVm
                                     try
                                     {
                                         var headerFile = await localFolder.GetFileAsync(cacheFileName + ".hdr");
-                                        var contentFIle = await localFolder.GetFileAsync(cacheFileName);
+                                        var contentFile = await localFolder.GetFileAsync(cacheFileName);
 
                                         var output = socket.GetStream();
                                         using (
@@ -401,7 +401,7 @@ namespace IXVEVO.ExtensionsVm.PrinterHomePageEwsVm
                                                 await headerFile.OpenAsync(JStorageFileAccess.ReadWrite))
                                         using (
                                             var contentStream =
-                                                await contentFIle.OpenAsync(JStorageFileAccess.ReadWrite))
+                                                await contentFile.OpenAsync(JStorageFileAccess.ReadWrite))
                                         {
                                             var socketWriter = new StreamWriter(output);
                                             await StreamData(headerStream, socketWriter);
@@ -582,7 +582,7 @@ namespace IXVEVO.ExtensionsVm.PrinterHomePageEwsVm
                                             localFolder = await localFolder.CreateFolderAsync(cachePath,
                                                 JStorageCreationCollisionOption.OpenIfExists);
 
-                                            var contentFIle =
+                                            var contentFile =
                                                 await
                                                     localFolder.CreateFileAsync(cacheFileName + ".hdr",
                                                         JStorageCreationCollisionOption.ReplaceExisting);
@@ -591,10 +591,10 @@ namespace IXVEVO.ExtensionsVm.PrinterHomePageEwsVm
                                                     localFolder.CreateFileAsync(cacheFileName,
                                                         JStorageCreationCollisionOption.ReplaceExisting);
 
-                                            if (contentFIle != null && headerFile != null)
+                                            if (contentFile != null && headerFile != null)
                                             {
                                                 using (var headerStream =
-                                                    await contentFIle.OpenAsync(JStorageFileAccess.ReadWrite))
+                                                    await contentFile.OpenAsync(JStorageFileAccess.ReadWrite))
                                                 {
                                                     await headerStream.WriteAsync(replybytes, 0, replybytes.Length);
                                                     headerStream.Flush();

@@ -252,7 +252,7 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 			// Picking the default or the placeholder entry records nothing, so no save is offered
 			// for it.
 			if (_settingsVm.SelectedCountryAndRegion != _settingsVm.DefaultCountryAndRegion &&
-				_settingsVm.SelectedCountryAndRegion != _settingsVm.SelecttCountryEntry)
+				_settingsVm.SelectedCountryAndRegion != _settingsVm.SelectCountryEntry)
 			{
 				_selectedCountryIndex = idx;
 			}
@@ -261,7 +261,7 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 		public void Handle_CountryRegion_DropDownClosed()
 		{
 			if (_settingsVm.SelectedCountryAndRegion != _settingsVm.DefaultCountryAndRegion &&
-				_settingsVm.SelectedCountryAndRegion != _settingsVm.SelecttCountryEntry)
+				_settingsVm.SelectedCountryAndRegion != _settingsVm.SelectCountryEntry)
 			{
 				// Country and language dropdowns are disabled until the popup is saved or closed;
 				// auto-off is not.
@@ -273,7 +273,7 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 		public void HandleLanguageChanged(int idx)
 		{
 			if (_settingsVm.SelectedLang != _settingsVm.DefaultLang &&
-				_settingsVm.SelectedLang != _settingsVm.SelecttLangEntry)
+				_settingsVm.SelectedLang != _settingsVm.SelectLangEntry)
 			{
 				_selectedLangIndex = idx;
 			}
@@ -282,7 +282,7 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 		public void Handle_Lang_DropDownClosed()
 		{
 			if (_settingsVm.SelectedLang != _settingsVm.DefaultLang &&
-				_settingsVm.SelectedLang != _settingsVm.SelecttLangEntry)
+				_settingsVm.SelectedLang != _settingsVm.SelectLangEntry)
 			{
 				ShowSavePopup = true;
 				SettingsVm.SetLanguageEnabled = false;
@@ -525,7 +525,7 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 				// The status item was added before this call, so Count is one past its own
 				// position; with 4 items per column, an item whose index is a multiple of 4 gets
 				// no separator.
-				SetSeparatorVisiblity(_collection.Count, statusItem);
+				SetSeparatorVisibility(_collection.Count, statusItem);
 				// fetch this first to update model name
 				await statusItem.ItemAction(statusItem);
 
@@ -554,7 +554,7 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 				};
 				// Count is taken before Add, so it equals the new item's index; e.g. the fifth
 				// item (index 4) starts a new column and shows no separator.
-				SetSeparatorVisiblity(_collection.Count, info);
+				SetSeparatorVisibility(_collection.Count, info);
 				_collection.Add(info);
 			}
 		}
@@ -643,7 +643,7 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
             }
 		}
 
-		void SetSeparatorVisiblity(int index, InformationItem item)
+		void SetSeparatorVisibility(int index, InformationItem item)
 		{
 			if (item == null)
 			{

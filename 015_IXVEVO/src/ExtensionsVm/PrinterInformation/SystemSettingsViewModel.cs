@@ -63,9 +63,9 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
 
         public List<string> AutoIntervalSource { get; } = new List<string>();
 
-        public string SelecttCountryEntry => _resources.GetString("SystemSettings_SelectCountry");
+        public string SelectCountryEntry => _resources.GetString("SystemSettings_SelectCountry");
 
-        public string SelecttLangEntry => _resources.GetString("SystemSettings_SelectLanguage");
+        public string SelectLangEntry => _resources.GetString("SystemSettings_SelectLanguage");
 
         /// <summary>
         /// What the printer holds, as the sources show it.
@@ -179,8 +179,8 @@ namespace IXVEVO.ExtensionsVm.PrinterInformation
             if (answered)
             {
                 await _deviceManager.DeviceOperationService.GetProductInfo(_device, info => _passwordSet = info.IsPasswordSet == PasswordStatusEnum.Set);
-                DefaultCountryAndRegion = Fill(CountriesSource, _countryCodes, settings.SupportedCountriesAndRegions, settings.CountryRegion, CountryName, SelecttCountryEntry);
-                DefaultLang = Fill(LanguagesSource, _languageCodes, settings.SupportedLanguages, settings.Language, LanguageName, SelecttLangEntry);
+                DefaultCountryAndRegion = Fill(CountriesSource, _countryCodes, settings.SupportedCountriesAndRegions, settings.CountryRegion, CountryName, SelectCountryEntry);
+                DefaultLang = Fill(LanguagesSource, _languageCodes, settings.SupportedLanguages, settings.Language, LanguageName, SelectLangEntry);
                 DefaultAutoInterval = Fill(AutoIntervalSource, _autoOffMinutes, settings.SupportedAutoOffMinutes, settings.AutoOffMinutes, AutoOffText, null);
                 SelectedCountryAndRegion = DefaultCountryAndRegion;
                 SelectedLang = DefaultLang;

@@ -23,7 +23,7 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 		bool _cleaningVerificationPageSupported = false;
 		bool _printQualityPageSupported = false;
 		bool _diagnosticsPageSupported = false;
-		List<InternalPrintPageType> _internalPrintCapabliltiesList;
+		List<InternalPrintPageType> _internalPrintCapabilitiesList;
 		readonly IInternalPrintService _intPrintServiceProvider;
 
 		public CleaningHelper(IProductMaintenanceViewModel pmVm, 
@@ -471,28 +471,28 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 			bool succeeded = false;
 			// The capability list can be null; that is treated the same as a device without
 			// Cleaning.
-			_internalPrintCapabliltiesList = await DeviceManager.DeviceOperationService.GetInternalPrintCapabilities(DeviceManager.SelectedItem);
+			_internalPrintCapabilitiesList = await DeviceManager.DeviceOperationService.GetInternalPrintCapabilities(DeviceManager.SelectedItem);
 
-			if (_internalPrintCapabliltiesList != null && _internalPrintCapabliltiesList.Contains(InternalPrintPageType.Cleaning))
+			if (_internalPrintCapabilitiesList != null && _internalPrintCapabilitiesList.Contains(InternalPrintPageType.Cleaning))
 			{
 				_cleaningPagesList.Add(InternalPrintPageType.Cleaning);
 				succeeded = true;
 
 				// Pen cleaning needs both the view model flag and device support; deep cleaning
 				// only needs device support.
-				if (_pmVm.PenCleaningSupported && _internalPrintCapabliltiesList.Contains(InternalPrintPageType.PenCleaning)) 
+				if (_pmVm.PenCleaningSupported && _internalPrintCapabilitiesList.Contains(InternalPrintPageType.PenCleaning)) 
 				{
 					_cleaningPagesList.Add(InternalPrintPageType.PenCleaning);
 				}	
 
-				if (_internalPrintCapabliltiesList.Contains(InternalPrintPageType.DeepCleaning))
+				if (_internalPrintCapabilitiesList.Contains(InternalPrintPageType.DeepCleaning))
 				{
 					_cleaningPagesList.Add(InternalPrintPageType.DeepCleaning);
 				}
 				
-				_cleaningVerificationPageSupported = _internalPrintCapabliltiesList.Contains(InternalPrintPageType.CleaningVerificationPage); 
-				_printQualityPageSupported = _internalPrintCapabliltiesList.Contains(InternalPrintPageType.PrintQualityDiagnosticPage);
-				_diagnosticsPageSupported = _internalPrintCapabliltiesList.Contains(InternalPrintPageType.DiagnosticPage);
+				_cleaningVerificationPageSupported = _internalPrintCapabilitiesList.Contains(InternalPrintPageType.CleaningVerificationPage); 
+				_printQualityPageSupported = _internalPrintCapabilitiesList.Contains(InternalPrintPageType.PrintQualityDiagnosticPage);
+				_diagnosticsPageSupported = _internalPrintCapabilitiesList.Contains(InternalPrintPageType.DiagnosticPage);
 			} 
 
 			return succeeded;

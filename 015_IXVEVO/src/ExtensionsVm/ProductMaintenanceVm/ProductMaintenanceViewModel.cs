@@ -77,7 +77,7 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
         private bool _penAlignmentSupported;
         private bool _calibrationSupported;
         private bool _laserCleaningSupported;
-        private List<InternalPrintPageType> _internalPrintCapabliltiesList;
+        private List<InternalPrintPageType> _internalPrintCapabilitiesList;
         private List<RowPatterns> _manualPatterns;
         private readonly IDeviceStatus _status;
         private readonly IInternalPrintService _intPrintServiceProvider;
@@ -1897,7 +1897,7 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
             this._penCleaningSupported = false;
             // Clearing the cache makes the next support check fetch capabilities for the newly
             // selected device.
-            this._internalPrintCapabliltiesList = null;
+            this._internalPrintCapabilitiesList = null;
             if ((_currentDeviceManager.SelectedItem != null))
             {
                 this.CurrentDevice = _currentDeviceManager.SelectedItem as SmartAppDeviceDataContract;
@@ -1988,15 +1988,15 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
             _calibrationSupported = false;
             // The list is cached so the three support checks share one capability request.
             // Initialize sets it back to null, which forces a fresh fetch for the next device.
-            if (_internalPrintCapabliltiesList == null)
+            if (_internalPrintCapabilitiesList == null)
             {
-                _internalPrintCapabliltiesList = await _currentDeviceManager.DeviceOperationService.GetInternalPrintCapabilities(_currentDeviceManager.SelectedItem);
+                _internalPrintCapabilitiesList = await _currentDeviceManager.DeviceOperationService.GetInternalPrintCapabilities(_currentDeviceManager.SelectedItem);
             }
-            if (_internalPrintCapabliltiesList != null)
+            if (_internalPrintCapabilitiesList != null)
             {
                 // Calibration support means only that the capability list contains the Calibration
                 // page type.
-                _calibrationSupported = _internalPrintCapabliltiesList.Contains(InternalPrintPageType.Calibration);
+                _calibrationSupported = _internalPrintCapabilitiesList.Contains(InternalPrintPageType.Calibration);
             }
         }
         private async Task CheckPenCleaningSupport()
@@ -2007,19 +2007,19 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
             _penCleaningSupported = false;
             // The capability list is cached per Initialize call. CheckCalibrationSupport normally
             // fills it, so this branch fetches only if that call returned null.
-            if (_internalPrintCapabliltiesList == null)
+            if (_internalPrintCapabilitiesList == null)
             {
-                _internalPrintCapabliltiesList = await _currentDeviceManager.DeviceOperationService.GetInternalPrintCapabilities(_currentDeviceManager.SelectedItem);
+                _internalPrintCapabilitiesList = await _currentDeviceManager.DeviceOperationService.GetInternalPrintCapabilities(_currentDeviceManager.SelectedItem);
             }
-            if (_internalPrintCapabliltiesList != null)
+            if (_internalPrintCapabilitiesList != null)
             {
                 // Cleaning needs CleaningLevelOne in the capability list. Without it neither
                 // cleaning kind is supported, even if CleaningPage is present.
-                if (_internalPrintCapabliltiesList.Contains(InternalPrintPageType.CleaningLevelOne))
+                if (_internalPrintCapabilitiesList.Contains(InternalPrintPageType.CleaningLevelOne))
                 {
                     // A device that lists CleaningPage as well as CleaningLevelOne always gets pen
                     // cleaning. Only devices without a cleaning page go through the checks below.
-                    if (!_internalPrintCapabliltiesList.Contains(InternalPrintPageType.CleaningPage))
+                    if (!_internalPrintCapabilitiesList.Contains(InternalPrintPageType.CleaningPage))
                     {
                         // This reads the calibration result, so CheckCalibrationSupport must run
                         // before this method. CheckDeviceFeaturesSupport keeps that order. A
@@ -2190,24 +2190,24 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
                 if (ManualPatterns != null && ManualPatterns.Count > 0 && AllRowsSource != null)
                 {
                     AllRowsSource.Clear();
-                    foreach (RowPatterns var in ManualPatterns)
+                    foreach (RowPatterns rowPatterns in ManualPatterns)
                     {   
                         RowPatternsItem tempPatternsItem = new RowPatternsItem();
                         
-                        tempPatternsItem.PatternId = var.PatternId;
+                        tempPatternsItem.PatternId = rowPatterns.PatternId;
                         // The row label is the first character of the first choice's identifier;
                         // for example "A1" gives "A". An identifier of length one gets no label. A
                         // null or empty ChoicesList is not guarded, so ChoicesList[0] throws.
-                        if (var.ChoicesList[0] != null && !string.IsNullOrEmpty(var.ChoicesList[0].Identifier.EnglishString))
+                        if (rowPatterns.ChoicesList[0] != null && !string.IsNullOrEmpty(rowPatterns.ChoicesList[0].Identifier.EnglishString))
                         {
-                            string iden = var.ChoicesList[0].Identifier.EnglishString;
+                            string iden = rowPatterns.ChoicesList[0].Identifier.EnglishString;
                             if (iden.Length > 1)
                             {
                                 tempPatternsItem.RowLabel = iden.Remove(1);
                             }
                         }
 
-                        foreach (PatternChoice choice in var.ChoicesList)
+                        foreach (PatternChoice choice in rowPatterns.ChoicesList)
                         {
                             // Choices keep the device's order, so a row's index matches its index
                             // in ManualPatterns for the copy back in AllManualPatternsSelected.

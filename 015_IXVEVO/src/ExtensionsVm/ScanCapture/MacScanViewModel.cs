@@ -1252,38 +1252,38 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                                 {
                                     var uiSupportedTypes = fu2.SupportedDocumentTypes;
 
-                                    if (SettingsViewModel.DictDispalyPageSizeMac != null && SettingsViewModel.DictDispalyPageSizeMac.Count > 0)
+                                    if (SettingsViewModel.DictDisplayPageSizeMac != null && SettingsViewModel.DictDisplayPageSizeMac.Count > 0)
                                     {
                                         // Cleared first because Dictionary.Add throws on a key
                                         // that is already present.
-                                        SettingsViewModel.DictDispalyPageSizeMac.Clear();
+                                        SettingsViewModel.DictDisplayPageSizeMac.Clear();
                                     }
 
                                     supportedPageSizes.Add(GetString("PageSizeAll"));
-                                    SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.ScanAll, "PageSizeAll");
+                                    SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.ScanAll, "PageSizeAll");
                                     foreach (var uiType in uiSupportedTypes)
                                     {
                                         switch ((ulong)uiType)
                                         {
                                             case (ulong)ICScannerDocumentType.A4:   //1
                                                 supportedPageSizes.Add(GetString("PageSizeA4"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.A4, "PageSizeA4");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.A4, "PageSizeA4");
                                                 break;
                                             case (ulong)ICScannerDocumentType.USLetter://3
                                                 supportedPageSizes.Add(GetString("PageSizeLetter"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Letter, "PageSizeLetter");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Letter, "PageSizeLetter");
                                                 break;
                                             case (ulong)ICScannerDocumentType.USLegal:
                                                 supportedPageSizes.Add(GetString("PageSizeLegal"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Legal, "PageSizeLegal");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Legal, "PageSizeLegal");
                                                 break;
                                             case (ulong)ICScannerDocumentType.FourR: //62
                                                 supportedPageSizes.Add(GetString("PageSize4by6"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Photo, "PageSize4by6");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Photo, "PageSize4by6");
                                                 break;
                                             case (ulong)ICScannerDocumentType.FiveR: //63
                                                 supportedPageSizes.Add(GetString("PageSize5by7"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Photo5by7, "PageSize5by7");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Photo5by7, "PageSize5by7");
                                                 break;
                                         }
                                     }
@@ -1319,36 +1319,36 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
 
                                     var uiSupportedTypes = fu2.SupportedDocumentTypes;
 
-                                    if (SettingsViewModel.DictDispalyPageSizeMac != null && SettingsViewModel.DictDispalyPageSizeMac.Count > 0)
+                                    if (SettingsViewModel.DictDisplayPageSizeMac != null && SettingsViewModel.DictDisplayPageSizeMac.Count > 0)
                                     {
-                                        SettingsViewModel.DictDispalyPageSizeMac.Clear();
+                                        SettingsViewModel.DictDisplayPageSizeMac.Clear();
                                     }
 
                                     supportedPageSizes.Add(GetString("PageSizeAll"));
-                                    SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.ScanAll, "PageSizeAll");
+                                    SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.ScanAll, "PageSizeAll");
                                     foreach (var uiType in uiSupportedTypes)
                                     {
                                         switch ((ulong)uiType)
                                         {
                                             case (ulong)ICScannerDocumentType.A4:
                                                 supportedPageSizes.Add(GetString("PageSizeA4"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.A4, "PageSizeA4");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.A4, "PageSizeA4");
                                                 break;
                                             case (ulong)ICScannerDocumentType.USLetter:
                                                 supportedPageSizes.Add(GetString("PageSizeLetter"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Letter, "PageSizeLetter");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Letter, "PageSizeLetter");
                                                 break;
                                             case (ulong)ICScannerDocumentType.USLegal:
                                                 supportedPageSizes.Add(GetString("PageSizeLegal"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Legal, "PageSizeLegal");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Legal, "PageSizeLegal");
                                                 break;
                                             case (ulong)ICScannerDocumentType.FourR:
                                                 supportedPageSizes.Add(GetString("PageSize4by6"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Photo, "PageSize4by6");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Photo, "PageSize4by6");
                                                 break;
                                             case (ulong)ICScannerDocumentType.FiveR:
                                                 supportedPageSizes.Add(GetString("PageSize5by7"));
-                                                SettingsViewModel.DictDispalyPageSizeMac.Add(ScanPageSize.Photo5by7, "PageSize5by7");
+                                                SettingsViewModel.DictDisplayPageSizeMac.Add(ScanPageSize.Photo5by7, "PageSize5by7");
                                                 break;
 
                                         }
@@ -1604,38 +1604,38 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
             }
             else if (fu.Type == ICScannerFunctionalUnitType.Flatbed)
             {
-                ICScannerFunctionalUnitFlatbed flattenedFu = (ICScannerFunctionalUnitFlatbed)fu;
+                ICScannerFunctionalUnitFlatbed flatbedUnit = (ICScannerFunctionalUnitFlatbed)fu;
 
                 // The ScanArea rectangles below are in inches because of this unit, e.g. Letter is
                 // 8.5 × 11.
-                flattenedFu.MeasurementUnit = ICScannerMeasurementUnit.Inches;
+                flatbedUnit.MeasurementUnit = ICScannerMeasurementUnit.Inches;
 
-                if (flattenedFu.Type == ICScannerFunctionalUnitType.Flatbed)
+                if (flatbedUnit.Type == ICScannerFunctionalUnitType.Flatbed)
                 {
                     if (settings.PageSize == ScanPageSize.Letter)
                     {
-                        flattenedFu.ScanArea = new CGRect(0, 0, 8.50, 11.00);
+                        flatbedUnit.ScanArea = new CGRect(0, 0, 8.50, 11.00);
                     }
                     else if (settings.PageSize == ScanPageSize.A4)
                     {
-                        flattenedFu.ScanArea = new CGRect(0, 0, 8.27, 11.69);
+                        flatbedUnit.ScanArea = new CGRect(0, 0, 8.27, 11.69);
                     }
                     else if (settings.PageSize == ScanPageSize.Legal)
                     {
-                        flattenedFu.ScanArea = new CGRect(0, 0, 8.5, 14.00);
+                        flatbedUnit.ScanArea = new CGRect(0, 0, 8.5, 14.00);
                     }
                     else if (settings.PageSize == ScanPageSize.Photo)
                     {
-                        flattenedFu.ScanArea = new CGRect(0, 0, 4.00, 6.00);
+                        flatbedUnit.ScanArea = new CGRect(0, 0, 4.00, 6.00);
                     }
                     else if (settings.PageSize == ScanPageSize.Photo5by7)
                     {
-                        flattenedFu.ScanArea = new CGRect(0, 0, 5.00, 7.00);
+                        flatbedUnit.ScanArea = new CGRect(0, 0, 5.00, 7.00);
                     }
                     else
                     {
                         // "All" and other sizes use the full physical bed.
-                        flattenedFu.ScanArea = new CGRect(0, 0, flattenedFu.PhysicalSize.Width, flattenedFu.PhysicalSize.Height);
+                        flatbedUnit.ScanArea = new CGRect(0, 0, flatbedUnit.PhysicalSize.Width, flatbedUnit.PhysicalSize.Height);
                     }
 
                 }

@@ -60,7 +60,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
         private BindableCommand _firstSmartTaskCreationModalOkCmd;
         private BindableCommand _signInModalSignInCmd;
         private BindableCommand _signInModalCancelCmd;
-        private BindableCommand _signInErrorModalSignInCmd;
+        private BindableCommand _signInErrorModalRetryCmd;
         private BindableCommand _signInErrorModalCancelCmd;
         private BindableCommand _invalidRecipientsModalOkCmd;
         private BindableCommand _emptyEmailRecipientModalOkCmd;
@@ -249,12 +249,8 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
             _signInModalCancelCmd ??
             (_signInModalCancelCmd = new BindableCommand(() => { PostSignInModalCancelClick(); }));
 
-        /// <summary>
-        /// This property is named for retry, but its backing field is named for sign-in. Either
-        /// way, it runs PostSignInErrorModalRetryClick.
-        /// </summary>
         public BindableCommand SignInErrorModalRetryCmd =>
-            _signInErrorModalSignInCmd ?? (_signInErrorModalSignInCmd = new BindableCommand(() =>
+            _signInErrorModalRetryCmd ?? (_signInErrorModalRetryCmd = new BindableCommand(() =>
             {
                 PostSignInErrorModalRetryClick();
             }));
@@ -766,7 +762,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
         private bool _useCachedServiceDiscovery;
         private bool _isServiceDiscoveryFailed;
         private bool shortcutRefreshed;
-        private bool _signInErrorDuringCloudConect;
+        private bool _signInErrorDuringCloudConnect;
         private bool _isErrorDuringShortcutRefresh;
     }
 }

@@ -28,7 +28,7 @@ namespace HPCloudPhotos.PCL
         string _accessToken;
         readonly ILogHelper _logHelper;
 
-        readonly int _httpTimout = 30000; // 30 seconds
+        readonly int _httpTimeout = 30000; // 30 seconds
         string _cursor;
         bool _hasMore;
         // Whether the last listing was of folders (else of files).
@@ -147,7 +147,7 @@ namespace HPCloudPhotos.PCL
 
         public async Task<byte[]> DownloadItemAsync(CloudContent item)
         {
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             var request = Request(CommonConventionsPerServer.Singleton.DROPBOX_CONTENT_URL + "2/files/download");
             request.Headers.Add("Dropbox-API-Arg", JsonConvert.SerializeObject(new { path = item.Id }));
             var response = await _httpClient.SendAsync(request, _cts.Token);
@@ -181,7 +181,7 @@ namespace HPCloudPhotos.PCL
 
         async Task<string> PostAsync(string url, string json)
         {
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             var request = Request(url);
             if (json != null)
             {

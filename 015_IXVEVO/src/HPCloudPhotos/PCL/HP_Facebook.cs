@@ -70,7 +70,7 @@ namespace HPCloudPhotos.PCL
             }
         }
 
-        readonly int _httpTimout = 30000; // 30 seconds
+        readonly int _httpTimeout = 30000; // 30 seconds
         string _nextPageUrl = string.Empty;
         public HP_Facebook(ILogHelper logHelper = null)
         {
@@ -96,8 +96,7 @@ namespace HPCloudPhotos.PCL
                     // client id and secret, so _clientId and _clientSecret must be set before this
                     // call.
                     _appAccessToken = await GetAppAccessToken();
-                    // The user token is passed here even though the parameter is named appToken;
-                    // when me/accounts lists no entries the result is an empty string.
+                    // When me/accounts lists no entries the result is an empty string.
                     _pageAccessToken = await GetPageAccessToken(_accessToken);
                     // SignedIn only becomes true after all three token requests succeed; a failure
                     // in any of them is swallowed by the catches below, and the method then
@@ -136,7 +135,7 @@ namespace HPCloudPhotos.PCL
                 // Each request replaces _cts with a fresh 30-second source, so
                 // CancelCurrentOperation only cancels the most recent request; an earlier source
                 // is dropped without being disposed.
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
                 var resultFriendsJSON = await response.Content.ReadAsStringAsync();
                 // The body is read before the status check, so a failed response still downloads
@@ -150,7 +149,7 @@ namespace HPCloudPhotos.PCL
 
                 // Get the profile picture url
                 testUrl = "https://graph.facebook.com/" + _userId + "/picture?redirect=false&access_token=" + _accessToken + "&type=large";
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 response = await _httpClient.GetAsync(testUrl, _cts.Token);
                 var friendsResult = await response.Content.ReadAsStringAsync();
                 FacebookUserPicture userPicture = JsonConvert.DeserializeObject<FacebookUserPicture>(friendsResult);
@@ -316,7 +315,7 @@ namespace HPCloudPhotos.PCL
             {
                 // Get the specific photo
                 var testUrl = item.DownloadUrl;
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
                 var resultFriendsJSON = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -331,7 +330,7 @@ namespace HPCloudPhotos.PCL
                 testUrl += "&access_token=" + _accessToken;
 
                 // Get the specific photo
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
                 var resultFriendsJSON = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -343,7 +342,7 @@ namespace HPCloudPhotos.PCL
                 if (data.images.Count > 0)
                 {
                     // Get the image source url,  get the actual photo.
-                    _cts = new CancellationTokenSource(_httpTimout);
+                    _cts = new CancellationTokenSource(_httpTimeout);
                     // images is taken as ordered with the largest version first, so index 0 is
                     // used as the print-size photo.
                     response = await _httpClient.GetAsync(data.images[0].source, _cts.Token);
@@ -374,7 +373,7 @@ namespace HPCloudPhotos.PCL
             try
             {
                 var testUrl = "https://graph.facebook.com/me/photos?access_token=" + _accessToken + "&limit=" + pageSize;
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
 
                 var result = await response.Content.ReadAsStringAsync();
@@ -427,7 +426,7 @@ namespace HPCloudPhotos.PCL
             List<CloudContent> moreItems = new List<CloudContent>();
             try
             {
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(_nextPageUrl, _cts.Token);
                 var result = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -478,7 +477,7 @@ namespace HPCloudPhotos.PCL
             try
             {
                 var testUrl = "https://graph.facebook.com/me/albums?access_token=" + _accessToken + "&limit=" + pageSize;
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
 
                 var result = await response.Content.ReadAsStringAsync();
@@ -522,7 +521,7 @@ namespace HPCloudPhotos.PCL
             List<CloudContent> moreItems = new List<CloudContent>();
             try
             {
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(_nextPageUrl, _cts.Token);
                 var result = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -574,7 +573,7 @@ namespace HPCloudPhotos.PCL
             try
             {
                 var testUrl = "https://graph.facebook.com/" + selectedAlbum.Id + "/photos?access_token=" + _accessToken + "&limit=" + pageSize;
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
 
                 var result = await response.Content.ReadAsStringAsync();
@@ -617,7 +616,7 @@ namespace HPCloudPhotos.PCL
             List<CloudContent> moreItems = new List<CloudContent>();
             try
             {
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(_nextPageUrl, _cts.Token);
                 var result = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -666,7 +665,7 @@ namespace HPCloudPhotos.PCL
                 // Fetch enough number of items so that we could capture enough number of important items because the 
                 // "?type=photo&filter=app_2305272732&fields=id,message,object_id,type,full_picture,status_type" filter will kill the returned items from the feed. 
                 var testUrl = "https://graph.facebook.com/me/feed?access_token=" + _accessToken + "&type=photo&filter=app_2305272732&fields=id,message,object_id,type,full_picture,status_type&limit=70";  
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
 
                 var result = await response.Content.ReadAsStringAsync();
@@ -716,7 +715,7 @@ namespace HPCloudPhotos.PCL
             CloudContents.Clear();
             try
             {
-                _cts = new CancellationTokenSource(_httpTimout);
+                _cts = new CancellationTokenSource(_httpTimeout);
                 HttpResponseMessage response = await _httpClient.GetAsync(_nextPageUrl, _cts.Token);
                 var result = await response.Content.ReadAsStringAsync();
                 response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -769,7 +768,7 @@ namespace HPCloudPhotos.PCL
             testUrl += "&width=256&height=256";
 
             // Get the specific photo
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
             // The body is read as a string and then again as bytes; this relies on HttpClient
             // buffering the whole content by default.
@@ -794,7 +793,7 @@ namespace HPCloudPhotos.PCL
             var testUrl = "https://graph.facebook.com/oauth/access_token?client_id=" 
                                                 + _clientId + "&client_secret=" + _clientSecret + "&grant_type=client_credentials";
 
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
             var resultFriendsJSON = await response.Content.ReadAsStringAsync();
             response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -814,7 +813,7 @@ namespace HPCloudPhotos.PCL
             string Result = string.Empty;
 
             var testUrl = "https://graph.facebook.com/me?fields=id,name,email&access_token=" + token;
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
             var resultFriendsJSON = await response.Content.ReadAsStringAsync();
             response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check
@@ -825,13 +824,13 @@ namespace HPCloudPhotos.PCL
         /// <summary>
         /// Gets the page access token.
         /// </summary>
-        /// <param name="appToken">The app access token.</param>
+        /// <param name="userAccessToken">The user access token.</param>
         /// <returns>A page access token.</returns>
-        async Task<string> GetPageAccessToken(string appToken)
+        async Task<string> GetPageAccessToken(string userAccessToken)
         {
             string pageToken = string.Empty;
-            var testUrl = "https://graph.facebook.com/me/accounts?access_token=" + appToken;
-            _cts = new CancellationTokenSource(_httpTimout);
+            var testUrl = "https://graph.facebook.com/me/accounts?access_token=" + userAccessToken;
+            _cts = new CancellationTokenSource(_httpTimeout);
             HttpResponseMessage response = await _httpClient.GetAsync(testUrl, _cts.Token);
             var resultFriendsJSON = await response.Content.ReadAsStringAsync();
             response.EnsureSuccessStatusCode(); //response.IsSuccessStatusCode for a boolean check

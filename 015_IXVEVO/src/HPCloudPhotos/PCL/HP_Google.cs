@@ -38,7 +38,7 @@ namespace HPCloudPhotos.PCL
         string _accessToken;
         readonly ILogHelper _logHelper;
 
-        readonly int _httpTimout = 30000; // 30 seconds
+        readonly int _httpTimeout = 30000; // 30 seconds
         string _nextPageToken;
         // Lists the next page of the last listing from its page token.
         Func<string, Task<List<CloudContent>>> _listNextPage;
@@ -187,7 +187,7 @@ namespace HPCloudPhotos.PCL
 
         public async Task<byte[]> DownloadItemAsync(CloudContent item)
         {
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             var response = await _httpClient.SendAsync(Request(HttpMethod.Get, item.DownloadUrl), _cts.Token);
             response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsByteArrayAsync();
@@ -223,7 +223,7 @@ namespace HPCloudPhotos.PCL
 
         async Task<List<CloudContent>> GetPhotosAsync(string path, string search)
         {
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             var request = Request(search == null ? HttpMethod.Get : HttpMethod.Post, Url(path));
             if (search != null)
             {
@@ -276,7 +276,7 @@ namespace HPCloudPhotos.PCL
 
         async Task<string> GetStringAsync(string url)
         {
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             var response = await _httpClient.SendAsync(Request(HttpMethod.Get, url), _cts.Token);
             var result = await response.Content.ReadAsStringAsync();
             response.EnsureSuccessStatusCode();
@@ -285,7 +285,7 @@ namespace HPCloudPhotos.PCL
 
         async Task<byte[]> GetBytesAsync(string url)
         {
-            _cts = new CancellationTokenSource(_httpTimout);
+            _cts = new CancellationTokenSource(_httpTimeout);
             var response = await _httpClient.SendAsync(Request(HttpMethod.Get, url), _cts.Token);
             response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsByteArrayAsync();

@@ -53,7 +53,7 @@ namespace HPCloudPhotos.PCL
 		/// request creates a new CancellationTokenSource, so the timeout applies per request, not
 		/// to the whole operation.
 		/// </summary>
-		private readonly int _httpTimout = 30000;
+		private readonly int _httpTimeout = 30000;
 		public List<CloudContent> CloudContents { get; } = new List<CloudContent>();
 		private string _nextPageUrl = "";
 
@@ -101,7 +101,7 @@ namespace HPCloudPhotos.PCL
 			if (SignedIn)
 			{
 				string url = "https://api.instagram.com/v1/users/self/?access_token=" + _accessToken;
-				_cts = new CancellationTokenSource(_httpTimout);
+				_cts = new CancellationTokenSource(_httpTimeout);
 				HttpResponseMessage response = await _httpClient.GetAsync(url, _cts.Token);
 				var json = await response.Content.ReadAsStringAsync();
 				response.EnsureSuccessStatusCode();
@@ -113,7 +113,7 @@ namespace HPCloudPhotos.PCL
 				var userName = selfData.data.full_name;
 				var picture = selfData.data.profile_picture;
 
-				_cts = new CancellationTokenSource(_httpTimout);
+				_cts = new CancellationTokenSource(_httpTimeout);
 				response = await _httpClient.GetAsync(picture, _cts.Token);
 				response.EnsureSuccessStatusCode();
 
@@ -182,7 +182,7 @@ namespace HPCloudPhotos.PCL
 			// Each call requests the first page again and replaces what CloudContents held with
 			// it. The pageSize value goes straight into the count query parameter.
 			string url = "https://api.instagram.com/v1/users/self/media/recent/?access_token=" + _accessToken + "&count=" + pageSize;
-			_cts = new CancellationTokenSource(_httpTimout);
+			_cts = new CancellationTokenSource(_httpTimeout);
 			HttpResponseMessage response = await _httpClient.GetAsync(url, _cts.Token);
 			var json = await response.Content.ReadAsStringAsync();
 			response.EnsureSuccessStatusCode();
@@ -233,7 +233,7 @@ namespace HPCloudPhotos.PCL
 
 			try
 			{
-				_cts = new CancellationTokenSource(_httpTimout);
+				_cts = new CancellationTokenSource(_httpTimeout);
 				HttpResponseMessage response = await _httpClient.GetAsync(_nextPageUrl, _cts.Token);
 				var json = await response.Content.ReadAsStringAsync();
 				response.EnsureSuccessStatusCode();
@@ -296,7 +296,7 @@ namespace HPCloudPhotos.PCL
 		/// </summary>
 		private async Task<byte[]> GetThumbnail(string url)
 		{
-			_cts = new CancellationTokenSource(_httpTimout);
+			_cts = new CancellationTokenSource(_httpTimeout);
 			HttpResponseMessage response = await _httpClient.GetAsync(url, _cts.Token);
 			var json = await response.Content.ReadAsStringAsync();
 			response.EnsureSuccessStatusCode();
@@ -473,11 +473,8 @@ namespace HPCloudPhotos.PCL
 		[JsonProperty("x")]
 		public double x { get; set; }
 
-		/// <summary>
-		/// The JSON field "y" is mapped to the property named i.
-		/// </summary>
 		[JsonProperty("y")]
-		public double i { get; set; }
+		public double y { get; set; }
 	}
 
 	public class InstaUserInPhoto

@@ -28,7 +28,7 @@ namespace IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses
         /// This guards only SaveAllOptinSettings, so two batches cannot interleave their individual
         /// saves and tracking.
         /// </summary>
-        private readonly SemaphoreSlim _saveAllSemahore = new SemaphoreSlim(1);
+        private readonly SemaphoreSlim _saveAllSemaphore = new SemaphoreSlim(1);
         /// <summary>
         /// It holds the last value SaveAppUsageDataOptinSetting wrote successfully, as "True" or
         /// "False". It is never read back from the file.
@@ -335,7 +335,7 @@ namespace IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses
         /// Saves only the arguments that are non-null, so a null argument means "leave as stored".
         /// It returns true unless one of the tracked saves returns false. The printer-based
         /// tracking result is ignored and never affects the return value. This method holds
-        /// _saveAllSemahore while each inner save takes _optIntSemaphore. Because these are two
+        /// _saveAllSemaphore while each inner save takes _optIntSemaphore. Because these are two
         /// different semaphores, the nesting does not block itself.
         /// </summary>
         public async Task<bool> SaveAllOptinSettings(bool? webServicesOptIn = null, bool? printerRegistrationOptIn = null, bool? virtualAlertsPromoOptIn = null, bool? appUsageDataOptIn = null, bool? printerBasedUsageTrackingOptIn = null, bool? alpacaCallResult = null)
@@ -349,7 +349,7 @@ namespace IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses
 
             if (_appSettings != null)
             {
-                await _saveAllSemahore.WaitAsync();
+                await _saveAllSemaphore.WaitAsync();
 
                 try
                 {
@@ -445,7 +445,7 @@ namespace IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses
                 }
                 finally
                 {
-                    _saveAllSemahore.Release();
+                    _saveAllSemaphore.Release();
                 }
             }
 
@@ -749,10 +749,10 @@ namespace IXVEVO.ExtensionsVm.PrinterControlContentVm.DataClasses
 
             try
             {
-                Setting scanSaveCompleteValueSettng = await _appSettings.GetAppSetting(AppSettingsXml, "ScanSaveCompleteValue"); // null if doesnt exist
-                if (scanSaveCompleteValueSettng != null)
+                Setting scanSaveCompleteValueSetting = await _appSettings.GetAppSetting(AppSettingsXml, "ScanSaveCompleteValue"); // null if doesnt exist
+                if (scanSaveCompleteValueSetting != null)
                 {
-                    value = Convert.ToInt32(scanSaveCompleteValueSettng.SettingValue);
+                    value = Convert.ToInt32(scanSaveCompleteValueSetting.SettingValue);
                 }
 
                 // A missing setting leaves -1. Clamping to 0 makes the first increment store 1,

@@ -102,8 +102,8 @@ namespace IXVEVO.ExtensionsVm.SmartTasks.Utils
             }
 
             logger?.LogEnter();
-            var httpForSMarttasksSvc = httpProviderFactory.Invoke();
-            httpForSMarttasksSvc.Logger = logger;
+            var httpForSmartTasksSvc = httpProviderFactory.Invoke();
+            httpForSmartTasksSvc.Logger = logger;
             var httpForTokenSvc = httpProviderFactory.Invoke();
             httpForTokenSvc.Logger = logger;
 
@@ -116,12 +116,12 @@ namespace IXVEVO.ExtensionsVm.SmartTasks.Utils
             _resourceInstance = ResourceModule.GetRegisteredInstance(ResourceModuleId.SmartTasks);
             _appSettings = appSettings;
 
-            _smartTaskHelper = new SmartTaskHelper(httpForSMarttasksSvc, httpForTokenSvc, httpForResourceDownloader, sysUtil, fileSystem, logger);
+            _smartTaskHelper = new SmartTaskHelper(httpForSmartTasksSvc, httpForTokenSvc, httpForResourceDownloader, sysUtil, fileSystem, logger);
             Shortcuts = new ObservableCollection<ShortcutViewModel>();
             // Must come after the helper is made, because the job and session managers take their
             // clients from it.
             _smartTaskJobManager = new SmartTaskJobManager(_smartTaskHelper.TenzingSwaggerClient, TENZING_VERSION, logger);
-            _smartTaskSessionManager = new SmartTaskSessionManager(httpForSMarttasksSvc, _smartTaskHelper.SessionSwaggerClient, logger);
+            _smartTaskSessionManager = new SmartTaskSessionManager(httpForSmartTasksSvc, _smartTaskHelper.SessionSwaggerClient, logger);
 
             // The picker lists are built after _resourceInstance is set, because their
             // localization reads from it.
