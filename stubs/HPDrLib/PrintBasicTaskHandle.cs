@@ -1,4 +1,4 @@
-// Stand-in for the vendor's print driver library (IXVEVO.HPDrLib): a print task of the driver (no members used yet).
+// Stand-in for the vendor's print driver library (IXVEVO.HPDrLib): a print task of the driver (no members used).
 namespace IXVEVO.HPDrLib
 {
     public class PrintBasicTaskHandle

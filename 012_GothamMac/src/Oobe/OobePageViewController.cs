@@ -12,7 +12,7 @@ using IXVEVO.ExtensionsVm.OwsContentVm;
 namespace Oobe
 {
     /// <summary>
-    /// The base of the setup pages the first commit has no view of: each is built in code over its
+    /// The base of the setup pages that have no view of their own: each is built in code over its
     /// page's view model. A label, button or wizard button follows the view model property it shows,
     /// an alert shows when its flag turns on, and the page starts (Initialize) each time it shows.
     /// The wizard's Cancel asks for the cancel confirmation, whose answer goes to the view model.

@@ -8,7 +8,7 @@ using HPResourceInstance.Abstractions;
 namespace IXVEVO.ExtensionsVm.OobeSetup
 {
     /// <summary>
-    /// The base of the setup pages' view models the first commit lacks: each takes the wizard's
+    /// The base of the setup pages' view models that have no class of their own: each takes the wizard's
     /// arguments and setup helper once a run (FirstTimeInit), shows the wizard's title bar and asks
     /// before cancelling.
     /// </summary>
