@@ -407,7 +407,7 @@ namespace IXVEVO.SetupUtils
 
             if (args.Device == null) { return; }
 
-            //  Fix for defect HPPS-31175 [FC_16.3_dsk][SSID_SSP] Ignoring/note adding phone-as-a-printer (PhasAPrinter) device to the cache 
+            //  Ignoring/not adding phone-as-a-printer (PhasAPrinter) device to the cache 
             var discoveredDevice = args.Device.AsSmartAppDeviceDataContract();
             // Devices with neither a network nor a USB connection are dropped, unless they
             // broadcast a setup access point.

@@ -55,7 +55,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
            
         }
 
-        //#4330686 - Allow user to start up the print experience from any destination.
+        // Allow user to start up the print experience from any destination.
         private void PrintHandler()
         {
             this._logger.LogEnter();
@@ -95,7 +95,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             {
                 pageType = printDocCmd.CommandPageType;
             }
-            else if(this._oobeSetupHelper.CurrentDevice?.IsRemotePrinter == true ) //#4094046 - Separate for PrinterType 4094046
+            else if(this._oobeSetupHelper.CurrentDevice?.IsRemotePrinter == true ) // Separate for PrinterType
             {
                 pageType = PageId.FilePickerIppPreview;
             }
@@ -125,7 +125,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
             // notification is raised for the recomputed value.
             get
             {
-                //fix for defect #2959715 ...enhance logic to show the correct printer name 
+                // enhance logic to show the correct printer name 
                 if (this._oobeSetupHelper.CurrentDevice != null)
                 {
                     // An empty display name falls back to the model name. The current device comes
@@ -258,7 +258,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                         CommandPageType = PageId.PrintChooseSource
                     };
 
-                    if (this._oobeSetupHelper.CurrentDevice?.IsRemotePrinter == true) //#4094046 - Separate for PrinterType 4094046
+                    if (this._oobeSetupHelper.CurrentDevice?.IsRemotePrinter == true) // Separate for PrinterType
                     {
                         this._oobeSetupHelper.PrintPhotoDocCmd = new GenericCommand("PrintDocumentIppPreview", new Dictionary<string, string>())
                         {
@@ -312,7 +312,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                     // user was canceling and then chose to finish setup on home page, reach OOBE congrats page via unsave/exit OOBE, show congrats page
                     GoHomeNeeded = true;
                 }
-                //#4220441 - Select 'Manage Devices' from FirstTime Internet connected
+                // Select 'Manage Devices' from FirstTime Internet connected
                 //Going to home page is wrong when user is setting up OOBE from Manage Devices page
                 else if (this._oobeSetupHelper.CurrentState == OobeProgressStates.Congrats)
                 {

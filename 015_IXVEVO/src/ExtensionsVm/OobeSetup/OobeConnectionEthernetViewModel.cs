@@ -159,7 +159,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
 
             ExtensionEventArgs = this._oobeArgs;
 
-            //bug 4055311 : to make the help overlay dismissable
+            // to make the help overlay dismissable
             HelperObject = this._oobeSetupHelper;
             // The resources must be obtained here, because Initialize reads the header string from
             // this instance and would throw on null.

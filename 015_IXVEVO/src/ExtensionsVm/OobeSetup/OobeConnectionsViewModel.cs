@@ -1039,7 +1039,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                         {
                             _oobeSetupHelper.CurrentState = OobeProgressStates.AwcFailWrongCred;
                             CurrentProgressState = OobeSetupHelper.ConnectionPageStates.End;
-                            //return where the singleSsid requires a security key(bci issue: HPP 1921)
+                            //return where the singleSsid requires a security key
                             await AsyncUiContext.Default.ExecuteOnUiThread(() =>
                             {
                                 _oobeSetupHelper.GoToPage(PageId.OobePrinterNetwork, _oobeArgs);
@@ -1094,7 +1094,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                             _oobeSetupHelper.CurrentState = OobeProgressStates.AwcFailWrongCred;
                             CurrentProgressState = OobeSetupHelper.ConnectionPageStates.End;
 
-                            //return where the singleSsid requires a passowrd(bci issue)
+                            //return where the singleSsid requires a passowrd
                             await AsyncUiContext.Default.ExecuteOnUiThread(() =>
                             {
                                 _oobeSetupHelper.GoToPage(PageId.OobePrinterNetwork, _oobeArgs);
@@ -1127,7 +1127,7 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                             _oobeSetupHelper.CurrentState = OobeProgressStates.AwcFailWrongCred;
                             CurrentProgressState = OobeSetupHelper.ConnectionPageStates.End;
 
-                            //return where the singleSsid requires a passowrd(bci issue)
+                            //return where the singleSsid requires a passowrd
                             await AsyncUiContext.Default.ExecuteOnUiThread(() =>
                             {
                                 _oobeSetupHelper.GoToPage(PageId.OobePrinterNetwork, _oobeArgs);

@@ -375,17 +375,14 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                     _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: Enter ScannerAddedEvent ");
                     ICScannerDevice scanner = e?.Scanner;
 
-                    // Related to new Bug ID: #13786672
                     _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: ScannerAddedEvent " + scanner?.Name);
 
                     if (scanner != null && _device != null)
                     {
-                        // Related to new Bug ID: #13786672
                         _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: ScannerAddedEvent scanner " + scanner?.ToString());
                         // Every reported scanner is kept in the list, whether or not it matches
                         // the target device.
                         _scannerList.Add(scanner);
-                        // Related to new Bug ID: #13786672
                         _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: ScannerAddedEvent scannerlist " + _scannerList?.ToString());
                         _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: ScannerAddedEvent Device " + _device?.ToString());
 
@@ -400,13 +397,11 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
 
                             _selectedScanner = scanner;
 
-                            // Related to new Bug ID: #13786672
                             _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: Successfully discovered scanner & Selected Scanner " + _selectedScanner.Name);
 
                             // The delegate has to be attached before a session is requested, or
                             // the session and functional unit callbacks are never received.
                             _selectedScanner.Delegate = GetDelegateForScanner();
-                            // Related to new Bug ID: #13786672
                             _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: ScannerAddedEvent, Exit Selection");
                         }
                         else
@@ -429,7 +424,6 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                     if (scanner != null)
                     {
                         _scannerList?.Remove(scanner);
-                        // Related to new Bug ID: #13786672
                         _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: ScannerRemovedEvent - scanner Removed from _scannerList");
 
                     }
@@ -480,7 +474,6 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
 
             _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan:InitializeScanner(), _selectScanner =  " + (_selectedScanner == null ? "null" : _selectedScanner.Name));
             _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan:InitializeScanner(), SourceViewModel.ScanAvailable =  " + SourceViewModel.ScanAvailable.ToString());
-            // Related to new Bug ID: #13786672
             if (_selectedScanner == null && SourceViewModel.ScanAvailable)
             {
                 _logger?.LogError($"UsbScan:InitializeScanner(), Timed-out waiting for the _selectedScanner to be discovered.");
@@ -793,7 +786,7 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
 
                             ICScannerFunctionalUnitDocumentFeeder adfFu = fu as ICScannerFunctionalUnitDocumentFeeder;
 
-                            //Bug fix - 14180918 - Orbital: Mobile: Scan: Still Scanning Message with blank screen when doing scan from empty ADF on 5955
+                            // No Scanning message over a blank screen when scanning from an empty ADF
                             if (adfFu == null || (adfFu != null && adfFu.DocumentLoaded))
                             {
                                 _shellTitleBar?.DisableNavigation(true);
@@ -1030,7 +1023,7 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
 
                 var extensionNavParamUsb = new ScanCaptureNavParms(CurrentFlowEnum.Scan);
                 extensionNavParamUsb.IsPhoto = (SettingsViewModel.Settings.Content == PageContent.Photo);
-                //Part of Bug Fix -14541177-iOS-Aurora&Gd250: Newly-captured photos are not part of doc extraction when the option to do so is selected
+                // Newly captured photos are part of doc extraction when the option to do so is selected
                 if (_imageObjectManager.NewImageAvailable && IsFlatBed)
                 {
                     _shellTitleBar?.NavigateTo(PageId.DocExtract, extensionNavParamUsb);
@@ -1093,12 +1086,10 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
         private MacScannerDelegate GetDelegateForScanner()
         {
             //To get list of external scanners
-            // Related to new Bug ID: #13786672
             _logger?.LogInfo(LogLevel.CONSOLE, $"MacScanViewModel : Enter GetDelegateForScanner");
             MacScannerDelegate scannerDelegate = new MacScannerDelegate(_resourceInstance, _logger);
             scannerDelegate.DidSelectFunctionUnitEvent += (Delegate, arg) =>
             {
-                // Related to new Bug ID: #13786672
                 _logger?.LogInfo(LogLevel.CONSOLE, $"MacScanViewModel : Enter DidSelectFunctionUnitEvent");
                 _logger?.LogEnter($"UsbScan: scannerDelegate.DidSelectFunctionUnitEvent");
                 try
@@ -1108,7 +1099,6 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                     if (_selectedScanner != null)
                     {
                         List<string> PageSizeList;
-                        // Related to new Bug ID: #13786672
                         _logger?.LogInfo(LogLevel.CONSOLE, $"MacScanViewModel :  DidSelectFunctionUnitEvent Scanner" + _selectedScanner.Name);
                         var osVersion = NSProcessInfo.ProcessInfo.OperatingSystemVersion;
                         _logger?.LogInfo(LogLevel.CONSOLE, $"UsbScan: Selected FU for " + _selectedScanner.Name);
@@ -1237,7 +1227,7 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                             PageSizeList = new List<string>() { GetString("PageSizeAll"),GetString("PageSizeLetter"),GetString("PageSizeA4"),
                                 GetString("PageSizeLegal"),GetString("PageSize4by6"),GetString("PageSize5by7")};
 
-                            //Bug Fix - 14180918 - Orbital: Mobile: Scan: Still Scanning Message with blank screen when doing scan from empty ADF on 5955
+                            // No Scanning message over a blank screen when scanning from an empty ADF
                             if (fuType == ICScannerFunctionalUnitType.DocumentFeeder)
                             {
                                 if (osVersion.Major == 10 && osVersion.Minor < 15)
@@ -1489,7 +1479,7 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                     _logger?.LogException($"scannerDelegate.ScanCompleteEvent", ex);
                 }
             };
-            // Related to Bug ID: 13849823 Unable to scan from photo area in mac USB
+            // Scanning from the photo area over USB
             // Solution: To find out if overview scan is completed or not and also Added 'AcknowledgeStatus' event
             scannerDelegate.OverviewScanCompleteEvent += (Delegate, arg) =>
             {
@@ -1509,10 +1499,10 @@ namespace IXVEVO.ExtensionsVm.ScanCapture
                         destination.AddImage(fu.OverviewImage, (CGImageDestinationOptions)null);
                         destination.Close();
 
-                        //Part of bug - 14371928 - MAC ORB - RED-5189 â Scan PDF file is just one page but Guided page states: Reviewing Page 1 of 2 (pages).
+                        // A one-page scan PDF is reviewed as page 1 of 1, not of 2
                         ScanCount++;
 
-                        //Part of bug - 14465301 - Orbital: Mac: Scan: Photo with photo optimizer option enabled is saved as landscape instead of portrait
+                        // A photo scanned with the photo optimizer is saved as portrait, not landscape
                         PreviewScan = new CapturedImage(newFileName, (int)fu.OverviewImage.Width, (int)fu.OverviewImage.Height, (int)fu.Resolution);
                     }
                 }
