@@ -147,8 +147,7 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 		{
 			int width = (int)Math.Floor((float)(mediasize.Width * MAX_PRINTDPI + 500) / 1000);
 			int height = (int)Math.Floor((float)(mediasize.Height * MAX_PRINTDPI + 500) / 1000);
-			RectSizeF newManualSize = new RectSizeF(width, height);
-			return newManualSize;
+			return new RectSizeF(width, height);
 		}
 
 		async Task LoadBitmap(RectSize limit, bool asLandscape, bool rotateWithHolder,bool isPreview, bool isBorderless, bool isCropped = false, bool IsRoll = false)

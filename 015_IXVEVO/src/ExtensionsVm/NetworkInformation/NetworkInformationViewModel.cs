@@ -268,9 +268,7 @@ namespace IXVEVO.ExtensionsVm.NetworkInformation
 
         public bool NextButtonHandler()
         {
-            bool nextBackHandled = false;
-
-            return nextBackHandled;
+            return false;
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
     /// </summary>
     static Dictionary<uint, uint> StatusButtons = new Dictionary<uint, uint>
     {
-      { 30001, (uint)0 }, // eRemotePrintNoActivity
+      { 30001, 0 }, // eRemotePrintNoActivity
       { 30002, 2 },       // eRemotePrintError
       { 30003, 1 },       // eRemotePrintProcessing
       { 30004, 2 },       // eRemotePrintSuccessful

@@ -193,7 +193,7 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
 			string funcName = "ActivityCenter.LoadConnectedRremoteJobData: ";
             // Selection is remembered by EntryID, not by index, because the list is rebuilt from
             // storage and positions can change; 0 means nothing to restore.
-            uint selectedEntryID = LastSelectedItem != null ? (uint)LastSelectedItem.EntryID : (uint)0;
+            uint selectedEntryID = LastSelectedItem != null ? LastSelectedItem.EntryID : 0;
             int selectedIndex = -1;
 
 			this.WaitingForData = true;
@@ -292,7 +292,7 @@ namespace IXVEVO.ExtensionsVm.RemotePrintAC
                         Logger?.LogInfo(LogLevel.Info, string.Format("changed"));
                         //used to remember which card was selected and re-select after the data is updated
                         ActivityViewRec lastSelectedItem = null;
-                        uint lastSelectedEntryID = LastSelectedItem != null ? (uint)LastSelectedItem.EntryID : (uint)0;
+                        uint lastSelectedEntryID = LastSelectedItem != null ? LastSelectedItem.EntryID : 0;
                         // Index is cleared before the list is rebuilt so the setter does not touch
                         // a display flag on a card about to be discarded.
                         LastSelectedIndex = -1;

@@ -93,7 +93,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
         public string SelectedPrintColor
         {
             get => _shortcutsManager.ColorCollectionDict.FirstOrDefault(t => (int)t.Value == (int)SelectedShortcutDestinations.Print.Color).Key;
-            set => SelectedShortcutDestinations.Print.Color = (PrintConfigColor)(int)_shortcutsManager.ColorCollectionDict[value];
+            set => SelectedShortcutDestinations.Print.Color = (PrintConfigColor)_shortcutsManager.ColorCollectionDict[value];
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
         public string SelectedPrintDuplex
         {
             get => _shortcutsManager.DuplexCollectionDict.FirstOrDefault(t => (int)t.Value == (int)SelectedShortcutDestinations.Print.Duplex).Key;
-            set => SelectedShortcutDestinations.Print.Duplex = (PrintConfigPrintDuplex)(int)_shortcutsManager.DuplexCollectionDict[value];
+            set => SelectedShortcutDestinations.Print.Duplex = (PrintConfigPrintDuplex)_shortcutsManager.DuplexCollectionDict[value];
         }
 
         /// <summary>

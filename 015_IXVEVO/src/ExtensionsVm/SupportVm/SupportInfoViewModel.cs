@@ -880,8 +880,7 @@ private static string FindKeyFromHeaderIgnoreCase(IHttpResponseMessage resp, str
 	if(locationHeader.Key == null)		// See if we find a header case-insensitively that matches the key
 		return null;
 	    
-	var retVal = locationHeader.Value;
-	return retVal;
+	return locationHeader.Value;
 }
 	}
 }

@@ -74,19 +74,19 @@ namespace IXVEVO.Pepper.OSX
                     // The orientation type maps to a rotation in degrees: 0 to 0, 1 to 90, 2 to
                     // 180 and 3 to 270. Any other value falls back to 0. Only the first
                     // orientation and the first class in the result are read.
-                    if (0 == (ulong)(long)result.Orientations[0].Type)
+                    if (result.Orientations[0].Type == PPDocumentOrientationEnum.Standard)
                     {
                         angle = 0;
                     }
-                    else if (3 == (ulong)(long)result.Orientations[0].Type)
+                    else if (result.Orientations[0].Type == PPDocumentOrientationEnum.Clockwise90)
                     {
                         angle = 270;
                     }
-                    else if (2 == (ulong)(long)result.Orientations[0].Type)
+                    else if (result.Orientations[0].Type == PPDocumentOrientationEnum.ReverseStandard)
                     {
                         angle = 180;
                     }
-                    else if (1 == (ulong)(long)result.Orientations[0].Type)
+                    else if (result.Orientations[0].Type == PPDocumentOrientationEnum.CounterClockwise90)
                     {
                         angle = 90;
                     }
