@@ -1,4 +1,4 @@
-// Stand-in for the macOS frameworks that 016's definitions import but take nothing from.
+// Stand-in for the macOS frameworks that the diagnostics kit's definitions (src/MacPSDrBindingLib) import but take nothing from.
 namespace JavaScriptCore
 {
 }
