@@ -45,7 +45,7 @@ namespace AppKit
             _threadId = Environment.CurrentManagedThreadId;
             _busy = 0;
             _operations = 0;
-            SetSynchronizationContext(this);
+            SetSynchronizationContext(new RunContext(this));
             try
             {
                 Add(first);
@@ -96,6 +96,7 @@ namespace AppKit
             var answered = Stopwatch.StartNew();
             var completed = ThreadPool.CompletedWorkItemCount;
             string seen = null;
+            var wasWaiting = false;
             while (IsRunning && waited.Elapsed < atMost)
             {
                 if (ThreadPool.PendingWorkItemCount > 0 || ThreadPool.CompletedWorkItemCount != completed)
@@ -108,6 +109,12 @@ namespace AppKit
                     answered.Restart();
                 }
                 var waiting = _operations > 0;
+                if (waiting != wasWaiting)
+                {
+                    // The screen counts as steady only from the last change of what the loop waits on.
+                    wasWaiting = waiting;
+                    steady.Restart();
+                }
                 var quiet = waiting ? 3000 : 150;
                 if (Volatile.Read(ref _busy) == 0 && answered.ElapsedMilliseconds >= 150 && _sinceActivity.ElapsedMilliseconds >= quiet && (waiting || poolQuiet.ElapsedMilliseconds >= quiet))
                 {
@@ -234,6 +241,55 @@ namespace AppKit
         public override SynchronizationContext CreateCopy()
         {
             return this;
+        }
+
+        /// <summary>
+        /// The loop's context in one run. It counts only the operations that run begins, so that an async
+        /// void handler begun in an earlier run does not take one off this run's count when it ends.
+        /// </summary>
+        private class RunContext : SynchronizationContext
+        {
+            private readonly MainThreadLoop _loop;
+            private readonly int _generation;
+
+            public RunContext(MainThreadLoop loop)
+            {
+                _loop = loop;
+                _generation = loop.Generation;
+            }
+
+            private bool InItsRun => _loop.Generation == _generation;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                _loop.Post(d, state);
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                _loop.Send(d, state);
+            }
+
+            public override void OperationStarted()
+            {
+                if (InItsRun)
+                {
+                    _loop.OperationStarted();
+                }
+            }
+
+            public override void OperationCompleted()
+            {
+                if (InItsRun)
+                {
+                    _loop.OperationCompleted();
+                }
+            }
+
+            public override SynchronizationContext CreateCopy()
+            {
+                return this;
+            }
         }
 
         /// <summary>
