@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace AppKit
 {
-    internal class MainThreadLoop : SynchronizationContext
+    internal class MainThreadLoop
     {
         private BlockingCollection<Action> _queue;
         private int _threadId;
@@ -39,13 +39,13 @@ namespace AppKit
         /// </summary>
         public void Run(Action first)
         {
-            var previous = Current;
+            var previous = SynchronizationContext.Current;
             _queue = new BlockingCollection<Action>();
             Generation++;
             _threadId = Environment.CurrentManagedThreadId;
             _busy = 0;
             _operations = 0;
-            SetSynchronizationContext(new RunContext(this));
+            SynchronizationContext.SetSynchronizationContext(new RunContext(this));
             try
             {
                 Add(first);
@@ -71,7 +71,7 @@ namespace AppKit
             }
             finally
             {
-                SetSynchronizationContext(previous);
+                SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
 
@@ -216,31 +216,16 @@ namespace AppKit
             }
         }
 
-        public override void Post(SendOrPostCallback d, object state)
-        {
-            Post(() => d(state));
-        }
-
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            Send(() => d(state));
-        }
-
-        public override void OperationStarted()
+        public void OperationStarted()
         {
             Interlocked.Increment(ref _operations);
             _sinceActivity.Restart();
         }
 
-        public override void OperationCompleted()
+        public void OperationCompleted()
         {
             Interlocked.Decrement(ref _operations);
             _sinceActivity.Restart();
-        }
-
-        public override SynchronizationContext CreateCopy()
-        {
-            return this;
         }
 
         /// <summary>
@@ -262,12 +247,12 @@ namespace AppKit
 
             public override void Post(SendOrPostCallback d, object state)
             {
-                _loop.Post(d, state);
+                _loop.Post(() => d(state));
             }
 
             public override void Send(SendOrPostCallback d, object state)
             {
-                _loop.Send(d, state);
+                _loop.Send(() => d(state));
             }
 
             public override void OperationStarted()
