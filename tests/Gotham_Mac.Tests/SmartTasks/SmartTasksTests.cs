@@ -106,11 +106,12 @@ namespace Gotham_Mac.Tests.SmartTasks
             {
                 var sorted = Screen.Run(SignedIn("sort@example.com", ("Apples", Email("ann@example.com")), ("Bananas", Email("bob@example.com"))),
                     "click Smart Tasks", "show", "click SortBtn", "click Name (Z to A)", "show").Split("window ");
-                var restored = Screen.Run(SignedIn("sort@example.com"), "click Smart Tasks", "show");
+                var restored = Screen.Run(SignedIn("sort@example.com"), "click Smart Tasks", "show", "click SortBtn", "click Oldest first", "show").Split("window ");
 
                 Assert.True(sorted[1].IndexOf("\"Apples\"") < sorted[1].IndexOf("\"Bananas\""));
                 Assert.True(sorted[2].IndexOf("\"Bananas\"") < sorted[2].IndexOf("\"Apples\""));
-                Assert.True(restored.IndexOf("\"Bananas\"") < restored.IndexOf("\"Apples\""));
+                Assert.True(restored[1].IndexOf("\"Bananas\"") < restored[1].IndexOf("\"Apples\""));
+                Assert.True(restored[2].IndexOf("\"Apples\"") < restored[2].IndexOf("\"Bananas\""));
             }
             finally
             {

@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using IXVEVO.ActionCenterVm.DataStructures;
+using IXVEVO.CoreVm;
+using IXVEVO.ExtensionsVm.ActionCenter;
+using IXVEVO.ExtensionsVm.ActionCenter.Ui;
 using IXVEVO.ExtensionViewModels.CommonUi;
 using IXVEVO.Jarvis.DeviceSvcs;
 using Xunit;
@@ -75,6 +80,28 @@ namespace Gotham_Mac.Tests.Support
             finally
             {
                 Screen.Run("choose Printers " + NetworkPrinter);
+                ForgetAlerts();
+            }
+        }
+
+        [Fact]
+        public async Task AReloadKeepsTheSelectedAlertHighlightedAndAHelpLinkNeedsNoPrinter()
+        {
+            try
+            {
+                Screen.Run("click PrinterSettings", "click ActionCenter");
+                var vm = new ActionCenterViewModel(AppDelegate.DeviceManager, new StandInDeviceStatus((StandInDeviceManager)AppDelegate.DeviceManager),
+                    AppDelegate.ConnectionHelper, AppDelegate.FileSystem, AppDelegate.SystemUtilities.SystemInfo, AppDelegate.AppSettings, null);
+                vm.CurrentDevice = (SmartAppDeviceDataContract)AppDelegate.DeviceManager.SelectedItem;
+                await vm.LoadAlertData();
+                await vm.LoadAlertData();
+
+                Assert.Equal((uint)ActionViewRec.UserViewUpdatesEnum.ShowAsSelected, vm.ActionCenterList[0].DisplayFlags & (uint)ActionViewRec.UserViewUpdatesEnum.ShowAsSelected);
+                var url = await OnlineHelpHelper.GetBitTriggerURL(null, AppDelegate.SystemUtilities.SystemInfo, AppDelegate.AppSettings, vm.ActionCenterList[0].IORef);
+                Assert.Contains("StringID=" + vm.ActionCenterList[0].IORef, url);
+            }
+            finally
+            {
                 ForgetAlerts();
             }
         }

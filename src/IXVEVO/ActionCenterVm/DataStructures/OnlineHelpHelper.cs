@@ -472,11 +472,10 @@ namespace IXVEVO.ActionCenterVm.DataStructures
 				urlParms["cc"] = osCountry;
 				urlParms["lc"] = appLang;
 
-				// These helpers run before the deviceInfo null check below and need a non-null
-				// deviceInfo.
-				urlParms["BTMCode"] = GetBTMCodes(deviceInfo, bTestMode);
-				urlParms["ConsumableLabelCode"] = GetLabelCodes(deviceInfo, bTestMode);
-				urlParms["ConsumableSelectabilityNumber"] = GetSelectabilityNumbers(deviceInfo, bTestMode);
+				// These helpers need a non-null deviceInfo; without one the lists are empty.
+				urlParms["BTMCode"] = deviceInfo != null ? GetBTMCodes(deviceInfo, bTestMode) : string.Empty;
+				urlParms["ConsumableLabelCode"] = deviceInfo != null ? GetLabelCodes(deviceInfo, bTestMode) : string.Empty;
+				urlParms["ConsumableSelectabilityNumber"] = deviceInfo != null ? GetSelectabilityNumbers(deviceInfo, bTestMode) : string.Empty;
 
 				if (deviceInfo != null)
                 {

@@ -117,7 +117,9 @@ namespace IXVEVO.ExtensionsVm.ActionCenter
                 {
                     int oldSelectedIndex = _lastSelectedIndex;
 
-                    if (SetProperty(ref this._lastSelectedIndex, value))
+                    // The same index is applied again, as a reload rebuilds the rows without
+                    // the highlight.
+                    if (SetProperty(ref this._lastSelectedIndex, value) || oldSelectedIndex == value)
                     {
                         if (oldSelectedIndex >= 0 && oldSelectedIndex < this.ActionCenterList.Count)
                         {

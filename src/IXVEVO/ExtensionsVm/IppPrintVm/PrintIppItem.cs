@@ -291,15 +291,17 @@ namespace IXVEVO.ExtensionsVm.IppPrintVm
 			}
 			//code to create image format for photosize based on A4page margin points and resizing the pic if the wxh of pic is greater than marginPoint.
 			IIppPhotoSize selectedSize = _ippPrintViewModel.PhotoSize;
-			// For a fixed photo size, the image is shrunk to that size and centred on a white page
-			// of imgw x imgh, but only when the box is taller than the photo.
+			// For a fixed photo size, the image is shrunk to fit that size and centred on a white
+			// page of imgw x imgh, but only when the box is taller than the photo.
 			if (selectedSize != null && selectedSize.IppIdentifier.ToString() != "psFullPage")
 			{
 				var orgImgSize = new RectSizeF(selectedSize.PhotoSize.Width, selectedSize.PhotoSize.Height);
 				orgImgSize = GetPhotoSize(orgImgSize);
 				if (imgh > orgImgSize.Height)
 				{
-					image = ResizeImage(image, orgImgSize.Width, orgImgSize.Height);
+					// ResizeImage covers its box, so it is given the photo size's box at the image's aspect.
+					float fit = Math.Min(orgImgSize.Width / (float)_imageSize.Width, orgImgSize.Height / (float)_imageSize.Height);
+					image = ResizeImage(image, fit * _imageSize.Width, fit * _imageSize.Height);
 					image = CreateImageInPageSize(image, new RectSize((uint)imgw, (uint)imgh));
 				}
 			}

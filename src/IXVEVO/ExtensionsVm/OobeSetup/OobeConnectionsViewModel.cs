@@ -2327,8 +2327,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                                     else
                                     {
                                         DisplaySecondError = true;
+                                        ShowCheckUpdateError = false;
                                     }
-                                    ShowCheckUpdateError = false;
                                 }
                             }
                         }

@@ -622,9 +622,8 @@ namespace IXVEVO.ExtensionsVm.OobeSetup
                             if (_oobeSetupHelper.ManualInstallThenExit)
                             {
                                 // Success is judged only from the first networked printer's
-                                // association, and a current device is also required.
-                                if (_oobeSetupHelper.CurrentDevice != null
-                                    && networkedPrinters[0].IsAssociated)
+                                // association, as this path has no current device.
+                                if (networkedPrinters[0].IsAssociated)
                                 {
                                     _oobeSetupHelper.CurrentState = OobeProgressStates.CancelButManInstSuccess;
                                 }

@@ -33,9 +33,10 @@ namespace IXVEVO.ExtensionsVm.PrinterControlContentVm
                     this.ContentTypeString = "PinToStart";
                     this.AnalyticsLabel = "/PrinterControlContent/PinToStart";
                     break;
-                // DataTransmissionOptin, and any type not listed, leaves ContentTypeString and
-                // AnalyticsLabel null, so consumers must allow null.
+                // Any type not listed leaves ContentTypeString and AnalyticsLabel null.
                 case ContentType.DataTransmissionOptin:
+                    this.ContentTypeString = "DataTransmissionOptin";
+                    this.AnalyticsLabel = "/PrinterControlContent/DataTransmissionOptin";
                     break;
             }
         }

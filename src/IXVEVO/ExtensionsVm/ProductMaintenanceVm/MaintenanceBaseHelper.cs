@@ -149,9 +149,9 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 
 		protected void BeginMonitorDeviceStatus(StatusTransition toState, TimeSpan pollingInterval, int duration)
 		{
-            // Adding the handler on every call and removing it only when a notification arrives
-            // means that if no notification comes, the handler stays attached when monitoring
-            // begins again.
+            // Adding the handler on every call and removing it only when a notification with
+            // arguments arrives means that if none comes, the handler stays attached when
+            // monitoring begins again.
             _intPrintServiceProvider.StatusMonitorCallBackEvent += NotifyDeviceStatus;
             _intPrintServiceProvider.BeginMonitorStatus(DeviceManager.SelectedItem, Status, CurrentJobUri, toState, pollingInterval, duration);
 		}
@@ -164,13 +164,12 @@ namespace IXVEVO.ExtensionsVm.ProductMaintenanceVm
 			await AsyncUiContext.Default.ExecuteOnUiThread(
 				() =>
 				{
-                    // The handler is removed first, so only the first notification after
-                    // BeginMonitorDeviceStatus is handled, even when it carries null arguments and
-                    // changes nothing.
-                    _intPrintServiceProvider.StatusMonitorCallBackEvent -= NotifyDeviceStatus;
-						
 					if(e != null)  // often get notification with a null StatusMonitorEventArgs
 					{
+                        // The handler is removed at the first notification with arguments, so a
+                        // null one leaves it waiting for the next.
+                        _intPrintServiceProvider.StatusMonitorCallBackEvent -= NotifyDeviceStatus;
+
 						DSDef.StatusType statusType = ((StatusMonitorEventArgs)e).Status;
 						DSDef.StatusType ledmStatusType = ((StatusMonitorEventArgs)e).LedmStatus;
 						bool isError =  ((StatusMonitorEventArgs)e).IsErrorStatus;

@@ -259,6 +259,7 @@ namespace IXVEVO.ExtensionsVm.SmartTasks
         }
         finally
         {
+            IsBusy = false;
             Logger?.LogExit("Exit InitializeServiceDiscovery");
         }
 

@@ -185,11 +185,11 @@ namespace IXVEVO.ExtensionsVm.SmartTasks.Utils
                 {
                     if (sortOrder.Equals(SortOrder.Ascending))
                     {
-                        sortedShortcuts = Shortcuts.OrderByDescending(d => d.CreatedAt).ToList();
+                        sortedShortcuts = Shortcuts.OrderBy(d => d.CreatedAt).ToList();
                     }
                     else if (sortOrder.Equals(SortOrder.Descending))
                     {
-                        sortedShortcuts = Shortcuts.OrderBy(d => d.CreatedAt).ToList();
+                        sortedShortcuts = Shortcuts.OrderByDescending(d => d.CreatedAt).ToList();
                     }
                 }
 
