@@ -117,21 +117,19 @@ namespace IXVEVO.ExtensionsVm.ActionCenter
                 {
                     int oldSelectedIndex = _lastSelectedIndex;
 
-                    // The same index is applied again, as a reload rebuilds the rows without
-                    // the highlight.
-                    if (SetProperty(ref this._lastSelectedIndex, value) || oldSelectedIndex == value)
+                    SetProperty(ref this._lastSelectedIndex, value);
+                    // The highlight is moved even when the index is unchanged, as a reload rebuilds
+                    // the rows without it.
+                    if (oldSelectedIndex >= 0 && oldSelectedIndex < this.ActionCenterList.Count)
                     {
-                        if (oldSelectedIndex >= 0 && oldSelectedIndex < this.ActionCenterList.Count)
-                        {
-                            // The selection highlight lives in each row's DisplayFlags, so it is
-                            // moved by hand from the old row to the new one.
-                            this.ActionCenterList[oldSelectedIndex].DisplayFlags &= ~ (uint) ActionViewRec.UserViewUpdatesEnum.ShowAsSelected;
-                        }
+                        // The selection highlight lives in each row's DisplayFlags, so it is
+                        // moved by hand from the old row to the new one.
+                        this.ActionCenterList[oldSelectedIndex].DisplayFlags &= ~ (uint) ActionViewRec.UserViewUpdatesEnum.ShowAsSelected;
+                    }
 
-                        if (this._lastSelectedIndex >= 0 && this._lastSelectedIndex < this.ActionCenterList.Count)
-                        {
-                            this.ActionCenterList[this._lastSelectedIndex].DisplayFlags |= (uint)ActionViewRec.UserViewUpdatesEnum.ShowAsSelected;
-                        }
+                    if (this._lastSelectedIndex >= 0 && this._lastSelectedIndex < this.ActionCenterList.Count)
+                    {
+                        this.ActionCenterList[this._lastSelectedIndex].DisplayFlags |= (uint)ActionViewRec.UserViewUpdatesEnum.ShowAsSelected;
                     }
                 }
             }
